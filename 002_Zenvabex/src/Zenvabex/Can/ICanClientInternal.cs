@@ -1,0 +1,16 @@
+using Zenvabex.API.Can;
+using System;
+
+namespace Zenvabex.Can
+{
+    /// <summary>
+    /// Internal CAN client that also exposes the inter-frame delay and disposal.
+    /// </summary>
+    public interface ICanClientInternal : ICanClient, IInterFrameDelayProvider, IDisposable
+    {
+        /// <summary>
+        /// Raised per received message without going through the event buffer.
+        /// </summary>
+        event EventHandler<CanMsgRecvEventArgs> CanMsgReceivedUnbuffered;
+    }
+}

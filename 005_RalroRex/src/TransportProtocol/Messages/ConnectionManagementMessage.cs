@@ -1,0 +1,70 @@
+using DalroDex;
+using System;
+using System.Collections.Generic;
+namespace RalroRex.TransportProtocol.Messages
+{
+	/// <summary>
+	/// Common layout of the eight-byte connection-management frame: the control byte, four bytes
+	/// specific to the kind of message, then a reserved byte and the carried PGN.
+	/// </summary>
+	public abstract class ConnectionManagementMessage : ITypedMessage
+	{
+		public abstract ConnectionManagement.ControlByte ControlByte { get; }
+		public byte SourceAddress { get; set; }
+		public byte DestinationAddress { get; set; }
+		public ushort MessagePgn { get; set; }
+
+		protected ConnectionManagementMessage()
+		{
+		}
+
+		protected ConnectionManagementMessage(byte sourceAddress, byte destinationAddress, ushort messagePgn)
+		{
+			SourceAddress = sourceAddress;
+			DestinationAddress = destinationAddress;
+			MessagePgn = messagePgn;
+		}
+
+		public void Read(IReadOnlyList<byte> data)
+		{
+			// Expects at least 8 bytes; shorter data fails on indexing.
+			Read(data[1], data[2], data[3], data[4]);
+			ReadMessagePgn(data);
+		}
+
+		protected void ReadMessagePgn(IReadOnlyList<byte> data)
+		{
+			MessagePgn = (UInt16)((data[5]) | (data[6] << 8));
+			// Byte 7 is stored as the destination address, so reading replaces any destination set
+			// earlier.
+			DestinationAddress = data[7];
+		}
+
+		protected J1939Message ToJ1939Message(byte byte1, byte byte2, byte byte3, byte byte4)
+		{
+			return new J1939Message {
+				Pgn = TransportProtocolMessage.PGN_CONNECTION_MANAGEMENT,
+				Prio = 7,
+				Data = new byte[] { (byte)ControlByte, byte1, byte2, byte3, byte4, 0x00, (byte)((MessagePgn >> 8) & 0xff), (byte)(MessagePgn & 0xff) },
+				Src = SourceAddress,
+				Dest = DestinationAddress,
+				Timestamp = DateTime.Now.Ticks,
+				ProcessingPriority = default(MessageProcessingPriority)
+			};
+		}
+
+		public abstract J1939Message ToJ1939Message();
+		protected abstract void Read(byte byte1, byte byte2, byte byte3, byte byte4);
+
+		protected byte TotalNumberOfPacketsFromMessageLength(UInt16 messageLength)
+		{
+			// Seven data bytes per packet, rounded up: 20 bytes need 3 packets.
+			return (byte)Math.Ceiling((float)messageLength / 7);
+		}
+
+		public override string ToString()
+		{
+			return ToJ1939Message().ToString();
+		}
+	}
+}

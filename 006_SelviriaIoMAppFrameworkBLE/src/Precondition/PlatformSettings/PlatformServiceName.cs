@@ -1,0 +1,12 @@
+namespace Selviria.IoM.AppFramework.BLE.Precondition.PlatformSettings;
+
+public enum PlatformServiceName
+{
+    /// <summary>
+    /// Selects which platform settings screen or request is shown.
+    /// </summary>
+    LOCATION,
+    BLUETOOTH,
+    PERMISSIONS,
+    GENERAL
+}

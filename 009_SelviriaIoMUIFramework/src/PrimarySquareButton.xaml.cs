@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Selviria.IoM.UIFramework
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PrimarySquareButton : AmaSquareButton
+    {
+        public PrimarySquareButton()
+        {
+            // Loads the XAML, applying StylePrimaryButton; that resource key must resolve when
+            // constructed.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Selviria.IoM.UIFramework
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SecondaryRectButton : TalroTor
+    {
+        public SecondaryRectButton()
+        {
+            // Loads the XAML, applying StyleSecondaryButton; that resource key must resolve when
+            // constructed.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Selviria.IoM.UIFramework
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TertiarySquareButton : AmaSquareButton
+    {
+        /// <summary>
+        /// InitializeComponent applies StyleTertiaryButton, which must be reachable in resources or
+        /// loading throws.
+        /// </summary>
+        public TertiarySquareButton()
+        {
+            InitializeComponent();
+        }
+    }
+}

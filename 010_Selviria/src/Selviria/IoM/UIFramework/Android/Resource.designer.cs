@@ -1,0 +1,14 @@
+#pragma warning disable 1591
+
+namespace Selviria.IoM.UIFramework.Android
+{
+    public partial class Resource {
+        public partial class Style {
+            
+            private Style() {
+            }
+        }
+    }
+}
+
+#pragma warning restore 1591

@@ -1,0 +1,55 @@
+using Selviria.IoM.AppFramework.Telemetry.Core.Description;
+using Selviria.IoM.AppFramework.Telemetry.Core.Description.ValidityTables;
+using SpreaderToolbox.ArgusXTOnline.ModeEvaluation.Models;
+using SpreaderToolbox.ArgusXTOnline.Lifecycle.Models;
+using SpreaderToolbox.Services.Telemetry;
+
+namespace SpreaderToolbox.ArgusXTOnline.Communication.Models
+{
+    /// <summary>
+    /// Not an IDebugMessage, so it cannot be put on the debug queue. HeartbeatMessageService builds
+    /// it from live state.
+    /// </summary>
+    public class Heartbeat : BaseOutgoingMessage
+    {
+        public const byte MULTIPLEXER = 0x10;
+
+        public AlarmMessageValue AlarmMessage { get; } = AlarmMessageValue.NONE;
+
+        public Heartbeat(bool onlineCalculationActive, MachineWorkingMode currentMachineWorkingMode, AnomalyValue anomalyInSpreadPattern, AlarmMessageValue alarmMessage, bool recommendSpreadQualityTest, ArgusXTState onlineInFocus) : base()
+        {
+            OnlineCalculationActive = onlineCalculationActive;
+            CurrentMachineWorkingMode = currentMachineWorkingMode;
+            AnomalyInSpreadPattern = anomalyInSpreadPattern;
+            AlarmMessage = alarmMessage;
+            RecommendSpreadQualityTest = recommendSpreadQualityTest;
+            OnlineInFocus = onlineInFocus;
+        }
+
+        public bool OnlineCalculationActive { get; }
+
+        public MachineWorkingMode CurrentMachineWorkingMode { get; }
+
+        public AnomalyValue AnomalyInSpreadPattern { get; }
+
+        public bool RecommendSpreadQualityTest { get; }
+
+        public ArgusXTState OnlineInFocus { get; }
+
+        /// <summary>
+        /// Three fields pass their own fallback (NotAvailable, the default AnomalyValue,
+        /// NOT_AVAILABLE) instead of FallbackValue.UsedIfNoValuePresent. Keep these in mind when
+        /// extending those enums.
+        /// </summary>
+        protected override void Fill(MessagePayloadBuilder payload)
+        {
+            payload
+                .AppendValueOrFallback(OnlineCalculationActive, SpreaderDescriptor.ArgusXTonlineCalculationActive, FallbackValue.UsedIfNoValuePresent)
+                .AppendValueOrFallback(CurrentMachineWorkingMode, SpreaderDescriptor.CurrentMachineWorkingMode, MachineWorkingMode.NotAvailable)
+                .AppendValueOrFallback(AnomalyInSpreadPattern, SpreaderDescriptor.AnomalyInSpreadPattern, default(AnomalyValue))
+                .AppendValueOrFallback(AlarmMessage, SpreaderDescriptor.ShowAlarmMessageID, AlarmMessageValue.NOT_AVAILABLE)
+                .AppendValueOrFallback(RecommendSpreadQualityTest, SpreaderDescriptor.RecommendSpreadQualityTest, FallbackValue.UsedIfNoValuePresent)
+                .AppendValueOrFallback(OnlineInFocus, SpreaderDescriptor.OnlineInFocus, FallbackValue.UsedIfNoValuePresent);
+        }
+    }
+}

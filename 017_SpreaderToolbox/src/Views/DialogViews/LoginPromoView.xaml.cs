@@ -1,0 +1,11 @@
+namespace SpreaderToolbox.Views.DialogViews
+{
+    public partial class LoginPromoView
+    {
+        public LoginPromoView()
+        {
+            // Builds the compiled XAML layout; must run before touching its elements.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Xamarin.Forms.Xaml;
+
+namespace SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder.BottomSheets
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [Selviria.IoM.UIFramework.Attributes.ViewProvider(typeof(SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder.BottomSheets.EnterWeightBottomSheetViewModel))]
+    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/OptimizationFolder/CalibrationAidFolder/BottomSheets/EnterWeightBottomSheet.xaml")]
+    public partial class EnterWeightBottomSheet : global::Xamarin.Forms.StackLayout
+    {
+        public EnterWeightBottomSheet ()
+        {
+            // Builds the children from the XAML; its compiled bindings expect an
+            // EnterWeightBottomSheetViewModel as binding context.
+            InitializeComponent ();
+        }
+    }
+}

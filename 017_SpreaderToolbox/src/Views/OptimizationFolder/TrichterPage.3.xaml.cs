@@ -1,0 +1,6 @@
+namespace SpreaderToolbox.Views.OptimizationFolder
+{
+    public partial class TrichterPage
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Selviria.IoM.AppFramework.Core.Hooking
+{
+    /// <summary>
+    /// The contravariant parameter lets a hook for a base parameter type stand where a hook for a
+    /// derived type is expected.
+    /// </summary>
+    public interface IHook <in T> : IHook
+    {
+        void Trigger(T parameter);
+    }
+}

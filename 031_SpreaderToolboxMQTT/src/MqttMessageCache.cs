@@ -1,0 +1,26 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using MQTTnet;
+
+namespace SpreaderToolbox.MQTT
+{
+    public class MqttMessageCache : IMqttMessageCache
+    {
+        private readonly ConcurrentDictionary<string, MqttApplicationMessage> lastUnhandledMessages = new ConcurrentDictionary<string, MqttApplicationMessage>();
+        public bool AddUnhandledMessage(MqttApplicationMessage message)
+        {
+            return lastUnhandledMessages.TryAdd(message.Topic, message);
+        }
+
+        public bool RemoveUnhandledMessage(string topic)
+        {
+            return lastUnhandledMessages.TryRemove(topic, out var msg);
+        }
+
+        public IList<MqttApplicationMessage> GetUnhandledMessages()
+        {
+            return lastUnhandledMessages.Select(i => i.Value).ToList();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Selviria.SelmeRo.CommonTypes.Public.Common;
+using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
+
+namespace SpreaderToolbox.ProductDatabase.CommonTypes;
+
+public static class AppFilterElementExtensions
+{
+    /// Specialized fertilizer core calibration factor used by sondergroß streugut
+    private const double SONDER_GROB_CALIBRATION_FACTOR = 1.3;
+
+    /// <summary>
+    /// Determines the <see cref="StreugutType"/> of the supplied fertilizer.
+    /// </summary>
+    public static StreugutType GetStreugutType(this AppFilterElement? material) =>
+        material switch
+        {
+            ({calFactor: >= SONDER_GROB_CALIBRATION_FACTOR}) => StreugutType.Sondergroß,
+            _ when String.IsNullOrEmpty(material?.materialType) => StreugutType.Normal,
+            _ when material.materialType.Equals("schneckenkorn", StringComparison.OrdinalIgnoreCase) => StreugutType.Saatgut,
+            _ when material.materialType.Contains("saatgut", StringComparison.OrdinalIgnoreCase) &&
+                   material.kdMittel < 2.5 => StreugutType.Saatgut,
+            _ when material.massAma < 3 => StreugutType.Sondergroß,
+            _ => StreugutType.Normal
+        };
+}
