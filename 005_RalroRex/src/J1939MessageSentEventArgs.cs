@@ -1,4 +1,4 @@
-using RalroRex.TransportProtocol.ConnectionManagement;
+using static RalroRex.TransportProtocol.ConnectionManagement;
 using System;
 
 namespace RalroRex

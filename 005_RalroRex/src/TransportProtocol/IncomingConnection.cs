@@ -1,5 +1,5 @@
 using DalroDex;
-using RalroRex.TransportProtocol.ConnectionManagement;
+using static RalroRex.TransportProtocol.ConnectionManagement;
 using RalroRex.TransportProtocol.Messages;
 using System;
 using System.Timers;

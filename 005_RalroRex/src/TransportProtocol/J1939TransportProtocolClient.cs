@@ -321,11 +321,11 @@ namespace RalroRex.TransportProtocol
 			// Only transport packets addressed to us are consumed; everything else, including
 			// transport traffic for other nodes, is passed on unchanged.
 			if (message.Dest == Address) {
-				if (message.Pgn == TransportProtocolMessage.PGN_CONNECTION_MANAGEMENT) {
+				if (message.Pgn == ConnectionManagement.PGN) {
 					OnConnectionManagementMessageReceived(message);
 					return;
 				}
-				if (message.Pgn == TransportProtocolMessage.PGN_DATA_TRANSFER) {
+				if (message.Pgn == DataTransfer.PGN) {
 					OnDataTransferMessageReceived(message);
 					return;
 				}

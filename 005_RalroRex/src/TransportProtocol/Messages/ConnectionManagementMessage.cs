@@ -43,7 +43,7 @@ namespace RalroRex.TransportProtocol.Messages
 		protected J1939Message ToJ1939Message(byte byte1, byte byte2, byte byte3, byte byte4)
 		{
 			return new J1939Message {
-				Pgn = TransportProtocolMessage.PGN_CONNECTION_MANAGEMENT,
+				Pgn = ConnectionManagement.PGN,
 				Prio = 7,
 				Data = new byte[] { (byte)ControlByte, byte1, byte2, byte3, byte4, 0x00, (byte)((MessagePgn >> 8) & 0xff), (byte)(MessagePgn & 0xff) },
 				Src = SourceAddress,

@@ -93,7 +93,7 @@ namespace RalroRex.TransportProtocol.Messages
         Src = SourceAddress,
         Dest = DestinationAddress,
         Timestamp = DateTime.Now.Ticks,
-        ProcessingPriority = DalroDex.MessageProcessingPriority.LOW
+        ProcessingPriority = DalroDex.MessageProcessingPriority.LowPriority
       };
     }
 
