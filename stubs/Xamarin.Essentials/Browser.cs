@@ -1,0 +1,51 @@
+// Stands in for Xamarin.Essentials Browser and Launcher: opening a page or a URI prints what a phone would open.
+using System;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    [Flags]
+    public enum BrowserLaunchFlags { None = 0, LaunchAdjacent = 1, PresentAsPageSheet = 2, PresentAsFormSheet = 4 }
+
+    public class BrowserLaunchOptions
+    {
+        public BrowserLaunchFlags Flags { get; set; }
+    }
+}
+
+namespace Xamarin.Essentials.Interfaces
+{
+    public interface IBrowser
+    {
+        Task<bool> OpenAsync(string uri, BrowserLaunchOptions options);
+        Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options);
+    }
+
+    public interface ILauncher
+    {
+        Task OpenAsync(Uri uri);
+    }
+}
+
+namespace Xamarin.Essentials.Implementation
+{
+    public class BrowserImplementation : Interfaces.IBrowser
+    {
+        public Task<bool> OpenAsync(string uri, BrowserLaunchOptions options) => OpenAsync(new Uri(uri), options);
+
+        public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
+        {
+            Console.WriteLine($"[browser] {uri.AbsoluteUri}");
+            return Task.FromResult(true);
+        }
+    }
+
+    public class LauncherImplementation : Interfaces.ILauncher
+    {
+        public Task OpenAsync(Uri uri)
+        {
+            Console.WriteLine($"[launch] {uri.AbsoluteUri}");
+            return Task.CompletedTask;
+        }
+    }
+}
