@@ -46,7 +46,7 @@ namespace Selviria.SelmeRo.CalibrationFactorCalculation
                 // being interpolated.
                 if (faktor >= localSliderPositionFactors.Max(x => x.factor))
                 {
-                    return new SpreadVolumeControl { isValid = false, isMax= true, sliderPosition = localSliderPositionFactors.Max(x => x.factor) };
+                    return new SpreadVolumeControl { isValid = false, isMax= true, sliderPosition = localSliderPositionFactors.MaxBy(x => x.factor).value };
                 }
 
                 var sliderPosition = localSliderPositionFactors.Interpolate1D(

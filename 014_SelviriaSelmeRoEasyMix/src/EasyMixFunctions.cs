@@ -6,7 +6,7 @@ using Selviria.SelmeRo.SpreadTestCalculation.Public;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Statistic = Selviria.SelmeRo.BasicCalculation.Statistic;
+using Statistic = Selviria.SelmeRo.BasicCalculation.Public.Statistic;
 
 namespace Selviria.SelmeRo.EasyMix
 {

@@ -1,4 +1,4 @@
-using Selviria.SelmeRo.BasicCalculation;
+using Selviria.SelmeRo.BasicCalculation.Public;
 
 namespace Selviria.SelmeRo.SpreadTestCalculation.Public
 {

@@ -16,6 +16,13 @@ namespace Selviria.SelmeRo.SpreadTestCalculation.Public
         Ts10,
         Ts20,
         Ts30,
-        Other
+        Other,
+        // Discs of the border spreading tables (TsGrenzstreuen)
+        VG8,
+        DL12,
+        DL16,
+        DF2000,
+        NT,
+        DF2000SL
     }
 }

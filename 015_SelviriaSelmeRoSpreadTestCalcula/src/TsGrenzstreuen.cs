@@ -138,7 +138,7 @@ namespace Selviria.SelmeRo.SpreadTestCalculation.Public
             // entries), so indices are only valid within one disc's lookup.
             int rowind = FindTools.ArgMinFunc(FactorDrehzahlLookups[disc].x, x => Math.Abs(x - discSpeed));
             if (rowind > 0)
-                if (FactorDrehzahlLookups[disc].y[rowind] < discSpeed) rowind -= 1;
+                if (FactorDrehzahlLookups[disc].x[rowind] < discSpeed) rowind -= 1;
             return FactorDrehzahlLookups[disc].y[rowind];
         }
 
@@ -167,7 +167,7 @@ namespace Selviria.SelmeRo.SpreadTestCalculation.Public
         private double CalcMengenRed()
         {
             // Product of the base quantity, the working width factor and the speed factor. For
-            // example, 18.5 * 0.925 * 1.0 = 17.1125.
+            // example, 18.5 * 0.925 * 1.0 = 17.1125 at 600 rpm.
             return CalcBasisM() * CalcFactorAb() * CalcFactorDrehzahl();
         }
 

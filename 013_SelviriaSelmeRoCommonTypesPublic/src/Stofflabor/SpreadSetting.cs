@@ -4,6 +4,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies;
 using Newtonsoft.Json;
+using BoundarySpreadSetting = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies.BoundarySpreadSetting;
 
 namespace Selviria.SelmeRo.CommonTypes.Public.Stofflabor
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Selviria.SelmeRo.BasicCalculation;
+using Selviria.SelmeRo.BasicCalculation.Public;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
 using Selmero.Dotnet.CalibrationFactorCalculation.Models;

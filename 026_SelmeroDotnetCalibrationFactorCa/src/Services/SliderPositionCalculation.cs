@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Selviria.SelmeRo.BasicCalculation;
+using Selviria.SelmeRo.BasicCalculation.Public;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
 using Selmero.Dotnet.CalibrationFactorCalculation.Extensions;
 using Selmero.Dotnet.CalibrationFactorCalculation.Models;
+using SpreadVolumeControl = Selmero.Dotnet.CalibrationFactorCalculation.Models.SpreadVolumeControl;
 
 namespace Selmero.Dotnet.CalibrationFactorCalculation.Services
 {
@@ -34,13 +35,13 @@ namespace Selmero.Dotnet.CalibrationFactorCalculation.Services
 				{
 					IsValid = false
 				};
-				// On overflow the largest table factor is returned in SliderPosition, not a slider
-				// value. Unlike the throwing variant, the limit itself already counts as over.
+				// On overflow the opening of the largest table factor is returned. Unlike the
+				// throwing variant, the limit itself already counts as over.
 				if (normFactor >= positionFactors.Max(x => x.factor)) return new SpreadVolumeControl
 				{
 					IsValid = false,
 					IsMax = true,
-					SliderPosition = positionFactors.Max(x => x.factor)
+					SliderPosition = positionFactors.MaxBy(x => x.factor).value
 				};
 				var result = positionFactors.Interpolate1D(x => x.factor, y => y.value, normFactor);
 				return new SpreadVolumeControl

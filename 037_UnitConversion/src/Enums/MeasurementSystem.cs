@@ -6,6 +6,10 @@ namespace Unit_Conversion.Enums
     public enum MeasurementSystem
     {
         Metric,
-        Imperial
+        Imperial,
+        // Upper-case spellings of the same systems; their names differ only in case, so ToString
+        // gives the same text when compared ignoring case.
+        METRIC = Metric,
+        IMPERIAL = Imperial
     }
 }

@@ -20,6 +20,13 @@ namespace Unit_Conversion.Enums
         Pounds = 12,
         KilogramsPerMinute = 13,
         PoundsPerMinute = 14,
-        SizeGuideNumber = 15
+        SizeGuideNumber = 15,
+        // Singular and short spellings of the same units.
+        Nullable = Undefined,
+        Millimeter = Millimeters,
+        Meter = Meters,
+        Foot = Feet,
+        KilogramsPerLiter = KilogramsPerLitre,
+        SGN = SizeGuideNumber
     }
 }

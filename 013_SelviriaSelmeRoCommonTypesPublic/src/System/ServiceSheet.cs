@@ -1,0 +1,9 @@
+namespace Selviria.SelmeRo.CommonTypes.Public.System
+{
+    /// <summary>
+    /// Service sheet of a work sheet.
+    /// </summary>
+    public class ServiceSheet
+    {
+    }
+}
