@@ -1,5 +1,5 @@
 using Selviria.IoM.AppFramework.Core.Configuration;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace Selviria.IoM.AppFramework.Authentication.Configuration
 {
