@@ -29,13 +29,13 @@ namespace ValteRel.Runner {
                 // ExtractImagesForNn, so index i stays in range.
                 imageStorage.ClassifiedImages = new SKBitmap[(int)croppedValues.HorizontalSteps * (int)croppedValues.VerticalSteps];
                 for(var i = 0; i < bitmaps.Length; i++) {
-                    // Each tile yields a predicted-pixel count and a value; both are summed so
-                    // coverage is computed once over the whole mat.
+                    // Each tile yields its covered and uncovered pixel counts; both are summed so
+                    // coverage is computed once over the whole mat, as covered over all pixels.
                     var (predPix, calcValue) = ResultValueCalculator.CalculateValuePrediction(new ClassificationResult(classifier.Classify(bitmaps[i].ToRgb()), bitmaps[i].Width, bitmaps[i].Height), croppedValues, imageStorage,i);
                     predictedPixel += predPix;
                     calculatedValue += calcValue;
                 }
-                result.Coverage = ResultValueCalculator.CalculatePartialAmount(calculatedValue, predictedPixel, showRawValue);
+                result.Coverage = ResultValueCalculator.CalculatePartialAmount(calculatedValue + predictedPixel, predictedPixel, showRawValue);
                 result.IsValid = true;
                 // Disposal only runs on success; an exception skips it.
                 originalImage.Dispose();
@@ -85,7 +85,7 @@ namespace ValteRel.Runner {
                     predictedPixel += predPix;
                     calculatedValue += calcValue;
                 }
-                result.Coverage = ResultValueCalculator.CalculatePartialAmount(calculatedValue, predictedPixel, showRawValue);
+                result.Coverage = ResultValueCalculator.CalculatePartialAmount(calculatedValue + predictedPixel, predictedPixel, showRawValue);
                 result.IsValid = true;
                 foreach (var bitmap in bitmaps)
                 {
