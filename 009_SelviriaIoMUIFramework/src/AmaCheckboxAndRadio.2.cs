@@ -9,14 +9,14 @@ namespace Selviria.IoM.UIFramework
         /// All four images use the same icon font assembly and 24 size; the selected state uses the
         /// primary color and the deselected state the secondary font color.
         /// </summary>
-        public override ImageSource SelectedImageSource => Icons.SELECT_CHECKED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.Primary, size: 24);
-        public override ImageSource DeselectedImageSource => Icons.SELECT_UNCHECKED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.FontSecondary, size: 24);
+        public override ImageSource SelectedImageSource => Icons.SELECT_CHECKED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.Primary, size: 24);
+        public override ImageSource DeselectedImageSource => Icons.SELECT_UNCHECKED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.FontSecondary, size: 24);
         /// <summary>
         /// Disabled states reuse the same glyph with the color lightened to luminosity 0.8, so only
         /// the color marks the control as disabled.
         /// </summary>
-        public override ImageSource SelectedDisabledImageSource => Icons.SELECT_CHECKED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.Primary.WithLuminosity(0.8), size: 24);
-        public override ImageSource DeselectedDisabledImageSource => Icons.SELECT_UNCHECKED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.FontSecondary.WithLuminosity(0.8), size: 24);
+        public override ImageSource SelectedDisabledImageSource => Icons.SELECT_CHECKED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.Primary.WithLuminosity(0.8), size: 24);
+        public override ImageSource DeselectedDisabledImageSource => Icons.SELECT_UNCHECKED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.FontSecondary.WithLuminosity(0.8), size: 24);
     }
 
     /// <summary>
@@ -24,9 +24,9 @@ namespace Selviria.IoM.UIFramework
     /// </summary>
     public class Radio : AmaCheckboxAndRadio
     {
-        public override ImageSource SelectedImageSource => Icons.RADIO_SELECTED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.Primary, size: 24);
-        public override ImageSource DeselectedImageSource => Icons.RADIO_DESELECTED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.FontSecondary, size: 24);
-        public override ImageSource SelectedDisabledImageSource => Icons.RADIO_SELECTED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.Primary.WithLuminosity(0.8), size: 24);
-        public override ImageSource DeselectedDisabledImageSource => Icons.RADIO_DESELECTED.ToIconFont(assemblyName: "UIFrameworkIcons", color: Colors.FontSecondary.WithLuminosity(0.8), size: 24);
+        public override ImageSource SelectedImageSource => Icons.RADIO_SELECTED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.Primary, size: 24);
+        public override ImageSource DeselectedImageSource => Icons.RADIO_DESELECTED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.FontSecondary, size: 24);
+        public override ImageSource SelectedDisabledImageSource => Icons.RADIO_SELECTED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.Primary.WithLuminosity(0.8), size: 24);
+        public override ImageSource DeselectedDisabledImageSource => Icons.RADIO_DESELECTED.ToIconFont(iconFont: "UIFrameworkIcons", color: Colors.FontSecondary.WithLuminosity(0.8), size: 24);
     }
 }

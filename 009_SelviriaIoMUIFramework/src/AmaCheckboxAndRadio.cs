@@ -94,9 +94,9 @@ namespace Selviria.IoM.UIFramework
                 return;
             }
 
-            // Vertical places the selection image first, in column 0. Any other orientation places
+            // LEADING places the selection image first, in column 0. TRAILING places
             // it last, in column 4.
-            if (viewModel.Orientation == StackOrientation.Vertical)
+            if (viewModel.Orientation == CheckboxOrRadioOrientation.LEADING)
             {
                 UpdateLeadingActionLayout();
             }

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Selviria.IoM.UIFramework.ViewModels.ItemSelection;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Xamarin.CommunityToolkit.Markup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using IBottomSheetViewModel = Selviria.IoM.UIFramework.ViewModels.Overlays.IBottomSheetViewModel;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Xamarin.Essentials;
 using Microsoft.Extensions.Logging;
-using Selviria.IoM.AppFramework.Core.Services;
 using Selviria.IoM.UIFramework.Extensions;
 
 namespace Selviria.IoM.UIFramework

@@ -1,5 +1,3 @@
-using Selviria.IoM.UIFramework.ViewModels.Patterns;
-using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 
 namespace Selviria.IoM.UIFramework

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Selviria.IoM.UIFramework.Controls;
 using Selviria.IoM.UIFramework.Attached;
 using System.Runtime.CompilerServices;
 

@@ -12,7 +12,7 @@ namespace Selviria.IoM.UIFramework
     public partial class TextField : Grid
     {
         public static readonly BindableProperty FieldBackgroundColorProperty =
-            BindableProperty.Create("FieldBackgroundColor", typeof(Color), typeof(TextField), default(Color),
+            BindableProperty.Create("FieldBackgroundColor", typeof(Color), typeof(TextField), Color.White,
                 propertyChanged: FieldBackgroundColorPropertyChanged);
         private int? maxTextLength;
         private ITextFieldViewModel viewModel;

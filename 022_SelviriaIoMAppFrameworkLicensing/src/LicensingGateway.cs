@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
-namespace Selviria.IoM.AppFramework.Licensing
+namespace Selviria.IoM.AppFramework.Licensing.Server
 {
     [ExcludeFromCodeCoverage]
     public static class LicensingGateway

@@ -1,11 +1,8 @@
 using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.Logging;
 using Microsoft.Extensions.Logging;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 using MQTTnet;
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Disconnecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Protocol;
 using SpreaderToolbox.MQTT.Messages;
 using SpreaderToolbox.MQTT.Subscriptions;
@@ -20,21 +17,24 @@ using System.Threading.Tasks;
 
 namespace SpreaderToolbox.MQTT
 {
-    public sealed class MqttConnectionService : SafeDisposable, IMqttConnectionService, IMqttClientDisconnectedHandler, IMqttClientConnectedHandler
+    public sealed class MqttConnectionService : SafeDisposable, IMqttConnectionService
     {
         private readonly ILogger<MqttConnectionService> logger;
         private readonly IMqttConnectionString connectionString;
         private readonly IMessageParser messageParser;
         private readonly IMessageFormatter messageFormatter;
-        private readonly IManagedMqttClient client;
+        private readonly IMqttClient client;
         private readonly IMqttMessageCache messageCache;
         private readonly ConcurrentDictionary<string, List<Func<MqttApplicationMessage, bool>>> subscriptionHandlers = new ConcurrentDictionary<string, List<Func<MqttApplicationMessage, bool>>>();
+        // Messages published while disconnected wait here and go out after the next connect.
+        private readonly ConcurrentQueue<MqttApplicationMessage> pendingMessages = new ConcurrentQueue<MqttApplicationMessage>();
+        private CancellationTokenSource? reconnect;
 
 
         public MqttConnectionService(
             ILoggerFactory loggerFactory,
             IMqttConnectionString connectionString,
-            IMqttFactory mqttFactory,
+            MqttClientFactory mqttFactory,
             IMessageParser messageParser,
             IMessageFormatter messageFormatter,
             IMqttMessageCache messageCache)
@@ -46,10 +46,10 @@ namespace SpreaderToolbox.MQTT
 
             logger = loggerFactory.CreateLogger<MqttConnectionService>(this);
 
-            client = mqttFactory.CreateManagedMqttClient();
-            client.UseApplicationMessageReceivedHandler(OnMessageReceived);
-            client.ConnectedHandler = this;
-            client.DisconnectedHandler = this;
+            client = mqttFactory.CreateMqttClient();
+            client.ApplicationMessageReceivedAsync += args => { OnMessageReceived(args); return Task.CompletedTask; };
+            client.ConnectedAsync += HandleConnectedAsync;
+            client.DisconnectedAsync += HandleDisconnectedAsync;
         }
 
         public bool IsConnected => client.IsConnected;
@@ -58,13 +58,42 @@ namespace SpreaderToolbox.MQTT
         public Task Start(CancellationToken cancellationToken = default)
         {
             EnsureUndisposed();
-            return client.StartAsync(ClientOptions());
+            reconnect?.Cancel();
+            reconnect = new CancellationTokenSource();
+            _ = KeepConnected(reconnect.Token);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Connects, and reconnects 5 seconds after a lost connection or a failed attempt, until Stop.
+        /// </summary>
+        private async Task KeepConnected(CancellationToken cancellationToken)
+        {
+            while (!cancellationToken.IsCancellationRequested)
+            {
+                try
+                {
+                    if (!client.IsConnected)
+                    {
+                        await client.ConnectAsync(ClientOptions(), cancellationToken).ConfigureAwait(false);
+                    }
+                }
+                catch (Exception exception) when (!cancellationToken.IsCancellationRequested)
+                {
+                    logger.LogDebug(exception, "connecting failed, retrying in 5 seconds");
+                }
+                catch (OperationCanceledException)
+                {
+                }
+                await Task.Delay(TimeSpan.FromSeconds(5), cancellationToken).ContinueWith(_ => { }).ConfigureAwait(false);
+            }
         }
 
         public Task Stop(CancellationToken cancellationToken = default)
         {
             EnsureUndisposed();
-            return client.StopAsync();
+            reconnect?.Cancel();
+            return client.DisconnectAsync();
         }
 
         public async Task<IAsyncDisposable> Subscribe<TTopic, TPayload>(ISubscriptionHandle<TTopic, TPayload> subscription) 
@@ -89,7 +118,7 @@ namespace SpreaderToolbox.MQTT
             }
 
             bool shouldSubscribeToClient = subscriptions.Count == 0;
-            if (shouldSubscribeToClient)
+            if (shouldSubscribeToClient && client.IsConnected)
             {
                 // first handler for this topic has arrived - need to subscribe to the client
                 logger.LogDebug("subscribing to client for topic {topic}", subscription.Topic);
@@ -159,54 +188,64 @@ namespace SpreaderToolbox.MQTT
         private Task Publish(MqttApplicationMessage message)
         {
             EnsureUndisposed();
+            if (!client.IsConnected)
+            {
+                pendingMessages.Enqueue(message);
+                return Task.CompletedTask;
+            }
             logger.LogDebug("publishing message with topic {topic} and payload {payload} and QoS {qos}",
                 message.Topic, Encoding.ASCII.GetString(message.Payload), message.QualityOfServiceLevel);
             return client
-                .PublishAsync(builder => builder.WithTopic(message.Topic).WithPayload(message.Payload).WithQualityOfServiceLevel(message.QualityOfServiceLevel))
+                .PublishAsync(new MqttApplicationMessageBuilder().WithTopic(message.Topic).WithPayload(message.Payload).WithQualityOfServiceLevel(message.QualityOfServiceLevel).Build())
                 ;
         }
 
-        private ManagedMqttClientOptions ClientOptions()
+        private MqttClientOptions ClientOptions()
         {
-            return new ManagedMqttClientOptionsBuilder()
-                .WithAutoReconnectDelay(TimeSpan.FromSeconds(5))
-                .WithClientOptions(new MqttClientOptionsBuilder()
+            return new MqttClientOptionsBuilder()
                     .WithClientId(connectionString.ClientId)
                     .WithTcpServer(connectionString.Server, connectionString.Port)
-                    .WithTls(TlsParameters())
+                    .WithTlsOptions(TlsParameters())
                     .WithCleanSession(false)
-                    .Build())
-                .Build();
+                    .Build();
         }
 
-        private MqttClientOptionsBuilderTlsParameters TlsParameters()
+        private MqttClientTlsOptions TlsParameters()
         {
             if (!(connectionString is MqttTlsConnectionString tlsConnectionString))
             {
-                return new MqttClientOptionsBuilderTlsParameters { UseTls = false, SslProtocol = System.Security.Authentication.SslProtocols.None };
+                return new MqttClientTlsOptions { UseTls = false, SslProtocol = System.Security.Authentication.SslProtocols.None };
             }
             if (tlsConnectionString.AllowUntrustedCertificates)
             {
-                return new MqttClientOptionsBuilderTlsParameters
+                return new MqttClientTlsOptions
                 {
                     UseTls = true,
                     SslProtocol = tlsConnectionString.SslProtocolVersion,
                     CertificateValidationHandler = _ => true
                 };
             }
-            return new MqttClientOptionsBuilderTlsParameters { UseTls = true, SslProtocol = tlsConnectionString.SslProtocolVersion };
+            return new MqttClientTlsOptions { UseTls = true, SslProtocol = tlsConnectionString.SslProtocolVersion };
         }
 
         [ExcludeFromCodeCoverage]
-        Task IMqttClientConnectedHandler.HandleConnectedAsync(MqttClientConnectedEventArgs eventArgs)
+        private async Task HandleConnectedAsync(MqttClientConnectedEventArgs eventArgs)
         {
             logger.LogInformation("Successfully established connection");
+            // The broker may have lost the session, so the topics with handlers are subscribed again.
+            foreach (var topic in subscriptionHandlers.Where(kv => kv.Value.Count > 0).Select(kv => kv.Key).ToList())
+            {
+                await client.SubscribeAsync(topic, MqttQualityOfServiceLevel.AtLeastOnce).ConfigureAwait(false);
+            }
+            while (pendingMessages.TryDequeue(out var pending))
+            {
+                await Publish(pending).ConfigureAwait(false);
+            }
             RaiseConnectivityChanged(new MqttConnectivityEventArgs(IsConnected ? MqttConnectionState.CONNECTED : MqttConnectionState.UNKNOWN));
-            return Task.CompletedTask;
         }
 
         [ExcludeFromCodeCoverage]
-        Task IMqttClientDisconnectedHandler.HandleDisconnectedAsync(MqttClientDisconnectedEventArgs eventArgs)
+        private Task HandleDisconnectedAsync(MqttClientDisconnectedEventArgs eventArgs)
         {
             var reason = eventArgs.Reason == MqttClientDisconnectReason.NormalDisconnection
                 ? MqttConnectionState.DISCONNECTED
@@ -324,6 +363,10 @@ namespace SpreaderToolbox.MQTT
             }
         }
 
-        protected override void Dispose(bool disposing) => client.Dispose();
+        protected override void Dispose(bool disposing)
+        {
+            reconnect?.Cancel();
+            client.Dispose();
+        }
     }
 }

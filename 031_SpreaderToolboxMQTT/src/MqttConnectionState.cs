@@ -17,6 +17,12 @@ namespace SpreaderToolbox.MQTT
         DISCONNECTED,
 
         /// <summary> Session is disconnected and not accessible. </summary>
-        NOT_AVAILABLE
+        NOT_AVAILABLE,
+
+        /// <summary> Connected handler ran, but the client does not report itself connected. </summary>
+        UNKNOWN,
+
+        /// <summary> The connection dropped without a normal disconnect; reconnecting is under way. </summary>
+        CONNECTION_LOST
     }
 }

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 
 namespace Selviria.IoM.UIFramework.Commands;
 

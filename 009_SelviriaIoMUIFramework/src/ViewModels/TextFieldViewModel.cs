@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using Xamarin.Forms;
 
 namespace Selviria.IoM.UIFramework.ViewModels

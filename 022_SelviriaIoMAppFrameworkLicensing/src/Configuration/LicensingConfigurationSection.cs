@@ -1,5 +1,5 @@
 using Selviria.IoM.AppFramework.Core.Configuration;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.IO;
 

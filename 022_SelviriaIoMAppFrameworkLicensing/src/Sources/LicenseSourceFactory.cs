@@ -38,7 +38,7 @@ namespace Selviria.IoM.AppFramework.Licensing.Sources
             // separately share the files but not any in-memory state.
             return new CachingLicenseSource(
                     blobStorage: new MultiFileBlobStorage(
-                        directoryInfo: new FileSystem().DirectoryInfo.FromDirectoryName(configuration.CacheStorageLocation)
+                        baseDirectory: new FileSystem().DirectoryInfo.FromDirectoryName(configuration.CacheStorageLocation)
                     ),
                     jsonFactory,
                     timeSource,

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.Text;
 using Selviria.IoM.AppFramework.Core;
 
-namespace SpreaderToolbox.Synchronization;
+namespace SpreaderToolbox.API.Profiling;
 
 /// <summary>
 /// Times nested sections as a tree. Step makes the new section the current one, so a later Step

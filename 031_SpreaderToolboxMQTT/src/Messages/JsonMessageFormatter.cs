@@ -25,7 +25,7 @@ namespace SpreaderToolbox.MQTT.Messages
             => new MqttApplicationMessage
             {
                 Topic = Topic.Format(topic),
-                Payload = jsonFactory.CreateSerializer("MQTT").SerializeToBytes(payload),
+                Payload = new System.Buffers.ReadOnlySequence<byte>(jsonFactory.CreateSerializer("MQTT").SerializeToBytes(payload)),
                 ContentType = "application/json",
                 QualityOfServiceLevel = qualityOfServiceLevel
             };

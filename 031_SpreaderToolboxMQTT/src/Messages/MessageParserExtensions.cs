@@ -15,6 +15,6 @@ namespace SpreaderToolbox.MQTT.Messages
             MqttApplicationMessage input,
             [MaybeNullWhen(false)] out Message<TTopic, TPayload> message
         ) where TTopic : ITopic, new()
-            => parser.TryParse(input.Topic, input.Payload, input.QualityOfServiceLevel, out message);
+            => parser.TryParse(input.Topic, System.Buffers.BuffersExtensions.ToArray(input.Payload), input.QualityOfServiceLevel, out message);
     }
 }

@@ -8,7 +8,7 @@ namespace Selviria.IoM.UIFramework.ViewModels.Buttons
     /// Button data for a template selector: ButtonStyle picks the style selector, and the subclass
     /// picks the shape.
     /// </summary>
-    public class ButtonItemViewModel : Microsoft.Toolkit.Mvvm.ComponentModel.ObservableObject, IUiComponent
+    public class ButtonItemViewModel : CommunityToolkit.Mvvm.ComponentModel.ObservableObject, IUiComponent
     {
         private string text;
         public string Text

@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using Xamarin.Forms;
 
 namespace Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio

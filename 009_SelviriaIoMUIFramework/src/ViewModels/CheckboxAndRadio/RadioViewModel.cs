@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Xamarin.Forms;
 
 namespace Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio

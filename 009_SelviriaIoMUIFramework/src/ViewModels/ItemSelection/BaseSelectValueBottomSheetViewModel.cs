@@ -1,9 +1,8 @@
 using Selviria.IoM.UIFramework.Services;
-using Selviria.IoM.UIFramework.Services.OverlayService;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

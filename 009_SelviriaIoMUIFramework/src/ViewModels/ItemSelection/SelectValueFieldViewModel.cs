@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.Services;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Xamarin.Essentials.Interfaces;
 
 namespace Selviria.IoM.UIFramework.ViewModels.ItemSelection

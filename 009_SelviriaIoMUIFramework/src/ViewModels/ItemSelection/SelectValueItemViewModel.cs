@@ -1,5 +1,5 @@
 using Selviria.IoM.UIFramework.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using Xamarin.Forms;
 
 namespace Selviria.IoM.UIFramework.ViewModels.ItemSelection

@@ -2,7 +2,7 @@ using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.Svg;
 using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using Xamarin.Forms;
 
 namespace Selviria.IoM.UIFramework.ViewModels.Login

@@ -1,0 +1,63 @@
+// Stands in for LiteDB.Async's ILiteCollectionAsync<T> / LiteCollectionAsync<T> (package not served):
+// each call runs the served LiteDB collection's call off the caller's thread.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+
+namespace LiteDB.Async
+{
+    public interface ILiteCollectionAsync<T>
+    {
+        Task<IEnumerable<T>> FindAllAsync();
+        Task<IEnumerable<T>> FindAsync(Expression<Func<T, bool>> predicate, int skip = 0, int limit = int.MaxValue);
+        Task<T> FindOneAsync(Expression<Func<T, bool>> predicate);
+        Task<BsonValue> InsertAsync(T entity);
+        Task<int> InsertBulkAsync(IEnumerable<T> entities, int batchSize = 5000);
+        Task<bool> UpdateAsync(T entity);
+        Task<bool> UpsertAsync(T entity);
+        Task<int> UpsertAsync(IEnumerable<T> entities);
+        Task<bool> DeleteAsync(BsonValue id);
+        Task<int> DeleteManyAsync(Expression<Func<T, bool>> predicate);
+        Task<int> DeleteAllAsync();
+        Task<bool> EnsureIndexAsync<K>(string name, Expression<Func<T, K>> keySelector, bool unique = false);
+    }
+
+    public class LiteCollectionAsync<T> : ILiteCollectionAsync<T>
+    {
+        public LiteCollectionAsync(ILiteCollection<T> collection)
+        {
+            UnderlyingCollection = collection;
+        }
+
+        public ILiteCollection<T> UnderlyingCollection { get; }
+
+        // The results are read out before the task ends: LiteDB's cursors must not outlive the call.
+        public Task<IEnumerable<T>> FindAllAsync() => Task.Run(() => (IEnumerable<T>)UnderlyingCollection.FindAll().ToList());
+
+        public Task<IEnumerable<T>> FindAsync(Expression<Func<T, bool>> predicate, int skip = 0, int limit = int.MaxValue) =>
+            Task.Run(() => (IEnumerable<T>)UnderlyingCollection.Find(predicate, skip, limit).ToList());
+
+        public Task<T> FindOneAsync(Expression<Func<T, bool>> predicate) => Task.Run(() => UnderlyingCollection.FindOne(predicate));
+
+        public Task<BsonValue> InsertAsync(T entity) => Task.Run(() => UnderlyingCollection.Insert(entity));
+
+        public Task<int> InsertBulkAsync(IEnumerable<T> entities, int batchSize = 5000) => Task.Run(() => UnderlyingCollection.InsertBulk(entities, batchSize));
+
+        public Task<bool> UpdateAsync(T entity) => Task.Run(() => UnderlyingCollection.Update(entity));
+
+        public Task<bool> UpsertAsync(T entity) => Task.Run(() => UnderlyingCollection.Upsert(entity));
+
+        public Task<int> UpsertAsync(IEnumerable<T> entities) => Task.Run(() => UnderlyingCollection.Upsert(entities));
+
+        public Task<bool> DeleteAsync(BsonValue id) => Task.Run(() => UnderlyingCollection.Delete(id));
+
+        public Task<int> DeleteManyAsync(Expression<Func<T, bool>> predicate) => Task.Run(() => UnderlyingCollection.DeleteMany(predicate));
+
+        public Task<int> DeleteAllAsync() => Task.Run(() => UnderlyingCollection.DeleteAll());
+
+        public Task<bool> EnsureIndexAsync<K>(string name, Expression<Func<T, K>> keySelector, bool unique = false) =>
+            Task.Run(() => UnderlyingCollection.EnsureIndex(name, keySelector, unique));
+    }
+}
