@@ -128,7 +128,7 @@ namespace Selviria.IoM.AppFramework.BLE
         {
             switch (locationServices.Status)
             {
-                case LocationServicesAvailability.DISABLED:
+                case LocationServiceAvailability.DISABLED:
                     return new ILocationInsufficiency[] { new LocationDisabledInsufficiency(platformSettingsService) };
                 default:
                     return Array.Empty<ILocationInsufficiency>();

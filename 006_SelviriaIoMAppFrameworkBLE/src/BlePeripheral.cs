@@ -55,7 +55,7 @@ namespace Selviria.IoM.AppFramework.BLE
             ConnectionInterval connectionInterval = ConnectionInterval.High;
             switch (desiredConnectionPriority)
             {
-                case ConnectionPriority.Low:
+                case ConnectionPriority.LOW:
                     connectionInterval = ConnectionInterval.Low;
                     break;
             }

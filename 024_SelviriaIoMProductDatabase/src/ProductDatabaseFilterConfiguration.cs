@@ -12,7 +12,7 @@ namespace Selviria.IoM.ProductDatabase
         /// </summary>
         public ProductDatabaseFilterConfiguration()
             : base(
-                  id: 0x004B0000u,
+                  value: 0x004B0000u,
                   mask: 0x00FF0000u)
         {
         }

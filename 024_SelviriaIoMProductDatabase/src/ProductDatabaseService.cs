@@ -96,7 +96,7 @@ namespace Selviria.IoM.ProductDatabase
                 var qualifiedId = databaseId.With(productId: index);
                 try
                 {
-                    ProductInfo info = await protocol.GetProductInfo(qualifiedId, cancellationToken).ConfigureAwait(false);
+                    IProductInfo info = await protocol.GetProductInfo(qualifiedId, cancellationToken).ConfigureAwait(false);
                     products.Add(info);
                 }
                 catch (RejectException rejectException)

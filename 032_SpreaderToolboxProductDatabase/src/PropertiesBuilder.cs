@@ -32,7 +32,7 @@ namespace SpreaderToolbox.ProductDatabase
         /// The root builder is listed first, so Build treats it as the primary product.
         /// </summary>
         public PropertiesBuilder(IProductDatabaseService productDatabaseService, byte productId)
-            : this(productDatabaseService, productDatabaseService.CreateProductBuilder(productId, ProductStatus.ActiveNotShared)) =>
+            : this(productDatabaseService, productDatabaseService.CreateProductBuilder(productId, ProductStatus.ACTIVE)) =>
             knownBuilders.Add(new ProductBuilderEntry(productId, builder));
 
         private PropertiesBuilder(IProductDatabaseService productDatabaseService, ProductBuilder builder)
@@ -101,7 +101,7 @@ namespace SpreaderToolbox.ProductDatabase
             if (found is null)
             {
                 found = new ProductBuilderEntry(differingProductId,
-                    productDatabaseService.CreateProductBuilder(differingProductId, ProductStatus.ActiveNotShared));
+                    productDatabaseService.CreateProductBuilder(differingProductId, ProductStatus.ACTIVE));
 
                 knownBuilders.Add(found);
             }

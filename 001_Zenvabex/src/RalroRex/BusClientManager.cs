@@ -42,8 +42,8 @@ namespace RalroRex
             this.logger = logger;
 
             this.name = null;
-            this.initialAddress = J1939Def.NULL_ADDRESS;
-            this.oldAddress = J1939Def.NULL_ADDRESS;
+            this.initialAddress = ProtocolReservedAddresses.NULL_AD;
+            this.oldAddress = ProtocolReservedAddresses.NULL_AD;
         }
 
         public byte Address
@@ -60,7 +60,7 @@ namespace RalroRex
                     }
                     else
                     {
-                        return J1939Def.NULL_ADDRESS;
+                        return ProtocolReservedAddresses.NULL_AD;
                     }
                 }
             }
@@ -112,7 +112,7 @@ namespace RalroRex
                         this.logger.Debug(TAG, "New external client detected: 0x" + source.ToString("X2") + "Name:\n" + srcName.ToFormattedString(), LoggerType.ProtocolHandling);
                         // A new client claiming the NULL address cannot claim, so it is not
                         // recorded.
-                        if (source != J1939Def.NULL_ADDRESS)
+                        if (source != ProtocolReservedAddresses.NULL_AD)
                         {
                             this.busClients.TryAdd(srcName.Value, source);
                         }
@@ -122,7 +122,7 @@ namespace RalroRex
                         this.logger.Debug(TAG, "Existing external client detected: 0x" + source.ToString("X2") + " Name:\n" + srcName.ToFormattedString(), LoggerType.ProtocolHandling);
                         // A known client that moves to the NULL address has given up its address
                         // and is removed.
-                        if (source == J1939Def.NULL_ADDRESS)
+                        if (source == ProtocolReservedAddresses.NULL_AD)
                         {
                             byte bufferByte;
                             this.busClients.TryRemove(srcName.Value, out bufferByte);
@@ -151,12 +151,12 @@ namespace RalroRex
                     // Conflict when another NAME holds our address with a lower value; the lower
                     // NAME wins the address, so we must move.
                     if (this.busClients.Any(kvp =>
-                        kvp.Value != J1939Def.NULL_ADDRESS &&
+                        kvp.Value != ProtocolReservedAddresses.NULL_AD &&
                         kvp.Value == this.busClients[this.name.Value] && // Use only if localClient is already in busClients - will be added if addressClaim is sent
                         kvp.Key < this.name.Value)) // address conflict and we have to change our address
                     {
                         // ISO11783-5 4.4.3.3 a)
-                        byte newAddress = J1939Def.NULL_ADDRESS;
+                        byte newAddress = ProtocolReservedAddresses.NULL_AD;
 
                         if (this.name.AAC == 1)
                         {
@@ -184,7 +184,7 @@ namespace RalroRex
 
                             if (newAddress < 129 || newAddress > 246)
                             {
-                                newAddress = J1939Def.NULL_ADDRESS;
+                                newAddress = ProtocolReservedAddresses.NULL_AD;
                             }
                         }
                         else
@@ -292,11 +292,11 @@ namespace RalroRex
                         byte tmpBufferByte;
                         this.busClients.TryRemove(previousName.Value, out tmpBufferByte);
                     }
-                    this.busClients.TryAdd(name.Value, J1939Def.NULL_ADDRESS);
+                    this.busClients.TryAdd(name.Value, ProtocolReservedAddresses.NULL_AD);
                 }
                 else
                 {
-                    this.busClients[name.Value] = J1939Def.NULL_ADDRESS;
+                    this.busClients[name.Value] = ProtocolReservedAddresses.NULL_AD;
                 }
             }
         }
@@ -309,7 +309,7 @@ namespace RalroRex
         {
             using (this.lockObj.Lock())
             {
-                if (this.name != null && this.busClients[this.name.Value] == J1939Def.NULL_ADDRESS)
+                if (this.name != null && this.busClients[this.name.Value] == ProtocolReservedAddresses.NULL_AD)
                 {
                     this.oldAddress = this.busClients[this.name.Value];
                     this.busClients[this.name.Value] = this.initialAddress;

@@ -1,9 +1,9 @@
 using Zenvabex.API.Can;
 using Selviria.IoM.AppFramework.BLE.Connection;
 using Selviria.IoM.AppFramework.BLE.Hardware.Spec;
+using Selviria.IoM.AppFramework.BLE.Rx;
 using Selviria.IoM.AppFramework.Core.InterfaceTemplates;
 using Selviria.IoM.AppFramework.Core.Messaging;
-using Selviria.IoM.AppFramework.Core.Rx;
 using Interval = Zenvabex.API.Can.InterFrameDelayTimeResolution;
 
 namespace Selviria.IoM.AppFramework.BLE.CAN;
@@ -96,7 +96,7 @@ public sealed class BleCanDriver : ConnectionObserver, IBleCanDriver
 
     public uint MinInterFrameDelayInMicroSec { get; set; }
 
-    public Interval SupportedInterFrameDelayResolution => Interval.Milliseconds;
+    public Interval SupportedInterFrameDelayResolution => Interval.MILLISECONDS;
 
     public void SetInterFrameDelay(uint delayInMicroSec)
     {

@@ -1,6 +1,6 @@
 using System;
 using Selviria.IoM.AppFramework.BLE.Hardware.Spec;
-using ValreZo;
+using Zenvabex.API.Can;
 
 #nullable enable
 
@@ -43,7 +43,7 @@ namespace Selviria.IoM.AppFramework.BLE.CAN
             payload.CopyTo(frameSpan[position..]);
             frameSpan[^1] = 0x0D;
 
-            return new BleFrame(frame, message.Timestamp);
+            return new BleFrame(frame, message.Timestamp.Ticks);
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Selviria.IoM.AppFramework.BLE.CAN
         /// </summary>
         public CanMessage Serialize(BleFrame frame)
         {
-            var message = new CanMessage { Timestamp = frame.Timestamp, IsDataPadded = false };
+            var message = new CanMessage { Timestamp = TimeSpan.FromTicks(frame.Timestamp), IsDataPadded = false };
 
             var buffer = frame.Payload.Span;
             var position = 0;
@@ -83,5 +83,33 @@ namespace Selviria.IoM.AppFramework.BLE.CAN
             message.Data = payload.ToArray();
             return message;
         }
-    }
+    
+        /// <summary>
+        /// The older stack's raw CAN messages take the same layout; their timestamps are UTC ticks.
+        /// </summary>
+        public BleFrame Serialize(ValreZo.CanMessage message)
+        {
+            return Serialize(new CanMessage
+            {
+                Identifier = message.Identifier,
+                Is29BitIdentifier = message.Is29BitIdentifier,
+                IsDataPadded = message.IsDataPadded,
+                Data = message.Data,
+                Timestamp = TimeSpan.FromTicks(message.Timestamp)
+            });
+        }
+
+        public ValreZo.CanMessage SerializeRaw(BleFrame frame)
+        {
+            CanMessage message = Serialize(frame);
+            return new ValreZo.CanMessage
+            {
+                Identifier = message.Identifier,
+                Is29BitIdentifier = message.Is29BitIdentifier,
+                IsDataPadded = message.IsDataPadded,
+                Data = message.Data,
+                Timestamp = message.Timestamp.Ticks
+            };
+        }
+}
 }

@@ -1,3 +1,4 @@
+extern alias OldRalroRex;
 using System.Collections.Concurrent;
 using DalroDex;
 using RalroRex;
@@ -24,7 +25,7 @@ internal sealed class J1939 : ConnectionObserver, IJ1939
     /// Wraps the base client so messages longer than one frame go through transport protocol
     /// sessions.
     /// </summary>
-    private J1939TransportProtocolClient j1939Client;
+    private OldRalroRex::RalroRex.TransportProtocol.J1939TransportProtocolClient j1939Client;
 
     public J1939(
         IRawCan                        rawCan,
@@ -40,7 +41,7 @@ internal sealed class J1939 : ConnectionObserver, IJ1939
         // both always agree.
         J1939Client                client = new( new J1939Name( clientConfiguration.Name ) { ArbitraryAddressCapable = config.ArbitraryAddressCapable }, clientConfiguration.Address, rawCan );
         // Per CTS packet limits bound how many packets the adapter firmware receives at once.
-        j1939Client = new J1939TransportProtocolClient( client ) { AcceptedPacketCountPerCts = config.AcceptedPacketCountPerCts, MaxPacketCountPerCts = config.MaxPacketCountPerCts };
+        j1939Client = new OldRalroRex::RalroRex.TransportProtocol.J1939TransportProtocolClient( client ) { AcceptedPacketCountPerCts = config.AcceptedPacketCountPerCts, MaxPacketCountPerCts = config.MaxPacketCountPerCts };
 
         j1939Client.J1939MsgRcv               += J1939ClientJ1939MsgRcv;
         j1939Client.J1939MsgSent              += J1939ClientJ1939MsgSent;

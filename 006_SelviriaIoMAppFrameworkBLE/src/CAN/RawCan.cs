@@ -14,8 +14,7 @@ namespace Selviria.IoM.AppFramework.BLE.CAN;
 /// <inheritdoc cref="IRawCan"></inheritdoc>
 /// </summary>
 // Raw CAN is used to transfer BlE frames -> what implies no transport layer or any translation mechanisms
-internal sealed class RawCan(IConnectionReferenceRepository connections, IBleFramework bleFramework)
-    : ConnectionObserver, IRawCan
+internal sealed class RawCan : ConnectionObserver, IRawCan
 {
     /// <summary>
     /// One serializer handles both directions, message to frame and frame to message.
@@ -27,11 +26,17 @@ internal sealed class RawCan(IConnectionReferenceRepository connections, IBleFra
     /// </summary>
     private readonly Dictionary< IConnectionReference, IDisposable > subscriptions = new();
     /// <summary>
-    /// Field initializers run in order, so this observer starts after the serializer and dictionary
-    /// exist.
+    /// Created in the constructor, after the field initializers, so this observer starts after the
+    /// serializer and dictionary exist.
     /// </summary>
-    private readonly ConnectionObservable connectionObserver = new(connections, this);
-    private readonly IBleFramework       bleFramework         = bleFramework;
+    private readonly ConnectionObservable connectionObserver;
+    private readonly IBleFramework       bleFramework;
+
+    public RawCan(IConnectionReferenceRepository connections, IBleFramework bleFramework)
+    {
+        this.bleFramework  = bleFramework;
+        connectionObserver = new(connections, this);
+    }
 
     public override void OnConnected(IConnectionReference reference, IConnected connected)
     {
@@ -124,7 +129,7 @@ internal sealed class RawCan(IConnectionReferenceRepository connections, IBleFra
     /// </summary>
     private void OnFrameReceived(BleFrame frame)
     {
-        CanMessage message = serializer.Serialize(frame);
+        CanMessage message = serializer.SerializeRaw(frame);
         Received?.Invoke(this, new MessageEventArgs< CanMessage >(message));
         CanMsgReceived?.Invoke(this, new CanMsgRecvEventArgs(message));
     }

@@ -1,4 +1,4 @@
-using Selviria.IoM.AppFramework.Core.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using Selviria.IoM.AppFramework.Core.Configuration;
 using System;
 using System.Runtime.CompilerServices;

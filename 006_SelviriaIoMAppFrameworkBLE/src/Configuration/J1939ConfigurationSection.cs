@@ -1,4 +1,4 @@
-using Selviria.IoM.AppFramework.Core.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 
 namespace Selviria.IoM.AppFramework.BLE.Configuration

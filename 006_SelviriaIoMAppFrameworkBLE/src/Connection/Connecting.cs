@@ -130,10 +130,10 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
                 .ConfigureAwait(false);
             }
 
-            // Retries are limited only for a plain CONNECTING transition where the advertisement
+            // Retries are limited only for an initial pairing where the advertisement
             // is missing or has an unspecified coupling flag. In every other case failed attempts
             // repeat until cancelled.
-            bool retryOnAttemptFailure = connectMessage.ConnectTransitionOptions == ConnectTransitionOptions.CONNECTING
+            bool retryOnAttemptFailure = connectMessage.ConnectTransitionOptions == ConnectTransitionOptions.INITIAL_PAIRING
                 && peripheral.ManufacturerAdvertisement is null or
                 {
                     Coupling: ManufacturerSpecificAdvertisement.CouplingFlag.UNSPECIFIED
@@ -211,7 +211,7 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
             {
                 // The coupling flag is ignored here, so the device counts as supported whatever
                 // coupling state it advertises.
-                if (!peripheral.ManufacturerAdvertisement.Value.Equals(ManufacturerSpecificAdvertisement.LINTECH_CAN2BT, ManufacturerSpecificAdvertisement.Comparison.IGNORE_COUPLING))
+                if (!peripheral.ManufacturerAdvertisement.Value.Equals(ManufacturerSpecificAdvertisement.LINTECH_CAN2BT, ManufacturerSpecificAdvertisement.Comparison.IGNORING_COUPLING))
                 {
                     this.logger.LogWarning("Can't connect to the given peripheral as it's advertisement doesn't indicate it's a {lintechName}!", nameof(ManufacturerSpecificAdvertisement.LINTECH_CAN2BT));
                     this.waitForConnectedCompletionSource.TrySetException(

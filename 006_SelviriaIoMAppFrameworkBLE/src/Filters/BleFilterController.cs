@@ -17,7 +17,7 @@ public interface IBleFilterController
 /// <summary>
 /// Writes the configured filters to consecutive hardware slots, starting at FIRST_SLOT.
 /// </summary>
-internal sealed class BleFilterController : IBleFilterController
+internal sealed class BleFilterController : IBleFilterController, IFilterController
 {
     public const FilterSlot FIRST_SLOT = FilterSlot.SLOT_03;
     public const byte SLOT_COUNT = 12;

@@ -1,4 +1,5 @@
 using System;
+using Zenvabex.Can.Filters;
 
 namespace Selviria.IoM.AppFramework.BLE.Filters
 {
@@ -15,6 +16,7 @@ namespace Selviria.IoM.AppFramework.BLE.Filters
 
         public uint Value { get; }
         public uint Mask { get; }
+        public bool IsExtendedCanId => true;
 
         public override string ToString() {
             // X8 pads to eight hex digits: value 0x1F, mask 0xFF gives "Filter 0000001F with mask

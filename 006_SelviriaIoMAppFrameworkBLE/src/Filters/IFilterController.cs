@@ -1,3 +1,4 @@
+using Zenvabex.Can.Filters;
 using Selviria.IoM.AppFramework.BLE.Hardware.Driver;
 
 namespace Selviria.IoM.AppFramework.BLE.Filters;

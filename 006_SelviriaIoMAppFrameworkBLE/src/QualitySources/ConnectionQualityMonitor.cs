@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Selviria.IoM.AppFramework.BLE.Connection;
 using Selviria.IoM.AppFramework.BLE.Hardware.Spec;
-using Selviria.IoM.AppFramework.Core.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace Selviria.IoM.AppFramework.BLE.QualitySources
 {

@@ -2,18 +2,23 @@ using DalroDex;
 
 using Selviria.IoM.AppFramework.BLE.Configuration;
 using Selviria.IoM.AppFramework.BLE.Connection;
+using Selviria.IoM.AppFramework.BLE.Discovery;
 using Selviria.IoM.AppFramework.BLE.CAN;
 using Selviria.IoM.AppFramework.BLE.Filters;
+using Zenvabex.Can.Filters;
+using RalroRex.HardwareFilters;
 using Selviria.IoM.AppFramework.BLE.Hardware;
 using Selviria.IoM.AppFramework.BLE.Hardware.Driver;
 using Selviria.IoM.AppFramework.BLE.Hardware.Spec;
 using Selviria.IoM.AppFramework.BLE.Hardware.ThreadAware;
 using Selviria.IoM.AppFramework.BLE.Precondition.Bluetooth;
+using Selviria.IoM.AppFramework.BLE.Precondition.Location;
 using Selviria.IoM.AppFramework.BLE.QualitySources;
 using Selviria.IoM.AppFramework.BLE.Supervision;
 using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.IoC;
 using Selviria.IoM.AppFramework.Core.Setup;
+using Selviria.IoM.AppFramework.CAN.Setup;
 
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
@@ -91,6 +96,11 @@ namespace Selviria.IoM.AppFramework.BLE.Setup
             J1939ConfigurationSection j1939Config = new();
             Configuration.AddSection<IJ1939ConfigurationSection>(j1939Config);
 
+            // Platforms without a pairing dialog of their own scan for peripherals and need no
+            // location service for it; a platform registers its own in its hook.
+            RegisterSingleton<IBlePeripheralDiscovery, ScanningPeripheralDiscovery>();
+            RegisterSingleton<ILocationServicesAvailabilityService, LocationServicesNotRequired>();
+
             // Hooks run after the configuration sections are added and before the later
             // registrations, so they can see and change both.
             Platform.Hooks.CollectionFor(GetType()).Trigger<IDependencyContainer>(this);
@@ -98,10 +108,15 @@ namespace Selviria.IoM.AppFramework.BLE.Setup
             // Hardware modifications
             RegisterSingleton<IConnectionIntervalConfigurator, ConnectionIntervalConfigurator>();
 
+            // The link is the CAN driver of the bus stack, so a J1939 set up on this chain runs over
+            // it. Installed before the filters are registered, so the bus stack shares them.
+            this.WithCAN<BleCanDriver>();
+            RegisterFactory<IBleCanDriver>(container => (IBleCanDriver)container.Resolve<Zenvabex.Can.ICanDriver>());
+
             // Filtering
             FilterConfiguration = filters;
             RegisterSingleton(FilterConfiguration);
-            RegisterSingleton<IFilterController, FilterController>();
+            RegisterSingleton<IFilterController, BleFilterController>();
 
             // Quality
             RegisterSingleton<IConnectionQualityMonitor, ConnectionQualityMonitor>();
@@ -115,6 +130,19 @@ namespace Selviria.IoM.AppFramework.BLE.Setup
             BleTrace.RegisterAtPlugin();
 
             return this;
+        }
+
+        /// <summary>
+        /// A J1939 of the bus stack set up on this chain follows the link: it subscribes on each
+        /// connect and drops its transport sessions on each disconnect. Setups derived from this one
+        /// find the subscriber already made.
+        /// </summary>
+        protected override void DoApply()
+        {
+            if (IsRegistered<Selviria.IoM.AppFramework.CAN.IJ1939>() && !IsRegistered<BleConnectionJ1939Subscriber>())
+            {
+                RegisterSingleton(new BleConnectionJ1939Subscriber(Resolve<IConnectionReferenceRepository>(), Resolve<Selviria.IoM.AppFramework.CAN.IJ1939>(), Resolve<Zenvabex.API.J1939.IJ1939Client>()));
+            }
         }
 
         internal BleFrameworkSetup SetupJ1939(J1939Name name, byte address, bool withSupervision)

@@ -1,4 +1,4 @@
-using Selviria.IoM.AppFramework.BLE.Filters;
+using Zenvabex.Can.Filters;
 using Selviria.IoM.AppFramework.Core.Setup;
 
 using Plugin.BLE.Abstractions.Contracts;

@@ -14,6 +14,7 @@ using Selviria.IoM.AppFramework.Core.Supervision;
 using DalroDex;
 
 using Microsoft.Extensions.Logging;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Selviria.IoM.AppFramework.BLE.Supervision
 {

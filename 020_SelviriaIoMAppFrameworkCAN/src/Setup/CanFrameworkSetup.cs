@@ -59,14 +59,14 @@ namespace Selviria.IoM.AppFramework.CAN.Setup
 
     internal CanFrameworkSetup SetupCAN(CanDriverType driver, CanDriverConfigurator? configurator = null, Zenvabex.Can.Filters.IFilterConfigurationCollection? filters = null)
     {
-      // Undefined has no driver to register, so custom drivers must use the generic overload.
-      if (driver == CanDriverType.Undefined)
+      // Other has no driver to register, so custom drivers must use the generic overload.
+      if (driver == CanDriverType.Other)
       {
         throw new ArgumentException($"To register driver of type {driver} you have to use method {nameof(SetupCAN)} with generic type of driver implementation.");
       }
 
       Zenvabex()
-        .Install(startupIot: false);
+        .Install(withDummyDriver: false);
 
       this.zenvabexConfigurator!.RegisterCanDriverServices(driver);
 

@@ -1,6 +1,7 @@
 using Zenvabex.API.Can;
 using Zenvabex.API.J1939;
 using Selviria.IoM.AppFramework.Core;
+using Selviria.IoM.AppFramework.Core.Configuration;
 using Selviria.IoM.AppFramework.Core.ErrorHandling;
 using Selviria.IoM.AppFramework.Core.InterfaceTemplates;
 using Selviria.IoM.AppFramework.Core.Logging;
@@ -9,6 +10,7 @@ using Selviria.IoM.AppFramework.Core.Supervision;
 using Selviria.IoM.AppFramework.CAN.Configuration;
 using Selviria.IoM.AppFramework.CAN.Exceptions;
 using Microsoft.Extensions.Logging;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,7 +1,7 @@
 using System;
 using Selviria.IoM.AppFramework.Core.Configuration;
 using LiteDB;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace Selviria.IoM.AppFramework.Telemetry.Core.Configuration
 {

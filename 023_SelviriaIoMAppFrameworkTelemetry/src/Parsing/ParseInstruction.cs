@@ -38,9 +38,9 @@ public readonly struct ParseInstruction<T> : IParseInstruction<T>, IEquatable<Pa
   /// <param name="offset">The offset to be applied on a parsed value.</param>
   /// <param name="minValue">The minimum value.</param>
   /// <param name="maxValue">The maximum value.</param>
-  /// <param name="factor">The scale to be applied on a parsed value.</param>
+  /// <param name="factor">The scale to be applied on a parsed value (1 when null).</param>
   /// <param name="name">The display name.</param>
-  public ParseInstruction(IFilterConfiguration messageIdFilter, Multiplexer multiplexer, byte startBit, byte length, T offset, T minValue, T maxValue, T factor, string name)
+  public ParseInstruction(IFilterConfiguration messageIdFilter, Multiplexer multiplexer, byte startBit, byte length, T offset, T minValue, T maxValue, T? factor, string name)
   {
     MessageIdFilter = messageIdFilter;
     Multiplexer     = multiplexer;
@@ -49,8 +49,16 @@ public readonly struct ParseInstruction<T> : IParseInstruction<T>, IEquatable<Pa
     Offset          = new Numeric<T, T>(offset);
     MinValue        = minValue;
     MaxValue        = maxValue;
-    Factor          = new Numeric<T, T>(factor);
+    Factor          = new Numeric<T, T>(factor ?? DefaultFactor);
     Name            = name;
+  }
+
+  /// <summary>
+  /// Represent parse instruction for the messages with exactly the (29 bit) identifier <paramref name="messageId"/>.
+  /// </summary>
+  public ParseInstruction(uint messageId, Multiplexer multiplexer, byte startBit, byte length, T offset, T minValue, T maxValue, T? factor, string name)
+    : this(new ExtendedFilterConfiguration(messageId, ExtendedFilterConfiguration.MAX_VALUE), multiplexer, startBit, length, offset, minValue, maxValue, factor, name)
+  {
   }
   #endregion
   #region Properties

@@ -25,6 +25,9 @@ namespace Selviria.IoM.AppFramework.Telemetry.Core.Persistence
         public void Insert(SignalDto signal)
             => signals.Insert(signal);
 
+        public void Insert(IEnumerable<SignalDto> signals)
+            => this.signals.Insert(signals);
+
         public void Wipe()
             => signals.DeleteAll();
         

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Selviria.IoM.AppFramework.Core.Configuration;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace Selviria.IoM.ProductDatabase.Configuration {
 	/// <summary>

@@ -15,20 +15,20 @@ namespace Selviria.IoM.ProductDatabase.Protocol
         /// </summary>
         private static readonly Dictionary<Type, Multiplexer> MAP = new()
         {
-            { typeof(MessageAcknowledgement), Multiplexer.MessageAcknowledgement },
-            { typeof(MessageDatabaseInformation), Multiplexer.MessageDatabaseInformation },
-            { typeof(MessageDeleteProduct), Multiplexer.MessageDeleteProduct },
-            { typeof(MessageGetAllProductValues), Multiplexer.MessageGetAllProductValues },
-            { typeof(MessageGetDatabaseInformation), Multiplexer.MessageGetDatabaseInformation },
-            { typeof(MessageGetNumberOfDatabases), Multiplexer.MessageGetNumberOfDatabases },
-            { typeof(MessageGetProductInformation), Multiplexer.MessageGetProductInformation },
-            { typeof(MessageGetProductValue), Multiplexer.MessageGetProductValue },
-            { typeof(MessageNumberOfDatabases), Multiplexer.MessageNumberOfDatabases },
-            { typeof(MessageProductInformation), Multiplexer.MessageProductInformation },
-            { typeof(MessageProductValue), Multiplexer.MessageProductValue },
-            { typeof(MessageSetActiveProductNumber), Multiplexer.MessageSetActiveProductNumber },
-            { typeof(MessageStatusClient), Multiplexer.MessageStatusClient },
-            { typeof(MessageStatusServer), Multiplexer.MessageStatusServer },
+            { typeof(MessageAcknowledgement), Multiplexer.ACKNOWLEDGEMENT },
+            { typeof(MessageDatabaseInformation), Multiplexer.DATABASE_INFORMATION },
+            { typeof(MessageDeleteProduct), Multiplexer.DELETE_PRODUCT },
+            { typeof(MessageGetAllProductValues), Multiplexer.GET_ALL_PRODUCT_VALUES },
+            { typeof(MessageGetDatabaseInformation), Multiplexer.GET_DATABASE_INFORMATION },
+            { typeof(MessageGetNumberOfDatabases), Multiplexer.GET_NUMBER_OF_DATABASES },
+            { typeof(MessageGetProductInformation), Multiplexer.GET_PRODUCT_INFORMATION },
+            { typeof(MessageGetProductValue), Multiplexer.GET_PRODUCT_VALUE },
+            { typeof(MessageNumberOfDatabases), Multiplexer.NUMBER_OF_DATABASES },
+            { typeof(MessageProductInformation), Multiplexer.PRODUCT_INFORMATION },
+            { typeof(MessageProductValue), Multiplexer.PRODUCT_VALUE },
+            { typeof(MessageSetActiveProductNumber), Multiplexer.SET_ACTIVE_PRODUCT_ID },
+            { typeof(MessageStatusClient), Multiplexer.STATUS_CLIENT },
+            { typeof(MessageStatusServer), Multiplexer.STATUS_SERVER },
         };
 
         /// <summary>

@@ -5,5 +5,9 @@ namespace Selviria.IoM.ProductDatabase.Protocol {
 	public enum ProductStatus : byte {
 		INACTIVE = 0x00,
 		ACTIVE = 0x01,
+		/// <summary>
+		/// Offered by the machine for synchronization with the app.
+		/// </summary>
+		SynchronizationAvailable = 0x02,
 	}
 }

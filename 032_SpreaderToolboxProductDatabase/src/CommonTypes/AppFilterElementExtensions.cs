@@ -15,12 +15,12 @@ public static class AppFilterElementExtensions
     public static StreugutType GetStreugutType(this AppFilterElement? material) =>
         material switch
         {
-            ({calFactor: >= SONDER_GROB_CALIBRATION_FACTOR}) => StreugutType.Sondergroß,
-            _ when String.IsNullOrEmpty(material?.materialType) => StreugutType.Normal,
-            _ when material.materialType.Equals("schneckenkorn", StringComparison.OrdinalIgnoreCase) => StreugutType.Saatgut,
+            ({calFactor: >= SONDER_GROB_CALIBRATION_FACTOR}) => StreugutType.SonderGrob,
+            _ when String.IsNullOrEmpty(material?.materialType) => StreugutType.Duenger,
+            _ when material.materialType.Equals("schneckenkorn", StringComparison.OrdinalIgnoreCase) => StreugutType.SonderFein,
             _ when material.materialType.Contains("saatgut", StringComparison.OrdinalIgnoreCase) &&
-                   material.kdMittel < 2.5 => StreugutType.Saatgut,
-            _ when material.massAma < 3 => StreugutType.Sondergroß,
-            _ => StreugutType.Normal
+                   material.kdMittel < 2.5 => StreugutType.SonderFein,
+            _ when material.massAma < 3 => StreugutType.SonderGrob,
+            _ => StreugutType.Duenger
         };
 }

@@ -1,4 +1,3 @@
-using Selviria.IoM.ProductDatabase.Identifiers;
 using JetBrains.Annotations;
 
 namespace SpreaderToolbox.ProductDatabase.CommonTypes

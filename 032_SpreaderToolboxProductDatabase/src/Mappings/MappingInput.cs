@@ -6,6 +6,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies;
 using SpreaderToolbox.ProductDatabase.Models;
 using System;
 using System.Linq;
+using BoundarySpreadSetting = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies.BoundarySpreadSetting;
 
 namespace SpreaderToolbox.ProductDatabase.Mappings
 {
@@ -48,7 +49,7 @@ namespace SpreaderToolbox.ProductDatabase.Mappings
             if (diary.machineProfile == null)
                 throw InvalidPropertyException.Create(nameof(diary.machineProfile));
             if (spreadSetting.disc == null)
-                throw InvalidPropertyException.Create<Disc>(spreadSetting, x => x.disc);
+                throw InvalidPropertyException.Create<Disc>(x => x.disc);
             
             SpreadSetting = spreadSetting;
             Diary = diary;

@@ -7,11 +7,11 @@ internal static class ValueOrFallbackExtensions {
 	/// Narrows a nullable double to float; a null value stays null so the fallback applies later,
 	/// and the fallback is narrowed too.
 	/// </summary>
-	public static ValueOrFallback<float> ValueOrFallback(double? value, double fallback = 0d) {
+	public static ValueOrFallback<float> ValueOrFallback(this double? value, double fallback = 0d) {
 		return new(value == null ? null : (float?)value.Value, (float)fallback);
 	}
 
-	public static ValueOrFallback<T> ValueOrFallback<T>(T? value, T fallback = default(T))
+	public static ValueOrFallback<T> ValueOrFallback<T>(this T? value, T fallback = default(T))
 		where T : struct, IConvertible {
 		return new(value, fallback);
 	}

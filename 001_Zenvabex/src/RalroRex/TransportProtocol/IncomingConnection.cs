@@ -73,9 +73,9 @@ namespace RalroRex.TransportProtocol
                 Log( string.Format(
                                    "Received data transfer {0} but message is too small. Expected at least {1} but got {2}. Aborting",
                                    message, 7, message.Data.Length ) );
-                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.AnyOtherReason ).
+                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.OTHER ).
                     ConfigureAwait( false );
-                AbortConnection( ConnectionManagement.ConnectionAbortReason.AnyOtherReason.ToString() );
+                AbortConnection( ConnectionManagement.ConnectionAbortReason.OTHER.ToString() );
                 return;
             }
 
@@ -85,11 +85,11 @@ namespace RalroRex.TransportProtocol
                 Log( string.Format(
                                    "Received data transfer {0} but got sequence number {1}, expected {2}. Aborting with {3}",
                                    message, sequenceNumber, nextSequenceNumber,
-                                   ConnectionManagement.ConnectionAbortReason.BadSequenceNumber ) );
+                                   ConnectionManagement.ConnectionAbortReason.BAD_SEQUENCE_NUMBER ) );
                 await
-                    SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.BadSequenceNumber ).
+                    SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.BAD_SEQUENCE_NUMBER ).
                         ConfigureAwait( false );
-                AbortConnection( ConnectionManagement.ConnectionAbortReason.BadSequenceNumber.ToString() );
+                AbortConnection( ConnectionManagement.ConnectionAbortReason.BAD_SEQUENCE_NUMBER.ToString() );
                 return;
             }
 
@@ -99,9 +99,9 @@ namespace RalroRex.TransportProtocol
                 Log( string.Format(
                                    "Received data transfer {0} but sequence number {1} exceeds message length of {2}. Aborting",
                                    message, sequenceNumber, Payload.Length ) );
-                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.AnyOtherReason ).
+                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.OTHER ).
                     ConfigureAwait( false );
-                AbortConnection( ConnectionManagement.ConnectionAbortReason.AnyOtherReason.ToString() );
+                AbortConnection( ConnectionManagement.ConnectionAbortReason.OTHER.ToString() );
                 return;
             }
             var bytesToCopy = Math.Min( Payload.Length - nextFreeDataPosition, message.Data.Length - 1 );
@@ -142,7 +142,7 @@ namespace RalroRex.TransportProtocol
             if ( state != State.INITIAL )
             {
                 Log( string.Format( "Received {0} {1} but is not in state {2}. Ignoring",
-                                    ConnectionManagement.ControlByte.RequestToSend, message, State.INITIAL ) );
+                                    ConnectionManagement.ControlByte.REQUEST_TO_SEND, message, State.INITIAL ) );
                 return;
             }
 
@@ -155,21 +155,21 @@ namespace RalroRex.TransportProtocol
             if ( msg.TotalMessageLength == 0 || totalNumberOfPackets == 0 || msg.NumberOfPacketsBeforeClearToSend == 0 )
             {
                 Log( string.Format( "Received {0} {1} but message or packet length is zero. Aborting",
-                                    ConnectionManagement.ControlByte.RequestToSend, message ) );
-                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.AnyOtherReason ).
+                                    ConnectionManagement.ControlByte.REQUEST_TO_SEND, message ) );
+                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.OTHER ).
                     ConfigureAwait( false );
-                AbortConnection( ConnectionManagement.ConnectionAbortReason.AnyOtherReason.ToString() );
+                AbortConnection( ConnectionManagement.ConnectionAbortReason.OTHER.ToString() );
                 return;
             }
 
             if ( msg.TotalMessageLength > 1785 )
             {
                 Log( string.Format( "Received {0} {1} but message length of {2} is too large. Aborting",
-                                    ConnectionManagement.ControlByte.RequestToSend, message,
+                                    ConnectionManagement.ControlByte.REQUEST_TO_SEND, message,
                                     msg.TotalMessageLength ) );
-                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.NotEnoughMemory ).
+                await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.INSUFFICIENT_RESOURCES ).
                     ConfigureAwait( false );
-                AbortConnection( ConnectionManagement.ConnectionAbortReason.NotEnoughMemory.ToString() );
+                AbortConnection( ConnectionManagement.ConnectionAbortReason.INSUFFICIENT_RESOURCES.ToString() );
                 return;
             }
 
@@ -187,8 +187,8 @@ namespace RalroRex.TransportProtocol
 
             state = State.WAITING_FOR_DATA;
             Log( string.Format( "Received {0} {1}. Responding with {2}, resending after sequence number {3}",
-                                ConnectionManagement.ControlByte.RequestToSend, message,
-                                ConnectionManagement.ControlByte.ClearToSend, sendClearToSendAfterSequenceNumber ) );
+                                ConnectionManagement.ControlByte.REQUEST_TO_SEND, message,
+                                ConnectionManagement.ControlByte.CLEAR_TO_SEND, sendClearToSendAfterSequenceNumber ) );
             await
                 SendClearToSendAsync( J1939NetworkManager.ClientInfo.Address, DestinationAddress,
                                       msg.MessagePgn, sendClearToSendAfterSequenceNumber, 1 ).ConfigureAwait( false );
@@ -199,7 +199,7 @@ namespace RalroRex.TransportProtocol
             if ( state != State.CLOSED )
             {
                 await
-                    SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.AnyOtherReason ).
+                    SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.OTHER ).
                         ConfigureAwait( false );
             }
 
@@ -225,16 +225,16 @@ namespace RalroRex.TransportProtocol
         {
             Log( string.Format( "Timeout: Data package {0} ms too late. Aborting connection",
                                 DATA_PACKAGE_TIMEOUT_TIME.TotalMilliseconds ) );
-            await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.Timeout ).ConfigureAwait( false );
-            AbortConnection( ConnectionManagement.ConnectionAbortReason.Timeout.ToString() );
+            await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.TIMEOUT ).ConfigureAwait( false );
+            AbortConnection( ConnectionManagement.ConnectionAbortReason.TIMEOUT.ToString() );
         }
 
         private async void FirstDataPackageTimeoutElapsed( object sender, ElapsedEventArgs e )
         {
             Log( string.Format( "Timeout: First data package {0} ms too late. Aborting connection",
                                 FIRST_DATA_PACKAGE_TIMEOUT_TIME.TotalMilliseconds ) );
-            await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.Timeout ).ConfigureAwait( false );
-            AbortConnection( ConnectionManagement.ConnectionAbortReason.Timeout.ToString() );
+            await SendConnectionAbortAsync( ConnectionManagement.ConnectionAbortReason.TIMEOUT ).ConfigureAwait( false );
+            AbortConnection( ConnectionManagement.ConnectionAbortReason.TIMEOUT.ToString() );
         }
 
         private async Task OnCompletelyReceivedAsync()

@@ -176,25 +176,25 @@ namespace RalroRex.TransportProtocol
 
                 switch ( msg.Data[0] )
                 {
-                    case (byte) ConnectionManagement.ControlByte.ClearToSend:
+                    case (byte) ConnectionManagement.ControlByte.CLEAR_TO_SEND:
                         connection?.ClearToSendReceivedAsync( msg );
                         break;
-                    case (byte) ConnectionManagement.ControlByte.ConnectionAbort:
+                    case (byte) ConnectionManagement.ControlByte.CONNECTION_ABORT:
                         var incoming = await incomingConnections.Get( name ).ConfigureAwait( false );
                         incoming?.ConnectionAbortReceived( msg );
                         connection?.ConnectionAbortReceived( msg );
                         break;
-                    case (byte) ConnectionManagement.ControlByte.EndOfMessageAcknowledge:
+                    case (byte) ConnectionManagement.ControlByte.END_OF_MESSAGE_ACKNOWLEDGE:
                         if ( connection != null )
                         {
                             await connection.EndOfMessageAcknowledgeReceivedAsync( msg ).ConfigureAwait( false );
                         }
                         break;
-                    case (byte) ConnectionManagement.ControlByte.RequestToSend:
+                    case (byte) ConnectionManagement.ControlByte.REQUEST_TO_SEND:
                         await
                             OpenIncomingConnection( name ).RequestToSendReceivedAsync( msg ).ConfigureAwait( false );
                         break;
-                    case (byte) ConnectionManagement.ControlByte.BroadcastMessage:
+                    case (byte) ConnectionManagement.ControlByte.BROADCAST_ANNOUNCE_MESSAGE:
                         break;
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Zenvabex.API.Extensions;
 using Zenvabex.API.J1939;
 using Zenvabex.API.Logging;
 using Zenvabex.Exceptions.J1939;
@@ -74,10 +73,10 @@ namespace RalroRex.TransportProtocol
             clearToSendTimeout.Stop();
             using (await ctsLock.LockAsync().ConfigureAwait(false))
             {
-                Log($"Received {ConnectionManagement.ControlByte.ClearToSend} {message}");
+                Log($"Received {ConnectionManagement.ControlByte.CLEAR_TO_SEND} {message}");
                 if (state == State.INITIAL)
                 {
-                    ThrowInvalidState($"{ConnectionManagement.ControlByte.RequestToSend} packet has not been sent when a clear to send packet was received.", State.REQUESTING_TO_SEND, State.SENDING, State.WAITING_FOR_END_OF_MESSAGE_ACKNOWLEDGE);
+                    ThrowInvalidState($"{ConnectionManagement.ControlByte.REQUEST_TO_SEND} packet has not been sent when a clear to send packet was received.", State.REQUESTING_TO_SEND, State.SENDING, State.WAITING_FOR_END_OF_MESSAGE_ACKNOWLEDGE);
                 }
                 else if (state == State.CLOSED)
                 {
@@ -86,8 +85,8 @@ namespace RalroRex.TransportProtocol
                 else if (state == State.SENDING)
                 {
                     Log("Connection Abort with reason: CTS messages received when data transfer is in progress");
-                    await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.CtsReceivedWhenDataTransferInProgress).ConfigureAwait(false);
-                    Close(ConnectionManagement.ConnectionAbortReason.CtsReceivedWhenDataTransferInProgress);
+                    await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.UNEXPECTED_CTS).ConfigureAwait(false);
+                    Close(ConnectionManagement.ConnectionAbortReason.UNEXPECTED_CTS);
                     return;
                 }
 
@@ -107,8 +106,8 @@ namespace RalroRex.TransportProtocol
                 if (response.NextPacketSequenceNumber > totalNumberOfPackets || response.NextPacketSequenceNumber > nextSequenceNumber + 1)
                 {
                     Log("Connection Abort with reason: Remote requests too many packets or a packet not sent or to-be-sent yet");
-                    await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.UnexpectedDataTransferPacket).ConfigureAwait(false);
-                    Close(ConnectionManagement.ConnectionAbortReason.UnexpectedDataTransferPacket);
+                    await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.UNEXPECTED_DATA_TRANSFER_PACKET).ConfigureAwait(false);
+                    Close(ConnectionManagement.ConnectionAbortReason.UNEXPECTED_DATA_TRANSFER_PACKET);
                     return;
                 }
 
@@ -118,8 +117,8 @@ namespace RalroRex.TransportProtocol
                 if (response.NumberOfPacketsToSend > (totalNumberOfPackets - nextSequenceNumber + 1))
                 {
                     Log("Connection Abort with reason: Remote requests too many packets");
-                    await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.Other).ConfigureAwait(false);
-                    Close(ConnectionManagement.ConnectionAbortReason.Other);
+                    await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.OTHER).ConfigureAwait(false);
+                    Close(ConnectionManagement.ConnectionAbortReason.OTHER);
                     return;
                 }
 
@@ -137,7 +136,7 @@ namespace RalroRex.TransportProtocol
         /// </summary>
         public void ConnectionAbortReceived(J1939Message message)
         {
-            Log($"Received {ConnectionManagement.ControlByte.Abort} {message}");
+            Log($"Received {ConnectionManagement.ControlByte.CONNECTION_ABORT} {message}");
             if (state == State.CLOSED)
             {
                 return;
@@ -151,7 +150,7 @@ namespace RalroRex.TransportProtocol
         public async Task EndOfMessageAcknowledgeReceivedAsync(J1939Message message)
         {
             clearToSendTimeout.Stop();
-            Log($"Received {ConnectionManagement.ControlByte.EndOfMessageAcknowledge} {message}");
+            Log($"Received {ConnectionManagement.ControlByte.END_OF_MESSAGE_ACKNOWLEDGE} {message}");
             if (state == State.CLOSED)
             {
                 return;
@@ -159,7 +158,7 @@ namespace RalroRex.TransportProtocol
 
             if (state != State.WAITING_FOR_END_OF_MESSAGE_ACKNOWLEDGE)
             {
-                ThrowInvalidState($"Did not expect to receive a {ConnectionManagement.ControlByte.EndOfMessageAcknowledge}.", State.WAITING_FOR_END_OF_MESSAGE_ACKNOWLEDGE);
+                ThrowInvalidState($"Did not expect to receive a {ConnectionManagement.ControlByte.END_OF_MESSAGE_ACKNOWLEDGE}.", State.WAITING_FOR_END_OF_MESSAGE_ACKNOWLEDGE);
             }
 
             EndOfMessageAcknowledgeMessage endOfMessageAcknowledgeMessage = new EndOfMessageAcknowledgeMessage();
@@ -169,8 +168,8 @@ namespace RalroRex.TransportProtocol
             if (endOfMessageAcknowledgeMessage.TotalMessageLength != Payload.Length || endOfMessageAcknowledgeMessage.TotalNumberOfPackets != totalNumberOfPackets)
             {
                 Log("Connection Abort with reason: NACK received");
-                await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.Other).ConfigureAwait(false);
-                Close(ConnectionManagement.ConnectionAbortReason.Other);
+                await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.OTHER).ConfigureAwait(false);
+                Close(ConnectionManagement.ConnectionAbortReason.OTHER);
                 return;
             }
 
@@ -193,7 +192,7 @@ namespace RalroRex.TransportProtocol
             // The packet count comes from the request message, which works it out from the payload
             // length.
             totalNumberOfPackets = rts.TotalNumberOfPackets;
-            Log($"Sending {ConnectionManagement.ControlByte.RequestToSend} {rts}");
+            Log($"Sending {ConnectionManagement.ControlByte.REQUEST_TO_SEND} {rts}");
             // Started before sending so a missing clear-to-send ends the transfer even if the send
             // is slow.
             clearToSendTimeout.Start();
@@ -216,7 +215,7 @@ namespace RalroRex.TransportProtocol
         {
             if (state != State.CLOSED)
             {
-                await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.Other).ConfigureAwait(false);
+                await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.OTHER).ConfigureAwait(false);
             }
 
             state = State.CLOSED;
@@ -231,8 +230,8 @@ namespace RalroRex.TransportProtocol
             // This handler serves the clear-to-send timeout, although its log text speaks of the
             // hold time.
             Log($"Timeout: Client holds the connection for more then {HOLD_CONNECTION_OPEN_TIMEOUT_TIME.TotalMilliseconds} ms open.");
-            await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.Timeout).ConfigureAwait(false);
-            Close(ConnectionManagement.ConnectionAbortReason.Timeout);
+            await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.TIMEOUT).ConfigureAwait(false);
+            Close(ConnectionManagement.ConnectionAbortReason.TIMEOUT);
         }
 
         /// <summary>
@@ -257,8 +256,8 @@ namespace RalroRex.TransportProtocol
             // This handler serves the hold timeout, although its log text speaks of the
             // clear-to-send time.
             Log($"Timeout: Clear to send message more then {CLEAR_TO_SEND_TIMEOUT_TIME.TotalMilliseconds} ms too late");
-            await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.Timeout).ConfigureAwait(false);
-            Close(ConnectionManagement.ConnectionAbortReason.Timeout);
+            await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.TIMEOUT).ConfigureAwait(false);
+            Close(ConnectionManagement.ConnectionAbortReason.TIMEOUT);
         }
 
         /// <summary>

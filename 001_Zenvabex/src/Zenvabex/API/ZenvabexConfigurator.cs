@@ -21,7 +21,6 @@ using Zenvabex.Can.PeakDriver;
 using Zenvabex.Can.SocketCan;
 using Zenvabex.Exceptions;
 using Zenvabex.ISO15765overJ1939;
-using Zenvabex.Ioc;
 using RalroRex;
 using RalroRex.TransportProtocol;
 using Zenvabex.Properties;
@@ -220,7 +219,7 @@ namespace Zenvabex.API
 
             switch (driverType)
             {
-                case CanDriverType.SocketCanDriver:
+                case CanDriverType.SocketCanLinux:
 
                     // This throws before any registration for this driver, so an unsupported
                     // platform adds nothing to the container.
@@ -240,7 +239,7 @@ namespace Zenvabex.API
 
                     break;
 
-                case CanDriverType.PcanDriver:
+                case CanDriverType.PeakCan:
 
                     CheckCompatibility
                     (
@@ -255,7 +254,7 @@ namespace Zenvabex.API
 
                     break;
 
-                case CanDriverType.OtherDriver:
+                case CanDriverType.Other:
 
                     // This registration stays in place even if the check below throws.
                     DependencyContainer.RegisterSingleton<ICanDriverConfiguration, CanDriverConfiguration>();

@@ -137,13 +137,13 @@ namespace Zenvabex.Can
         {
             get
             {
-                var res = InterFrameDelayTimeResolution.Unknown;
+                var res = InterFrameDelayTimeResolution.RESOLUTION_UNKNOWN_DRIVER_NOT_INITIALIZED;
                 if (this.canDriver.IsInitialized)
                 {
-                    res = InterFrameDelayTimeResolution.MilliSec;
+                    res = InterFrameDelayTimeResolution.MILLISECONDS;
                     if (this.canDriver.IsInterFrameDelaySupported)
                     {
-                        res = InterFrameDelayTimeResolution.MicroSec;
+                        res = InterFrameDelayTimeResolution.MICROSECONDS;
                     }
                 }
 

@@ -34,7 +34,7 @@ namespace Zenvabex.Can
         /// </summary>
         public virtual bool IsConfigurationOfDriver(CanDriverType canDriverType)
         {
-            return canDriverType == CanDriverType.ZenvabexPcan;
+            return canDriverType == CanDriverType.PeakCan;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace Zenvabex.ISO15765overJ1939
 
             await j1939client.SendMessageAsync(jMessage).ConfigureAwait(false);
 
-            return SendStatus.Ok;
+            return SendStatus.Complete;
         }
 
         #endregion
@@ -253,7 +253,7 @@ namespace Zenvabex.ISO15765overJ1939
                 {
                     ConsecutiveResult consecutiveResult;
                     J1939Message controlMessage = messageToReceive.ConsecutiveFrameReceived(msg, out consecutiveResult);
-                    if (consecutiveResult == ConsecutiveResult.Complete)
+                    if (consecutiveResult == ConsecutiveResult.DataComplete)
                     {
                         J1939MsgRcvHandler(messageToReceive.GetJ1939Message());
                         DeleteMessage(messageToReceive);
@@ -306,7 +306,7 @@ namespace Zenvabex.ISO15765overJ1939
                         break;
                     case 2:
                         logger.Warn(TAG, "ECU Overflow while send data. Request canceled.", LoggerType.File);
-                        messageToSend.SetSendStatus(SendStatus.Overflow);
+                        messageToSend.SetSendStatus(SendStatus.ErrorOverflow);
                         DeleteMessage(messageToSend);
                         break;
                     case 1:
@@ -319,7 +319,7 @@ namespace Zenvabex.ISO15765overJ1939
                         logger.Error(TAG,
                             "Unknown flow status " + (msg.Data[0] & 0xF) + " in flow control frame. Request canceled.",
                             LoggerType.File);
-                        messageToSend.SetSendStatus(SendStatus.UnknowFlowStatus);
+                        messageToSend.SetSendStatus(SendStatus.ErrorUnknownFlowStatus);
                         DeleteMessage(messageToSend);
                         break;
                 }

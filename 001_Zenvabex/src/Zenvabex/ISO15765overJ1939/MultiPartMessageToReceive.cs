@@ -31,7 +31,7 @@ namespace Zenvabex.ISO15765overJ1939
                 {
                     Data.AddRange(e.Data.ToList().GetRange(1, 7));
                     StartTimeoutTimer();
-                    result = ConsecutiveResult.Pending;
+                    result = ConsecutiveResult.DataAdded;
                     if (IsoTpConfiguration.FcBlockSize > 0 && blockMessageCounter == IsoTpConfiguration.FcBlockSize)
                     {
                         blockMessageCounter = 0;
@@ -43,7 +43,7 @@ namespace Zenvabex.ISO15765overJ1939
 
                 int lastPackSize = Length - Data.Count;
                 Data.AddRange(e.Data.ToList().GetRange(1, lastPackSize));
-                result = ConsecutiveResult.Complete;
+                result = ConsecutiveResult.DataComplete;
                 return null;
             }
             throw new ZenvabexUdsTransportException(string.Format(Resource.ErrorUdsTransportWrongSequenceNumberWithExpNr,

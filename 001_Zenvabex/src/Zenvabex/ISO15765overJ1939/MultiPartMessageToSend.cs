@@ -34,7 +34,7 @@ namespace Zenvabex.ISO15765overJ1939
             }
             else if (messageBlock.LastBlock)
             {
-                waitForComplete.SetResult(SendStatus.Ok);
+                waitForComplete.SetResult(SendStatus.Complete);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Zenvabex.ISO15765overJ1939
 
         protected override void AfterTimeoutEventHook()
         {
-            waitForComplete.SetResult(SendStatus.TimeoutA);
+            waitForComplete.SetResult(SendStatus.ErrorTimeout);
         }
 
         private int sendPayloadBytesCounter;

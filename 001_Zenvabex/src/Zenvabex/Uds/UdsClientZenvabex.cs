@@ -4,7 +4,6 @@ using System.Timers;
 using Nito.AsyncEx;
 using System.Threading.Tasks;
 using Zenvabex.API.Logging;
-using Zenvabex.API.Uds.RequestInterface.Data;
 using Zenvabex.API.Uds.RequestInterface.Requests;
 using Zenvabex.API.Uds.Transport;
 using Zenvabex.SAK;

@@ -60,7 +60,7 @@ namespace Zenvabex.Uds
             // until a session control response replaces them.
             this.P2Timeout = udsClientConfiguration.P2DefaultTimeout;
             this.P2TimeoutExtended = udsClientConfiguration.P2DefaultTimeoutExtended;
-            this.ActiveSession = UDS_SESSION.DEFAULT_SESSION;
+            this.ActiveSession = UDS_SESSION.DEFAULT;
             this.udsRequestBasedClient = udsRequestBasedClient;
 
             this.seedAndKeyImpl = seedAndKeyImpl;
@@ -429,7 +429,7 @@ namespace Zenvabex.Uds
                                 try
                                 {
                                     // 3) Send ReadDataByIdentifier "SEED_AND_KEY_TRIALS" service to UDS client
-                                    ReadDataByIdentifierResponse response = await this.SvcReadDataByIdentifierAsync((ushort)DATA_IDENTIFIER.ECU_SECURITY_SEEDANDKEY_TRIALS, ((ushort)DATA_IDENTIFIER.ECU_SECURITY_SEEDANDKEY_TRIALS).ToString()).ConfigureAwait(false);
+                                    ReadDataByIdentifierResponse response = await this.SvcReadDataByIdentifierAsync((ushort)DidF1B2.DATA_IDENTIFIER, ((ushort)DidF1B2.DATA_IDENTIFIER).ToString()).ConfigureAwait(false);
 
                                     // 4) Wait response from UDS Client then cast it as SeedAndKeyTrails DID
                                     DidF1B2 didF1B2;
@@ -498,7 +498,7 @@ namespace Zenvabex.Uds
                                     // A failure here is not caught by this switch, so a transport
                                     // error or NRC while polling the lockout ends the whole
                                     // dialog.
-                                    ReadDataByIdentifierResponse response = await this.SvcReadDataByIdentifierAsync((ushort)DATA_IDENTIFIER.ECU_SECURITY_SEEDANDKEY_DELAYTIMER, ((ushort)DATA_IDENTIFIER.ECU_SECURITY_SEEDANDKEY_DELAYTIMER).ToString()).ConfigureAwait(false);
+                                    ReadDataByIdentifierResponse response = await this.SvcReadDataByIdentifierAsync((ushort)DidF1B1.DATA_IDENTIFIER, ((ushort)DidF1B1.DATA_IDENTIFIER).ToString()).ConfigureAwait(false);
 
                                     // 3) Wait response from UDS Client then cast it as SeedAndKeyTimeoutPeriod DID
                                     DidF1B1 didF1B1;

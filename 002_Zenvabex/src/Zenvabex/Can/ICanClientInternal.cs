@@ -4,9 +4,9 @@ using System;
 namespace Zenvabex.Can
 {
     /// <summary>
-    /// Internal CAN client that also exposes the inter-frame delay and disposal.
+    /// Internal CAN client that also exposes the hardware (Init), the inter-frame delay and disposal.
     /// </summary>
-    public interface ICanClientInternal : ICanClient, IInterFrameDelayProvider, IDisposable
+    public interface ICanClientInternal : ICanClient, ICanHardware, IInterFrameDelayProvider, IDisposable
     {
         /// <summary>
         /// Raised per received message without going through the event buffer.

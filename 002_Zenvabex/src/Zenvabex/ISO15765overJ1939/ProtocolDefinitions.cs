@@ -73,12 +73,12 @@ namespace Zenvabex.ISO15765overJ1939
         /// <summary>
         /// Physically requests gets UdsPhyPgn which gives a P2 timeout of 50 msec.
         /// </summary>
-        UDS_PHY_PGN = 0xDA00,
+        UDS_PHYSICAL_REQUEST = 0xDA00,
 
         /// <summary>
         /// Functional requests gets UdsFuncPgn which gives a P2 timeout of 5 sec.
         /// For more information read the reference.
         /// </summary>
-        UDS_FUNC_PGN = 0xDB00
+        FUNCTIONAL_ADDRESSING = 0xDB00
     }
 }

@@ -70,7 +70,7 @@ internal sealed class Can2BtStatusObserver : ConnectionObserver, ICan2BtStatusOb
         model.CanBusNotReachable = data[0] == STATUS_BOOL_TRUE;
         model.FiFoBufferOverFlow = data[1] == STATUS_BOOL_TRUE;
         // The byte is read as signed, so 0xC4 becomes -60 rather than 196.
-        model.AdapterRawRssi = (int)((sbyte)data[2]);
+        model.AdapterRawRssi = (sbyte)data[2];
         // Units of 1.25 ms, so a raw 12 gives 15 ms.
         model.ActualConnectionInterval = data[3] * CONNECTION_INTERVAL_FACTOR;
         model.ActualSlaveLatency = data[4];

@@ -8,6 +8,12 @@ namespace Selviria.IoM.AppFramework.BLE.Hardware.Spec {
 			Timestamp = timestamp;
 		}
 
+		/// <summary>
+		/// A frame read now: stamped with the current time in UTC ticks.
+		/// </summary>
+		public BleFrame(ReadOnlyMemory<byte> data) : this(data, DateTimeOffset.UtcNow.Ticks) {
+		}
+
 		public long Timestamp { get; }
 
 		/// <summary>

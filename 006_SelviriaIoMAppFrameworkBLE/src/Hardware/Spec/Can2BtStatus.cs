@@ -1,5 +1,5 @@
 using Selviria.IoM.AppFramework.BLE.Hardware.Driver;
-using Selviria.IoM.AppFramework.Core.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 using System;
 

@@ -1,4 +1,5 @@
 using Selviria.IoM.AppFramework.BLE.Filters;
+using Zenvabex.Can.Filters;
 
 using System;
 using System.Collections.Generic;

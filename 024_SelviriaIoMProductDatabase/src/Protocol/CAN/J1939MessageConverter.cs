@@ -5,7 +5,6 @@ using Zenvabex.API.J1939;
 using Selviria.IoM.AppFramework.CAN;
 using Selviria.IoM.AppFramework.Core.Configuration;
 using Selviria.IoM.ProductDatabase.Configuration;
-using Selviria.IoM.ProductDatabase.Exceptions;
 using Selviria.IoM.ProductDatabase.Protocol.Messages;
 
 namespace Selviria.IoM.ProductDatabase.Protocol.CAN;

@@ -53,15 +53,15 @@ internal abstract class BaseQuantityReductionProperty : IMappedProperty
         switch (machineSpecificBoundary.boundaryMachineConfiguration)
         {
             case BoundaryMachineConfigurations.ZATS:
-                boundarySpreadSetting.tsSystem.quantityReduction = value;
+                boundarySpreadSetting.EnsureTsSystem().quantityReduction = value;
                 break;
 
             case BoundaryMachineConfigurations.ZAV_HYDRO:
-                boundarySpreadSetting.hydro.quantityReduction = value;
+                boundarySpreadSetting.EnsureHydro().quantityReduction = value;
                 break;
 
             case BoundaryMachineConfigurations.ZAV_LIMITER:
-                boundarySpreadSetting.limiter.quantityReduction = value;
+                boundarySpreadSetting.EnsureLimiter().quantityReduction = value;
                 break;
         }
     }

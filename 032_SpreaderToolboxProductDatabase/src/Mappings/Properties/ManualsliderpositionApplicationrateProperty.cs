@@ -21,7 +21,7 @@ internal sealed class ManualsliderpositionApplicationrateProperty : IMappedPrope
     {
         // The cast truncates a fractional rate; a missing setting stores 0.
         uint? dosierung = (uint?)input.SpreadSetting.manualSliderPosition?.applicationRate;
-        builder.ForProduct(96).Add(ProductPropertyKey, dosierung.ValueOrFallback(0), Ranges.SpreadAmount);
+        builder.ForProduct(96).Add(ProductPropertyKey, dosierung.ValueOrFallback(0u), Ranges.SpreadAmount);
     }
 
 

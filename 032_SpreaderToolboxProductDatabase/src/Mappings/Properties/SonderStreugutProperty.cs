@@ -31,7 +31,7 @@ internal sealed class SonderStreugutProperty : IMappedProperty
                 // The material type is kept when the fertilizer already evaluates to Saatgut, for
                 // example as "schneckenkorn".
                 var streugutType = input.Fertilizer.GetStreugutType();
-                if (streugutType != StreugutType.Saatgut)
+                if (streugutType != StreugutType.SonderFein)
                 {
                     // force Saatgut unless the fertilizer already evaluates to it
                     SetMaterialType(SAATGUT_KEY, input.Fertilizer);
@@ -72,8 +72,8 @@ internal sealed class SonderStreugutProperty : IMappedProperty
     {
         var type = appFilterElement.GetStreugutType() switch
         {
-            StreugutType.Saatgut => 1u,
-            StreugutType.Sondergroß => 2u,
+            StreugutType.SonderFein => 1u,
+            StreugutType.SonderGrob => 2u,
             _ => 0u,
         };
 

@@ -111,7 +111,7 @@ namespace Zenvabex.Can.SocketCan
         /// <inheritdoc />
         public override bool IsConfigurationOfDriver(CanDriverType canDriverType)
         {
-            return canDriverType == CanDriverType.ZenvabexSocketCan;
+            return canDriverType == CanDriverType.SocketCanLinux;
         }
     }
 }

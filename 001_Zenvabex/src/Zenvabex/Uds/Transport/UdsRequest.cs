@@ -208,19 +208,19 @@ namespace Zenvabex.Uds.Transport {
         /// </summary>
         private void SendStatusHandler(SendStatus sendStatus) {
             switch (sendStatus) {
-                case SendStatus.Timeout: {
+                case SendStatus.ErrorTimeout: {
                     logger.Warn("Timeout while send data. Request canceled.", LoggerType.File);
                     udsRequestResponse.TrySetException(new ZenvabexUdsTransportException(Resource.ErrorUdsTransportEcuTimeout, "ErrorUdsTransportEcuTimeout"));
                     break;
                 }
 
-                case SendStatus.Overflow: {
+                case SendStatus.ErrorOverflow: {
                     logger.Warn("ECU Overflow while send data. Request canceled.", LoggerType.File);
                     udsRequestResponse.TrySetException(new ZenvabexUdsTransportException(Resource.ErrorUdsTransportEcuOverflow, "ErrorUdsTransportEcuOverflow"));
                     break;
                 }
 
-                case SendStatus.Ok: {
+                case SendStatus.Complete: {
                     break;
                 }
 

@@ -45,7 +45,11 @@ namespace Zenvabex.API.Logging
         /// the default for every log method.
         /// </summary>
         EXTENDED_LOGGING,
-        DEFAULT_LOGGING
+        DEFAULT_LOGGING,
+
+        // Categories the library and its hosts log under.
+        System, Other, Stack, Trc, TRACE, File, IN_FILE, DATA, BIN, SHORT,
+        Network, NetworkHandling, ProtocolHandling, Uds, UdsTool
     }
 
     /// <summary>

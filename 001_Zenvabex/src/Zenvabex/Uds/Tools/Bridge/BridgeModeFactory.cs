@@ -35,9 +35,9 @@ namespace Zenvabex.Uds.Tools.Bridge
             // its connected state is shared by every caller.
             this.bridgeModes = new Dictionary<BridgeModeType, IUdsBridgeMode>();
 
-            this.bridgeModes.Add(BridgeModeType.BridgeMode, new SelviriaUdsBridgeMode(udsClient, j1939NetworkManager, udsRequestBasedClient, logger, seedAndkeyManager));
+            this.bridgeModes.Add(BridgeModeType.SelviriaUdsBridgeMode, new SelviriaUdsBridgeMode(udsClient, j1939NetworkManager, udsRequestBasedClient, logger, seedAndkeyManager));
             // Both modes share the same client, network manager and seed-and-key manager.
-            this.bridgeModes.Add(BridgeModeType.BridgeModeLegacy, new SelviriaUdsBridgeModeLegacy(udsClient, j1939NetworkManager, logger, seedAndkeyManager));
+            this.bridgeModes.Add(BridgeModeType.SelviriaUdsBridgeModeLegacy, new SelviriaUdsBridgeModeLegacy(udsClient, j1939NetworkManager, logger, seedAndkeyManager));
         }
 
         /// <inheritdoc/>

@@ -70,7 +70,7 @@ namespace Zenvabex.Uds.Tools.Bridge
         /// </summary>
         public async Task<BRIDGE_MODE> CloseBridgeAsync()
         {
-            BRIDGE_MODE toReturn = BRIDGE_MODE.NotConnected;
+            BRIDGE_MODE toReturn = BRIDGE_MODE.FAILURE;
 
             UdsConfig udsConfigBroadcast = new UdsConfig(udsBridgeConfig);
             udsConfigBroadcast.Dest = BROADCAST_ADDRESS;
@@ -83,17 +83,17 @@ namespace Zenvabex.Uds.Tools.Bridge
                     (UDS_PGN)0xDB00, udsConfigBroadcast.Prio, TimeSpan.Zero, TimeSpan.Zero, BM_STOP_CONTROL_TYPE, BM_COMMUNICATION_TYPE), true).ConfigureAwait(false);
 
                 logger.Info(TAG, "BRIDGE MODE DISABLED", LoggerType.Uds);
-                toReturn = BRIDGE_MODE.Disabled;
+                toReturn = BRIDGE_MODE.DISABLED;
             }
             catch (ZenvabexUdsClientNrcException exc)
             {
                 logger.Error(TAG, "SERVICE: Negative Response " + exc.Message, LoggerType.Uds);
-                toReturn = BRIDGE_MODE.NotConnected;
+                toReturn = BRIDGE_MODE.FAILURE;
             }
             catch (ZenvabexException exc)
             {
                 logger.Error(TAG, "SERVICE: " + exc.Message, LoggerType.Uds);
-                toReturn = BRIDGE_MODE.NotConnected;
+                toReturn = BRIDGE_MODE.FAILURE;
             }
             await WaitForRebootAsync().ConfigureAwait(false);
 
@@ -180,13 +180,13 @@ namespace Zenvabex.Uds.Tools.Bridge
             if (!isConnected)
                 throw new ZenvabexNotInitializedException(Resource.ErrorBridgeNotConnected, "ErrorBridgeNotConnected", new List<object>(0));
 
-            BRIDGE_MODE toReturn = BRIDGE_MODE.NotConnected;
+            BRIDGE_MODE toReturn = BRIDGE_MODE.FAILURE;
             try
             {
                 IUdsConnection udsConnection = udsClient.CreateConnection(seedAndKeyManager.GetSeedAndKeyCalculation("Selviria"), udsBridgeConfig);
 
                 logger.Info(TAG, "SERVICE: Read active Program Part ID (0xF1B0)", LoggerType.Uds);
-                DidF1B0 programPartId = await udsConnection.SvcReadDataByIdentifierAsync<DidF1B0>(DidF1B0.DID, "DidF1B0").ConfigureAwait(false);
+                DidF1B0 programPartId = await udsConnection.SvcReadDataByIdentifierAsync<DidF1B0>(DidF1B0.DATA_IDENTIFIER, "DidF1B0").ConfigureAwait(false);
                 // 0x01 is treated as the application part. A mismatch is only logged and the
                 // sequence continues.
                 if (programPartId.ActiveProgramPartId != 0x01)
@@ -195,10 +195,10 @@ namespace Zenvabex.Uds.Tools.Bridge
                 }
 
                 logger.Info(TAG, "SERVICE: DiagnosticSessionControl ExtendedSession", LoggerType.Uds);
-                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.ExtendedSession);
+                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.EXTENDED);
 
                 logger.Info(TAG, "SERVICE: Read Data By Identifier (0xF180)", LoggerType.Uds);
-                DidF180 bootloaderversion = await udsConnection.SvcReadDataByIdentifierAsync<DidF180>(DidF180.DID, 0xF180.ToString());
+                DidF180 bootloaderversion = await udsConnection.SvcReadDataByIdentifierAsync<DidF180>(DidF180.DATA_IDENTIFIER, 0xF180.ToString());
                 // Expects at least two modules: index 1 is logged as flashbootloader and index 0
                 // as bootmanager. A shorter list throws an exception outside the caught Zenvabex
                 // types.
@@ -206,7 +206,7 @@ namespace Zenvabex.Uds.Tools.Bridge
                 logger.Info(TAG, "bootmanager: " + bootloaderversion.Modules[0].SwVersion, LoggerType.Uds);
 
                 logger.Info(TAG, "SERVICE: DiagnosticSessionControl Programming Session", LoggerType.Uds);
-                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.ProgrammingSession);
+                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.PROGRAMMING);
                 logger.Info(TAG, "SERVICE: SecurityAccess Programming Session", LoggerType.Uds);
                 await udsConnection.SvcSecurityAccessAsync(0x11, true);
 
@@ -216,17 +216,17 @@ namespace Zenvabex.Uds.Tools.Bridge
 #pragma warning restore 0618
 
                 logger.Info(TAG, "BRIDGE MODE ENABLED", LoggerType.Uds);
-                toReturn = BRIDGE_MODE.Enabled;
+                toReturn = BRIDGE_MODE.ENABLED;
             }
             catch (ZenvabexUdsClientNrcException exc)
             {
                 logger.Error(TAG, "SERVICE: Negative Response " + exc.Message, LoggerType.Uds);
-                toReturn = BRIDGE_MODE.NotConnected;
+                toReturn = BRIDGE_MODE.FAILURE;
             }
             catch (ZenvabexException exc)
             {
                 logger.Error(TAG, "SERVICE: " + exc.Message, LoggerType.Uds);
-                toReturn = BRIDGE_MODE.NotConnected;
+                toReturn = BRIDGE_MODE.FAILURE;
             }
             // Waits 6 s by default, because no response comes back and the unit needs time to
             // switch.
@@ -256,11 +256,11 @@ namespace Zenvabex.Uds.Tools.Bridge
                     " : DiagnosticSessionControl DEFAULT session", LoggerType.Uds);
                 // Default session before reading 0xF100, the identification used for matching by
                 // ECU type.
-                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.DefaultSession);
+                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.DEFAULT);
 
                 logger.Info(TAG, "SERVICE TO 0x" + udsConnection.GetUdsConfig().Dest.ToString("X2") +
                     " : ReadDataByIdentifier 0xF100", LoggerType.Uds);
-                DidF100 ecuInfo = await udsConnection.SvcReadDataByIdentifierAsync<DidF100>(DidF100.DID, 0xF100.ToString());
+                DidF100 ecuInfo = await udsConnection.SvcReadDataByIdentifierAsync<DidF100>(DidF100.DATA_IDENTIFIER, 0xF100.ToString());
 
                 logger.Info(TAG, "ReadDataByIdentifier 0xF100 response from 0x" + udsConnection.GetUdsConfig().Dest.ToString("X2") +
                     " : " + Environment.NewLine + ecuInfo.ToString(), LoggerType.Uds);
@@ -302,7 +302,7 @@ namespace Zenvabex.Uds.Tools.Bridge
                             || (udsBridgeConfig.Name == null && udsBridgeConfig.Dest == j1939client.Address))
                         {
                             //checking app part
-                            DidF1B0 programPartId = await udsConnection.SvcReadDataByIdentifierAsync<DidF1B0>(DidF1B0.DID, DidF1B0.DID.ToString()).ConfigureAwait(false);
+                            DidF1B0 programPartId = await udsConnection.SvcReadDataByIdentifierAsync<DidF1B0>(DidF1B0.DATA_IDENTIFIER, DidF1B0.DATA_IDENTIFIER.ToString()).ConfigureAwait(false);
                             if (programPartId.ActiveProgramPartId == 0x01)
                             {
                                 // ecu is in application. we're done

@@ -96,14 +96,14 @@ namespace Zenvabex.Uds.Tools.Bridge
         public async Task<BRIDGE_MODE> CloseBridgeAsync()
         {
             // Checked before any connection is made, and outside the try block, so this exception
-            // reaches the caller instead of being turned into BRIDGE_MODE.ERROR.
+            // reaches the caller instead of being turned into BRIDGE_MODE.FAILURE.
             if (!this.isConnected)
             {
                 throw new ZenvabexNotInitializedException(Resource.ErrorBridgeNotConnected, nameof(Resource.ErrorBridgeNotConnected), new List<object>());
             }
 
             // Stays ERROR unless every step in the sequence succeeds.
-            BRIDGE_MODE bridgeMode = BRIDGE_MODE.ERROR;
+            BRIDGE_MODE bridgeMode = BRIDGE_MODE.FAILURE;
 
             try
             {
@@ -114,12 +114,12 @@ namespace Zenvabex.Uds.Tools.Bridge
                 // The session must be raised before SecurityAccess, and SecurityAccess must
                 // succeed before CommunicationControl; a negative reply at any step throws and
                 // skips the rest.
-                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.EXTENDED_SESSION);
+                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.EXTENDED);
 
                 this.logger.Info(TAG, "SERVICE: SecurityAccess Extended Session", LoggerType.IN_FILE);
                 // Level 0x01 with autoCalcSeedkey lets the connection request the seed and send
                 // the key computed by the calculation passed to CreateConnection.
-                await udsConnection.SvcSecurityAccessAsync(level: 0x01, autoCalcSeedkey: true);
+                await udsConnection.SvcSecurityAccessAsync(0x01);
 
                 this.logger.Info(TAG, "SERVICE: CommunicationControl Stop Bridge Control Type 0x45 Communication Type 0x01", LoggerType.IN_FILE);
                 await udsConnection.SvcCommunicationControlAsync(BM_STOP_CONTROL_TYPE, BM_COMMUNICATION_TYPE);
@@ -133,14 +133,14 @@ namespace Zenvabex.Uds.Tools.Bridge
                 // A negative reply is caught here first; the message text comes from the resource
                 // picked by CheckNrc in the request-based client.
                 this.logger.Error(TAG, "SERVICE: Negative Response " + nrcEx.Message, LoggerType.IN_FILE);
-                bridgeMode = BRIDGE_MODE.ERROR;
+                bridgeMode = BRIDGE_MODE.FAILURE;
             }
             catch (ZenvabexException ex)
             {
                 // Any other library exception also becomes ERROR. Exceptions outside
                 // ZenvabexException are not caught and propagate to the caller.
                 this.logger.Error(TAG, "SERVICE: " + ex.Message, LoggerType.IN_FILE);
-                bridgeMode = BRIDGE_MODE.ERROR;
+                bridgeMode = BRIDGE_MODE.FAILURE;
             }
 
             return bridgeMode;
@@ -189,7 +189,7 @@ namespace Zenvabex.Uds.Tools.Bridge
         /// Opens the UDS bridge on the gateway.
         /// </summary>    
         /// <returns>
-        /// BRIDGE_MODE.ERROR = if an error occurred during the operating.        
+        /// BRIDGE_MODE.FAILURE = if an error occurred during the operating.        
         /// </returns>
         /// <param name="ecuRebootDelay">Not used by the legacy bridge mode.</param>
         public async Task<BRIDGE_MODE> OpenBridgeAsync(TimeSpan? ecuRebootDelay = null)
@@ -197,7 +197,7 @@ namespace Zenvabex.Uds.Tools.Bridge
             // Unlike CloseBridgeAsync, the connection is created before the connected check, and
             // the check sits inside the try, so a missing ConnectAsync yields ERROR instead of an
             // exception only when ZenvabexNotInitializedException derives from ZenvabexException.
-            BRIDGE_MODE bridgeMode = BRIDGE_MODE.ERROR;
+            BRIDGE_MODE bridgeMode = BRIDGE_MODE.FAILURE;
 
             try
             {
@@ -209,10 +209,10 @@ namespace Zenvabex.Uds.Tools.Bridge
                 }
 
                 this.logger.Info(TAG, "SERVICE: DiagnosticSessionControl ExtendedSession", LoggerType.IN_FILE);
-                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.EXTENDED_SESSION);
+                await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.EXTENDED);
 
                 this.logger.Info(TAG, "SERVICE: SecurityAccess Extended Session", LoggerType.IN_FILE);
-                await udsConnection.SvcSecurityAccessAsync(level: 0x01, autoCalcSeedkey: true);
+                await udsConnection.SvcSecurityAccessAsync(0x01);
 
                 this.logger.Info(TAG, "SERVICE: CommunicationControl Stop Bridge Control Type 0x45 Communication Type 0x01", LoggerType.IN_FILE);
                 // Stop is sent first, then start, on the same unlocked connection; if the stop is
@@ -228,12 +228,12 @@ namespace Zenvabex.Uds.Tools.Bridge
             catch (ZenvabexUdsClientNrcException nrcEx)
             {
                 this.logger.Error(TAG, "SERVICE: Negative Response " + nrcEx.Message, LoggerType.IN_FILE);
-                bridgeMode = BRIDGE_MODE.ERROR;
+                bridgeMode = BRIDGE_MODE.FAILURE;
             }
             catch (ZenvabexException ex)
             {
                 this.logger.Error(TAG, "SERVICE: " + ex.Message, LoggerType.IN_FILE);
-                bridgeMode = BRIDGE_MODE.ERROR;
+                bridgeMode = BRIDGE_MODE.FAILURE;
             }
 
             return bridgeMode;

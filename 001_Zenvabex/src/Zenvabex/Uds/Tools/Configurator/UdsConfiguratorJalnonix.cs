@@ -7,7 +7,6 @@ using Zenvabex.API.J1939;
 using Zenvabex.API.Uds;
 using Zenvabex.Exceptions.J1939;
 using Zenvabex.Exceptions.Uds.Tool;
-using Zenvabex.API.Enumerations;
 using Zenvabex.Exceptions.Uds;
 using System.Threading.Tasks;
 using Zenvabex.API.Logging;
@@ -35,7 +34,7 @@ namespace Zenvabex.Uds.Tools.Configurator
             seedAndKeyCalc = SeedAndKeyManager.GetSeedAndKeyCalculation("Jalnonix");
         }
 
-        public UdsConfiguratorType UdsConfiguratorType => UdsConfiguratorType.JalnonixConfigurator;
+        public UdsConfiguratorType UdsConfiguratorType => UdsConfiguratorType.Jalnonix;
         /// <summary>
         /// Rebuilds UdsEcus on every call, so a throwing TesterPresent leaves the list empty. Busy
         /// is returned when the requested address differs from this client's own J1939 address,
@@ -57,8 +56,8 @@ namespace Zenvabex.Uds.Tools.Configurator
             await connection.SvcTesterPresentAsync().ConfigureAwait(false);
             UdsEcus.Add(new UdsEcu(0x21, string.Empty, "ECU_14-0"));
             if (configJ1939Address != J1939NetworkManagerService.ClientInfo.Address)
-                return UdsConnectionResult.Busy;
-            return UdsConnectionResult.ConnectionEstablished;
+                return UdsConnectionResult.TESTER_ADDRESS_CLAIMED_BY_ANOTHER_ECU;
+            return UdsConnectionResult.CONNECTION_ESTABLISHED;
         }
         /// <summary>
         /// Results follow the order of the parameters. With throwExceptionByError false, each
@@ -90,7 +89,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                         // On success the object returned by the ECU, not the requested one, goes
                         // into the result.
                         readPara = await udsConnection.SvcReadDataByIdentifierAsync<ConfigurationParameter>(para.GetDID(), para.GetUid()).ConfigureAwait(false);
-                        readConfigParaList.Add(new ReadWriteParameterResult(readPara, CONFIG_RESULT.OKAY));
+                        readConfigParaList.Add(new ReadWriteParameterResult(readPara, CONFIG_RESULT.OK));
                     }
                     catch (Exception exc)
                     {
@@ -102,7 +101,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                                "ErrorDuringParameterReading",
                                exc, new List<object>() { para.Uid });
                         }
-                        else readConfigParaList.Add(new ReadWriteParameterResult(readPara, CONFIG_RESULT.FAILED, exc));
+                        else readConfigParaList.Add(new ReadWriteParameterResult(readPara, CONFIG_RESULT.CONFIG_ERROR, exc));
                     }
                 }
             }
@@ -152,7 +151,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                         try
                         {
                             await udsConnection.SvcWriteDataByIdentifierAsync(para);
-                            writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.OKAY));
+                            writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.OK));
                         }
                         catch (Exception exc)
                         {
@@ -163,7 +162,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                                    "ErrorDuringParameterReading",
                                    exc, new List<object>() { para.Uid });
                             }
-                            else writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.FAILED, exc));
+                            else writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.CONFIG_ERROR, exc));
                         }
                     }
 
@@ -201,7 +200,7 @@ namespace Zenvabex.Uds.Tools.Configurator
         private async Task InitReadConfigAsync(IUdsClient udsClient, IUdsConnection udsConnection)
         {
             Logger.Info(TAG, "SERVICE: DiagnosticSessionControl ExtendedSession", LoggerType.Uds);
-            await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.ExtendedSession).ConfigureAwait(false);
+            await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.EXTENDED).ConfigureAwait(false);
             udsClient.StartTesterPresent();
             Logger.Info(TAG, "SERVICE: SecurityAccess ConfigurationSession", LoggerType.Uds);
             await udsConnection.SvcSecurityAccessAsync(1).ConfigureAwait(false);
@@ -214,7 +213,7 @@ namespace Zenvabex.Uds.Tools.Configurator
         {
             await InitReadConfigAsync(udsClient, udsConnection).ConfigureAwait(false);
             Logger.Info(TAG, "SERVICE: DiagnosticSessionControl JalnonixWriteSession 0x05", LoggerType.Uds);
-            await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.JalnonixWriteSession).ConfigureAwait(false);
+            await udsConnection.SvcDiagnosticSessionControlAsync(UDS_SESSION.JALNONIX_WRITE).ConfigureAwait(false);
         }
     }
 }

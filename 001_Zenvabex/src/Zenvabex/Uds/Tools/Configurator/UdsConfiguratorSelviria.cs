@@ -57,7 +57,7 @@ namespace Zenvabex.Uds.Tools.Configurator
         /// </summary>
         public async Task<UdsConnectionResult> ConnectAsync(byte configJ1939Address, List<byte> noAcAddresses, string vendor = "Selviria", byte prio = 6)
         {
-            UdsConnectionResult connectionResult = UdsConnectionResult.DIAGNOSTIC_OK;
+            UdsConnectionResult connectionResult = UdsConnectionResult.CONNECTION_ESTABLISHED;
             // Checked before the try, so this J1939 exception reaches the caller as is and is not
             // wrapped as a connection failure.
             if (!this.J1939NetworkManagerService.IsSubscribed)
@@ -156,10 +156,10 @@ namespace Zenvabex.Uds.Tools.Configurator
                         }
                     }
                 }
-                connectionResult = UdsConnectionResult.DIAGNOSTIC_OK;
+                connectionResult = UdsConnectionResult.CONNECTION_ESTABLISHED;
                 if (configJ1939Address != J1939NetworkManagerService.ClientInfo.Address)
                 {
-                    connectionResult = UdsConnectionResult.INCORRECT_J1939_ADDRESS_CLAIM;
+                    connectionResult = UdsConnectionResult.TESTER_ADDRESS_CLAIMED_BY_ANOTHER_ECU;
                 }
             }
             catch (Exception e)
@@ -197,7 +197,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                 try
                 {
                     parameter = await udsConnection.SvcReadDataByIdentifierAsync<ConfigurationParameter>(para.GetDID(), para.GetUid()).ConfigureAwait(false);
-                    readConfigParaList.Add(new ReadWriteParameterResult(parameter, CONFIG_RESULT.SUCCESS));
+                    readConfigParaList.Add(new ReadWriteParameterResult(parameter, CONFIG_RESULT.OK));
                 }
                 catch (Exception e)
                 {
@@ -210,7 +210,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                     }
                     else
                     {
-                        readConfigParaList.Add(new ReadWriteParameterResult(parameter, CONFIG_RESULT.ERROR, e));
+                        readConfigParaList.Add(new ReadWriteParameterResult(parameter, CONFIG_RESULT.CONFIG_ERROR, e));
                     }
                 }
             }
@@ -263,7 +263,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                         try
                         {
                             await udsConnection.SvcWriteDataByIdentifierAsync(para).ConfigureAwait(false);
-                            writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.SUCCESS));
+                            writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.OK));
                         }
                         catch (Exception e)
                         {
@@ -276,7 +276,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                                 throw new ZenvabexUdsConfiguratorException(string.Format(Resource.ErrorDuringParameterWriting, para.Uid), 
                                     nameof(Resource.ErrorDuringParameterWriting), e, new List<object>() { para.Uid});
                             }
-                            writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.ERROR, e));
+                            writeConfigParaList.Add(new ReadWriteParameterResult(para, CONFIG_RESULT.CONFIG_ERROR, e));
                         }
                     }
                 }
@@ -295,7 +295,7 @@ namespace Zenvabex.Uds.Tools.Configurator
             {
                 // Falls back to the default session only when the connection left it. In that case
                 // no tester present is stopped here.
-                if (udsConnection != null && udsConnection.ActiveSession != null && udsConnection.ActiveSession != UDS_SESSION.DEFAULT_SESSION)
+                if (udsConnection != null && udsConnection.ActiveSession != null && udsConnection.ActiveSession != UDS_SESSION.DEFAULT)
                 {
                     try
                     {
@@ -304,7 +304,7 @@ namespace Zenvabex.Uds.Tools.Configurator
                         // exception already being thrown.
                         try
                         {
-                            await this.SetSessionAsync(udsConnection, UDS_SESSION.DEFAULT_SESSION).ConfigureAwait(false);
+                            await this.SetSessionAsync(udsConnection, UDS_SESSION.DEFAULT).ConfigureAwait(false);
                         }
                         finally
                         {
@@ -350,14 +350,14 @@ namespace Zenvabex.Uds.Tools.Configurator
 
             try
             {
-                await SetSessionAsync(udsConnection, UDS_SESSION.PROGRAMMING_SESSION).ConfigureAwait(false);
+                await SetSessionAsync(udsConnection, UDS_SESSION.PROGRAMMING).ConfigureAwait(false);
 
-                await SetSessionAsync(udsConnection, UDS_SESSION.CONFIGURATION_SESSION).ConfigureAwait(false);
+                await SetSessionAsync(udsConnection, UDS_SESSION.CONFIGURATION).ConfigureAwait(false);
 
                 Logger.Info(TAG, "SERVICE: SecurityAccess ConfigurationSession", LoggerType.UdsTool);
                 // Security access level 19 uses the seed-and-key calculation the connection was
                 // created with.
-                await udsConnection.SvcSecurityAccessAsync(19, isNegativeResponseRequired: false).ConfigureAwait(false);
+                await udsConnection.SvcSecurityAccessAsync(19, noRetries: false).ConfigureAwait(false);
 
             }
             catch (ZenvabexUdsClientNrcException e)
@@ -385,7 +385,7 @@ namespace Zenvabex.Uds.Tools.Configurator
             Logger.Info(TAG, "SERVICE Tester Present to 0x" + connection.GetUdsConfig().Dest.ToString("X2"), LoggerType.UdsTool);
             await connection.SvcTesterPresentAsync().ConfigureAwait(false);
 
-            await this.SetSessionAsync(connection, UDS_SESSION.DEFAULT_SESSION).ConfigureAwait(false);
+            await this.SetSessionAsync(connection, UDS_SESSION.DEFAULT).ConfigureAwait(false);
 
             Logger.Info(TAG, "SERVICE TO 0x" + connection.GetUdsConfig().Dest.ToString("X2") + " : ReadDataByIdentifier 0xF100", LoggerType.UdsTool);
 

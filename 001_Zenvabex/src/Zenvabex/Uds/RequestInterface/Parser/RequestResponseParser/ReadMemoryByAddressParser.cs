@@ -1,6 +1,5 @@
 using Zenvabex.API.Uds.Transport;
 using Zenvabex.API.Uds.RequestInterface.Responses;
-using Zenvabex.API.Uds.Transport.DTC;
 using Zenvabex.API.Uds.RequestInterface.Requests;
 using System.Collections.Generic;
 using Zenvabex.API.Uds.RequestInterface;

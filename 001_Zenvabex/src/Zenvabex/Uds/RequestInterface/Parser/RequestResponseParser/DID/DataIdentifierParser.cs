@@ -26,14 +26,14 @@ namespace Zenvabex.Uds.RequestInterface.Parser.RequestResponseParser.DID
             // Every key must be unique, or the initializer throws when this constructor runs.
             parsers = new Dictionary<ushort, IProtocolDefinedDidParser>()
             {
-                { (ushort)EDID.ASCIISoftwareIdentificationData, new DidF100Parser()},
-                { (ushort)EDID.VehicleManufacturerECUSoftwareNumber, new DidF180Parser(logger) },
-                { (ushort)EDID.VehicleManufacturerECUSoftwareVersionNumber, new DidF181Parser() },
-                { (ushort)EDID.VehicleManufacturerSessionData, new DidF1B0Parser() },
-                { (ushort)EDID.AmountOfProgrammingAttempts, new DidF1B1Parser() },
-                { (ushort)EDID.BtsbiSlaveHwSwNumber, new DidF1B2Parser() },
-                { (ushort)EDID.FingerprintRecord, new DidF15AParser() },
-                { (ushort)EDID.ActiveDiagnosticSession, new DidF186Parser()},
+                { (ushort)DidF100.DATA_IDENTIFIER, new DidF100Parser()},
+                { (ushort)DidF180.DATA_IDENTIFIER, new DidF180Parser(logger) },
+                { (ushort)DidF181.DATA_IDENTIFIER, new DidF181Parser() },
+                { (ushort)DidF1B0.DATA_IDENTIFIER, new DidF1B0Parser() },
+                { (ushort)DidF1B1.DATA_IDENTIFIER, new DidF1B1Parser() },
+                { (ushort)DidF1B2.DATA_IDENTIFIER, new DidF1B2Parser() },
+                { (ushort)DidF15A.DATA_IDENTIFIER, new DidF15AParser() },
+                { (ushort)DidF186.DATA_IDENTIFIER, new DidF186Parser()},
             };
         }
 

@@ -1,0 +1,186 @@
+using Microsoft.Extensions.Logging.Abstractions;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions.Contracts;
+using Selviria.IoM.AppFramework.BLE.CAN;
+using Selviria.IoM.AppFramework.BLE.Configuration;
+using Selviria.IoM.AppFramework.BLE.Connection;
+using Selviria.IoM.AppFramework.BLE.Discovery;
+using Selviria.IoM.AppFramework.BLE.Env;
+using Selviria.IoM.AppFramework.BLE.Precondition.PlatformSettings;
+using Selviria.IoM.AppFramework.BLE.QualitySources;
+using Selviria.IoM.AppFramework.BLE.Setup;
+using Selviria.IoM.AppFramework.CAN.Setup;
+using Selviria.IoM.AppFramework.Core;
+using Selviria.IoM.AppFramework.Core.Messaging;
+using Selviria.IoM.AppFramework.Core.Setup;
+using Selviria.IoM.AppFramework.Core.Tests;
+using Xamarin.Essentials.Interfaces;
+using Zenvabex.API.Can;
+using Zenvabex.API.J1939;
+using Zenvabex.Can.Filters;
+
+namespace Selviria.IoM.AppFramework.BLE.Tests;
+
+public class BleTests
+{
+    private sealed class PlatformSettings : IPlatformSettingsService
+    {
+        public List<PlatformServiceName> Requested { get; } = new();
+
+        public Task<bool> RequestEnableServiceAsync(PlatformServiceName service)
+        {
+            Requested.Add(service);
+            return Task.FromResult(false);
+        }
+    }
+
+    private sealed class MemoryPreferences : IPreferences
+    {
+        private readonly Dictionary<string, object> values = new();
+        public string Get(string key, string defaultValue) => values.TryGetValue(key, out var v) ? (string)v : defaultValue;
+        public bool Get(string key, bool defaultValue) => values.TryGetValue(key, out var v) ? (bool)v : defaultValue;
+        public void Set(string key, string value) => values[key] = value;
+        public void Set(string key, bool value) => values[key] = value;
+        public void Remove(string key) => values.Remove(key);
+    }
+
+    private sealed class StateLog : ConnectionObserver
+    {
+        private readonly List<string> states = new();
+
+        public string[] States { get { lock (states) return states.ToArray(); } }
+
+        private void Add(string state) { lock (states) states.Add(state); }
+        public override void OnConnected(IConnectionReference reference, IConnected connected) => Add("Connected");
+        public override void OnConnecting(IConnectionReference reference, IConnecting connecting) => Add("Connecting");
+        public override void OnDisconnecting(IConnectionReference reference, IDisconnecting disconnecting) => Add("Disconnecting");
+        public override void OnDisconnected(IConnectionReference reference, IDisconnected disconnected) => Add("Disconnected");
+    }
+
+    private static FrameworkSetup Setup(BluetoothLE radio, PlatformSettings? settings = null, bool withJ1939 = false)
+    {
+        var setup = Framework.Setup(new TestPlatform(), NullLoggerFactory.Instance)
+            .WithDependencyContainer(new TestContainer(), Framework.Options.UseExternalContainer)
+            .WithBleSupport(new FilterConfigurationCollection(), radio);
+        setup.RegisterSingleton<IPlatformSettingsService>(settings ?? new PlatformSettings());
+        setup.RegisterSingleton<IPreferences>(new MemoryPreferences());
+        setup.Configuration.GetSection<IBleConfigurationSection>().ConnectionRetryTimeout = TimeSpan.FromMilliseconds(50);
+        if (withJ1939) setup.WithJ1939(new J1939Name(new byte[] { 0x01, 0x00, 0x80, 0x2B, 0x00, 0xFF, 0x00, 0x20 }), 0xDA);
+        setup.Apply();
+        return setup;
+    }
+
+    private static async Task<IConnectionReference> Connect(FrameworkSetup setup)
+    {
+        var environment = Assert.IsAssignableFrom<ISufficientEnvironment>(setup.Resolve<IBleFramework>().Environment);
+        var found = Assert.IsType<PeripheralFound>(await environment.FindPeripheral());
+        var reference = await environment.ConnectTo(found.Peripheral);
+        Assert.IsAssignableFrom<IConnected>(reference.Target);
+        return reference;
+    }
+
+    private static async Task WaitUntil(Func<bool> condition)
+    {
+        for (var waited = 0; !condition(); waited += 20)
+        {
+            Assert.True(waited < 10000, "timed out");
+            await Task.Delay(20);
+        }
+    }
+
+    [Fact]
+    public async Task ConnectsReconnectsAfterALostLinkAndDisconnects()
+    {
+        var radio = new BluetoothLE();
+        var peripheral = new TestPeripheral("SELVIRIA_TEST");
+        radio.Adapter.AddPeripheral(peripheral);
+        var setup = Setup(radio);
+        var log = new StateLog();
+        using var observable = new ConnectionObservable(setup.Resolve<IConnectionReferenceRepository>(), log);
+
+        var reference = await Connect(setup);
+        Assert.Equal(new[] { "Disconnected", "Connecting", "Connected" }, log.States);
+
+        // Out of range: the link is lost and reconnecting keeps trying until the peripheral is back.
+        radio.Adapter.RemovePeripheral(peripheral.Id);
+        await WaitUntil(() => log.States.Length == 6);
+        Assert.Equal(new[] { "Disconnecting", "Disconnected", "Connecting" }, log.States[3..]);
+        radio.Adapter.AddPeripheral(peripheral);
+        await WaitUntil(() => log.States.Length == 7);
+        Assert.Equal("Connected", log.States[6]);
+        Assert.Single(radio.Adapter.ConnectedDevices);
+
+        await reference.For(connected: c => c.Disconnect(ConnectTransitionOptions.BY_USER));
+        Assert.Equal(new[] { "Disconnecting", "Disconnected" }, log.States[7..]);
+        Assert.IsAssignableFrom<IDisconnected>(reference.Target);
+        Assert.Empty(radio.Adapter.ConnectedDevices);
+    }
+
+    [Fact]
+    public async Task CanMessageGoesOutAsBleFrameAndComesBack()
+    {
+        var radio = new BluetoothLE();
+        radio.Adapter.AddPeripheral(new TestPeripheral("SELVIRIA_TEST"));
+        var setup = Setup(radio);
+        await Connect(setup);
+        var driver = setup.Resolve<IBleCanDriver>();
+        var received = new TaskCompletionSource<CanMessage>();
+        driver.Received += (s, e) => received.TrySetResult(e.Message);
+
+        Assert.True(await driver.Write(new CanMessage { Identifier = 0x18EF00DA, Data = new byte[] { 1, 2, 3, 4, 5 } }));
+
+        var echo = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(0x18EF00DAu, echo.Identifier);
+        Assert.True(echo.Is29BitIdentifier);
+        Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, echo.Data);
+    }
+
+    [Fact]
+    public async Task TheBusStackJ1939ClaimsItsAddressOverTheLinkOnConnect()
+    {
+        var radio = new BluetoothLE();
+        var peripheral = new TestPeripheral("SELVIRIA_TEST");
+        radio.Adapter.AddPeripheral(peripheral);
+        var setup = Setup(radio, withJ1939: true);
+
+        await Connect(setup);
+
+        // Address claim (PGN EE00, priority 6) from 0xDA to all, as a 29-bit CAN frame.
+        await WaitUntil(() => peripheral.CanFrames.ToArray().Any(f => f.AsSpan(0, 5).SequenceEqual(new byte[] { 0x54, 0x18, 0xEE, 0xFF, 0xDA })));
+    }
+
+    [Fact]
+    public async Task BluetoothOffMakesTheEnvironmentInsufficientUntilItIsOn()
+    {
+        var radio = new BluetoothLE(BluetoothState.Off);
+        var settings = new PlatformSettings();
+        var framework = Setup(radio, settings).Resolve<IBleFramework>();
+
+        var insufficient = Assert.IsAssignableFrom<IInsufficientEnvironment>(framework.Environment);
+        Assert.Empty(insufficient.LocationService);
+        Assert.False(await Assert.Single(insufficient.BluetoothStack).TryToResolve());
+        Assert.Equal(PlatformServiceName.BLUETOOTH, Assert.Single(settings.Requested));
+
+        radio.State = BluetoothState.On;
+        Assert.IsAssignableFrom<ISufficientEnvironment>(framework.Environment);
+    }
+
+    [Theory]
+    [InlineData(-69, QualityLevel.GOOD)]
+    [InlineData(-90, QualityLevel.SUFFICIENT)]
+    [InlineData(-91, QualityLevel.INSUFFICIENT)]
+    public async Task QualityFollowsTheAdapterRssi(sbyte rssi, QualityLevel expected)
+    {
+        var radio = new BluetoothLE();
+        var peripheral = new TestPeripheral("SELVIRIA_TEST");
+        radio.Adapter.AddPeripheral(peripheral);
+        var setup = Setup(radio);
+        var monitor = setup.Resolve<IConnectionQualityMonitor>();
+        await Connect(setup);
+
+        peripheral.SendStatus(rssi);
+
+        await WaitUntil(() => setup.Resolve<Hardware.Spec.ICan2BtStatus>().AdapterRawRssi == rssi);
+        Assert.Equal(expected, monitor.OverallQualityLevel);
+    }
+}

@@ -1,0 +1,50 @@
+using Zenvabex.API.J1939;
+
+namespace Zenvabex.Tests;
+
+public class J1939Tests
+{
+    private static J1939Name Name(byte id) => new J1939Name(new byte[] { id, 0, 0, 0, 0, 0, 0, 0x80 });
+
+    [Fact]
+    public async Task AddressClaimSeesThePeerAndMovesOffATakenAddress()
+    {
+        using var a = new Node();
+        using var b = new Node();
+        var netA = a.Get<IJ1939NetworkManager>();
+        var netB = b.Get<IJ1939NetworkManager>();
+
+        await netA.SubscribeAsync(Name(1), 0x80);
+        await netB.SubscribeAsync(Name(2), 0x80);
+
+        Assert.Equal(0x80, netA.ClientInfo.Address);
+        Assert.NotEqual(0x80, netB.ClientInfo.Address);
+        Assert.Contains(netB.BusClients, c => c.Address == 0x80);
+    }
+}
+
+public class TransportProtocolTests
+{
+    [Fact]
+    public async Task HundredBytesGoBothWaysOverRtsCts()
+    {
+        using var a = new Node();
+        using var b = new Node();
+        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10).WaitAsync(TimeSpan.FromSeconds(5));
+        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20).WaitAsync(TimeSpan.FromSeconds(6));
+
+        foreach (var (from, to, src, dest) in new[] { (a, b, 0x10, 0x20), (b, a, 0x20, 0x10) })
+        {
+            var received = new TaskCompletionSource<J1939Message>();
+            to.Get<IJ1939Client>().J1939MsgRcv += (s, e) => received.TrySetResult(e.Message);
+            var data = Enumerable.Range(0, 100).Select(i => (byte)(i * src)).ToArray();
+
+            var result = await from.Get<IJ1939Client>().SendMessageAsync(new J1939Message { Prio = 6, Pgn = 0xEF00, Src = (byte)src, Dest = (byte)dest, Data = data }).WaitAsync(TimeSpan.FromSeconds(7));
+
+            Assert.True(result.IsSent);
+            var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(data, message.Data);
+            Assert.Equal(src, message.Src);
+        }
+    }
+}
