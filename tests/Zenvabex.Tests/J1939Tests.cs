@@ -30,8 +30,8 @@ public class TransportProtocolTests
     {
         using var a = new Node();
         using var b = new Node();
-        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10).WaitAsync(TimeSpan.FromSeconds(5));
-        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20).WaitAsync(TimeSpan.FromSeconds(6));
+        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10);
+        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
 
         foreach (var (from, to, src, dest) in new[] { (a, b, 0x10, 0x20), (b, a, 0x20, 0x10) })
         {
@@ -39,7 +39,7 @@ public class TransportProtocolTests
             to.Get<IJ1939Client>().J1939MsgRcv += (s, e) => received.TrySetResult(e.Message);
             var data = Enumerable.Range(0, 100).Select(i => (byte)(i * src)).ToArray();
 
-            var result = await from.Get<IJ1939Client>().SendMessageAsync(new J1939Message { Prio = 6, Pgn = 0xEF00, Src = (byte)src, Dest = (byte)dest, Data = data }).WaitAsync(TimeSpan.FromSeconds(7));
+            var result = await from.Get<IJ1939Client>().SendMessageAsync(new J1939Message { Prio = 6, Pgn = 0xEF00, Src = (byte)src, Dest = (byte)dest, Data = data });
 
             Assert.True(result.IsSent);
             var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(5));

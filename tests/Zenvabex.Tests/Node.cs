@@ -16,10 +16,18 @@ public sealed class Node : ZenvabexConfigurator
 {
     private static int nextChannel = 0x51;
 
-    public Node()
+    /// <summary>SocketCAN is opened as the library chooses it; without a type, PCAN on the in-memory bus.</summary>
+    public Node(CanDriverType? driverType = null)
     {
         RegisterIOC(new Container());
         RegisterLogger<QuietLogger>();
+        if (driverType != null)
+        {
+            Install();
+            RegisterAndSetCanDriver(driverType.Value);
+            return;
+        }
+
         InstallWithOtherCanDriverType<CanDriverPcan>();
         DependencyContainer.RegisterSingleton<IPcanWrapper, PcanWrapper>();
         DependencyContainer.RegisterSingleton<IPcanDriverConfiguration>(new PcanDriverConfiguration { Channel = "0x" + Interlocked.Increment(ref nextChannel).ToString("X") });
@@ -78,7 +86,7 @@ public sealed class Node : ZenvabexConfigurator
         public void RegisterType<T>() where T : class => RegisterMultiInstance(typeof(T), typeof(T));
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
         public T Resolve<T>(string name) where T : class => Resolve<T>();
-        public void Dispose() => created.AsEnumerable().Reverse().ToList().ForEach(d => { File.AppendAllText("/tmp/zdisp.log", d.GetType().Name + "\n"); d.Dispose(); File.AppendAllText("/tmp/zdisp.log", "ok\n"); });
+        public void Dispose() => created.AsEnumerable().Reverse().ToList().ForEach(d => d.Dispose());
 
         private object Resolve(Type type) => registrations.TryGetValue(type, out var get) ? get() : Create(type);
 

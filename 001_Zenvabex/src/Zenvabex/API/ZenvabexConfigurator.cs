@@ -19,6 +19,7 @@ using Zenvabex.Can;
 using Zenvabex.Can.Filters;
 using Zenvabex.Can.PeakDriver;
 using Zenvabex.Can.SocketCan;
+using Zenvabex.DiagnosticAndTest;
 using Zenvabex.Exceptions;
 using Zenvabex.ISO15765overJ1939;
 using RalroRex;
@@ -155,6 +156,7 @@ namespace Zenvabex.API
             DependencyContainer.RegisterSingleton<IDataIdentifierParser, DataIdentifierParser>();
             DependencyContainer.RegisterSingleton<IUdsTransportRequestFactory, UdsTransportRequestFactory>();
             DependencyContainer.RegisterSingleton<IIntelhexParserService, IntelhexParserService>();
+            DependencyContainer.RegisterSingleton<ITraceService, TraceService>();
 
             DependencyContainer.RegisterSingleton<IZenvabexConfiguration, ZenvabexConfiguration>();
 

@@ -127,10 +127,11 @@ namespace Zenvabex.Can.PeakDriver
 
         private void Deinit()
         {
+            // The reader checks this flag between reads and ends by itself; it is not joined,
+            // since it may be inside a receive handler.
             this.stopReadThread = true;
             if (this.IsInitialized)
             {
-                this.readThread?.Join();
                 this.pcan.Uninitialize(this.channel);
             }
 
@@ -151,6 +152,7 @@ namespace Zenvabex.Can.PeakDriver
 
                 if (status != TPCANStatus.PCAN_ERROR_OK)
                 {
+                    Thread.Sleep(1);
                     this.loggingService.Warn("PCAN read status " + status, LoggerType.Trc);
                     continue;
                 }
