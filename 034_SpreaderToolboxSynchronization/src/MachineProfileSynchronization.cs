@@ -115,7 +115,7 @@ namespace SpreaderToolbox.Synchronization {
         /// the updating policy.
         /// </summary>
         private IAsyncPolicy SelectPolicy(ContentGroupInfo groupInfo) => groupInfo.ContentState switch {
-            ContentState.Never => initialPolicy,
+            SynchronizationState.INITIALIZATION_REQUIRED => initialPolicy,
             _ => updatePolicy
         };
 

@@ -11,6 +11,8 @@ using Polly;
 using Polly.Registry;
 
 namespace SpreaderToolbox.Synchronization {
+    public interface ISpreadTableCountriesSynchronization : ISynchronization { }
+
     /// <summary>
     /// Synchronizes the list of countries that have spread tables into the SpreadTableCountries
     /// content group.
@@ -42,7 +44,7 @@ namespace SpreaderToolbox.Synchronization {
         }
 
         private IAsyncPolicy SelectPolicy(ContentGroupInfo groupInfo) => groupInfo.ContentState switch {
-            ContentState.Never => initialPolicy,
+            SynchronizationState.INITIALIZATION_REQUIRED => initialPolicy,
             _ => updatePolicy
         };
 

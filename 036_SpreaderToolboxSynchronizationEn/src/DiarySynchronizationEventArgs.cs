@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using SpreaderToolbox.Synchronization.Models;
-using SpreaderToolbox.Synchronization.Plans;
 
 namespace SpreaderToolbox.Synchronization.Entities.Diaries;
 

@@ -13,7 +13,10 @@ namespace LiteDB.Async
         Task<IEnumerable<T>> FindAllAsync();
         Task<IEnumerable<T>> FindAsync(Expression<Func<T, bool>> predicate, int skip = 0, int limit = int.MaxValue);
         Task<T> FindOneAsync(Expression<Func<T, bool>> predicate);
+        Task<T> FindByIdAsync(BsonValue id);
+        Task<int> CountAsync();
         Task<BsonValue> InsertAsync(T entity);
+        Task<int> InsertAsync(IEnumerable<T> entities);
         Task<int> InsertBulkAsync(IEnumerable<T> entities, int batchSize = 5000);
         Task<bool> UpdateAsync(T entity);
         Task<bool> UpsertAsync(T entity);
@@ -41,7 +44,13 @@ namespace LiteDB.Async
 
         public Task<T> FindOneAsync(Expression<Func<T, bool>> predicate) => Task.Run(() => UnderlyingCollection.FindOne(predicate));
 
+        public Task<T> FindByIdAsync(BsonValue id) => Task.Run(() => UnderlyingCollection.FindById(id));
+
+        public Task<int> CountAsync() => Task.Run(() => UnderlyingCollection.Count());
+
         public Task<BsonValue> InsertAsync(T entity) => Task.Run(() => UnderlyingCollection.Insert(entity));
+
+        public Task<int> InsertAsync(IEnumerable<T> entities) => Task.Run(() => UnderlyingCollection.Insert(entities));
 
         public Task<int> InsertBulkAsync(IEnumerable<T> entities, int batchSize = 5000) => Task.Run(() => UnderlyingCollection.InsertBulk(entities, batchSize));
 

@@ -7,6 +7,7 @@ namespace LiteDB.Async
     public interface ILiteDatabaseAsync : IDisposable
     {
         ILiteCollectionAsync<T> GetCollection<T>();
+        ILiteDatabase UnderlyingDatabase { get; }
     }
 
     public class LiteDatabaseAsync : ILiteDatabaseAsync

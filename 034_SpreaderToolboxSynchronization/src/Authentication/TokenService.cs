@@ -7,15 +7,11 @@ using Refit;
 using SpreaderToolbox.Synchronization.Models;
 using SpreaderToolbox.Synchronization.Remote;
 using System.Threading;
+using SpreaderToolbox.API;
+using IAccessTokenStorage = SpreaderToolbox.API.Authentication.IAccessTokenStorage;
 
 namespace SpreaderToolbox.Synchronization.Authentication
 {
-    public interface IAccessTokenStorage
-    {
-        Task StoreApiAccessToken(Token token);
-        Token LoadApiAccessToken();
-    }
-
     public interface ITokenService
     {
         Task<string> GetToken(CancellationToken cancellationToken = default);
@@ -40,7 +36,7 @@ namespace SpreaderToolbox.Synchronization.Authentication
             // refresh instead of each requesting a token.
             using var releaser = await lck.LockAsync(cancellationToken).ConfigureAwait(false);
 
-            var accessToken = storage.LoadApiAccessToken();
+            var accessToken = await storage.LoadApiAccessToken().ConfigureAwait(false);
             // A missing or expired token falls through to a remote request.
             if (accessToken is { Valid: true })
                 return accessToken.Value;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LiteDB;
+using LiteDB.Engine;
 using LiteDB.Async;
 using Microsoft.Extensions.Logging;
 using SpreaderToolbox.Synchronization.Data.Migrations;

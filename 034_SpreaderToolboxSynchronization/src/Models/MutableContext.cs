@@ -10,6 +10,7 @@ using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.Functional;
 using Selviria.IoM.AppFramework.Core.Logging;
 using Microsoft.Extensions.Logging;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 using SpreaderToolbox.Synchronization.Exceptions;
 using SpreaderToolbox.Synchronization.Rx;
 

@@ -7,6 +7,8 @@ namespace SpreaderToolbox.Synchronization.Models
     {
         INITIALIZATION_REQUIRED,
         UPDATE_REQUIRED,
-        CURRENT
+        CURRENT,
+        /// <summary>The name the app reads CURRENT under.</summary>
+        Success = CURRENT
     }
 }

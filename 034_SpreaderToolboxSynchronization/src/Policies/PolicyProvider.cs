@@ -32,7 +32,13 @@ namespace SpreaderToolbox.Synchronization.Policies
                     .Or<ProcessingException>()
                     .WaitAndRetryAsync(ExponentialBackoffs(RETRY_ATTEMPTS),
                         (exception, _, attempt, context) => LogAttempt(exception, attempt, context)) },
-                { "DAILYCHECK_SYNCHRONIZATION", Policy.NoOpAsync() }
+                { "DAILYCHECK_SYNCHRONIZATION", Policy.NoOpAsync() },
+                // The diary index (SpreaderToolbox.Synchronization.Entities.Diaries) reads the machine's
+                // product database through this one; a read that timed out is asked again
+                { "DiaryIndex", Policy
+                    .Handle<TimeoutException>()
+                    .WaitAndRetryAsync(ExponentialBackoffs(RETRY_ATTEMPTS),
+                        (exception, _, attempt, context) => LogAttempt(exception, attempt, context)) }
             };
         }
 

@@ -1,4 +1,7 @@
 using Refit;
+using SpreaderToolbox.API;
+using SpreaderToolbox.API.Configurations;
+using SpreaderToolbox.API.Profiling;
 using SpreaderToolbox.Synchronization.Authentication;
 
 namespace SpreaderToolbox.Synchronization.Remote;
@@ -17,7 +20,7 @@ public sealed class RefitApiFactory : IApiFactory
     public T Create<T>()
     {
         // Each call builds a new HttpClient and handler chain.
-        T api = RestService.For<T>(this.CreateHttpClient());
+        T api = RestService.For<T>(this.CreateHttpClient(), new RefitSettings(new ProfilingJsonContentSerializer()));
         return api;
     }
 
@@ -29,13 +32,12 @@ public sealed class RefitApiFactory : IApiFactory
         };
 
         // prepare authentication
-        httpHandler = new AuthenticatedParameterizedHttpClientHandler(this.ResolveAuthorizationHeaderValue, httpHandler);
-
-        HttpClient client = new HttpClient(httpHandler)
+        HttpClient client = RestService.CreateHttpClient(this.configuration.BaseAddress.ToString(), new RefitSettings
         {
-            Timeout = this.configuration.Timeout,
-            BaseAddress = this.configuration.BaseAddress
-        };
+            HttpMessageHandlerFactory = () => httpHandler,
+            AuthorizationHeaderValueGetter = async (request, _) => await this.ResolveAuthorizationHeaderValue(request).ConfigureAwait(false)
+        });
+        client.Timeout = this.configuration.Timeout;
         return client;
     }
 
@@ -50,5 +52,14 @@ public sealed class RefitApiFactory : IApiFactory
             return null;
         }
         return await this.TokenService.GetToken().ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// The token the requests are sent with; null while no token service is set.
+    /// </summary>
+    public Task<string> ResolveToken() => this.TokenService?.GetToken() ?? Task.FromResult<string>(null!);
+
+    public void Dispose()
+    {
     }
 }

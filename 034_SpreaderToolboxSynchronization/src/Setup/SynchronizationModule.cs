@@ -19,8 +19,7 @@ public sealed class SynchronizationModule : IModule
     /// </summary>
     public void RegisterTypes(IContainerRegistry containerRegistry)
     {
-        containerRegistry.RegisterSingleton<ISynchronizationService, SynchronizationService>()
-            .RegisterSingleton<ITrackingService, AppCenterAnalyticsTrackingService>()
+        containerRegistry.RegisterSingleton<ITrackingService, AppCenterAnalyticsTrackingService>()
             .RegisterManySingleton<Selviria.IoM.Messaging.MessageHub>(typeof(Selviria.IoM.Messaging.IHub), typeof(Selviria.IoM.Messaging.IMessagePublisher))
             .RegisterSingleton<ILockManager, LockManager>()
             .RegisterInstance<Polly.Registry.IReadOnlyPolicyRegistry<string>>(PolicyProvider.CreateRegistry())

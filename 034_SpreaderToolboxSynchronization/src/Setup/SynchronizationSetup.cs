@@ -37,7 +37,7 @@ namespace SpreaderToolbox.Synchronization.Setup {
 
             registerSingleton(typeof(IReadOnlyRepository<MachineProfile>), typeof(MachineProfileReadOnlyRepository));
 
-            registerSingleton(typeof(IContentSerializer), typeof(ProfilingJsonContentSerializer));
+            registerSingleton(typeof(IHttpContentSerializer), typeof(ProfilingJsonContentSerializer));
 
             registerSingleton(typeof(ISpreadTableCountriesSynchronization), typeof(SpreadTableCountriesSynchronization));
             registerSingleton(typeof(ICollectionProcessor<SpreadTableSupportedCountry>), typeof(FullCollectionProcessor<SpreadTableSupportedCountry>));

@@ -8,7 +8,6 @@ using Selviria.IoM.AppFramework.Core.Functional;
 using Selviria.IoM.ProductDatabase;
 using Selviria.IoM.ProductDatabase.ObjectModel;
 using Selviria.IoM.ProductDatabase.Participants;
-using Selviria.IoM.ProductDatabase.Products;
 using Selviria.IoM.ProductDatabase.Protocol;
 using Microsoft.Extensions.Logging;
 using Polly;
@@ -33,6 +32,11 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
         /// constructor fails without it.
         /// </summary>
         public const string POLICY_NAME = nameof(DiaryIndex);
+
+        /// <summary>
+        /// The diaries live in database 1, whose products are addressed as 32 and up.
+        /// </summary>
+        private const byte DIARY_DATABASE_NUMBER = 1;
 
         private readonly IProductDatabaseService productDatabaseService;
 
@@ -163,7 +167,7 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
 
             // When all 20 slots are taken, falls back to the client's active product id, or 32 if
             // there is no client info, which overwrites an existing slot.
-            return participantInfoService.ClientInfo?.ActiveProductIds.ForDatabase() ?? 32;
+            return participantInfoService.ClientInfo?.ActiveProductIds.ForDatabase(DIARY_DATABASE_NUMBER) ?? 32;
         }
 
         public void AddFallbackFor(string diaryId)
@@ -185,7 +189,7 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
 
             // Only an existing diary entry is replaced; an unknown diary id leaves the index
             // unchanged.
-            var outdatedInfo = cachedIndex.FilterLeft().FirstOrDefault((e) => e.GetLeft().DiaryId == diaryInfo.DiaryId);
+            var outdatedInfo = cachedIndex.FirstOrDefault((e) => e.Unwrap(info => info.DiaryId == diaryInfo.DiaryId, _ => false));
             if (outdatedInfo is null)
                 return;
 

@@ -11,6 +11,7 @@ using Microsoft.Extensions.Logging;
 using SpreaderToolbox.ProductDatabase;
 using SpreaderToolbox.ProductDatabase.CommonTypes;
 using SpreaderToolbox.ProductDatabase.Mappings;
+using SpreaderToolbox.ProductDatabase.Models;
 using SpreaderToolbox.Synchronization.Models;
 
 namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
@@ -101,7 +102,7 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
             logger.LogTrace("Using next free product id {productId:x2} for diary {diaryId}", productId, diaryId);
 
             // Update the index so that we don’t try transmitting the next diary to the same product id
-            diaryInfo.ProductId = productId;
+            diaryInfo = diaryInfo with { ProductId = productId };
             // Replace only works if the index already has an entry for this diary; otherwise the
             // next diary may get the same slot.
             diaryIndex.Replace(diaryInfo);
@@ -122,8 +123,8 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
             // A diary with a set version already exists on the machine, so the transfer is
             // announced as a change.
             var status = diaryInfo.Version.IsSet
-                ? DataAvailabilityStatus.PROCESS_CHANGED
-                : DataAvailabilityStatus.PROCESS_UNCHANGED;
+                ? DataAvailabilityStatus.UPDATED_DATA_AVAILABLE
+                : DataAvailabilityStatus.NEW_DATA_AVAILABLE;
 
             return ApproveAndTransmitData(products, status, cancellationToken);
         }

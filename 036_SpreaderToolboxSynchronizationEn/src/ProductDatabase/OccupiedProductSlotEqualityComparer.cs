@@ -16,7 +16,7 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
             Either<DiaryInfo, AnyProductSlot> x, Either<DiaryInfo, AnyProductSlot> y
         ) => UnwrapId(x) == UnwrapId(y);
 
-        public int GetHashCode(Either<DiaryInfo, AnyProductSlot> obj) => obj.GetHashCode();
+        public int GetHashCode(Either<DiaryInfo, AnyProductSlot> obj) => UnwrapId(obj);
 
         /// <summary>
         /// Product id of either side, used both for equality and for occupied-slot lookup.

@@ -14,7 +14,6 @@ using SpreaderToolbox.ProductDatabase.CommonTypes;
 using SpreaderToolbox.ProductDatabase.Mappings;
 using SpreaderToolbox.ProductDatabase.Models;
 using SpreaderToolbox.Synchronization.Models;
-using SpreaderToolbox.Synchronization.Toolkit;
 
 namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase;
 

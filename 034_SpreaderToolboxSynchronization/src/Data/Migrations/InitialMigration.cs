@@ -1,4 +1,5 @@
 using LiteDB;
+using LiteDB.Engine;
 using SpreaderToolbox.Synchronization.Models;
 
 namespace SpreaderToolbox.Synchronization.Data.Migrations

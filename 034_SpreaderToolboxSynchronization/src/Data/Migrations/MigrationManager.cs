@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using LiteDB;
+using LiteDB.Engine;
 using SpreaderToolbox.Synchronization.Models;
 
 namespace SpreaderToolbox.Synchronization.Data.Migrations
