@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging.Abstractions;
+using Plugin.BLE.Spreader;
 using Selviria.IoM.AppFramework.CAN;
 using Selviria.IoM.AppFramework.CAN.Setup;
 using Selviria.IoM.AppFramework.Core;
@@ -8,8 +9,6 @@ using Selviria.IoM.ProductDatabase.Configuration;
 using Selviria.IoM.ProductDatabase.ObjectModel;
 using Selviria.IoM.ProductDatabase.Participants;
 using Selviria.IoM.ProductDatabase.Protocol;
-using Selviria.IoM.ProductDatabase.Protocol.Messages;
-using Selviria.IoM.ProductDatabase.Protocol.Routing;
 using Selviria.IoM.ProductDatabase.Setup;
 using Zenvabex.API.Can;
 using Zenvabex.API.J1939;
@@ -49,56 +48,6 @@ public class ProductDatabaseTests
             Setup.Resolve<IStatusSenderService>().Dispose();
             J1939.Dispose();
             Setup.Resolve<ICanHardware>().Dispose();
-        }
-    }
-
-    /// <summary>The spreader's side: two databases, the first one absent, the second with 20 product slots.</summary>
-    private sealed class Machine : IMessageHandler, IInfoProvider<IClientInfo>
-    {
-        private readonly Dictionary<byte, List<(ushort Key, byte[] Value)>> products = new();
-        private byte active = byte.MaxValue;
-
-        public IClientInfo ProvideInfo() => new ClientInfo(ClientStatus.READY_FOR_TRANSMISSION, new ActiveProductIds(byte.MaxValue, active));
-
-        public bool Handle<T>(IMessageContext<T> context, Multiplexer multiplexer, T message)
-        {
-            void Reply<TMessage>(TMessage reply) where TMessage : struct, IProtocolMessage => context.Connection.Send(reply).Wait();
-            void Ack(AcknowledgementCode code) => Reply(new MessageAcknowledgement(multiplexer, code));
-            // Every request names its product (or database) in the byte after the multiplexer, as the value message does.
-            var id = context.Converter.ProtocolMessageFrom<MessageProductValue>(message).ProductId;
-
-            switch (multiplexer)
-            {
-                case Multiplexer.GET_NUMBER_OF_DATABASES:
-                    Reply(new MessageNumberOfDatabases(2));
-                    break;
-                case Multiplexer.GET_DATABASE_INFORMATION when id.DatabaseId == 1:
-                    Reply(new MessageDatabaseInformation(id, 20));
-                    break;
-                case Multiplexer.GET_PRODUCT_INFORMATION when products.TryGetValue((byte)id, out var properties):
-                    Reply(new MessageProductInformation(id, (ushort)properties.Count, (byte)id == active ? ProductStatus.ACTIVE : ProductStatus.INACTIVE));
-                    break;
-                case Multiplexer.GET_ALL_PRODUCT_VALUES:
-                    products[(byte)id].ForEach(p => Reply(new MessageProductValue(id, p.Key, p.Value)));
-                    break;
-                case Multiplexer.PRODUCT_VALUE:
-                    var value = context.Converter.ProtocolMessageFrom<MessageProductValue>(message);
-                    (products.TryGetValue((byte)id, out var list) ? list : products[(byte)id] = new()).Add((value.Key, value.Payload.ToArray()));
-                    Ack(AcknowledgementCode.OK);
-                    break;
-                case Multiplexer.SET_ACTIVE_PRODUCT_ID:
-                    active = (byte)id;
-                    Ack(AcknowledgementCode.OK);
-                    break;
-                case Multiplexer.DELETE_PRODUCT:
-                    Ack(AcknowledgementCode.DELETE_NOT_POSSIBLE_PRODUCT_IS_ACTIVE);
-                    break;
-                default:
-                    Ack(AcknowledgementCode.UNSPECIFIED);
-                    break;
-            }
-
-            return true;
         }
     }
 
