@@ -371,10 +371,16 @@ namespace SpreaderToolbox
 
         private IApiEndpointConfiguration ResolveApiEndpointConfiguration()
         {
-            // Always reports Production, because no other environment is selected in this method.
-            _logger?.LogInformation($"Running in environment: Production");
+            // The environment chosen in the environment picker (or by the host), kept by ApiStorage.
+            _logger?.LogInformation($"Running in environment: {ApiStorage.SelectedEnvironment}");
 
-            var configuration = ApiEndpointConfiguration.Production;
+            var configuration = ApiStorage.SelectedEnvironment switch
+            {
+                SpreaderEnvironment.LOCAL => new ApiEndpointConfiguration(LocalEndpoints.Api),
+                SpreaderEnvironment.DEVELOP => ApiEndpointConfiguration.Development,
+                SpreaderEnvironment.STAGING => ApiEndpointConfiguration.Staging,
+                _ => ApiEndpointConfiguration.Production,
+            };
             // REST calls made through this configuration time out after 180 seconds.
             configuration.Timeout = TimeSpan.FromSeconds(180);
 
@@ -383,21 +389,34 @@ namespace SpreaderToolbox
 
         private static EndpointConfiguration ResolveMqttConfiguration()
         {
-            return EndpointConfiguration.Production;
+            return ApiStorage.SelectedEnvironment switch
+            {
+                SpreaderEnvironment.LOCAL => new EndpointConfiguration(LocalEndpoints.MqttServer, LocalEndpoints.MqttPort),
+                SpreaderEnvironment.DEVELOP => EndpointConfiguration.Development,
+                SpreaderEnvironment.STAGING => EndpointConfiguration.Staging,
+                _ => EndpointConfiguration.Production,
+            };
         }
 
         private static AuthenticationConfiguration ResolveAuthenticationConfiguration()
         {
-            return new AuthenticationConfiguration(
-                AuthenticationEndpointConfiguration.Production,
-                AuthenticationClientConfiguration.Production,
-                null
-            );
+            return ApiStorage.SelectedEnvironment switch
+            {
+                SpreaderEnvironment.LOCAL => new AuthenticationConfiguration(LocalEndpoints.Authentication, AuthenticationClientConfiguration.Production, null),
+                SpreaderEnvironment.PRODUCTION => new AuthenticationConfiguration(AuthenticationEndpointConfiguration.Production, AuthenticationClientConfiguration.Production, null),
+                _ => new AuthenticationConfiguration(AuthenticationEndpointConfiguration.Staging, AuthenticationClientConfiguration.Staging, null),
+            };
         }
 
         private static ILicensingEndpointConfiguration ResolveLicensingConfiguration()
         {
-            return LicensingGatewayEndpointConfiguration.Production;
+            return ApiStorage.SelectedEnvironment switch
+            {
+                SpreaderEnvironment.LOCAL => LocalEndpoints.Licensing,
+                SpreaderEnvironment.DEVELOP => LicensingGatewayEndpointConfiguration.Development,
+                SpreaderEnvironment.STAGING => LicensingGatewayEndpointConfiguration.Staging,
+                _ => LicensingGatewayEndpointConfiguration.Production,
+            };
         }
 
         private void InitializeAppFramework(MySpreaderSetup setup)
@@ -409,7 +428,7 @@ namespace SpreaderToolbox
                 .WithDependencyContainer(setup, Framework.Options.UseExternalContainer)
                 .WithBleSupport(new FilterConfigurationCollection(), null, false)
                 .WithJ1939(new J1939Name(new byte[] { 0x01, 0x00, 0x80, 0x2B, 0x00, 0xFF, 0x00, 0x20 }), 0xDA, true)
-                .WithProductDatabase(ServerType.Production)
+                .WithProductDatabase(ServerType.APP_VIA_BLE)
                 .WithLicensingServices(licensingConfiguration)
                 .WithAuthentication(authenticationConfiguration)
                 .WithServiceDiscovery()

@@ -2,7 +2,6 @@ using System;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.Enum;
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.Extensions;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 namespace SpreaderToolbox.Extensions {

@@ -13,13 +13,13 @@ namespace SpreaderToolbox.Extensions
 		{
 			switch (type)
 			{
-				case SpreadingReferenceType.ArgusXt:
+				case SpreadingReferenceType.InitialDiaryReference:
 					return AppResources.ArgusXt_HistoryElementReferenceTypeInitial;
 
 				case SpreadingReferenceType.EasyCheck:
 					return AppResources.Easycheck;
 
-				case SpreadingReferenceType.MobileTestKit:
+				case SpreadingReferenceType.MobileTestRig:
 					return AppResources.MobileTestKit;
 
 				default:

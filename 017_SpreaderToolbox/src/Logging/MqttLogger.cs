@@ -8,6 +8,8 @@ namespace SpreaderToolbox.Logging {
   /// Forwards MQTTnet log output into Microsoft.Extensions.Logging.
   /// </summary>
   public class MqttLogger : IMqttNetLogger {
+    public bool IsEnabled => true;
+
     private readonly ILogger logger;
 
     public MqttLogger(ILoggerFactory loggerFactory) {

@@ -330,7 +330,7 @@ namespace SpreaderToolbox.MandatoryUpdates {
 
     public void OnNext(AppLifecycleEvent value) {
       // On resume only the persisted deadline is checked; there is no new request to the server.
-      if (IsInitialized && value == AppLifecycleEvent.Resume)
+      if (IsInitialized && value == AppLifecycleEvent.RESUME)
         CheckPersistedVersionAndShowDialog().Ignore();
     }
   }

@@ -7,7 +7,7 @@ using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.Table;
-using Selviria.SelmeRo.BasicCalculation;
+using Selviria.SelmeRo.BasicCalculation.Public;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies.Anomaly;
@@ -45,7 +45,7 @@ namespace SpreaderToolbox.Services
         /// spread setting comes last. No entry is added for a null source, so a diary with no data
         /// gives an empty list.
         /// </summary>
-        public IEnumerable<SettingHistoryElement> Create(Diary diary, Func<SettingHistoryElement, System.Threading.Tasks.Task> onItemTapped)
+        public IEnumerable<SettingHistoryElement> Create(Diary diary, Func<SettingHistoryElement, global::System.Threading.Tasks.Task> onItemTapped)
         {
             var historyElements = new List<SettingHistoryElement>();
 
@@ -60,7 +60,7 @@ namespace SpreaderToolbox.Services
         /// it adds only the newest argusxt test, or a placeholder with no tap handler if building
         /// that entry throws.
         /// </summary>
-        private void AddArgusXtHistoryElementIfAvailable(IList<SettingHistoryElement> elements, Diary diary, Func<SettingHistoryElement, System.Threading.Tasks.Task> onItemTapped)
+        private void AddArgusXtHistoryElementIfAvailable(IList<SettingHistoryElement> elements, Diary diary, Func<SettingHistoryElement, global::System.Threading.Tasks.Task> onItemTapped)
         {
             try
             {
@@ -100,7 +100,7 @@ namespace SpreaderToolbox.Services
             }
         }
 
-        private void AddSettingsItemForInitialSpreadSettings(IList<SettingHistoryElement> elements, Diary diary, Func<SettingHistoryElement, System.Threading.Tasks.Task> onItemTapped)
+        private void AddSettingsItemForInitialSpreadSettings(IList<SettingHistoryElement> elements, Diary diary, Func<SettingHistoryElement, global::System.Threading.Tasks.Task> onItemTapped)
         {
             try
             {
@@ -142,7 +142,7 @@ namespace SpreaderToolbox.Services
             }
         }
 
-        private void AddSettingsItemsForMobileTestKits(List<SettingHistoryElement> elements, Diary diary, Func<SettingHistoryElement, System.Threading.Tasks.Task> onItemTapped)
+        private void AddSettingsItemsForMobileTestKits(List<SettingHistoryElement> elements, Diary diary, Func<SettingHistoryElement, global::System.Threading.Tasks.Task> onItemTapped)
         {
             try
             {
@@ -285,7 +285,7 @@ namespace SpreaderToolbox.Services
             
             // The anomaly rows need both values and the exact "anomaly" origin. The test-kit loop
             // skips that origin, so Create never produces these rows.
-            if (anomalyValues != null && "anomaly".Equals(origin, System.StringComparison.Ordinal))
+            if (anomalyValues != null && "anomaly".Equals(origin, global::System.StringComparison.Ordinal))
             {
                 cellItems.AddRange(CreateValueRowsForAnomaly(anomalyValues));
             }
@@ -302,7 +302,7 @@ namespace SpreaderToolbox.Services
                 var icon = SmallIcon(MySpreaderIcons.HISTORY);
                 var spreadDateItem = new Row<CellSpecGridItemViewModel>(new[]
                 {
-                    new CellSpecGridItemViewModel(date.Value.ToString("g", System.Globalization.CultureInfo.CurrentUICulture), icon)
+                    new CellSpecGridItemViewModel(date.Value.ToString("g", global::System.Globalization.CultureInfo.CurrentUICulture), icon)
                 });
 
                 cellItems.Add(spreadDateItem);

@@ -23,7 +23,7 @@ namespace SpreaderToolbox.Services
                 // only reported, and the new id is still used for this session.
                 propertyService.StoreDeviceId(deviceId)
                     .ContinueWith(task => reportService.SendCrashReport(task.Exception),
-                        System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+                        global::System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
             }
 
             DeviceId = deviceId;

@@ -10,7 +10,6 @@ using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Models;
-using SpreaderToolbox.Models.DbModels;
 using SpreaderToolbox.Models.Intern;
 
 namespace SpreaderToolbox.Services

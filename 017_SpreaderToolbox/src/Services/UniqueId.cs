@@ -21,7 +21,7 @@ namespace SpreaderToolbox.Services
             {
                 // Six random bytes encode to exactly eight base64 characters with no padding.
                 RNG.GetNonZeroBytes(BUFFER);
-                uniqueId = System.Convert.ToBase64String(BUFFER);
+                uniqueId = global::System.Convert.ToBase64String(BUFFER);
             }
 
             // Replaces base64 characters that are unsafe in URLs and file names. The TrimEnd has

@@ -19,7 +19,7 @@ namespace SpreaderToolbox.Units
         new Dictionary<MeasurementSystem, Dictionary<MeasurementType, UnitType>>()
         {
             {
-                MeasurementSystem.US_CUSTOMARY,
+                MeasurementSystem.IMPERIAL,
                 new Dictionary<MeasurementType, UnitType>()
                 {
                     { MeasurementType.DIAMETER, UnitType.SGN },

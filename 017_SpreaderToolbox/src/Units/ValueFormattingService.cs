@@ -35,7 +35,7 @@ namespace SpreaderToolbox.Units
             // Input is taken as metric: metric values are shown unconverted, and US customary
             // values are converted from metric.
             double? convertedValue = value;
-            if (measurementSystem == MeasurementSystem.US_CUSTOMARY)
+            if (measurementSystem == MeasurementSystem.IMPERIAL)
                 convertedValue = ConvertValue(measurementSystem, value, measurementType);
             
             var unitType = unitResolverService.ResolveUnitType(measurementSystem, measurementType);
@@ -72,7 +72,7 @@ namespace SpreaderToolbox.Units
         {
             double? convertedValue = null;
 
-            if (measurementSystem == MeasurementSystem.US_CUSTOMARY)
+            if (measurementSystem == MeasurementSystem.IMPERIAL)
             {
                 switch (measurementType)
                 {

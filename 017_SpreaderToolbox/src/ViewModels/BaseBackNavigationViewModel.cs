@@ -1,7 +1,7 @@
 #nullable disable
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using System.Threading.Tasks;
 using SpreaderToolbox;

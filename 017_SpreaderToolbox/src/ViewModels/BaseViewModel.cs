@@ -29,6 +29,10 @@ namespace SpreaderToolbox.ViewModels
             parameters = new NavigationParameters();
         }
 
+        // Older pages pass the navigation service first and have no report service.
+        public BaseViewModel(INavigationService navigationService, IPageDialogService pageDialogService, INavigationStackService navigationStackService)
+            : this(pageDialogService, navigationStackService, null) { }
+
         protected IReportService ReportService { get; }
         protected IPageDialogService pageDialogService { get; }
         protected INavigationStackService navigationStackService { get; }
@@ -57,7 +61,8 @@ namespace SpreaderToolbox.ViewModels
         public async Task NavigateTo(
             string page,
             INavigationParameters? parameters = null,
-            bool existing = false
+            bool existing = false,
+            bool clearStack = false
         )
         {
             TrackNavigation();
@@ -68,8 +73,8 @@ namespace SpreaderToolbox.ViewModels
                 this.parameters = parameters;
             }
 
-            // Going to any page whose name contains HomePage starts a new stack.
-            if (page.Contains("HomePage"))
+            // Going to any page whose name contains HomePage (or with clearStack) starts a new stack.
+            if (page.Contains("HomePage") || clearStack)
             {
                 navigationStackService.ClearStack();
             }
@@ -95,7 +100,7 @@ namespace SpreaderToolbox.ViewModels
                     Dictionary<string, string> properties = new Dictionary<string, string>();
                     properties.Add("nav_page", page);
                     properties.Add("actual_page", navigationStackService.GetLatestPage());
-                    ReportService.SendCrashReport(ex, properties);
+                    ReportService?.SendCrashReport(ex, properties);
                 }
             }
             else
@@ -189,14 +194,14 @@ namespace SpreaderToolbox.ViewModels
                 }
 
                 // Track the Navigation Parameters
-                ReportService.TrackAnalyticsEvent(
+                ReportService?.TrackAnalyticsEvent(
                     $"{navigationDefiner} ==> {navigationStackService?.GetLatestPage()}",
                     navigationProperties
                 );
             }
             catch (Exception ex)
             {
-                ReportService.SendCrashReport(ex);
+                ReportService?.SendCrashReport(ex);
             }
         }
 

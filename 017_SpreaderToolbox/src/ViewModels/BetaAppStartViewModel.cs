@@ -4,7 +4,7 @@ using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Mvvm;
 using System.Threading;
 using System.Threading.Tasks;

@@ -2,6 +2,7 @@ using System;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices.VisibilityInterfaces;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services;

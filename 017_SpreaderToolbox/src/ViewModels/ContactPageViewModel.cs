@@ -1,6 +1,6 @@
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using System.Collections.Generic;
 using System.Threading.Tasks;

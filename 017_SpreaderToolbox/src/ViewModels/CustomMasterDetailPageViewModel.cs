@@ -10,7 +10,7 @@ using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Common;
 using Prism.Navigation;
 using Prism.Services;

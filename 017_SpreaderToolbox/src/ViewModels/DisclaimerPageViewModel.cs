@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Input;
 using Selviria.IoM.UIFramework;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
@@ -78,11 +78,11 @@ namespace SpreaderToolbox.ViewModels
             // first read. Both checkboxes therefore share one command instance.
             PrivacyCheckBoxItem =
                 new CheckboxViewModel(
-                    text: Resx.AppResources.LegalPagePrivacyText,
-                    isSelected: true,
-                    checkboxOrientation: CheckboxOrRadioOrientation.Leading,
-                    trailingImage: Icons.INFO.ToIconFont())
+                    title: Resx.AppResources.LegalPagePrivacyText,
+                    orientation: CheckboxOrRadioOrientation.LEADING,
+                    trailingImageSource: Icons.INFO.ToIconFont())
                 {
+                    IsSelected = true,
                     TrailingImageCommand = new AsyncRelayCommand<LegalTextType>(OnShowBottomSheet),
                     TrailingImageCommandParameter = LegalTextType.PRIVACY,
                     ToggledCommand = ToggleCommand,
@@ -91,11 +91,11 @@ namespace SpreaderToolbox.ViewModels
 
             TermOfUseCheckBoxItem =
                 new CheckboxViewModel(
-                    text: Resx.AppResources.LegalPageConditionOfUseText,
-                    isSelected: false,
-                    checkboxOrientation: CheckboxOrRadioOrientation.Leading,
-                    trailingImage: Icons.INFO.ToIconFont())
+                    title: Resx.AppResources.LegalPageConditionOfUseText,
+                    orientation: CheckboxOrRadioOrientation.LEADING,
+                    trailingImageSource: Icons.INFO.ToIconFont())
                 {
+                    IsSelected = false,
                     TrailingImageCommand = new AsyncRelayCommand<LegalTextType>(OnShowBottomSheet),
                     TrailingImageCommandParameter = LegalTextType.TERMS,
                     ToggledCommand = ToggleCommand,
@@ -119,7 +119,7 @@ namespace SpreaderToolbox.ViewModels
                     new NavigationBarViewModel(Resx.AppResources.LegalPagePrivacyText)
                     {
                         TrailingImageSource = Icons.CLOSE.ToIconFont(),
-                        TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.OK)
+                        TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER)
                     },
                     TextType = LegalTextType.PRIVACY
                 };
@@ -138,7 +138,7 @@ namespace SpreaderToolbox.ViewModels
                     new NavigationBarViewModel(Resx.AppResources.LegalPageConditionOfUseText)
                     {
                         TrailingImageSource = Icons.CLOSE.ToIconFont(),
-                        TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.OK)
+                        TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER)
                     },
                     TextType = LegalTextType.TERMS
                 };

@@ -1,6 +1,8 @@
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Services;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services.System;
 using System;

@@ -1,6 +1,6 @@
 namespace SpreaderToolbox.Core.Models
 {
-    using SpreaderToolbox.Core.Enums;
+    using SpreaderToolbox.Enum;
 
     /// <summary>
     /// Sort choices for the diary, kept inside UserSetting and serialised to JSON with it.

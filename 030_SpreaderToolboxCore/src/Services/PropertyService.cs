@@ -6,6 +6,8 @@ namespace SpreaderToolbox.Core.Services
     using SpreaderToolbox.Core.Constants;
     using SpreaderToolbox.Core.Models;
     using SpreaderToolbox.Models;
+    using SpreaderToolbox.ArgusXTOnline.Monitoring.Models;
+    using SpreaderToolbox.Models.Intern.EasyCheckModels;
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
@@ -112,6 +114,14 @@ namespace SpreaderToolbox.Core.Services
         public Task StoreResolution(Rectangle rec) => SaveAsync(PROPERTY_RESOLUTION, rec);
 
         public Rectangle LoadResolution() => Load(PROPERTY_RESOLUTION, default(Rectangle));
+
+        public Task StoreImageProcessingSettings(ImageProcessingSetting setting) => SaveAsync(PROPERTY_IMAGE_PROCESSING_SETTING, setting);
+
+        public ImageProcessingSetting LoadImageProcessingSetting() => Load(PROPERTY_IMAGE_PROCESSING_SETTING, ImageProcessingSetting.DefaultImageProcessingSetting())!;
+
+        public Task StoreOnlineMonitoringSettings(OnlineMonitoringSettings settings) => SaveAsync(PROPERTY_ONLINEMONITORINGSETTINGS, settings);
+
+        public OnlineMonitoringSettings LoadOnlineMonitoringSettings() => Load(PROPERTY_ONLINEMONITORINGSETTINGS, OnlineMonitoringSettings.Default);
 
         public Task StoreApiAccessToken(Token token) => SaveAsync(PROPERTY_TOKEN, token);
 

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using SpreaderToolbox.ArgusXTOnline.Common;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using SpreaderToolbox.Services.System.ImageFactory;
+using static SpreaderToolbox.Services.System.ImageFactory;
 using Xamarin.Forms;
 
 namespace SpreaderToolbox.DependencyServices.ServiceInterfaces

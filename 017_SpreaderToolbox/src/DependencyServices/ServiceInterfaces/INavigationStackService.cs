@@ -1,7 +1,8 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Prism.Navigation;
 
-namespace SpreaderToolbox.DependencyServices.ServiceInterfaces
+namespace SpreaderToolbox.Core.Interfaces
 {
     /// <summary>
     /// Page names are kept as strings on a stack; the latest page is the top.
@@ -11,7 +12,7 @@ namespace SpreaderToolbox.DependencyServices.ServiceInterfaces
         /// <summary>
         /// A single settable slot, so one caller's parameters can be overwritten by another's.
         /// </summary>
-        NavigationParameters navigationParameters { get; set; }
+        INavigationParameters NavigationParameters { get; set; }
 
         void StorePageToStack(string page);
 
@@ -25,6 +26,13 @@ namespace SpreaderToolbox.DependencyServices.ServiceInterfaces
 
         void ClearStack();
 
-        void NavigateOnPlatform(string page, NavigationParameters parameters);
+        Task NavigateOnPlatform(string page, INavigationParameters parameters);
+
+        /// <summary>
+        /// Navigates unless the page's feature is hidden (a dialog is shown instead).
+        /// </summary>
+        Task<INavigationResult> NavigateTo(string page, INavigationParameters parameters = null);
+
+        Task GoBack(INavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true);
     }
 }

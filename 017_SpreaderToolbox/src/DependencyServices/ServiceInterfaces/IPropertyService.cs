@@ -1,11 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Models;
-using SpreaderToolbox.Models.Intern;
+using Selviria.IoM.AppFramework.Authentication.Models;
+using SpreaderToolbox.API.Authentication;
+using SpreaderToolbox.Core.Models;
 using SpreaderToolbox.Models.Intern.EasyCheckModels;
-using SpreaderToolbox.Synchronization.Authentication;
+using Xamarin.Forms;
 
-namespace SpreaderToolbox.DependencyServices.ServiceInterfaces
+namespace SpreaderToolbox.Core.Services
 {
     /// <summary>
     /// Also stores access tokens through IAccessTokenStorage. Stores are asynchronous while loads
@@ -54,9 +56,9 @@ namespace SpreaderToolbox.DependencyServices.ServiceInterfaces
 
         string LoadLanguageFilter();
 
-        Task StoreDailySync(DateTime date);
+        Task StoreDailySyncDate(DateTime date);
 
-        DateTime LoadDailySync();
+        DateTime LoadDailySyncDate();
 
         Task StoreOnlineMonitoringSettings(OnlineMonitoringSettings settings);
 
@@ -68,5 +70,29 @@ namespace SpreaderToolbox.DependencyServices.ServiceInterfaces
         Task StoreDiaryFilter(bool[] filter);
 
         bool[] LoadDiaryFilter();
+
+        Task StoreDeviceId(string value);
+
+        string LoadDeviceId();
+
+        Task StoreResolution(Rectangle rec);
+
+        Rectangle LoadResolution();
+
+        Task StoreSendCrashReports(bool value);
+
+        bool LoadSendCrashReports();
+
+        Task StoreSendAppAnalytics(bool value);
+
+        bool LoadSendAppAnalytics();
+
+        Task StoreDisclaimer(string appVersion, bool isShown = true);
+
+        Disclaimer? LoadDisclaimer();
+
+        Task StoreWhatsNewSeen(string appVersion);
+
+        bool WasWhatsNewSeen(string appVersion);
     }
 }

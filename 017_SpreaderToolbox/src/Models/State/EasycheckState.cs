@@ -5,6 +5,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using Prism.Mvvm;
 using SpreaderToolbox.Models.Intern.EasyCheckModels;
 using ValteRel.Models;
+using ImagePayload = ValteRel.Models.ImagePayload;
 
 namespace SpreaderToolbox.Models.State
 {

@@ -15,7 +15,7 @@ public class ArgusXtSettingHistoryElement : SettingHistoryElement
   #region Constructor
 
   public ArgusXtSettingHistoryElement(IList<Row<CellSpecGridItemViewModel>> cellSpecs,
-                                      Func<SettingHistoryElement, Task> onItemTapped) : base(cellSpecs, onItemTapped)
+                                      Func<SettingHistoryElement, Task> onItemTapped) : base(cellSpecs, onItemTapped, string.Empty)
   { }
 
   #endregion

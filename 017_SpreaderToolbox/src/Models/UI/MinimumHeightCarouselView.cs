@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace SpreaderToolbox.Models.UI
 {
-    public class MinimumHeightCarouselView : CarouselView
+    public class MinimumHeightCarouselView : PanCardView.CarouselView
     {
         public float MinHeight
         {

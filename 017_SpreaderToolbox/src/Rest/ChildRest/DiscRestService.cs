@@ -6,7 +6,6 @@ using SpreaderToolbox.API;
 using SpreaderToolbox.API.Configurations;
 using SpreaderToolbox.Configurations;
 using SpreaderToolbox.DependencyServices.RestInterfaces;
-using SpreaderToolbox.Rest.ChildRest.DtoModel;
 
 namespace SpreaderToolbox.Rest.ChildRest;
 

@@ -90,7 +90,7 @@ public class FileStorageRestService : BaseRestService<string>, IFileStorageRestS
       // exception is caught below and becomes false.
       if (!connectionService.CheckConnectionState())
         throw new NoConnectionException(message: "Currently not connected with the internet!",
-                                        connectionState: ConnectionState.NotConnected);
+                                        state: ConnectionState.NotConnected);
       using HttpClient client = await CreateClientWithCredentials();
       // ToArray copies the whole stream regardless of Position, so the stream does not need
       // rewinding first.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Selviria.SelmeRo.BasicCalculation;
+using Selviria.SelmeRo.BasicCalculation.Public;
 using Selviria.SelmeRo.CommonTypes.Public.Common.Easymix;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
@@ -239,7 +240,7 @@ namespace SpreaderToolbox.Services.EasyMix
             // The result of TryParse is ignored; a type that does not match leaves discs at the
             // enum default. "Auto" and spaces are removed first so that names like "X Auto" map to
             // the same member as "X".
-            Enum.TryParse<Discs>(disc.type.Replace("Auto", "").Replace(" ", ""), true, out discs);
+            global::System.Enum.TryParse<Discs>(disc.type.Replace("Auto", "").Replace(" ", ""), true, out discs);
             
             spreadSetting.disc = disc;
             spreadSetting.createdAt = DateTime.Now;
@@ -294,7 +295,7 @@ namespace SpreaderToolbox.Services.EasyMix
         public TsGrenzstreuen CalculateTsGrenzstreuen(List<MixData> mixDatas, SpreadSetting spreadSetting, Disc disc)
         {
             Discs discs;
-            Enum.TryParse<Discs>(disc.type.Replace("Auto", "").Replace(" ", ""), true, out discs);
+            global::System.Enum.TryParse<Discs>(disc.type.Replace("Auto", "").Replace(" ", ""), true, out discs);
 
             // The widest remaining component sets the 95% throw width, and it is enlarged by a
             // factor of 1.5.

@@ -157,7 +157,7 @@ namespace SpreaderToolbox.Services.Features
             var basicNavigationService = PrismApplicationBase.Current.Container.Resolve<IBasicNavigationService>();
             await dialogService.ShowOverlay(new FeatureHidingDialogViewModel(new OverlayCommand(
                 (_) => basicNavigationService.NavigateToLogin()
-                , null, OverlayCloseType.AfterServiceCall)));
+                , null, OverlayCloseType.CLOSE_AFTER)));
             return true;
         }
 

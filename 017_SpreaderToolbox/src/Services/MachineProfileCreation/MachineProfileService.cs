@@ -12,7 +12,6 @@ using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Models.Intern.EnhancedCommonTypes;
 using SpreaderToolbox.Models.UI;
 using SpreaderToolbox.Resx;
-using SpreaderToolbox.Util;
 using Unit_Conversion.Enums;
 
 namespace SpreaderToolbox.Services.MachineProfileCreation
@@ -219,7 +218,7 @@ namespace SpreaderToolbox.Services.MachineProfileCreation
         {
             string unitType = profile.unitType;
 
-            if (Enum.TryParse(unitType, true, out MeasurementSystem measurementSystem))
+            if (global::System.Enum.TryParse(unitType, true, out MeasurementSystem measurementSystem))
             {
                 switch (measurementSystem)
                 {

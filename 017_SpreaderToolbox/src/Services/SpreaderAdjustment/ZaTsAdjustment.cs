@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System;
-using static Selviria.SelmeRo.BasicCalculation.Interpolate;
+using static Selviria.SelmeRo.BasicCalculation.Public.Interpolate;
 
 namespace SpreaderToolbox.Services.SpreaderAdjustment
 {
@@ -111,7 +111,7 @@ namespace SpreaderToolbox.Services.SpreaderAdjustment
             // the disc speed term.
             var quotient = (_val1 * 1.2 + _val2 * 0.8) / denominator;
 
-            var correction = Interpolate1D(_pePairs, x => x.Key, y => y.Value, quotient);
+            var correction = _pePairs.Interpolate1D(x => x.Key, y => y.Value, quotient);
             // Example: a disc speed adjustment of 100 lowers the correction by 2 steps.
             correction -= (DiscSpeedAdjustment ?? 0) / 50.0;
             var calcCorrection = _pe + (int)Math.Round(correction);
@@ -135,7 +135,7 @@ namespace SpreaderToolbox.Services.SpreaderAdjustment
 
             var quotient = (_val1 * 1.2 + _val2 * 0.8) / denominator;
 
-            var correction = Interpolate1D(_pePairs, x => x.Key, y => y.Value, quotient);
+            var correction = _pePairs.Interpolate1D(x => x.Key, y => y.Value, quotient);
             correction -= (DiscSpeedAdjustment ?? 0) / 50.0;
 
             // The correction is rounded first, then scaled by 10, so the angle moves in steps of
@@ -159,11 +159,11 @@ namespace SpreaderToolbox.Services.SpreaderAdjustment
                 // 0.33 and a -200 change.
                 var quotientY = (_val1 + _val4 - (_val2 + _val3)) / denominator;
                 var leftRightAdjustment =
-                    Interpolate1D(_rotSpeedPairs, x => x.Key, y => y.Value, quotientY);
+                    _rotSpeedPairs.Interpolate1D(x => x.Key, y => y.Value, quotientY);
 
                 var quotientX = (_val2 + _val4 - (_val1 + _val3)) / denominator;
                 var rearFrontAdjustment =
-                    Interpolate1D(_rotSpeedPairs, x => x.Key, y => y.Value, quotientX);
+                    _rotSpeedPairs.Interpolate1D(x => x.Key, y => y.Value, quotientX);
                 // The sum of both changes is rounded to the nearest 50 before adding to the
                 // current speed, then clamped to 500 through 950.
                 var calcRotSpeedResult = (int)Math.Round((leftRightAdjustment + rearFrontAdjustment) / 50.0) * 50 +

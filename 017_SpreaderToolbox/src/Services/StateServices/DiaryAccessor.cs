@@ -1,3 +1,4 @@
+using SpreaderToolbox.Core.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,7 +86,7 @@ namespace SpreaderToolbox.Services.StateServices
 
             foreach (var historyElement in mtktList)
             {
-                if (historyElement?.mobileTestkitValues?.Any() == true)
+                if (historyElement?.MobileTestkitValues?.Any() == true)
                 {
                     // Each iteration reads the diary again, and each read refreshes the diary
                     // state service.
@@ -94,18 +95,18 @@ namespace SpreaderToolbox.Services.StateServices
                     // createdAt is null, the comparison is false for every value, so none are
                     // selected.
                     SpreaderMonitoringValue smv = xtDataPerTestKit == null ? null :
-                        XtHelper.CalcPercentile(xtDataPerTestKit.Where(t => t.meanTimestamp < historyElement.createdAt).OrderBy(x => x.meanTimestamp).TakeLast(4), 0.5);
+                        XtHelper.CalcPercentile(xtDataPerTestKit.Where(t => t.meanTimestamp < historyElement.CreatedAt).OrderBy(x => x.meanTimestamp).TakeLast(4), 0.5);
                     // Tests for which no median can be formed are left out of the series.
                     if (smv != null)
                     {
-                        var CoV = historyElement.mobileTestkitValues.GetCoefficientOfVariation();
+                        var CoV = historyElement.MobileTestkitValues.GetCoefficientOfVariation();
                         // Scaled by 100, so a coefficient of 0.08 becomes 8. A null coefficient
                         // stays null.
                         double? distributionQuality = 100 * CoV;
 
                         SpreadQualityReference qualityReference = new SpreadQualityReference()
                         {
-                            createdAt = historyElement.createdAt ?? DateTime.Now,
+                            createdAt = historyElement.CreatedAt ?? DateTime.Now,
                             distributionQuality = VkToDistributionQualityConverter.ToDistributionQuality(distributionQuality),
                             normalizedThrowingAngleSk = smv.normalizedThrowingAngleSk,
                             normalizedThrowingWidthSk = smv.normalizedThrowingWidthSk,

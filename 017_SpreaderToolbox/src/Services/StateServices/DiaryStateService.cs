@@ -1,3 +1,4 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using AutoMapper;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;

@@ -1,3 +1,4 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -122,8 +123,8 @@ namespace SpreaderToolbox.Services.System
             {
                 var future = item.For(
                     disconnected => Task.CompletedTask,
-                    connecting => connecting.Abort(ConnectTransitionOptions.Permanent),
-                    connected => connected.Disconnect(ConnectTransitionOptions.Permanent),
+                    connecting => connecting.Abort(ConnectTransitionOptions.BY_USER),
+                    connected => connected.Disconnect(ConnectTransitionOptions.BY_USER),
                     disconnecting => disconnecting.WaitForDisconnected());
 
                 cleanUp.Add(future);

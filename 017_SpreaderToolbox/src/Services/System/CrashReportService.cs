@@ -1,3 +1,4 @@
+using SpreaderToolbox.Core.Services;
 using System;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;

@@ -1,3 +1,4 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,9 +1,9 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Selviria.SelmeRo.CommonTypes.Public.Registrierung;
 using Microsoft.Extensions.Logging;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.ViewModels;
@@ -51,12 +51,12 @@ namespace SpreaderToolbox.Services.System
         public ImageSource GetImageSourceCountry(string country)
         {
             if (country == SpreaderToolbox.Helper.CountryCodeMap.CUSTOM_INTERNATIONAL_CODE)
-                return ImageSource.FromResource("SpreaderToolbox.Resources.Icons.ic_flags_ii.png", null);
+                return ImageSource.FromResource("SpreaderToolbox.Resources.Icons.ic_flags_ii.png");
            
 
             // Underscores are stripped, so "_de" resolves to the "de.png" flag resource; a null
             // country throws here.
-            return ImageSource.FromResource("SpreaderToolbox.Resources.Countries."+ country.Replace("_", string.Empty) + IMAGEEXT, null);
+            return ImageSource.FromResource("SpreaderToolbox.Resources.Countries."+ country.Replace("_", string.Empty) + IMAGEEXT);
         }
 
         public string GetImgName(string machineType)

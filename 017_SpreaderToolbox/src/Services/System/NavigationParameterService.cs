@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Prism.Navigation;
-using Prism.Common;
 
 
 namespace SpreaderToolbox.Services.System {

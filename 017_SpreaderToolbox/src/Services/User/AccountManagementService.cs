@@ -22,7 +22,7 @@ namespace SpreaderToolbox.Services.User
         }
 
         /// <inheritdoc/>
-        public async Task<System.Uri> GetAccountRegistrationUrl()
+        public async Task<global::System.Uri> GetAccountRegistrationUrl()
         {
             return await serviceDiscovery
                 .GetBrowserUrlForService(ServiceIdentifierConstants.AccountRegistrationServiceIdentifier)
@@ -30,7 +30,7 @@ namespace SpreaderToolbox.Services.User
         }
 
         /// <inheritdoc/>
-        public async Task<System.Uri> GetAccountRecoveryUrl()
+        public async Task<global::System.Uri> GetAccountRecoveryUrl()
         {
             return await serviceDiscovery
                 .GetBrowserUrlForService(ServiceIdentifierConstants.AccountRecoveryServiceIdentifier)
@@ -38,7 +38,7 @@ namespace SpreaderToolbox.Services.User
         }
 
         /// <inheritdoc/>
-        public async Task<System.Uri> GetChangeUserDataUrl()
+        public async Task<global::System.Uri> GetChangeUserDataUrl()
         {
             return await serviceDiscovery
                 .GetBrowserUrlForService(ServiceIdentifierConstants.ChangeUserDataServiceIdentifier)

@@ -1,3 +1,4 @@
+using SpreaderToolbox.Core.Services;
 using System.Threading.Tasks;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Services;
 using SpreaderToolbox.Configurations;

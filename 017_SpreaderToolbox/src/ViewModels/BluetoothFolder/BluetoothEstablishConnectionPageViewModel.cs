@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Selviria.IoM.UIFramework.BLE.ConnectionEstablishment;
 using Selviria.IoM.UIFramework.Services.OverlayService;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using Nito.AsyncEx;
 using SpreaderToolbox.Core.Interfaces;

@@ -4,7 +4,7 @@ using Selviria.IoM.AppFramework.Core.Logging;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
@@ -445,10 +445,10 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
             // not change the icon; any other level throws.
             State = _qualityMonitor.OverallQualityLevel switch
             {
-                QualityLevel.Good => ConnectionQualityState.GOOD,
-                QualityLevel.Medium => ConnectionQualityState.OK,
-                QualityLevel.Critical => ConnectionQualityState.BAD,
-                QualityLevel.Unknown => State,
+                QualityLevel.GOOD => ConnectionQualityState.GOOD,
+                QualityLevel.SUFFICIENT => ConnectionQualityState.OK,
+                QualityLevel.INSUFFICIENT => ConnectionQualityState.BAD,
+                QualityLevel.UNKNOWN => State,
                 _ => throw new ArgumentOutOfRangeException()
             };
         }

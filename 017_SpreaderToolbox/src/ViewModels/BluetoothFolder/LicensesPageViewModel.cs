@@ -9,6 +9,7 @@ using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Models;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Resx;
@@ -26,7 +27,7 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
 
         public Command LeftImageCommand { get; set; }
 
-        public ImageSource LeftImageSource => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_arrow_back.png", null);
+        public ImageSource LeftImageSource => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_arrow_back.png");
         public string PageTitle => AppResources.Licenses;
 
         private string _text;

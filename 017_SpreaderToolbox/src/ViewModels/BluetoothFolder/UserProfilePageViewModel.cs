@@ -10,6 +10,8 @@ using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Configurations;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Services;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Synchronization;

@@ -1,3 +1,5 @@
+using SpreaderToolbox.Core.Interfaces;
+using SpreaderToolbox.Core.Services;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

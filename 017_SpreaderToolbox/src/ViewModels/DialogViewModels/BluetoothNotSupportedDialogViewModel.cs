@@ -16,7 +16,7 @@ namespace SpreaderToolbox.ViewModels.DialogViewModels
                 AppResources.BluetoothNotSupportedMessage,
                 null,
                 AppResources.DisplayAlertOk,
-                new OverlayCommand(null, null, OverlayCloseType.Always)
+                new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER)
             )
         {
         }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Selviria.IoM.UIFramework.Services.OverlayService;
+using static Selviria.IoM.UIFramework.Services.OverlayService;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 
@@ -7,7 +7,7 @@ namespace SpreaderToolbox.ViewModels.DialogViewModels
 {
     public abstract class BulletinDialogViewModel : IDialogViewModel
     {
-        public OverlayType OverlayType => OverlayType.Default;
+        public OverlayType OverlayType => OverlayType.DIALOG;
 
         public bool UseClickOutsideToClose { get; }
 

@@ -26,7 +26,7 @@ namespace SpreaderToolbox.ViewModels.DialogViewModels
                 null,
                 null,
                 AppResources.Cancel,
-                new OverlayCommand(_ => System.Threading.Tasks.Task.CompletedTask, null, OverlayCloseType.Always),
+                new OverlayCommand(_ => System.Threading.Tasks.Task.CompletedTask, null, OverlayCloseType.CLOSE_AFTER),
                 null,
                 false,
                 true,

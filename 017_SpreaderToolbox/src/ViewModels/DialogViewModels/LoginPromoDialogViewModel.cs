@@ -36,7 +36,7 @@ namespace SpreaderToolbox.ViewModels.DialogViewModels
                 ClickCommand = new OverlayCommand(
                     _ => loginService.SetIsShowLoginRequired(false),
                     null,
-                    OverlayCloseType.CloseBefore
+                    OverlayCloseType.CLOSE_BEFORE
                 ),
             };
 
@@ -51,7 +51,7 @@ namespace SpreaderToolbox.ViewModels.DialogViewModels
                         await appStartNavigationService.OnNavigateToAppStart();
                     },
                     null,
-                    OverlayCloseType.Always
+                    OverlayCloseType.CLOSE_AFTER
                 ),
             };
         }

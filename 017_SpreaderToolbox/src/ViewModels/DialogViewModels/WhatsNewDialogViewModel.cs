@@ -18,7 +18,7 @@ namespace SpreaderToolbox.ViewModels.DialogViewModels
         {
             ButtonViewModel = new ButtonViewModel(AppResources.DisplayAlertOk)
             {
-                ClickCommand = new OverlayCommand(null, null, OverlayCloseType.Always),
+                ClickCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER),
             };
         }
     }

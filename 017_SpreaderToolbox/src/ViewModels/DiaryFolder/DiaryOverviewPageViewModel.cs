@@ -7,7 +7,7 @@ using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Models;

@@ -13,7 +13,7 @@ using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core;
@@ -24,7 +24,6 @@ using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Exceptions;
 using SpreaderToolbox.Extensions;
-using SpreaderToolbox.Models.UI.PopUp;
 using SpreaderToolbox.Resx;
 using Unit_Conversion.DependencyServices.ServiceInterfaces;
 using Unit_Conversion.Enums;
@@ -33,6 +32,7 @@ using Xamarin.Forms;
 using SpreaderToolbox.ProductDatabase.Validation;
 using SpreaderToolbox.Models.UI.DisplayElements;
 using IMapper = AutoMapper.IMapper;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using SpreaderToolbox.Models.State;
 using SpreaderToolbox.Models.DiaryModels;
 
@@ -269,10 +269,10 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
         {
             base.OnNavigatedTo(parameters);
 
-            // Only an exact "Metrical" unit type (ignoring case) gets metre and kg/ha labels. Any
+            // Only an exact "Metric" unit type (ignoring case) gets metre and kg/ha labels. Any
             // other value, including a missing one, gets feet and lb/ac.
             if (string.Equals(diaryStateService?.diaryState?.diary?.machineProfile?.unitType,
-                MeasurementSystem.Metrical.ToString(), StringComparison.OrdinalIgnoreCase))
+                MeasurementSystem.Metric.ToString(), StringComparison.OrdinalIgnoreCase))
             {
                 WorkingWidthSource =
                     ImageSource.FromResource("SpreaderToolbox.Resources.Icons.working_width_meters.png");

@@ -12,7 +12,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using LiteDB;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;

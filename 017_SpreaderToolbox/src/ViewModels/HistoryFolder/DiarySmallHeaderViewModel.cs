@@ -5,7 +5,6 @@ using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.Table;
-using Selviria.SelmeRo.CommonTypes.Common.Converter;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using AutoMapper;
 using Nito.AsyncEx;
@@ -67,7 +66,7 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder
         {
             // The icon is chosen by the diary's measurement system: metric gets the metre icon,
             // any other system gets the metre/feet one.
-            var workingWidthIcon = (diaryModel.MeasurementSystem == Unit_Conversion.Enums.MeasurementSystem.Metrical) ? MySpreaderIcons.WORKING_WIDTH_M : MySpreaderIcons.WORKING_WIDTH_M_FT;
+            var workingWidthIcon = (diaryModel.MeasurementSystem == Unit_Conversion.Enums.MeasurementSystem.Metric) ? MySpreaderIcons.WORKING_WIDTH_M : MySpreaderIcons.WORKING_WIDTH_M_FT;
             // First row has three cells: machine name, working width and spread volume. The width
             // is formatted with the UI culture.
             this.CellSpecs = new List<Row<CellSpecGridItemViewModel>>

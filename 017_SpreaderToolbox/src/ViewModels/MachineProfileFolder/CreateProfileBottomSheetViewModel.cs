@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Selviria.IoM.UIFramework.Extensions;
-using Selviria.IoM.UIFramework.Services.OverlayService;
+using static Selviria.IoM.UIFramework.Services.OverlayService;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Prism.Navigation;
 using Prism.Services;
@@ -20,7 +20,7 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
     public class CreateProfileBottomSheetViewModel : BaseViewModel, IBottomSheetViewModel
     {
         public bool UseSwipeDownToClose => true;
-        public OverlayType OverlayType => OverlayType.BottomSheet;
+        public OverlayType OverlayType => OverlayType.BOTTOM_SHEET;
         public bool UseClickOutsideToClose => true;
         public string CreateManuallyText => AppResources.AddMachineProfileCreateManually;
         public string EnterExistingMachineNumberText => AppResources.AddMachineProfileEnterExisting;

@@ -14,7 +14,7 @@ using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services.MachineProfileCreation;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Xamarin.Forms;
 
 namespace SpreaderToolbox.ViewModels.MachineProfileFolder

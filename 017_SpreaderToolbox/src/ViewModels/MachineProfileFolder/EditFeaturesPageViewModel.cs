@@ -13,7 +13,7 @@ using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services.MachineProfileCreation;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using System.Linq;
 using Xamarin.Forms;
 

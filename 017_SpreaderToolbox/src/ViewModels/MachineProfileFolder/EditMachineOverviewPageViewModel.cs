@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using System;
@@ -10,8 +10,7 @@ using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Models.UI.CustomListItems;
 using SpreaderToolbox.Services.MachineProfileCreation;
-using SpreaderToolbox.Services.System.ImageFactory;
-using SpreaderToolbox.Utilities;
+using static SpreaderToolbox.Services.System.ImageFactory;
 using Xamarin.Forms;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Resources;

@@ -3,7 +3,7 @@ using Prism.Services;
 using System;
 using System.Threading.Tasks;
 using Selviria.IoM.UIFramework.Extensions;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Resources;

@@ -1,5 +1,5 @@
 using Selviria.IoM.UIFramework.Extensions;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using System.Threading.Tasks;

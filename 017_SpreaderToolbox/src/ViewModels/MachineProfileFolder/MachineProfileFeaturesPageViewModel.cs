@@ -6,7 +6,7 @@ using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using Selviria.IoM.UIFramework.ViewModels.Section;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;

@@ -1,12 +1,11 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Selviria.IoM.UIFramework.Data.Section;
 using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using Selviria.IoM.UIFramework.ViewModels.Section;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;
@@ -83,12 +82,12 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
                 _selectedMeasurementSystem = measurementSystem;
             }
 
-            MetricViewModel = new RadioViewModel(AppResources.Metric, true, CheckboxOrRadioOrientation.Leading)
+            MetricViewModel = new RadioViewModel(AppResources.Metric, true, CheckboxOrRadioOrientation.LEADING)
             {
                 ToggleChangedCommand = new RelayCommand<IRadioViewModel>(OnRadioToggleChanged),
                 IsSelected = _selectedMeasurementSystem == MeasurementSystem.Metric
             };
-            ImperialViewModel = new RadioViewModel(AppResources.Imperial, true, CheckboxOrRadioOrientation.Leading)
+            ImperialViewModel = new RadioViewModel(AppResources.Imperial, true, CheckboxOrRadioOrientation.LEADING)
             {
                 ToggleChangedCommand = new RelayCommand<IRadioViewModel>(OnRadioToggleChanged),
                 IsSelected = _selectedMeasurementSystem == MeasurementSystem.Imperial

@@ -7,7 +7,7 @@ using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using Selviria.IoM.UIFramework.ViewModels.Section;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.AppModel;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
@@ -141,16 +141,18 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
             RaisePropertyChanged(nameof(IsNextButtonEnabled));
         }
 
-        private ICellViewModel CreateCheckBoxViewModel(CustomDiscItem disc) => new CheckboxViewModel(disc.name)
+        private ICellViewModel CreateCheckBoxViewModel(CustomDiscItem disc)
         {
-            IsSelected = disc.isPicked,
-            ToggledCommand = new RelayCommand<ICheckboxViewModel>(OnCheckboxToggleChanged)
-        }.Apply(c =>
-        {
+            var c = new CheckboxViewModel(disc.name)
+            {
+                IsSelected = disc.isPicked,
+                ToggledCommand = new RelayCommand<ICheckboxViewModel>(OnCheckboxToggleChanged)
+            };
             // The parameter can only be set after construction, since it refers to the instance
             // being created.
             c.ToggledCommandParameter = c;
-        });
+            return c;
+        }
 
         private Disc GetDisc(CheckboxViewModel viewModel)
         {

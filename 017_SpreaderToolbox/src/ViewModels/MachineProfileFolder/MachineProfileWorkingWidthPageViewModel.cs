@@ -7,7 +7,7 @@ using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using Selviria.IoM.UIFramework.ViewModels.Section;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
@@ -48,7 +48,7 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
             _measurementUnitText = machineProfileService.GetSelectedMeasurementUnit(machineProfile);
 
             CustomWidthButtonCommand = new RelayCommand(ShowCustomWidthTextBox);
-            WorkingWidthViewModel = new TextFieldViewModel(keyboard: Keyboard.Numeric, returnType: ReturnType.Done, suffix: _measurementUnitText)
+            WorkingWidthViewModel = new TextFieldViewModel(keyboard: Keyboard.Numeric, returnType: ReturnType.Done, trailingText: _measurementUnitText)
             {
                 IsVisible = false,
                 Text = string.Empty,
@@ -72,7 +72,7 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
 
         private ICellViewModel CreateCheckBoxViewModel(MachineProfileListViewItem workingWidth)
         {
-            var radioViewModel = new CheckboxViewModel(workingWidth.Name, isTwoSided: true)
+            var radioViewModel = new CheckboxViewModel(workingWidth.Name)
             {
                 IsSelected = workingWidth.IsSelected,
                 ToggledCommand = new RelayCommand<ICheckboxViewModel>(OnCheckboxToggleChanged)
@@ -141,7 +141,7 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
             // width selects it instead of adding a duplicate; for example "24" with unit "m" gives
             // "24 m". The match ignores case but not formatting, so "24.0" creates a new entry.
             var newWorkingWidthName = text + " "  + _measurementUnitText;
-            var oldItem = Items.FirstOrDefault(w => string.Equals(w.Title, newWorkingWidthName, StringComparison.OrdinalIgnoreCase));
+            var oldItem = Items.FirstOrDefault(w => string.Equals((w as ICheckboxAndRadioViewModel)?.Title, newWorkingWidthName, StringComparison.OrdinalIgnoreCase));
 
             if (oldItem is null)
             {

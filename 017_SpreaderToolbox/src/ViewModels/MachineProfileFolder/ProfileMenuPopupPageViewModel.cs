@@ -4,6 +4,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
+using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Resources;
 using SpreaderToolbox.Resx;

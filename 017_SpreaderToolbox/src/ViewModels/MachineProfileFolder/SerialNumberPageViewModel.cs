@@ -1,6 +1,7 @@
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Resources;
 using SpreaderToolbox.Services.System;
 using SpreaderToolbox.ViewModels;

@@ -8,7 +8,7 @@ using Selviria.IoM.UIFramework.Services;
 using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
@@ -62,13 +62,13 @@ public class MaterialChooserPageViewModel : BaseMachineProfileLockViewModel
 
     public ICommand LeftImageCommand { get; set; }
 
-    public ImageSource searchNameSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.ButtonIcons.icon_suche.png", null); } }
+    public ImageSource searchNameSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.ButtonIcons.icon_suche.png"); } }
 
-    public ImageSource favNameSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.Diverses.filled_star.png", null); } }
+    public ImageSource favNameSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.Diverses.filled_star.png"); } }
 
-    public ImageSource qrCodeSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.ButtonIcons.icon_qrcode_gross.png", null); } }
+    public ImageSource qrCodeSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.ButtonIcons.icon_qrcode_gross.png"); } }
 
-    public ImageSource easymixSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.ButtonIcons.icon_duenger_gross.png", null); } }
+    public ImageSource easymixSource { get { return ImageSource.FromResource("SpreaderToolbox.Resources.ButtonIcons.icon_duenger_gross.png"); } }
 
     public ImageSource LeftImageSource { get { return Icons.ARROW_LEFT.ToIconFont("UIFrameworkIcons"); } }
 
@@ -78,7 +78,7 @@ public class MaterialChooserPageViewModel : BaseMachineProfileLockViewModel
     {
         get
         {
-            return ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_streuscheibe.png", null);
+            return ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_streuscheibe.png");
         }
     }
 
@@ -143,7 +143,7 @@ public class MaterialChooserPageViewModel : BaseMachineProfileLockViewModel
         // type.
         if (profile.confidential == true)
         {
-            streuerImageSource = ImageSource.FromResource("SpreaderToolbox.Resources.Streuer.zats_small_proto.png", null);
+            streuerImageSource = ImageSource.FromResource("SpreaderToolbox.Resources.Streuer.zats_small_proto.png");
         }
         else
         {
@@ -211,11 +211,11 @@ public class MaterialChooserPageViewModel : BaseMachineProfileLockViewModel
         // unitType falls back to the feet icon.
         if (string.Equals(diaryStateService?.diaryState?.diary?.machineProfile?.unitType, MeasurementSystem.METRIC.ToString(), StringComparison.OrdinalIgnoreCase))
         {
-            WorkingWidthSource = ImageSource.FromResource("SpreaderToolbox.Resources.Icons.working_width_meters.png", null);
+            WorkingWidthSource = ImageSource.FromResource("SpreaderToolbox.Resources.Icons.working_width_meters.png");
         }
         else
         {
-            WorkingWidthSource = ImageSource.FromResource("SpreaderToolbox.Resources.Icons.working_width_feet.png", null);
+            WorkingWidthSource = ImageSource.FromResource("SpreaderToolbox.Resources.Icons.working_width_feet.png");
         }
 
         // The fields above were assigned without notification (streuerImageSource has a plain
@@ -279,7 +279,7 @@ public class MaterialChooserPageViewModel : BaseMachineProfileLockViewModel
                                 AppResources.Qr_Error_MissingPermission_Description,
                                 null,
                                 AppResources.DisplayAlertOk,
-                                new OverlayCommand(null, null, OverlayCloseType.Close)
+                                new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER)
                             );
 
             await dialogService.ShowOverlay(viewModel);

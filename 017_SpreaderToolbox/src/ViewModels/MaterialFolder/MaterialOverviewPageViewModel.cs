@@ -1,8 +1,9 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Forms;
@@ -111,7 +112,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
                         {
                             diaryStateService.SetMaterialFavorite(null);
                         }
-                        diaryStateService.InitializeEasymix(null, isEasyMIX: true);
+                        diaryStateService.InitializeEasymix(null, withPostInit: true);
                         return NavigateTo("EasyMixPage");
                     }
 
@@ -449,7 +450,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
             if (diaryStateService?.diaryState != null)
             {
                 diaryStateService.SetMaterialFavorite(materialFavorite);
-                diaryStateService.InitializeEasymix(materialFavorite.appFilterElement, isEasyMIX: false);
+                diaryStateService.InitializeEasymix(materialFavorite.appFilterElement, withPostInit: false);
                 easyMixService.FillEasyMixItemList(diaryStateService.easymixState);
                 parameters = NavigationParameterService.AddOrUpdateParameter(parameters, "edit_mode_overview", true);
                 parameters = NavigationParameterService.DeleteNavigationParameter(parameters, "only_easymix");

@@ -1,3 +1,4 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,8 +9,7 @@ using System.Windows.Input;
 using Selviria.IoM.AppFramework.Core.Logging;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
-using Prism.Common;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
@@ -23,6 +23,7 @@ using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Models.UI;
 using SpreaderToolbox.Resx;
 using static Unit_Conversion.DependencyServices.ServiceInterfaces.IUnitConverterService;
+using Unit_Conversion.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.Services.System;
 using SpreaderToolbox.Synchronization;
 using SpreaderToolbox.Synchronization.Models;
@@ -133,9 +134,9 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
 
             MaterialOptionViewViewModel = new MaterialOptionViewViewModel(
                 goToDiary: GoToDiary,
-                goToEasyMix: null, // nicht vorhanden in SearchPage
-                deleteFav: fav => this.materialFavoriteService.RemoveMaterialFavoriteById(fav.id),
-                favClickAction: UpdateMaterialFavorite,
+                edit: null, // nicht vorhanden in SearchPage
+                delete: fav => this.materialFavoriteService.RemoveMaterialFavoriteById(fav.id),
+                saveCallBack: UpdateMaterialFavorite,
                 valueFormattingService)
             {
                 MaterialChooserIsVisible = false

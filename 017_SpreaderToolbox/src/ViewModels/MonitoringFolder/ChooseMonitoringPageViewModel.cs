@@ -7,6 +7,8 @@ using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Services;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Models.UI.CustomListItems;
 using SpreaderToolbox.Resources;

@@ -1,4 +1,3 @@
-using ZenvabexApi.Common;
 using Selviria.IoM.AppFramework.Core.Logging;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Commands;
@@ -6,11 +5,8 @@ using Selviria.IoM.UIFramework.Converters;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.Services;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Selviria.SelmeRo.CommonTypes.Public.CalibrationAid;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
-using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Type;
-using Selviria.SelmeRo.CommonTypes.Public.Versuch;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -19,7 +15,6 @@ using Prism.Services;
 using SkiaSharp;
 using SpreaderToolbox.CalibrationAid.Resx;
 using SpreaderToolbox.CalibrationAid.Services;
-using SpreaderToolbox.Constants;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
@@ -118,12 +113,12 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
 
             _dialogModel = new DefaultDialogViewModel(
                 title: TranslationLoader.LoadCalibrationAidTranslation("CalibrationAidInfoDialogTitle"),
-                content: TranslationLoader.LoadCalibrationAidTranslation("CalibrationAidInfoDialogContent"),
-                leftButtonContent: AppResources.DisplayAlertOk,
-                leftButtonCommand: nextCommand,
-                rightButtonContent: TranslationLoader.LoadCalibrationAidTranslation("DontShowAgain"),
-                rightButtonCommand: dontShowNextCommand,
-                rightButtonPayload: true);
+                message: TranslationLoader.LoadCalibrationAidTranslation("CalibrationAidInfoDialogContent"),
+                primaryButtonText: AppResources.DisplayAlertOk,
+                primaryButtonCommand: nextCommand,
+                secondaryButtonText: TranslationLoader.LoadCalibrationAidTranslation("DontShowAgain"),
+                secondaryButtonCommand: dontShowNextCommand,
+                secondaryButtonCommandParameter: true);
         }
 
         public string PageTitle => AppResources.Optimiztext;

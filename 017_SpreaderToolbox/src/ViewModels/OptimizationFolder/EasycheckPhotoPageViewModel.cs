@@ -16,7 +16,7 @@ using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Models.Intern.EasyCheckModels;
 using SpreaderToolbox.Resx;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using Unit_Conversion.Enums;

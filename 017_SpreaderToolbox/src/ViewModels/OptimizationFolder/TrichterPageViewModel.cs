@@ -1,10 +1,9 @@
-using ZenvabexApi;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.SelmeRo.BasicCalculation;
 using LiteDB;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using SpreaderToolbox.Core.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,8 +15,7 @@ using System.Windows.Input;
 using Selviria.SelmeRo.CommonTypes.Public.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
-using Selviria.SelmeRo.SpreadTestCalculation.CalculationModels;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Services;
@@ -26,14 +24,12 @@ using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Extensions;
 using SpreaderToolbox.Models.Calculations;
+using SpreaderToolbox.Services.ProductDatabase;
 using SpreaderToolbox.Models.EventArguments;
 using SpreaderToolbox.Models.Intern.ArgusXt;
 using SpreaderToolbox.Models.Intern.EasyCheckModels;
-using SpreaderToolbox.Models.Settings;
 using SpreaderToolbox.ProductDatabase;
 using SpreaderToolbox.ProductDatabase.Mappings;
-using SpreaderToolbox.ProductDatabase.Sets;
-using SpreaderToolbox.ProductDatabase.Sets.SpreadSettings;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services.ModelServices;
 using SpreaderToolbox.Services.SpreaderAdjustment;
@@ -49,7 +45,7 @@ using IBluetoothService = SpreaderToolbox.DependencyServices.ServiceInterfaces.I
 using ManualSliderPosition = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.ManualSliderPosition;
 using SpreadSetting = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSetting;
 using SpreadSettingExtensions = SpreaderToolbox.Extensions.SpreadSettingExtensions;
-using Statistic = Selviria.SelmeRo.BasicCalculation.Statistic;
+using Statistic = Selviria.SelmeRo.BasicCalculation.Public.Statistic;
 using SpreaderToolbox.Services.System;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.AppFramework.Core.Logging;
@@ -326,7 +322,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
 
             this._globalStateService.RaiseMobileTestValuesAvailable(new MobileTestEventArgs
             {
-                source = isEasycheck ? QualitySource.EasyCheck : QualitySource.Trichter,
+                source = isEasycheck ? QualitySource.EasyCheck : QualitySource.MobileTestKit,
                 value0 = wert1 ?? 0,
                 value1 = wert2 ?? 0,
                 value2 = wert3 ?? 0,

@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using SpreaderToolbox.API;
 using Xamarin.Forms;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.CalibrationAid.Services;
 using SpreaderToolbox.Core.Interfaces;

@@ -8,7 +8,7 @@ using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.IoM.UIFramework.ViewModels.Section;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.API;
 using SpreaderToolbox.Core.Interfaces;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
@@ -60,7 +60,7 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 // before navigating. The same page can then show terms, imprint, privacy or
                 // licences depending on the value.
                 parameters = NavigationParameterService.AddOrUpdateParameter(parameters, "TEXT_TYPE", x);
-                await NavigateTo(nameof(SpreaderToolbox.Pages.LegalTextPage));
+                await NavigateTo(nameof(Views.SystemFolder.LegalTextPage));
             });
 
         #region Public properties
@@ -73,7 +73,7 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
         private ImageSource NavigateImageSource =>
             Selviria.IoM.UIFramework.Icons.ARROW_RIGHT.ToIconFont("UIFrameworkIcons", size: 24);
 
-        public IList<IUiComponent> SectionItems { get; set; } = null!;
+        public IList<object> SectionItems { get; set; } = null!;
 
         /// <summary>
         /// These are read-through properties with no backing field, so a change only reaches the UI
@@ -145,7 +145,7 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
             return glyph.ToIconFont("myspreader_iconfont", size: 32, color: Colors.FontPrimary);
         }
 
-        private async Task<IList<IUiComponent>> CreateItemsList()
+        private async Task<IList<object>> CreateItemsList()
         {
             // Section order on screen is fixed here: account, support, legal, then improvement.
             // The account part is awaited first because it needs the user. If it fails it yields
@@ -155,9 +155,9 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 .Concat(CreateImprovementListItems()).ToList();
         }
 
-        private async Task<List<IUiComponent>> CreateAccountListItem()
+        private async Task<List<object>> CreateAccountListItem()
         {
-            var listItems = new List<IUiComponent>();
+            var listItems = new List<object>();
             try
             {
                 var user = await _authenticationServiceWrapper.GetUserAsync();
@@ -167,14 +167,14 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
 
                     listItems.Add(new SectionItemCellViewModel(AppResources.AccountDetails, NavigateImageSource)
                     {
-                        CellType = SectionCellTrailingType.IconButton,
+                        CellType = SectionCellTrailingType.IMAGE,
                         TapCommand = NavigateToAccountDetailsCommand,
                         LeadingImageSource = Icon(Core.Resources.MySpreaderIcons.USER)
                     });
 
                     listItems.Add(new SectionItemCellViewModel(AppResources.Licenses, NavigateImageSource)
                     {
-                        CellType = SectionCellTrailingType.IconButton,
+                        CellType = SectionCellTrailingType.IMAGE,
                         TapCommand = NavigateToLicensesCommand,
                         TapCommandParameter = LegalTextType.LICENSES,
                         LeadingImageSource = Icon(Core.Resources.MySpreaderIcons.LICENSE)
@@ -215,25 +215,25 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 CreateHeader(AppResources.Settings_Support_Header),
                 new SectionItemCellViewModel(AppResources.CountrySpreadTable, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = new AsyncRelayCommand(NavigateToSpreadTableSettings),
                     LeadingImageSource = Icon(Core.Resources.MySpreaderIcons.SPREADTABLE)
                 },
                 new SectionItemCellViewModel(AppResources.CustomerSupport, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = new AsyncRelayCommand(SendEmail),
                     LeadingImageSource = Icon(Core.Resources.MySpreaderIcons.SUPPORT)
                 },
                 new SectionItemCellViewModel(AppResources.Settings_Support_WhatsNew, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     LeadingImageSource = Icon(Core.Resources.MySpreaderIcons.NEW),
                     TapCommand = new AsyncRelayCommand(WhatsNewCommand)
                 },
                 new SectionItemCellViewModel(AppResources.Settings_Support_FeatureDescriptions, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     LeadingImageSource = Icon(Core.Resources.MySpreaderIcons.INFO),
                     TapCommand = new AsyncRelayCommand(FeatureDescriptionsCommand)
                 }
@@ -247,30 +247,30 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 CreateHeader(AppResources.Settings_Legal_Header),
                 new SectionItemCellViewModel(AppResources.LegalPageConditionOfUseText, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = NavigateToLegalPage,
                     TapCommandParameter = LegalTextType.TERMS
                 },
                 new SectionItemCellViewModel(AppResources.Impressum, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = NavigateToLegalPage,
                     TapCommandParameter = LegalTextType.IMPRESS
                 },
                 new SectionItemCellViewModel(AppResources.LegalPagePrivacyText, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = NavigateToLegalPage,
                     TapCommandParameter = LegalTextType.PRIVACY
                 },
                 new SectionItemCellViewModel(AppResources.showAppInfoText, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = new Command(AppInfo.ShowSettingsUI)
                 },
                 new SectionItemCellViewModel(AppResources.Settings_SoftwareLicenses, NavigateImageSource)
                 {
-                    CellType = SectionCellTrailingType.IconButton,
+                    CellType = SectionCellTrailingType.IMAGE,
                     TapCommand = NavigateToLegalPage,
                     TapCommandParameter = LegalTextType.LICENSES
                 }
@@ -284,13 +284,13 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 CreateHeader(AppResources.Settings_ImproveTheApp),
                 new SectionItemCellViewModel(AppResources.CrashReport)
                 {
-                    CellType = SectionCellTrailingType.Switch,
+                    CellType = SectionCellTrailingType.SWITCH,
                     IsSwitchedOn = SendCrashReport,
                     SwitchCommand = new AsyncRelayCommand(SetSendCrashReport)
                 },
                 new SectionItemCellViewModel(AppResources.AppAnalysis)
                 {
-                    CellType = SectionCellTrailingType.Switch,
+                    CellType = SectionCellTrailingType.SWITCH,
                     IsSwitchedOn = SendAppAnalytics,
                     SwitchCommand = new AsyncRelayCommand(SetSendAppAnalytics)
                 }
@@ -299,12 +299,12 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
 
         private Task WhatsNewCommand()
         {
-            return NavigateTo(nameof(SpreaderToolbox.Pages.WhatsNewPage));
+            return NavigateTo(nameof(Views.SettingsFolder.WhatsNewPage));
         }
 
         private Task FeatureDescriptionsCommand()
         {
-            return NavigateTo(nameof(SpreaderToolbox.Pages.FeatureDescriptionsPage));
+            return NavigateTo(nameof(Views.SettingsFolder.FeatureDescriptionsPage));
         }
 
         private async Task SetSendCrashReport()
@@ -329,17 +329,17 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
 
         private async Task NavigateToSpreadTableSettings()
         {
-            await NavigateTo(nameof(SpreaderToolbox.Pages.SpreadTableSettingsPage));
+            await NavigateTo(nameof(Views.SettingsFolder.SpreadTableSettingsPage));
         }
 
         private async Task NavigateToAccountDetails()
         {
-            await NavigateTo(nameof(SpreaderToolbox.Pages.AccountDetailsPage)).ConfigureAwait(false);
+            await NavigateTo(nameof(Views.UserFolder.AccountDetailsPage)).ConfigureAwait(false);
         }
 
         private async Task NavigateToLicenses()
         {
-            await NavigateTo(nameof(SpreaderToolbox.Pages.LicensesPage)).ConfigureAwait(false);
+            await NavigateTo(nameof(Views.UserFolder.LicensesPage)).ConfigureAwait(false);
         }
 
         public async Task SendEmail()
@@ -374,13 +374,13 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                     null,
                     null,
                     AppResources.DisplayAlertOk,
-                    new OverlayCommand(null, null, OverlayCloseType.CloseOnly),
+                    new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER),
                     null,
                     true,
                     true,
                     true,
                     true,
-                    ButtonOrientationStyle.Horizontal,
+                    ButtonOrientationStyle.HORIZONTAL,
                     TextAlignment.Start,
                     TextAlignment.Start));
                 _logger.LogError(emailNotSupportedException.Message);

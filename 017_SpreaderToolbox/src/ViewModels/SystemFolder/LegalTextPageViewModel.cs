@@ -7,7 +7,7 @@ using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.Services;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Nito.AsyncEx;
 using Prism.Navigation;
 using Prism.Services;
@@ -77,7 +77,7 @@ namespace SpreaderToolbox.ViewModels.SystemFolder
 
         public bool UseSwipeDownToClose => false;
 
-        public OverlayService.OverlayType OverlayType => OverlayService.OverlayType.BOTTOM;
+        public OverlayService.OverlayType OverlayType => OverlayService.OverlayType.BOTTOM_SHEET;
 
         public bool UseClickOutsideToClose => true;
 
@@ -186,10 +186,9 @@ namespace SpreaderToolbox.ViewModels.SystemFolder
                 await dialogService.ShowOverlay(new DefaultDialogViewModel(
                     AppResources.DisplayAlertError,
                     AppResources.DisplayAlertMailError,
-                    neutralButtonText: AppResources.DisplayAlertOk,
-                    neutralCommand: new OverlayCommand(null, null, OverlayCloseType.AFTER_EXECUTE),
-                    isCloseableWithSlideDown: true,
-                    isCloseableByOutsideClick: true));
+                    primaryButtonText: AppResources.DisplayAlertOk,
+                    primaryButtonCommand: new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER),
+                    useClickOutsideToClose: true));
             }
         }
     }

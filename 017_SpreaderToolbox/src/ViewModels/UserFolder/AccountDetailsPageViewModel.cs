@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Selviria.IoM.AppFramework.Authentication.Models;
-using Selviria.IoM.AppFramework.Extensions;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Commands;
 using Selviria.IoM.UIFramework.Extensions;
@@ -15,7 +14,7 @@ using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Xamarin.Essentials.Interfaces;
 using SpreaderToolbox.Services.User;
 
@@ -93,8 +92,7 @@ namespace SpreaderToolbox.ViewModels.UserFolder
                     Resx.AppResources.DisplayAlertError,
                     Resx.AppResources.Errors_LoadingUserDataFailed,
                     primaryButtonText: Resx.AppResources.DisplayAlertOk,
-                    primaryCommand: new OverlayCommand(_ => NavigateBack()),
-                    isPrimaryButtonVisible: true));
+                    primaryButtonCommand: new OverlayCommand(_ => NavigateBack())));
             }
         }
 

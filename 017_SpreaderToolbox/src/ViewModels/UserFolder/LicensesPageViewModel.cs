@@ -36,13 +36,13 @@ namespace SpreaderToolbox.ViewModels.UserFolder
         private void InitDialogViewModel()
         {
             // Built once in the constructor and exposed for the view to bind. Its custom action
-            // closes the dialog with an Action result and then opens the licence management page.
+            // closes the dialog first and then opens the licence management page.
             DialogViewModel = new DefaultDialogViewModel(
                     Resx.AppResources.MySelviria_Title,
                     Resx.AppResources.MySelviria_Content,
                     ResourceLoader.MySelviriaLogo,
-                    customActionText: Resx.AppResources.LicensesAndWarranty_ManageLicenses,
-                    customAction: new OverlayCommand(_ => NavigateToLicenses(), null, OverlayCloseType.Action));
+                    primaryButtonText: Resx.AppResources.LicensesAndWarranty_ManageLicenses,
+                    primaryButtonCommand: new OverlayCommand(_ => NavigateToLicenses(), null, OverlayCloseType.CLOSE_BEFORE));
         }
 
         /// <summary>

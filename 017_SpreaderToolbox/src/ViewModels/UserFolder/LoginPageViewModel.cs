@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Selviria.IoM.AppFramework.Authentication.Exceptions;
 using Selviria.IoM.UIFramework.ViewModels.Login;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Constants;

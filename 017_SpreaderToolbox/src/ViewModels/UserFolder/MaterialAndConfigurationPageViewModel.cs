@@ -5,6 +5,8 @@ using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.Core.Services;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Enum;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Models.Intern.EnhancedCommonTypes;

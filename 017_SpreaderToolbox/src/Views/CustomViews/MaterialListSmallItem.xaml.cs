@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SpreaderToolbox.ViewModels.CustomViewModels;
 using SpreaderToolbox.ViewModels;
 
 namespace SpreaderToolbox.Views.CustomViews

@@ -1,5 +1,6 @@
 namespace SpreaderToolbox.Views.DialogViews
 {
+    [Selviria.IoM.UIFramework.Attributes.ViewProvider(typeof(SpreaderToolbox.ViewModels.DialogViewModels.LoginPromoDialogViewModel))]
     public partial class LoginPromoView
     {
         public LoginPromoView()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace SpreaderToolbox.Views.DialogViews
 {
     [ViewProvider(typeof(WhatsNewDialogViewModel))]
-    [XamlFilePath("Views/DialogViews/WhatsNewView.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WhatsNewView : ContentView
     {

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using SpreaderToolbox.Attributes;
 using SpreaderToolbox.Core.Models.Features;
 using SpreaderToolbox.Models.UI.CustomControls;

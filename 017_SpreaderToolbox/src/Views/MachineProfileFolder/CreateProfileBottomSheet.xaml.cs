@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using Selviria.IoM.UIFramework.Attributes;
 using SpreaderToolbox.Attributes;
 using SpreaderToolbox.Core.Models.Features;
-using SpreaderToolbox.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SpreaderToolbox.ViewModels.MachineProfileFolder;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SpreaderToolbox.Views.MachineProfileFolder
 {
-    [XamlFilePath("Views/MachineProfileFolder/EditFeaturesPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [Feature(FeatureType.FullAccess)]
     public partial class EditFeaturesPage : BaseContentPage

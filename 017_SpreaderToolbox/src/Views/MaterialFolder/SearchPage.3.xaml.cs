@@ -119,5 +119,31 @@ namespace SpreaderToolbox.Views.MaterialFolder
 
             return new ViewCell { View = grid };
         }
+
+        private SearchPage outerPage;
+        private StackLayout NameSearch;
+        private ScrollView scrollView;
+        private Frame HeaderFrame;
+        private StackLayout NutrientSearch;
+        private StackLayout CharacteristcsSearch;
+        private Frame listViewFrame;
+
+        /// <summary>
+        /// The entry's binding hands the name to the view model, which filters as the text changes.
+        /// </summary>
+        private void InputView_OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Builds the result cells of the list with CreateMaterialCell.
+        /// </summary>
+        private class MaterialItemTemplateLoader
+        {
+            public object[] parentValues;
+            public SearchPage root;
+
+            public object LoadDataTemplate() => root.CreateMaterialCell();
+        }
     }
 }

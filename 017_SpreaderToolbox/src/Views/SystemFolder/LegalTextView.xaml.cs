@@ -10,7 +10,6 @@ namespace SpreaderToolbox.Views.SystemFolder;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 [ViewProvider(typeof(LegalTextPageViewModel))]
-[XamlFilePath("Views/SystemFolder/LegalTextView.xaml")]
 public partial class LegalTextView : WebView
 {
     public LegalTextView()

@@ -1,3 +1,5 @@
+using System;
+
 namespace SpreaderToolbox.ArgusXTOnline.ActiveDiary.Models;
 
 public class ActiveDiaryEventArgs : EventArgs

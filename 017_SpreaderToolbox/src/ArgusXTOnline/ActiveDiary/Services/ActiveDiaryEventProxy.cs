@@ -1,3 +1,4 @@
+using System;
 using Selviria.IoM.AppFramework.Core;
 using SpreaderToolbox.ArgusXTOnline.ActiveDiary.Models;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;

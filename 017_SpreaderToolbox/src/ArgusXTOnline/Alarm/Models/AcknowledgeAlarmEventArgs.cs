@@ -1,3 +1,4 @@
+using System;
 using SpreaderToolbox.ArgusXTOnline.Communication.Models;
 
 namespace SpreaderToolbox.ArgusXTOnline.Alarm.Models;

@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
 using Selviria.IoM.AppFramework.Core.Logging;
 using Prism.Ioc;
 using Prism.Navigation;

@@ -1,3 +1,4 @@
+using System;
 using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Telemetry.Core.Values;
 using SpreaderToolbox.ArgusXTOnline.Alarm.Models;

@@ -1,3 +1,4 @@
+using System;
 using SpreaderToolbox.ArgusXTOnline.ActiveDiary.Models;
 using SpreaderToolbox.ArgusXTOnline.AnomalyDetection.Models;
 using SpreaderToolbox.ArgusXTOnline.Dataflow;

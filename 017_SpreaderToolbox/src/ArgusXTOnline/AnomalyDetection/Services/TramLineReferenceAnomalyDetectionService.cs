@@ -74,7 +74,7 @@ namespace SpreaderToolbox.ArgusXTOnline.AnomalyDetection.Services
             {
                 // option 1: last value of PT1 filter
                 // also stores the value, so it can be used as initial PT1 filter value even when losing GPS and launching the status app
-                var prev = MonitoringVector.Normalized(xtState.PT1ValueWidth, xtState.PT1ValueAngle);
+                var prev = MonitoringVector.Normalized(xtState.PT1ValueWidth.Value, xtState.PT1ValueAngle.Value);
                 InitializePt1Filter(prev);
             }
             else if (lastReferenceQuality != null)

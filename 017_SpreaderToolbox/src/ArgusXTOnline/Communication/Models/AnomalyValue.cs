@@ -8,5 +8,12 @@ public enum AnomalyValue : byte
     NONE,
     TEMPORARY,
     PERMANENT,
-    INACTIVE
+    INACTIVE,
+
+    /// <summary>
+    /// The names the signal table of the spreader gives the bounds of the anomaly field: nothing
+    /// to warn of, and the permanent anomaly of an uneven spread pattern.
+    /// </summary>
+    IgnoreAnomalyWarning = NONE,
+    AnomalyFromUnevenSpread = PERMANENT
 }

@@ -37,17 +37,17 @@ namespace SpreaderToolbox.ArgusXTOnline.Communication.Models
         public ArgusXTState OnlineInFocus { get; }
 
         /// <summary>
-        /// Three fields pass their own fallback (NotAvailable, the default AnomalyValue,
-        /// NOT_AVAILABLE) instead of FallbackValue.UsedIfNoValuePresent. Keep these in mind when
-        /// extending those enums.
+        /// The anomaly passes its own fallback (the default AnomalyValue) instead of
+        /// FallbackValue.UsedIfNoValuePresent, which sends a field as not available (all bits set).
+        /// Keep this in mind when extending that enum.
         /// </summary>
         protected override void Fill(MessagePayloadBuilder payload)
         {
             payload
                 .AppendValueOrFallback(OnlineCalculationActive, SpreaderDescriptor.ArgusXTonlineCalculationActive, FallbackValue.UsedIfNoValuePresent)
-                .AppendValueOrFallback(CurrentMachineWorkingMode, SpreaderDescriptor.CurrentMachineWorkingMode, MachineWorkingMode.NotAvailable)
+                .AppendValueOrFallback(CurrentMachineWorkingMode, SpreaderDescriptor.CurrentMachineWorkingMode, FallbackValue.UsedIfNoValuePresent)
                 .AppendValueOrFallback(AnomalyInSpreadPattern, SpreaderDescriptor.AnomalyInSpreadPattern, default(AnomalyValue))
-                .AppendValueOrFallback(AlarmMessage, SpreaderDescriptor.ShowAlarmMessageID, AlarmMessageValue.NOT_AVAILABLE)
+                .AppendValueOrFallback(AlarmMessage, SpreaderDescriptor.ShowAlarmMessageID, FallbackValue.UsedIfNoValuePresent)
                 .AppendValueOrFallback(RecommendSpreadQualityTest, SpreaderDescriptor.RecommendSpreadQualityTest, FallbackValue.UsedIfNoValuePresent)
                 .AppendValueOrFallback(OnlineInFocus, SpreaderDescriptor.OnlineInFocus, FallbackValue.UsedIfNoValuePresent);
         }

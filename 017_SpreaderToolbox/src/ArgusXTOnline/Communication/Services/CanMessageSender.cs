@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Nito.AsyncEx;
 using SpreaderToolbox.ArgusXTOnline.Communication.Models;
-using SpreaderToolbox.ArgusXTOnline.Monitoring.Daemons;
 using Selviria.IoM.AppFramework.BLE.CAN;
 
 namespace SpreaderToolbox.ArgusXTOnline.Communication.Services

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Selviria.IoM.AppFramework.Core;
 using Nito.AsyncEx;
+using SpreaderToolbox.ArgusXTOnline.Communication.Models;
 
 namespace SpreaderToolbox.ArgusXTOnline.Communication.Services
 {

@@ -9,7 +9,7 @@ using SpreaderToolbox.ArgusXTOnline.Lifecycle.Services;
 namespace SpreaderToolbox.ArgusXTOnline.Communication.Services
 {
     /// <summary>
-    /// Builds the heartbeat on demand but adds no messages to the cyclic loop.
+    /// Builds the heartbeat on demand and adds it to every cycle of the cyclic loop.
     /// </summary>
     public class HeartbeatMessageService : ICyclicMessageProvider
     {
@@ -45,11 +45,11 @@ namespace SpreaderToolbox.ArgusXTOnline.Communication.Services
         private MachineWorkingMode MachineWorkingMode => _machineModeService.Current;
 
         /// <summary>
-        /// Empty iterator: this provider never yields a message.
+        /// Yields one heartbeat, built from the current state.
         /// </summary>
         public IEnumerable<IMessage> CreateMessages()
         {
-            yield break;
+            yield return Message;
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace SpreaderToolbox.ArgusXTOnline.Drawing.Models;
 
 /// <summary>

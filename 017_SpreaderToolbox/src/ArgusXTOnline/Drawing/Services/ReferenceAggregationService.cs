@@ -1,4 +1,5 @@
 using System.Collections.Immutable;
+using System.Linq;
 using SpreaderToolbox.ArgusXTOnline.AnomalyDetection.Services;
 using SpreaderToolbox.ArgusXTOnline.Calculation;
 using SpreaderToolbox.ArgusXTOnline.Dataflow;

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Diagnostics;
 using Selviria.IoM.AppFramework.Core.Logging;
 using SkiaSharp;

@@ -1,3 +1,4 @@
+using System;
 using Selviria.IoM.AppFramework.Core;
 using SkiaSharp;
 

@@ -81,10 +81,10 @@ namespace SpreaderToolbox.ArgusXTOnline.Monitoring.Models
     public static class MonitoringVector
     {
         public static MonitoringVector<Normalized> FromReference(SpreadQualityReference reference)
-            => Normalized(reference.normalizedThrowingWidthSk, reference.normalizedThrowingAngleSk);
+            => Normalized(reference.normalizedThrowingWidthSk ?? 0, reference.normalizedThrowingAngleSk ?? 0);
         
         public static MonitoringVector<Normalized> FromValues(SpreaderMonitoringValue values)
-            => Normalized(values.normalizedThrowingWidthSk, values.normalizedThrowingAngleSk);
+            => Normalized(values.normalizedThrowingWidthSk ?? 0, values.normalizedThrowingAngleSk ?? 0);
         
         /// <summary>
         /// The width threshold becomes the width component and the dwelling time threshold the

@@ -9,6 +9,7 @@ using Selviria.IoM.AppFramework.Core.Timers;
 using SpreaderToolbox.ArgusXTOnline.Communication.Models;
 using SpreaderToolbox.ArgusXTOnline.Communication.Services;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Models;
+using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using Xamarin.Essentials;
 using Xamarin.Essentials.Interfaces;
@@ -86,7 +87,7 @@ namespace SpreaderToolbox.ArgusXTOnline.Monitoring.Services
 
                 // Active only when monitoring is not paused and is enabled in settings; either
                 // failing falls back to connected.
-                return _timeoutService.State != TimeoutState.MonitoringPaused && Settings.IsMonitoringEnabled
+                return _timeoutService.State != TimeoutState.TIMEOUT && Settings.IsMonitoringEnabled
                     ? MonitoringState.MONITORING_ACTIVE
                     : MonitoringState.DEVICE_CONNECTED;
             }

@@ -138,15 +138,15 @@ namespace SpreaderToolbox.ArgusXTOnline.Monitoring.Services
 
             return new OnlineMonitoringStatus(
                 connectionState: connectionState,
-                isMonitoringFeatureEnabled: settings.IsMonitoringEnabled,
-                anomalyValue: _overallAnomalyService.CurrentAnomaly,
-                machineWorkingMode: _machineModeService.Current,
-                measuredValue: measuredValue ?? MonitoringVector<Normalized>.ZERO,
-                pt1FilterValue: _pt1FilterService.CurrentValue,
-                spreadingTableReference: reference,
-                qualityReferenceTimestamp: ToNullableDateTimeOffset(latestQualityReference?.createdAt),
-                anomalyAlarmTimestamp: _overallAnomalyService.LastHardAlarmAt?.ToLocalTime(),
-                recommendQualityTest: _overallAnomalyService.CurrentAlarm?.RecommendSpreadQualityTest ?? false
+                isMonitoringActive: settings.IsMonitoringEnabled,
+                spreadQuality: _overallAnomalyService.CurrentAnomaly,
+                machineMode: _machineModeService.Current,
+                tramLinePairAverage: measuredValue ?? MonitoringVector<Normalized>.ZERO,
+                pt1Value: _pt1FilterService.CurrentValue,
+                spreadingTableAnomalyDetectionReference: reference,
+                lastMobileTest: ToNullableDateTimeOffset(latestQualityReference?.createdAt),
+                lastAnomalyDetected: _overallAnomalyService.LastHardAlarmAt?.ToLocalTime(),
+                recommendSpreadQualityTest: _overallAnomalyService.CurrentAlarm?.RecommendSpreadQualityTest ?? false
             );
         }
 

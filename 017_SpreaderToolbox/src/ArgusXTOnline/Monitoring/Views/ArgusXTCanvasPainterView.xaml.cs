@@ -1,12 +1,10 @@
 using SpreaderToolbox.ArgusXTOnline.Drawing;
 using SpreaderToolbox.ArgusXTOnline.Drawing.Skia;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.ViewModels;
-using SpreaderToolbox.Localization;
 using SpreaderToolbox.Resources;
 using SpreaderToolbox.Views.CustomViews;
 using SkiaSharp.Views.Forms;
 using System.Windows.Input;
-using Xamarin.CommunityToolkit.Markup;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

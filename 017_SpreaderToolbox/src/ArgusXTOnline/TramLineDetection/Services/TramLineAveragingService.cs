@@ -38,7 +38,7 @@ namespace SpreaderToolbox.ArgusXTOnline.TramLineDetection.Services {
             var pt1Values = new CurrentTramlineNormValuesMessage((float)average.normalizedThrowingWidthSk,
                                                                     (float)average.normalizedThrowingAngleSk,
                                                                     tramlineId,
-                                                                    average.stoppedAt - average.startedAt);
+                                                                    (average.stoppedAt - average.startedAt).GetValueOrDefault());
             _debugMessageService.Enqueue(pt1Values);
 
             var eventArgs = new TramLineAverageEventArgs(average);

@@ -27,9 +27,9 @@ namespace SpreaderToolbox.Models.Intern.ArgusXt
 
 			// Every entry gets equal weight. Timestamps pass through OA dates so they can be
 			// treated as numbers.
-			var timestamp = sortedMonitoringValues.Percentile(v => v.meanTimestamp.ToOADate(), w => 1, new[] { percentile })[percentile];
-			var throwingWidth = sortedMonitoringValues.Percentile(v => v.normalizedThrowingWidthSk, w => 1, new[] { percentile })[percentile];
-			var throwingAngle = sortedMonitoringValues.Percentile(v => v.normalizedThrowingAngleSk, w => 1, new[] { percentile })[percentile];
+			var timestamp = sortedMonitoringValues.Percentile(v => v.meanTimestamp.Value.ToOADate(), w => 1, new[] { percentile })[percentile];
+			var throwingWidth = sortedMonitoringValues.Percentile(v => v.normalizedThrowingWidthSk.Value, w => 1, new[] { percentile })[percentile];
+			var throwingAngle = sortedMonitoringValues.Percentile(v => v.normalizedThrowingAngleSk.Value, w => 1, new[] { percentile })[percentile];
 
 			return new SpreaderMonitoringValue
 			{

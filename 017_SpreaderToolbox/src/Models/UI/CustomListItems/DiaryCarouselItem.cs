@@ -2,7 +2,7 @@ using System.Windows.Input;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Converters;
 using Selviria.IoM.UIFramework.Extensions;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Mvvm;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.Models.DiaryModels;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using SpreaderToolbox.Models.DiaryModels;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Mvvm;
 using Xamarin.Forms;
 using SpreaderToolbox.Units;

@@ -3,10 +3,8 @@ using System.Threading.Tasks;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
-using SpreaderToolbox.Models.DependencyServices;
-using Selviria.SelmeRo.CommonTypes.Data;
+using SpreaderToolbox.Core.Interfaces;
 using Microsoft.AppCenter.Analytics;
-using SpreaderToolbox.Models.Materialliste;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -45,7 +43,7 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder.CalibrationtestFolder
         /// </summary>
         public double duration
         {
-            get { return _calibrationTest.duration; }
+            get { return _calibrationTest.duration.GetValueOrDefault(); }
 
             set
             {

@@ -7,8 +7,8 @@ using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.Table;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using Xamarin.Forms;
 
 namespace SpreaderToolbox.ViewModels.HistoryFolder.ArgusXTSpreadSettings

@@ -23,6 +23,10 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder.ArgusXTSpreadSettings
 
         public string Text { get; } = string.Empty;
 
+        public string IconSourceName { get; }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         public TableHeaderViewModel(string text, FontAttributes fontAttributes = FontAttributes.None, Color? textColor = null)
         {
             Text = text;

@@ -23,5 +23,7 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder.ArgusXTSpreadSettings
         public FontAttributes FontAttributes { get; }
 
         public Color TextColor { get; }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     }
 }

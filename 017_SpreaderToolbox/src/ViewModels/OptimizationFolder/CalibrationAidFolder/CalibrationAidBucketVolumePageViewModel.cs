@@ -4,7 +4,7 @@ using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.IoM.UIFramework.Commands;
 using Selviria.IoM.UIFramework.Services;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Commands;
 using Prism.Services;
 using SpreaderToolbox.Converter;
@@ -165,7 +165,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             };
 
             // Falls back to 30 seconds when no time is known, rounded to whole seconds.
-            TimeViewModel = new TextFieldViewModel(MySpreaderIcons.ABDREHPROBE.ToIconFont(color: ICON_COLOR, size: ICON_SIZE), null, TranslationLoader.LoadCalibrationAidTranslation("CalibrationTime"), activationMethod: Xamarin.Forms.ReturnType.Next)
+            TimeViewModel = new TextFieldViewModel(MySpreaderIcons.ABDREHPROBE.ToIconFont(color: ICON_COLOR, size: ICON_SIZE), null, TranslationLoader.LoadCalibrationAidTranslation("CalibrationTime"), returnType: Xamarin.Forms.ReturnType.Next)
             {
                 Text = Math.Round(TimeValue ?? 30, 0).ToString(),
                 IsEnabled = false,
@@ -180,17 +180,17 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
         /// </summary>
         private void InitializeVariables()
         {
-            WeightValue = calibrationAidService.GetLeastWeight().weight;
+            WeightValue = calibrationAidService.GetLeastWeight().Item1;
             // The volume is saved before asking for the timer time because the timer time is read
             // from the service after this save.
             BucketVolumeValue = CalibrationAidHelper.ConvertKgInLiter(WeightValue ?? MINIMUM_WEIGHT, calibrationAidService.GetDiary().materialFavorite.appFilterElement.weight1L ?? 1);
             calibrationAidService.SaveBucketVolume(BucketVolumeValue.GetValueOrDefault());
             var timeTuple = calibrationAidService.GetMainTimerTime();
             // Service time is in milliseconds; e.g. 45000 becomes 45 seconds.
-            TimeValue = timeTuple.time / 1000;
+            TimeValue = timeTuple.Item1 / 1000;
             // When the timer limit is breached, the volume is recalculated from the timer and the
             // weight is derived back from that volume, overriding the entered weight.
-            if (timeTuple.isLimitbreached)
+            if (timeTuple.Item2)
             {
                 BucketVolumeValue = calibrationAidService.CalcVolumeByTimer();
                 WeightValue = CalibrationAidHelper.ConvertLiterInKg(BucketVolumeValue ?? 0, calibrationAidService.GetDiary().materialFavorite.appFilterElement.weight1L ?? 1);
@@ -316,11 +316,11 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             BucketVolumeValue = CalibrationAidHelper.ConvertKgInLiter(WeightValue ?? MINIMUM_WEIGHT, calibrationAidService.GetDiary().materialFavorite.appFilterElement.weight1L ?? 1);
             calibrationAidService.SaveBucketVolume(BucketVolumeValue.GetValueOrDefault());
             var timeTuple = calibrationAidService.GetMainTimerTime();
-            TimeValue = timeTuple.time / 1000;
+            TimeValue = timeTuple.Item1 / 1000;
 
             // A breached limit overrides the weight with a timer-based one and shows help text;
             // otherwise any earlier minimum-weight error is cleared here too.
-            if (timeTuple.isLimitbreached)
+            if (timeTuple.Item2)
             {
                 TimerLimitBreached();
             }
@@ -372,7 +372,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             // call sites.
             value = BucketVolumeValue;
             var unitOfMeasurement = calibrationAidService.GetDiary().machineProfile;
-            if (unitOfMeasurement?.unitType.Equals(MeasurementSystem.US_MEASUREMENT.ToString(), StringComparison.OrdinalIgnoreCase) == true)
+            if (unitOfMeasurement?.unitType.Equals(MeasurementSystem.Imperial.ToString(), StringComparison.OrdinalIgnoreCase) == true)
             {
                 value = this._unitConverterService.ConvertLiterToGallon(value.GetValueOrDefault());
             }
@@ -391,7 +391,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             // The argument is ignored and WeightValue is shown; US units display pounds, rounded
             // to two decimals.
             value = WeightValue;
-            if (calibrationAidService.GetDiary().machineProfile?.unitType.Equals(MeasurementSystem.US_MEASUREMENT.ToString(), StringComparison.OrdinalIgnoreCase) == true)
+            if (calibrationAidService.GetDiary().machineProfile?.unitType.Equals(MeasurementSystem.Imperial.ToString(), StringComparison.OrdinalIgnoreCase) == true)
             {
                 value = this._unitConverterService.ConvertKilogramToPounds(value.GetValueOrDefault());
             }
@@ -407,7 +407,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             // Unparsable text gives null; in US units a null becomes 0 lb converted, not null.
             var uiWeight = (double?)converter.ConvertBack(WeightViewModel.Text, typeof(double?), null, null);
 
-            if (calibrationAidService.GetDiary().machineProfile?.unitType.Equals(MeasurementSystem.US_MEASUREMENT.ToString(), StringComparison.OrdinalIgnoreCase) == true)
+            if (calibrationAidService.GetDiary().machineProfile?.unitType.Equals(MeasurementSystem.Imperial.ToString(), StringComparison.OrdinalIgnoreCase) == true)
             {
                 uiWeight = this._unitConverterService.ConvertPoundsToKilogram(uiWeight.GetValueOrDefault());
             }

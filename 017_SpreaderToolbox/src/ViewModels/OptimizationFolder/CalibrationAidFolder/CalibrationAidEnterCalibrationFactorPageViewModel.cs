@@ -1,7 +1,7 @@
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Commands;
 using Prism.Services;
 using SpreaderToolbox.Converter;
@@ -39,7 +39,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             set { SetProperty(ref calibrationFactorValue, value); }
         }
 
-        public ImageSource CalibrationFactorIcon => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_kalibrierfaktor.png", null);
+        public ImageSource CalibrationFactorIcon => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_kalibrierfaktor.png");
         public string TerminalFoundLabelText { get; set; }
         public string LabelText { get; set; }
 

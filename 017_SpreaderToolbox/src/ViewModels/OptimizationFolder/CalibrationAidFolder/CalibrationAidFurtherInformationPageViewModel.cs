@@ -1,9 +1,8 @@
-using Selviria.IoM.AppFramework.Core.Services;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Commands;
 using Prism.Services;
 using SpreaderToolbox.CalibrationAid.Resx;
@@ -145,7 +144,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
 
             this.doubleConverter = new NullableDoubleConverter();
 
-            StepperModel = new StepIndicatorViewModel(translation: TranslationLoader.LoadCalibrationAidTranslation("EnterFurtherInformation"), numberOfPoints: 5, step: 1);
+            StepperModel = new StepIndicatorViewModel(title: TranslationLoader.LoadCalibrationAidTranslation("EnterFurtherInformation"), actualCount: 5, actualStep: 1);
 
             // Basic data loads in the background without being awaited; a failure is only reported
             // through HandleTaskFailure, and the view model still finishes its setup.
@@ -234,9 +233,9 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
         private void InitializeViewModels()
         {
             ApplicationRateViewModel = new TextFieldViewModel(
-                icon: ApplicationRateIcon,
-                label: ApplicationRateLabelText,
-                unit: (string)new UnitToSpreadVolumeConverter().Convert(UnitOfMeasurement, typeof(string), null, null),
+                leadingIconSource: ApplicationRateIcon,
+                description: ApplicationRateLabelText,
+                trailingText: (string)new UnitToSpreadVolumeConverter().Convert(UnitOfMeasurement, typeof(string), null, null),
                 keyboard: Keyboard.Numeric
             )
             {
@@ -245,9 +244,9 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             };
 
             SpeedViewModel = new TextFieldViewModel(
-                icon: SpeedIcon,
-                label: SpeedLabelText,
-                unit: (string)new UnitToSpeedConverter().Convert(UnitOfMeasurement, typeof(string), null, null),
+                leadingIconSource: SpeedIcon,
+                description: SpeedLabelText,
+                trailingText: (string)new UnitToSpeedConverter().Convert(UnitOfMeasurement, typeof(string), null, null),
                 keyboard: Keyboard.Numeric
             )
             {
@@ -256,8 +255,8 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             };
 
             SlideOpeningViewModel = new TextFieldViewModel(
-                icon: SlideOpeningIcon,
-                label: SlideOpeningLabelText,
+                leadingIconSource: SlideOpeningIcon,
+                description: SlideOpeningLabelText,
                 keyboard: Keyboard.Numeric
             )
             {
@@ -267,8 +266,8 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             };
 
             CalibrationFactorViewModel = new TextFieldViewModel(
-                icon: CalibrationFactorIcon,
-                label: CalibrationFactorLabelText,
+                leadingIconSource: CalibrationFactorIcon,
+                description: CalibrationFactorLabelText,
                 keyboard: Keyboard.Numeric
             )
             {
@@ -432,7 +431,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
                 {
                     spreadVolumeControl = new Selmero.Dotnet.CalibrationFactorCalculation.Models.SpreadVolumeControl()
                             .GetZgBSlider(
-                                    profileMeasurementSystem == false ? _lookupService.GetRealWorkingWidths(new List<double> { (double)spreadSetting.workingWidth }, MeasurementSystem.US.ToString()).FirstOrDefault() : (double)spreadSetting.workingWidth,
+                                    profileMeasurementSystem == false ? _lookupService.GetRealWorkingWidths(new List<double> { (double)spreadSetting.workingWidth }, MeasurementSystem.Imperial.ToString()).FirstOrDefault() : (double)spreadSetting.workingWidth,
                                     profileMeasurementSystem == false ? _converterService.ConvertMilesPerHourToKilometersPerHour((double)SpeedValue) : (double)SpeedValue,
                                     profileMeasurementSystem == false ? _converterService.ConvertPoundsPerAcreToKilogramsPerHectare((double)ApplicationRateValue) : (double)ApplicationRateValue,
                                     spreadSetting.weight1L ?? 1
@@ -447,11 +446,11 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
                     .Services.SliderPositionCalculation.GetSliderPosition(
                         sliderPositionFactors: _sliderPositionFactors,
                         machineType: machineType,
-                        workingWidth: profileMeasurementSystem == false ? _lookupService.GetRealWorkingWidths(new List<double> { (double)spreadSetting.workingWidth }, MeasurementSystem.US.ToString()).FirstOrDefault() : (double)spreadSetting.workingWidth,
-                        workingSpeed: profileMeasurementSystem == false ? _converterService.ConvertMilesPerHourToKilometersPerHour((double)SpeedValue) : (double)SpeedValue,
-                        applicationRate: profileMeasurementSystem == false ? _converterService.ConvertPoundsPerAcreToKilogramsPerHectare((double)ApplicationRateValue) : (double)ApplicationRateValue,
+                        workingWidth: profileMeasurementSystem == false ? _lookupService.GetRealWorkingWidths(new List<double> { (double)spreadSetting.workingWidth }, MeasurementSystem.Imperial.ToString()).FirstOrDefault() : (double)spreadSetting.workingWidth,
+                        speed: profileMeasurementSystem == false ? _converterService.ConvertMilesPerHourToKilometersPerHour((double)SpeedValue) : (double)SpeedValue,
+                        kgHa: profileMeasurementSystem == false ? _converterService.ConvertPoundsPerAcreToKilogramsPerHectare((double)ApplicationRateValue) : (double)ApplicationRateValue,
                         calibrationFactor: (double)CalibrationFactorValue,
-                        calculateSonderVarianteFrom: calibrationAidService.GetDiary().materialFavorite.appFilterElement.sliderPositionFunctionDescription
+                        positionFunctionDescription: calibrationAidService.GetDiary().materialFavorite.appFilterElement.sliderPositionFunctionDescription
                         );
                 }
             }

@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using SpreaderToolbox.Core.Interfaces;
 using Selviria.IoM.UIFramework.Services;
 using System.Threading.Tasks;

@@ -5,7 +5,7 @@ using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.SelmeRo.CommonTypes.Public.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Commands;
 using Prism.Services;
 using SpreaderToolbox.CalibrationAid.Resx;
@@ -152,7 +152,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
         {
             // Keeps only records of the current machine profile, with null items dropped, newest
             // first.
-            var diaryItems = diaryStateService.ConvertDiaryListToCarouselList(showZenvabexItems: true, selectLastDiary: false, showArchivedItems: true)
+            var diaryItems = diaryStateService.ConvertDiaryListToCarouselList(isSelectable: true, isDetailsVisible: true)
                             .Where(x => x?.DiaryModel.MachineProfile.Id.Equals(CurrentMachineProfile.id) ?? false)
                             .OrderByDescending(x => x.DiaryModel.CreatedAt);
             // A fresh collection is assigned before items are added so the view binds to it and

@@ -11,7 +11,6 @@ using Prism.Services;
 using SpreaderToolbox.CalibrationAid.Resx;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;
-using SpreaderToolbox.Additions.ComponentModel;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
@@ -183,16 +182,16 @@ public class CalibrationAidResultPageViewModel : BaseViewModel
     /// </summary>
     private void InitializeViewModels()
     {
-        SlideOpeningViewModel = new TextFieldViewModel(slideOpeningIconPath: SlideOpeningIcon,
-            title: TranslationLoader.LoadCalibrationAidTranslation("SliderOpening"))
+        SlideOpeningViewModel = new TextFieldViewModel(leadingIconSource: SlideOpeningIcon,
+            description: TranslationLoader.LoadCalibrationAidTranslation("SliderOpening"))
         {
             IsEnabled = false,
             IsVisible = IsSlideOpeningVisible,
             Text = SlideOpeningValue.ToString()
         };
 
-        CalFactorViewModel = new TextFieldViewModel(slideOpeningIconPath: CalibrationFactorIcon,
-            title: Resx.CalFaktor)
+        CalFactorViewModel = new TextFieldViewModel(leadingIconSource: CalibrationFactorIcon,
+            description: Resx.AppResources.CalFaktor)
         {
             IsEnabled = false,
             IsVisible = !IsSlideOpeningVisible,

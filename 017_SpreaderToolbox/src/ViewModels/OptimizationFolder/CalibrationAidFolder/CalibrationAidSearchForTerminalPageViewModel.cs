@@ -13,7 +13,7 @@ using Selviria.IoM.UIFramework.ViewModels.Section;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Xamarin.Forms;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

@@ -3,7 +3,7 @@ using System.Windows.Input;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.IoM.UIFramework.Services;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;

@@ -1,7 +1,7 @@
 using System;
 namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder
 {
-    using Microsoft.Toolkit.Mvvm.Input;
+    using CommunityToolkit.Mvvm.Input;
     using Prism.Navigation;
     using Prism.Services;
     using SpreaderToolbox.Core.Interfaces;

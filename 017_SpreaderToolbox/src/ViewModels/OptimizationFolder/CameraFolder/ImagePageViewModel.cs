@@ -1,9 +1,10 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Selviria.IoM.AppFramework.Core.Logging;
 using Selviria.IoM.UIFramework.Services;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using Microsoft.Extensions.Logging;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Prism.Navigation;
 using Prism.Services;
 using SkiaSharp;
@@ -14,7 +15,6 @@ using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
-using SpreaderToolbox.Models.Diary;
 using SpreaderToolbox.Models.Intern.EasyCheckModels;
 using SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder.DialogViewModels;
 using System;
@@ -191,7 +191,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder
                     }
                     // The stored value is ten times Coverage, for example 4.2 becomes 42; an
                     // invalid result always records null, whatever Coverage holds.
-                    diaryStateService?.easycheckState?.UpdateCoverage(new System.Collections.Generic.KeyValuePair<EasyCheckEnum.ImageAlg, double?>(EasyCheckEnum.ImageAlg.AI, easyCheckResult.IsValid ? Coverage*10 : null));
+                    diaryStateService?.easycheckState?.UpdateCoverage(new System.Collections.Generic.KeyValuePair<EasyCheckEnum.ImageAlg, double?>(EasyCheckEnum.ImageAlg.MlProc, easyCheckResult.IsValid ? Coverage*10 : null));
                 }
                 catch (Exception e)
                 {

@@ -1,16 +1,12 @@
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Resx;
-using SpreaderToolbox.ViewModels.DTO;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
-using SpreaderToolbox.ViewModels.Communication;
-using DalroDex.Logging;
-using Selviria.IoM.LiteDbAsync;
-using SpreaderToolbox.BusinessObjects;
 
 namespace SpreaderToolbox.ViewModels.OptimizationFolder.Extensions
 {

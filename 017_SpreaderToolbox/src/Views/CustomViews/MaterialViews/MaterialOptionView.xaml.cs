@@ -50,7 +50,7 @@ namespace SpreaderToolbox.Views.CustomViews.MaterialViews
             BackgroundColor = Color.FromRgba(200, 200, 200, 201);
             HorizontalOptions = LayoutOptions.FillAndExpand;
             VerticalOptions = LayoutOptions.FillAndExpand;
-            SetBinding(IsVisibleProperty, "MaterialChooserIsVisible");
+            this.SetBinding(IsVisibleProperty, "MaterialChooserIsVisible");
             var backdropTap = new TapGestureRecognizer();
             backdropTap.SetBinding(TapGestureRecognizer.CommandProperty, "CloseModalCommand");
             GestureRecognizers.Add(backdropTap);

@@ -1,9 +1,8 @@
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Attached;
 using Selviria.IoM.UIFramework.ViewModels;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using Prism.Navigation;
-using SpreaderToolbox.Services.Localization;
 using SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder;
 using SpreaderToolbox.Views.CustomViews;
 using Xamarin.Forms;

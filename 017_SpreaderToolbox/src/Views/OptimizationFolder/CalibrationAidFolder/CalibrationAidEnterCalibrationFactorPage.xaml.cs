@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 namespace SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-[XamlFilePath("Views/OptimizationFolder/CalibrationAidFolder/CalibrationAidEnterCalibrationFactorPage.xaml")]
 public partial class CalibrationAidEnterCalibrationFactorPage : BaseContentPage {
     public CalibrationAidEnterCalibrationFactorPage() {
         // Loads the compiled XAML; its bindings are checked at build time against

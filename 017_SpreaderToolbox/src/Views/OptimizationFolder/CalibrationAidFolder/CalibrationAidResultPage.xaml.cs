@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder
 {
-    [XamlFilePath("Views/OptimizationFolder/CalibrationAidFolder/CalibrationAidResultPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalibrationAidResultPage : BaseContentPage
     {

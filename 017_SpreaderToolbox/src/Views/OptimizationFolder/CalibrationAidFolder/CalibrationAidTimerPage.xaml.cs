@@ -7,7 +7,6 @@ using SpreaderToolbox.ViewModels;
 using SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder;
 
 using Plugin.LatestVersion;
-using Prism.Services.Dialogs;
 
 namespace SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder
 {

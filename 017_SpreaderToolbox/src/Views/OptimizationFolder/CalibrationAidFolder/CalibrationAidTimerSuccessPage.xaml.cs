@@ -1,5 +1,4 @@
 using Prism.Navigation;
-using SpreaderToolbox.Orchestration;
 using SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

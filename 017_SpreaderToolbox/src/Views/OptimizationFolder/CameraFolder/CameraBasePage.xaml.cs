@@ -1,7 +1,6 @@
 using Prism.Navigation;
 using SpreaderToolbox.Enum;
 using SpreaderToolbox.Models.UI;
-using SpreaderToolbox.Services.Translation;
 using SpreaderToolbox.ViewModels;
 using SpreaderToolbox.ViewModels.OptimizationFolder;
 using SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder;
@@ -85,7 +84,7 @@ namespace SpreaderToolbox.Views.OptimizationFolder.CameraFolder
                 // gives Landscape.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    Orientation orientation = this.Height > this.Width ? Orientation.Portrait : Orientation.Landscape;
+                    Orientation orientation = this.Height > this.Width ? Orientation.Portait : Orientation.LandscapeLeft;
                     HandleOrientationChange(null, orientation);
                 });
             }

@@ -1,5 +1,4 @@
 using SpreaderToolbox.Resx;
-using SpreaderToolbox.ViewModels.OptimizationVm.CameraVms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

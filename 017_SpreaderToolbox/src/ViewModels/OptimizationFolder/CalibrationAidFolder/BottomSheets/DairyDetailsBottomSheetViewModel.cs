@@ -13,7 +13,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.Extensions;
 using SpreaderToolbox.ProductDatabase.CommonTypes;
@@ -21,7 +21,6 @@ using SpreaderToolbox.Resx;
 using Unit_Conversion.Enums;
 using Xamarin.Forms;
 using SpreaderToolbox.CalibrationAid.Resx;
-using SpreaderToolbox.ViewModels.Settings;
 
 namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder.BottomSheets;
 
@@ -39,7 +38,7 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
     public ICommand CloseCommand { get; set; }
 
     public ImageSource CloseIconSource
-        => Icons.CLOSE.ToIconFont(width: 24);
+        => Icons.CLOSE.ToIconFont(size: 24);
 
     public Diary Diary
     {
@@ -191,7 +190,7 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
     /// </summary>
     public DairyDetailsBottomSheetViewModel() : base(false, true, true)
     {
-        CloseCommand = new OverlayCommand(closeType: OverlayCloseType.Close);
+        CloseCommand = new OverlayCommand(closeType: OverlayCloseType.CLOSE_AFTER);
         NavigationBarViewModel = new NavigationBarViewModel(AppResources.Settings);
         NavigationBarViewModel.LeadingImageSource = CloseIconSource;
         NavigationBarViewModel.LeadingCommand = CloseCommand;
@@ -207,40 +206,36 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
     private void InitializeViewModels()
     {
         // Every field is disabled, so the sheet only displays values.
-        CalFactorViewModel = new TextFieldViewModel(icon: CalFactorIcon,
-            showcaseIcon: null,
-            label: AppResources.CalFaktor,
-            unit: null,
-            description: null,
+        CalFactorViewModel = new TextFieldViewModel(leadingIconSource: CalFactorIcon,
+            trailingIconSource: null,
+            description: AppResources.CalFaktor,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default) { IsEnabled = false };
 
-        DropPointViewModel = new TextFieldViewModel(icon: DropPointIcon,
-            showcaseIcon: null,
-            label: AppResources.DropPoint,
-            unit: null,
-            description: null,
+        DropPointViewModel = new TextFieldViewModel(leadingIconSource: DropPointIcon,
+            trailingIconSource: null,
+            description: AppResources.DropPoint,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
         { IsEnabled = false };
 
-        RotSpeedViewModel = new TextFieldViewModel(icon: RotSpeedIcon,
-            showcaseIcon: null,
-            label: AppResources.RotationSpeed,
-            unit: AppResources.UnitRotPerMinute,
-            description: null,
+        RotSpeedViewModel = new TextFieldViewModel(leadingIconSource: RotSpeedIcon,
+            trailingIconSource: null,
+            description: AppResources.RotationSpeed,
+            trailingText: AppResources.UnitRotPerMinute,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
         { IsEnabled = false };
 
-        TeleskopTypViewModel = new TextFieldViewModel(icon: TeleskopTypIcon,
-            showcaseIcon: null,
-            label: AppResources.TeleskopTyp,
-            unit: null,
-            description: null,
+        TeleskopTypViewModel = new TextFieldViewModel(leadingIconSource: TeleskopTypIcon,
+            trailingIconSource: null,
+            description: AppResources.TeleskopTyp,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
@@ -248,51 +243,46 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
 
         // At construction no icon or unit has been set yet, so both are null. The field is rebuilt
         // once a Diary sets them.
-        ApplicationRateViewModel = new TextFieldViewModel(icon: ApplicationRateIcon,
-            showcaseIcon: null,
-            label: TranslationLoader.LoadCalibrationAidTranslation("ApplicationRate"),
-            unit: ApplicationRateUnit,
-            description: null,
+        ApplicationRateViewModel = new TextFieldViewModel(leadingIconSource: ApplicationRateIcon,
+            trailingIconSource: null,
+            description: TranslationLoader.LoadCalibrationAidTranslation("ApplicationRate"),
+            trailingText: ApplicationRateUnit,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
         { IsEnabled = false };
 
-        EntryViewModel = new TextFieldViewModel(icon: EntrySpreadIcon,
-            showcaseIcon: null,
-            label: AppResources.Entry,
-            unit: null,
-            description: null,
+        EntryViewModel = new TextFieldViewModel(leadingIconSource: EntrySpreadIcon,
+            trailingIconSource: null,
+            description: AppResources.Entry,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
         { IsEnabled = false };
 
-        OutryViewModel = new TextFieldViewModel(icon: OutrySpreadIcon,
-            showcaseIcon: null,
-            label: AppResources.Outry,
-            unit: null,
-            description: null,
+        OutryViewModel = new TextFieldViewModel(leadingIconSource: OutrySpreadIcon,
+            trailingIconSource: null,
+            description: AppResources.Outry,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
         { IsEnabled = false };
 
-        ArgusViewModel = new TextFieldViewModel(icon: ArgusIcon,
-            showcaseIcon: null,
-            label: AppResources.ArgusWinkel,
-            unit: null,
-            description: null,
+        ArgusViewModel = new TextFieldViewModel(leadingIconSource: ArgusIcon,
+            trailingIconSource: null,
+            description: AppResources.ArgusWinkel,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default)
         { IsEnabled = false };
 
-        FlightParViewModel = new TextFieldViewModel(icon: FlightParIcon,
-            showcaseIcon: null,
-            label: AppResources.FlightParameter,
-            unit: null,
-            description: null,
+        FlightParViewModel = new TextFieldViewModel(leadingIconSource: FlightParIcon,
+            trailingIconSource: null,
+            description: AppResources.FlightParameter,
+            trailingText: null,
             isPassword: false,
             keyboard: null,
             returnType: ReturnType.Default) 
@@ -337,11 +327,10 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
             // The unit and icon are constructor arguments, so changing either one builds a new
             // field. Text carries over the current rate. A null SpreadSetting formats to an empty
             // string.
-            ApplicationRateViewModel = new TextFieldViewModel(icon: ApplicationRateIcon,
-                showcaseIcon: null,
-                label: TranslationLoader.LoadCalibrationAidTranslation("ApplicationRate"),
-                unit: ApplicationRateUnit,
-                description: null,
+            ApplicationRateViewModel = new TextFieldViewModel(leadingIconSource: ApplicationRateIcon,
+                trailingIconSource: null,
+                description: TranslationLoader.LoadCalibrationAidTranslation("ApplicationRate"),
+                trailingText: ApplicationRateUnit,
                 isPassword: false,
                 keyboard: null,
                 returnType: ReturnType.Default)
@@ -352,11 +341,10 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
         }
         else if (propertyName.Equals("ApplicationRateIcon"))
         {
-            ApplicationRateViewModel = new TextFieldViewModel(icon: ApplicationRateIcon,
-                showcaseIcon: null,
-                label: TranslationLoader.LoadCalibrationAidTranslation("ApplicationRate"),
-                unit: ApplicationRateUnit,
-                description: null,
+            ApplicationRateViewModel = new TextFieldViewModel(leadingIconSource: ApplicationRateIcon,
+                trailingIconSource: null,
+                description: TranslationLoader.LoadCalibrationAidTranslation("ApplicationRate"),
+                trailingText: ApplicationRateUnit,
                 isPassword: false,
                 keyboard: null,
                 returnType: ReturnType.Default)

@@ -12,14 +12,13 @@ using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.IoM.UIFramework.Extensions;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using SpreaderToolbox.Core.Resources.Enums.Settings;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.CalibrationAid.Resx;
 using SpreaderToolbox.Converter;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using SpreaderToolbox.Exceptions;
 using SpreaderToolbox.Core.Interfaces;
 
@@ -107,7 +106,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder.Bot
 
           private void InitializeCommands()
           {
-               CloseCommand = new OverlayCommand(null, null, OverlayCloseType.Close);
+               CloseCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER);
                AddButtonCommand = new DelegateCommand(async () =>
                {
                     await CalculateAndContinue();

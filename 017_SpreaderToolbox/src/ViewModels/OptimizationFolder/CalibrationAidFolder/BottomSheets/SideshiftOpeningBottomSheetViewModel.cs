@@ -33,13 +33,13 @@ public class SideshiftOpeningBottomSheetViewModel : BottomSheetViewModel, IBotto
     public SideshiftOpeningBottomSheetViewModel(string title) : base(false, true, true)
     {
         // Declines the overlay with no callbacks, so closing changes no calibration data.
-        CloseCommand = new OverlayCommand(null, null, OverlayCloseType.Decline);
+        CloseCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER);
         // The trailing close icon declines the sheet in the same way as CloseCommand, through a
         // separate command instance.
         NavigationBarViewModel = new NavigationBarViewModel(title)
         {
             TrailingImageSource = Icons.CLOSE.ToIconFont("UIFrameworkIcons", size: 24),
-            TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.Decline)
+            TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER)
         };
     }
 }

@@ -31,7 +31,7 @@ public class SlideOpeningBottomSheetViewModel : BottomSheetViewModel, IBottomShe
                 Color = Colors.Primary,
                 Size = 24,
             },
-            TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.Decline)
+            TrailingCommand = new OverlayCommand(null, null, OverlayCloseType.CLOSE_AFTER)
         };
     }
     public INavigationBarViewModel NavigationBarViewModel { get; set; }

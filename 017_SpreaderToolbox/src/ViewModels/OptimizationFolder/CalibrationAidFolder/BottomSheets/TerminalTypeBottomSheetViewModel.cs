@@ -2,7 +2,7 @@ using Selviria.IoM.UIFramework.Commands;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using SpreaderToolbox.CalibrationAid.Resx;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Models.UI;

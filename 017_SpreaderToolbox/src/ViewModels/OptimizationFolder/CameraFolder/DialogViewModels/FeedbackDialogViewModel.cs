@@ -2,16 +2,15 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Selviria.IoM.UIFramework.Commands;
-using Selviria.IoM.UIFramework.Services.OverlayService;
+using static Selviria.IoM.UIFramework.Services.OverlayService;
 using Selviria.IoM.UIFramework.ViewModels;
 using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.Enum;
-using SpreaderToolbox.Effects.FontImageSource;
 using SpreaderToolbox.Models.Intern.EasyCheckModels;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Sources;
@@ -81,7 +80,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder.DialogViewM
         public IRadioViewModel CheckBoxViewModelBlurry { get; }
         public IRadioViewModel CheckBoxViewModelCustom { get; }
 
-        public OverlayType OverlayType => OverlayType.PopupOverlay;
+        public OverlayType OverlayType => OverlayType.DIALOG;
 
         /// <summary>
         /// Closing only happens through CloseCommand, so every exit passes through
@@ -114,7 +113,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder.DialogViewM
         /// time.
         /// </summary>
         public OverlayCommand CloseCommand =>
-            new OverlayCommand(SendFeedbackAction, closeType: OverlayCloseType.CustomCloseWithExecute);
+            new OverlayCommand(SendFeedbackAction, closeType: OverlayCloseType.DO_NOT_CLOSE);
 
         public Func<object, Task> SendFeedbackAction => new Func<object, Task>(async (input) =>
         {

@@ -4,7 +4,6 @@ namespace SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder.BottomSh
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [Selviria.IoM.UIFramework.Attributes.ViewProvider(typeof(SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder.BottomSheets.EnterWeightBottomSheetViewModel))]
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/OptimizationFolder/CalibrationAidFolder/BottomSheets/EnterWeightBottomSheet.xaml")]
     public partial class EnterWeightBottomSheet : global::Xamarin.Forms.StackLayout
     {
         public EnterWeightBottomSheet ()
