@@ -46,7 +46,7 @@ namespace SpreaderToolbox.Services
         /// diary's profile. Precondition: diaries is non-empty, since First() throws on an empty
         /// list.
         /// </summary>
-        private async Task<MachineProfile> DetectMachineProfile(MachineNumber machineNumber, System.Collections.Generic.IList<Diary> diaries, CancellationToken cancellationToken)
+        private async Task<MachineProfile> DetectMachineProfile(MachineNumber machineNumber, global::System.Collections.Generic.IList<Diary> diaries, CancellationToken cancellationToken)
         {
             try
             {
@@ -114,7 +114,7 @@ namespace SpreaderToolbox.Services
         /// Returns the backend diary list, newest first, after inserting every diary not already
         /// stored locally.
         /// </summary>
-        private async Task<System.Collections.Generic.IList<Diary>> LoadAllDiaries(MachineNumber machineNumber, CancellationToken cancellationToken)
+        private async Task<global::System.Collections.Generic.IList<Diary>> LoadAllDiaries(MachineNumber machineNumber, CancellationToken cancellationToken)
         {
             logger.LogDebug("inserting all diaries from backend for {machineNumber}", machineNumber);
             var diaryReferenceIds = await selmeRoApi.GetAllDiariesByMachine((string)machineNumber, cancellationToken).ConfigureAwait(false);

@@ -1,11 +1,13 @@
 using System;
 using Selviria.IoM.AppFramework.Core.IoC;
 using Selviria.IoM.UIFramework;
+using Selviria.IoM.UIFramework.Services;
 using MQTTnet;
 using MQTTnet.Diagnostics.Logger;
 using Nito.AsyncEx;
 using Plugin.LatestVersion;
 using Plugin.LatestVersion.Abstractions;
+using SpreaderToolbox.API;
 using SpreaderToolbox.API.Authentication;
 using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.Core.Services.Favorites;
@@ -47,7 +49,7 @@ using SpreadTableSettingsPage = SpreaderToolbox.Views.SettingsFolder.SpreadTable
 using SelectCurrentEnvironmentPage = SpreaderToolbox.Views.SettingsFolder.SelectCurrentEnvironmentPage;
 using WhatsNewPage = SpreaderToolbox.Views.SettingsFolder.WhatsNewPage;
 using HomePage = SpreaderToolbox.Views.HomePage;
-using LoginPage = Selviria.IoM.UIFramework.LoginPage;
+using LoginPage = SpreaderToolbox.Views.LoginPage;
 using IInstallationIdProvider = SpreaderToolbox.Services.IInstallationIdProvider;
 using Xamarin.Essentials.Implementation;
 using Xamarin.Essentials.Interfaces;
@@ -87,6 +89,7 @@ namespace SpreaderToolbox.Setup
             _options = options;
             RegisterSingleton<IReportService, ReportService>();
             RegisterSingleton<IXmlParserService, XmlParserService>();
+            RegisterSingleton<IBulletinParsingService, BulletinParsingService>();
             RegisterSingleton<ICultureProvider, CultureProvider>();
             RegisterManySingleton(typeof(PropertyService), typeof(IAccessTokenStorage), typeof(IPropertyService));
             RegisterSingleton<IFavoritesRepository, FavoritesRepository>();
@@ -165,13 +168,16 @@ namespace SpreaderToolbox.Setup
             {
                 var installationId = p.Resolve<IInstallationIdProvider>().InstallationId;
                 var endpointConfig = p.Resolve<EndpointConfiguration>();
-                return new MqttTlsConnectionString(endpointConfig.Server, endpointConfig.Port, installationId);
+                // The local broker of this machine is reached without TLS.
+                return ApiStorage.SelectedEnvironment == SpreaderEnvironment.LOCAL
+                    ? new MqttConnectionString(endpointConfig.Server, endpointConfig.Port, installationId)
+                    : (IMqttConnectionString)new MqttTlsConnectionString(endpointConfig.Server, endpointConfig.Port, installationId);
             });
 
             RegisterSingleton<IMqttNetLogger, MqttLogger>();
             // The factory receives the registered logger so MQTTnet diagnostics go through
             // MqttLogger.
-            RegisterFactory<IMqttFactory>((p) => new MqttFactory(p.Resolve<IMqttNetLogger>()));
+            RegisterFactory<MqttClientFactory>(p => new MqttClientFactory(p.Resolve<IMqttNetLogger>()));
             RegisterSingleton<IMessageParser, JsonMessageParser>();
             RegisterSingleton<IMessageFormatter, JsonMessageFormatter>();
             RegisterSingleton<IMqttConnectionService, MqttConnectionService>();
@@ -244,6 +250,9 @@ namespace SpreaderToolbox.Setup
             RegisterForNavigation<EasyMixOverviewPage>();
 
             RegisterForNavigation<ChooseOptimizationPage>();
+            RegisterForNavigation<SpreaderToolbox.ArgusXTOnline.Monitoring.Views.OnlineMonitoringStatusPage, SpreaderToolbox.ArgusXTOnline.Monitoring.ViewModels.OnlineMonitoringStatusPageViewModel>();
+            RegisterForNavigation<SpreaderToolbox.ArgusXTOnline.Monitoring.Views.OnlineMonitoringConfigPage, SpreaderToolbox.ArgusXTOnline.Monitoring.ViewModels.OnlineMonitoringConfigPageViewModel>();
+            RegisterForNavigation<SpreaderToolbox.ArgusXTOnline.Monitoring.Views.OnlineMonitoringLegendPage, SpreaderToolbox.ArgusXTOnline.Monitoring.ViewModels.OnlineMonitoringLegendPageViewModel>();
 
             RegisterForNavigation<
                     SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder.CalibrationAidOperationSelectionPage>();

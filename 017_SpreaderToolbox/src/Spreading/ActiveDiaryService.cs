@@ -5,8 +5,6 @@ using Selviria.IoM.AppFramework.Core;
 using Microsoft.Extensions.Logging;
 using SpreaderToolbox.API;
 using SpreaderToolbox.API.Definitions;
-using SpreaderToolbox.Common.Async.Extensions;
-using SpreaderToolbox.Core.Extensions;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.MQTT;
 using SpreaderToolbox.MQTT.Diary;

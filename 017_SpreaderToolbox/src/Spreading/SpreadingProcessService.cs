@@ -101,7 +101,7 @@ public sealed class SpreadingProcessService : ISpreadingProcessService
 
         // An "update_failed" reply is reported as NONE, not as a rejection.
         return response.Information == "remote_update_request_finished"
-            ? CurrentSpreadProcessChange.SYNCED_ACKNOWLEDGED
+            ? CurrentSpreadProcessChange.SYNCED
             : CurrentSpreadProcessChange.NONE;
     }
 

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Selviria.IoM.Messaging;
-using Selviria.SelmeRo.CommonTypes.Public.Base;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Installation;
 using Microsoft.Extensions.Logging;
 using Nito.AsyncEx;
 using Nito.Disposables;
@@ -248,7 +246,7 @@ public sealed class SynchronizationService : ISynchronizationService
                 logger.LogDebug(
                     $"Triggering synchronization for basic data as its content state is {groupInfo.ContentState}");
                 var subContext = context.CreateSubContext("basic");
-                yield return _basicSynchronization.Perform(subContext);
+                yield return _basicSynchronization.Perform(subContext, subContext.CancellationToken);
             }
         }
     }

@@ -10,8 +10,8 @@ using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using CommunityToolkit.Mvvm.Input;
-using Prism.Common;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
@@ -25,7 +25,7 @@ using SpreaderToolbox.Enum;
 using SpreaderToolbox.Extensions.StringExtensions;
 using SpreaderToolbox.Models.UI;
 using SpreaderToolbox.Models.UI.CustomListItems;
-using SpreaderToolbox.QR.Extensions.StringQrExtension;
+using SpreaderToolbox.QR.Extensions;
 using SpreaderToolbox.QR.Services;
 using SpreaderToolbox.Resources;
 using SpreaderToolbox.Resx;
@@ -514,7 +514,7 @@ namespace SpreaderToolbox.ViewModels
                                   {
                                       try
                                       {
-                                          await NavigateTo("MachineProfileMachineTypePage").ConfigureAwait(true);
+                                          await _overlayService.ShowOverlay(createProfileBottomSheetItem).ConfigureAwait(true);
                                       }
                                       catch (Exception e)
                                       {

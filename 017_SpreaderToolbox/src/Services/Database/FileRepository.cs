@@ -6,7 +6,6 @@ using LiteDB;
 using Microsoft.Extensions.Logging;
 using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.DependencyServices.RepositoryInterfaces;
-using SpreaderToolbox.Ext;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Synchronization.Data;
 using Selviria.IoM.AppFramework.Core.Logging;

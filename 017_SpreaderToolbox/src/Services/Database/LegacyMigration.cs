@@ -13,6 +13,7 @@ using Unit_Conversion.Enums;
 
 namespace SpreaderToolbox.Services.Database
 {
+    using User = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.User;
     /// <summary>
     /// <para>
     /// The legacy migration should only be used once when the user gets
@@ -138,7 +139,7 @@ namespace SpreaderToolbox.Services.Database
 
             // there is no path.To. afterwards this is an new database, 
             // which needs to be migrated into the latest schema
-            return new MigrationResult(DatabaseTreatment.New, path.From);
+            return new MigrationResult(DatabaseTreatment.REOPEN, path.From);
         }
 
         /// <summary>
@@ -149,7 +150,7 @@ namespace SpreaderToolbox.Services.Database
         {
             return new ContentGroupInfo(
                 ContentGroup.GetMachineProfile(profileId), 
-                SynchronizationState.Initial, 
+                SynchronizationState.INITIALIZATION_REQUIRED, 
                 null
             );
         }

@@ -4,7 +4,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using LiteDB;
 using Microsoft.Extensions.Logging;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
-using SpreaderToolbox.Models.Diary.Box;
+using SpreaderToolbox.Synchronization;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Synchronization.Data;
 using SpreaderToolbox.Synchronization.Models;

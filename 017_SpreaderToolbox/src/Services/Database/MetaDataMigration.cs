@@ -2,6 +2,7 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadTableDependencies;
 using Selviria.IoM.AppFramework.Core.Logging;
 using LiteDB;
 using Microsoft.Extensions.Logging;
+using SpreaderToolbox.Synchronization.Data;
 using SpreaderToolbox.Synchronization.Data.Migrations;
 using SpreaderToolbox.Synchronization.Models;
 using System;
@@ -74,7 +75,7 @@ namespace SpreaderToolbox.Services.Database
             }
 
             // Reports version 3 even when some documents failed and were only logged.
-            return new MigrationResult(DatabaseTreatment.Migration, MIGRATION_VERSION);
+            return new MigrationResult(DatabaseTreatment.PROCEED, MIGRATION_VERSION);
 
         }
 

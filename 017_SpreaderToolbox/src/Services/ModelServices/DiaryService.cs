@@ -87,7 +87,7 @@ namespace SpreaderToolbox.Services.ModelServices
             }
         }
 
-        public IEnumerable<Diary> GetDiaries(System.Linq.Expressions.Expression<Func<Diary, bool>> filter = null, bool includeDeleted = false)
+        public IEnumerable<Diary> GetDiaries(global::System.Linq.Expressions.Expression<Func<Diary, bool>> filter = null, bool includeDeleted = false)
         {
             // Searches every registered machine profile database, so a filter matches across all
             // profiles and results come back grouped by profile in registry order.
@@ -129,7 +129,7 @@ namespace SpreaderToolbox.Services.ModelServices
             {
                 // Ids are compared without regard to case, so every entry whose id differs only in
                 // letter case is removed too.
-                var expression = (System.Linq.Expressions.Expression<Func<Diary, bool>>)(d => d.id.Equals(diary.id, StringComparison.OrdinalIgnoreCase));
+                var expression = (global::System.Linq.Expressions.Expression<Func<Diary, bool>>)(d => d.id.Equals(diary.id, StringComparison.OrdinalIgnoreCase));
                 var identifiable = ContentGroup.GetMachineProfile(diary.machineProfile.id);
                 GetCollection(identifiable).DeleteMany(expression);
             }

@@ -64,7 +64,7 @@ namespace SpreaderToolbox.Services.ModelServices
                 // A created profile is marked as synchronized without a server response, while
                 // UpdateProfile and InsertProfile store the info with the constructor's default
                 // state.
-                await _contentGroupInfoService.StoreAsync(new ContentGroupInfo(contentGroup, SynchronizationState.SynchronizedWithoutServerRespons));
+                await _contentGroupInfoService.StoreAsync(new ContentGroupInfo(contentGroup, SynchronizationState.UPDATE_REQUIRED));
                 // Cached filter elements may be built from profile data, so they are cleared after
                 // every write.
                 _appFilterElementService.ClearCache();
@@ -111,7 +111,7 @@ namespace SpreaderToolbox.Services.ModelServices
 
                 await _databaseRegistry.GetOrOpenCollection<MachineProfile>(ContentGroup.GetMachineProfile(profileId)).UpsertAsync(pObject).ConfigureAwait(false);
                 var contentGroup = ContentGroup.GetMachineProfile(profileId);
-                await _contentGroupInfoService.StoreAsync(new ContentGroupInfo(contentGroup)).ConfigureAwait(false);
+                await _contentGroupInfoService.StoreAsync(new ContentGroupInfo(contentGroup, default)).ConfigureAwait(false);
                 _appFilterElementService.ClearCache();
                 await _machineProfileObservationService.Observe(pObject).ConfigureAwait(false);
                 return pObject;
@@ -135,7 +135,7 @@ namespace SpreaderToolbox.Services.ModelServices
 
                 await _databaseRegistry.GetOrOpenCollection<MachineProfile>(ContentGroup.GetMachineProfile(profileId)).UpsertAsync(pObject).ConfigureAwait(false);
                 var contentGroup = ContentGroup.GetMachineProfile(profileId);
-                await _contentGroupInfoService.StoreAsync(new ContentGroupInfo(contentGroup)).ConfigureAwait(false);
+                await _contentGroupInfoService.StoreAsync(new ContentGroupInfo(contentGroup, default)).ConfigureAwait(false);
                 _appFilterElementService.ClearCache();
                 // Observation is stopped before it is restarted, so re-inserting a profile that is
                 // already observed does not leave two observations.
@@ -153,7 +153,7 @@ namespace SpreaderToolbox.Services.ModelServices
         }
 
         /// <inheritdoc />
-        public async Task<IEnumerable<MachineProfile>> GetMachineProfiles(System.Linq.Expressions.Expression<Func<MachineProfile, bool>> filter = null)
+        public async Task<IEnumerable<MachineProfile>> GetMachineProfiles(global::System.Linq.Expressions.Expression<Func<MachineProfile, bool>> filter = null)
         {
             var machineProfiles = new List<MachineProfile>();
             // Every registered content group is scanned, and only the machine profile groups are

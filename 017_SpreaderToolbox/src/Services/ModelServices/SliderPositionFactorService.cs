@@ -24,7 +24,7 @@ namespace SpreaderToolbox.Services.ModelServices
         /// <summary>
         /// Not async: a failure while opening the store throws here, before any task is returned.
         /// </summary>
-        public Task<IEnumerable<SliderPositionFactor>> GetSliderPositionFactors(Expression<System.Func<SliderPositionFactor, bool>>? filter = null)
+        public Task<IEnumerable<SliderPositionFactor>> GetSliderPositionFactors(Expression<global::System.Func<SliderPositionFactor, bool>>? filter = null)
         {
             ILiteCollectionAsync<SliderPositionFactor> collection = databaseRegistry.GetOrOpen(ContentGroup.Basic).GetCollection<SliderPositionFactor>();
 

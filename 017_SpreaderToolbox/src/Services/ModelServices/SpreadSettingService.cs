@@ -10,7 +10,6 @@ using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Models;
 using SpreaderToolbox.QR;
 using SpreaderToolbox.Synchronization.Data;
-using SpreaderToolbox.Synchronization.Extensions;
 using SpreaderToolbox.Synchronization.Models;
 
 namespace SpreaderToolbox.Services.ModelServices
@@ -76,7 +75,7 @@ namespace SpreaderToolbox.Services.ModelServices
 
             // Ids are matched case-insensitively, so ids that differ only in case count as the
             // same setting.
-            var idExpression = (System.Linq.Expressions.Expression<System.Func<SpreadSetting, bool>>)(s => s.id.Equals(id, StringComparison.OrdinalIgnoreCase));
+            var idExpression = (global::System.Linq.Expressions.Expression<global::System.Func<SpreadSetting, bool>>)(s => s.id.Equals(id, StringComparison.OrdinalIgnoreCase));
             foreach (var collection in GetAllCollections())
             {
                 var dbItem = await collection.FindOneAsync(idExpression).ConfigureAwait(false);
@@ -99,7 +98,7 @@ namespace SpreaderToolbox.Services.ModelServices
             }
 
             ILiteCollectionAsync<SpreadSetting> collection = GetCustomCollection();
-            var idExpression = (System.Linq.Expressions.Expression<System.Func<SpreadSetting, bool>>)(s => s.id.Equals(id, StringComparison.OrdinalIgnoreCase));
+            var idExpression = (global::System.Linq.Expressions.Expression<global::System.Func<SpreadSetting, bool>>)(s => s.id.Equals(id, StringComparison.OrdinalIgnoreCase));
             var dbItem = await collection.FindOneAsync(idExpression).ConfigureAwait(false);
             if (dbItem != null)
             {
@@ -109,7 +108,7 @@ namespace SpreaderToolbox.Services.ModelServices
             return null;
         }
 
-        public async Task<IEnumerable<SpreadSetting>> GetSpreadSettings(Identifiable identifiable, System.Linq.Expressions.Expression<System.Func<SpreadSetting, bool>> findExpression = null)
+        public async Task<IEnumerable<SpreadSetting>> GetSpreadSettings(Identifiable identifiable, global::System.Linq.Expressions.Expression<global::System.Func<SpreadSetting, bool>> findExpression = null)
         {
             var collection = GetCollection(identifiable);
             await EnsureIndexes(collection).ConfigureAwait(false);

@@ -25,7 +25,7 @@ namespace SpreaderToolbox.Services.ModelServices
         /// Not async, so a failure opening the store throws to the caller directly, not through the
         /// task.
         /// </summary>
-        public Task<IEnumerable<Translation>> GetTranslations(Expression<System.Func<Translation, bool>>? filter = null)
+        public Task<IEnumerable<Translation>> GetTranslations(Expression<global::System.Func<Translation, bool>>? filter = null)
         {
             ILiteCollectionAsync<Translation> collection = databaseRegistry.GetOrOpen(ContentGroup.Basic).GetCollection<Translation>();
 

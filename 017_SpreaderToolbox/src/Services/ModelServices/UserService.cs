@@ -7,6 +7,7 @@ using System.Linq;
 
 namespace SpreaderToolbox.Services.ModelServices
 {
+    using User = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.User;
     /// <summary>
     /// Class for handling CRUD processes for user. 
     /// </summary>
@@ -48,12 +49,12 @@ namespace SpreaderToolbox.Services.ModelServices
                     author = "app",
                     createdAt = DateTime.Now,
                     id = Guid.NewGuid().ToString(),
-                    diaryIds = new System.Collections.Generic.List<string>(),
-                    machineProfilesIds = new System.Collections.Generic.List<string>(),
-                    materialTestIds = new System.Collections.Generic.List<Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.UserDependencies.MaterialFavorite>(),
+                    diaryIds = new global::System.Collections.Generic.List<string>(),
+                    machineProfilesIds = new global::System.Collections.Generic.List<string>(),
+                    materialTestIds = new global::System.Collections.Generic.List<Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.UserDependencies.MaterialFavorite>(),
                     revision = 0,
-                    notes = new System.Collections.Generic.List<Selviria.SelmeRo.CommonTypes.Public.Common.Note>(),
-                    customerRequestsIds = new System.Collections.Generic.List<string>()
+                    notes = new global::System.Collections.Generic.List<Selviria.SelmeRo.CommonTypes.Public.Common.Note>(),
+                    customerRequestsIds = new global::System.Collections.Generic.List<string>()
                 };
 
                 await collection.InsertAsync(user).ConfigureAwait(false);
@@ -96,7 +97,7 @@ namespace SpreaderToolbox.Services.ModelServices
             {
                 return;
             }
-            user.materialTestIds = new System.Collections.Generic.List<Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.UserDependencies.MaterialFavorite>();
+            user.materialTestIds = new global::System.Collections.Generic.List<Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.UserDependencies.MaterialFavorite>();
             
             var collection = databaseRegistry.GetOrOpenCollection<User>(ContentGroup.Basic);
             await collection.UpdateAsync(user).ConfigureAwait(false);

@@ -25,7 +25,7 @@ namespace SpreaderToolbox.Services.ModelServices
         /// The task is handed back unawaited, so errors from opening the store surface
         /// synchronously.
         /// </summary>
-        public Task<IEnumerable<WorkingWidthLookupObject>> GetWorkingWidthLookUpObjects(Expression<System.Func<WorkingWidthLookupObject, bool>>? filter = null)
+        public Task<IEnumerable<WorkingWidthLookupObject>> GetWorkingWidthLookUpObjects(Expression<global::System.Func<WorkingWidthLookupObject, bool>>? filter = null)
         {
             ILiteCollectionAsync<WorkingWidthLookupObject> collection = databaseRegistry.GetOrOpen(ContentGroup.Basic).GetCollection<WorkingWidthLookupObject>();
 

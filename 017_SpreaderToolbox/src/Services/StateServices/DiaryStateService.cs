@@ -16,9 +16,7 @@ using SpreaderToolbox.Models.UI.DisplayElements;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services.EasyMix;
 using SpreaderToolbox.Services.System;
-using SpreaderToolbox.Services.System.Logging;
 using Xamarin.Forms;
-using SpreaderToolbox.Entities;
 using SpreaderToolbox.Core.Extensions;
 using System;
 using System.Threading.Tasks;
@@ -361,7 +359,7 @@ namespace SpreaderToolbox.Services.StateServices
                     // and the match ignores case, so a name like "Auto M" maps to M. If parsing
                     // fails, the limits stay at 0 to 100 meters and only the machine's own widths
                     // bound the choice.
-                    if (Enum.TryParse<Discs>(disc.type.Replace("Auto", string.Empty).Replace(" ", string.Empty), true, out Discs discTs))
+                    if (global::System.Enum.TryParse<Discs>(disc.type.Replace("Auto", string.Empty).Replace(" ", string.Empty), true, out Discs discTs))
                     {
                         workingWidthMaxLimit = this.GetWorkingWidthMaxLimitForDiscType(discTs, acWeite50);
                         workingWidthMinLimit = this.GetWorkingWidthMinLimitForDiscType(discTs);

@@ -1,3 +1,4 @@
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -161,7 +162,7 @@ namespace SpreaderToolbox.Services.StateServices
             {
                 var context = DiarySynchronizationContext.Create();
                 this.logger.LogDebug("triggering diary sync");
-                _diarySynchronizationService.Perform(context);
+                _diarySynchronizationService.Perform(context, context.CancellationToken);
                 return true;
             });
         }

@@ -1,12 +1,9 @@
 using System.Linq;
-using Selviria.SelmeRo.CommonTypes.OnnxConverterModels;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
-using BasicCalculation;
 using Microsoft.Extensions.Logging;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.Helper;
-using SpreaderToolbox.Models.ServiceModels;
 using SpreaderToolbox.Synchronization;
 using Xamarin.Essentials;
 using DevicePlatform = Xamarin.Essentials.DevicePlatform;

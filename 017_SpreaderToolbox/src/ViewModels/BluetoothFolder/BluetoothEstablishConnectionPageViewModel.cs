@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Selviria.IoM.UIFramework.BLE.ConnectionEstablishment;
-using Selviria.IoM.UIFramework.Services.OverlayService;
+using static Selviria.IoM.UIFramework.Services.OverlayService;
 using CommunityToolkit.Mvvm.Input;
 using Prism.Services;
 using Nito.AsyncEx;
@@ -54,7 +54,7 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
             // dropped, and the alert task is not awaited.
             switch (information)
             {
-                case DisplayableUserInformation.HowtoActivateCoupling:
+                case DisplayableUserInformation.ACTIVATE_COUPLING:
                     pageDialogService.DisplayAlertAsync(AppResources.BleCouplingHowtoActivateTitle, AppResources.BleCouplingHowtoActivateCoupling, AppResources.DisplayAlertOk);
                     break;
             }

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using Selviria.IoM.UIFramework.BLE.ParamBin;
 using MongoDB.Bson;
 using Prism.Mvvm;
 using Prism.Navigation;
@@ -16,8 +15,8 @@ using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Synchronization;
 using SpreaderToolbox.Synchronization.Models;
-using SpreaderToolbox.Utils;
 using Xamarin.Forms;
+using UserSetting = SpreaderToolbox.Core.Models.UserSetting;
 
 namespace SpreaderToolbox.ViewModels.BluetoothFolder
 {
@@ -66,7 +65,7 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
 
         public bool QrIsVisible
         {
-            get { return FeatureFlag.ArgusXTOnline; }
+            get { return FeatureFlags.ARGUS_XT; }
         }
 
         public bool ShowSecretButton
@@ -112,23 +111,23 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
         /// </summary>
         public bool filterActive
         {
-            get { return _userSetting?.filterActive ?? false; }
+            get { return _userSetting?.FilterActive ?? false; }
             set
             {
                 if (_userSetting != null)
-                    _userSetting.filterActive = value;
+                    _userSetting.FilterActive = value;
             }
         }
 
-        public ImageSource LeftImageSource => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_arrow_back.png", null);
+        public ImageSource LeftImageSource => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_arrow_back.png");
 
-        public ImageSource UserImage => ImageSource.FromResource("SpreaderToolbox.Resources.Diverses.max_mustermann.png", null);
+        public ImageSource UserImage => ImageSource.FromResource("SpreaderToolbox.Resources.Diverses.max_mustermann.png");
 
-        public ImageSource AbdrehenLicence => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_haken_klein.png", null);
+        public ImageSource AbdrehenLicence => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_haken_klein.png");
 
-        public ImageSource BefuellenLicence => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_haken_klein.png", null);
+        public ImageSource BefuellenLicence => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_haken_klein.png");
 
-        public ImageSource WiegesystemLicence => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_kreuz_klein.png", null);
+        public ImageSource WiegesystemLicence => ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_kreuz_klein.png");
 
         public string UserName => AppResources.UserSettings;
 
@@ -149,11 +148,11 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
         {
             base.OnNavigatedTo(parameters);
             _userSetting = _propertyService.LoadUserSetting();
-            var lastSync = _propertyService.LoadDailySync();
+            var lastSync = _propertyService.LoadDailySyncDate();
             // Dates before 2000, such as a default DateTime, mean no sync has happened yet and are
             // shown as "-". "{0:f}" is the long date with short time in the current culture.
             LastSyncText = lastSync < new DateTime(2000, 1, 1) ? "-" : string.Format("{0:f}", lastSync);
-            filterActive = _userSetting.filterActive;
+            filterActive = _userSetting.FilterActive;
             // A null countryFilter leaves every country disabled. Enabled countries come first,
             // and each group is sorted alphabetically. For a filter {"fr","at"} the order is at,
             // fr, ar, au, be and so on.
@@ -233,7 +232,7 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
                 .Select(c => new
                 {
                     c,
-                    active = _userSetting.countryFilter?.Contains(c) ?? false
+                    active = _userSetting.CountryFilter?.Contains(c) ?? false
                 })
                 .Select(a => new CountryItem { Country = a.c, Enabled = a.active })
                 .ToList()
@@ -264,13 +263,13 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
             {
                 if (date.Enabled)
                 {
-                    if (!_userSetting.countryFilter.Contains(date.Country))
-                        _userSetting.countryFilter.Add(date.Country);
+                    if (!_userSetting.CountryFilter.Contains(date.Country))
+                        _userSetting.CountryFilter.Add(date.Country);
                 }
                 else
                 {
-                    if (_userSetting.countryFilter.Contains(date.Country))
-                        _userSetting.countryFilter.Remove(date.Country);
+                    if (_userSetting.CountryFilter.Contains(date.Country))
+                        _userSetting.CountryFilter.Remove(date.Country);
                 }
             }
 
@@ -292,7 +291,7 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
         {
             await SaveUserSetting();
             _syncService.TriggerSynchronization(SynchronizationModeRequest.DirectSync);
-            await _propertyService.StoreDailySync(DateTime.Now).ConfigureAwait(true);
+            await _propertyService.StoreDailySyncDate(DateTime.Now).ConfigureAwait(true);
             await NavigateHome();
         }
 

@@ -24,7 +24,6 @@ using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using SpreaderToolbox.Core.Extensions;
 using SpreaderToolbox.Services.EasyMix;
 using SpreaderToolbox.Services.Features;
 using SpreaderToolbox.Synchronization;

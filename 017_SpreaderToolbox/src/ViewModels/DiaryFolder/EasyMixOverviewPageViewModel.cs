@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Selviria.IoM.AppFramework.Common.Interfaces;
 using Selviria.IoM.AppFramework.Core.Logging;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.Extensions;

@@ -29,14 +29,12 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
 using Selviria.IoM.AppFramework.BLE;
 using Selviria.IoM.UIFramework;
 using Xamarin.Forms;
-using static SpreaderToolbox.ProductDatabase.ProductDatabaseExtensions;
 using Unit_Conversion.DependencyServices.ServiceInterfaces;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.System;
 using Microsoft.Extensions.Logging;
-using SpreaderToolbox.Core.Models.MachineConfigurations;
 using Selmero.Dotnet.CalibrationFactorCalculation.Models;
 using Selmero.Dotnet.CalibrationFactorCalculation.Extensions;
 using Selmero.Dotnet.CalibrationFactorCalculation.Services;
@@ -51,7 +49,9 @@ using SpreaderToolbox.Units;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.SelmeRo.CommonTypes.Public.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
-using SpreaderToolbox.DependencyServices.ModelServices;
+using BoundarySpreadSetting = Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies.BoundarySpreadSetting;
+using SpreadVolumeControl = Selmero.Dotnet.CalibrationFactorCalculation.Models.SpreadVolumeControl;
+using SpreaderToolbox.Services.ProductDatabase;
 
 namespace SpreaderToolbox.ViewModels.DiaryFolder
 {
@@ -331,12 +331,12 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
 
             await FillUiWithData();
 
-            StreugutType type = AppFilterElementExtensions.GetStreugutType(this.DiaryStateService.diaryState?.diary?.materialFavorite
+            StreugutType type = SpreaderToolbox.ProductDatabase.CommonTypes.AppFilterElementExtensions.GetStreugutType(this.DiaryStateService.diaryState?.diary?.materialFavorite
                 ?.appFilterElement);
 
             switch (type)
             {
-                case Selviria.SelmeRo.CommonTypes.Public.Common.StreugutType.Schneckenkorn:
+                case Selviria.SelmeRo.CommonTypes.Public.Common.StreugutType.SonderFein:
                     this.StreugutType = AppResources.StreugutTypeFein;
 
                     // The delay lets the page finish showing before the warning about fine
@@ -345,7 +345,7 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                     await Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () => await this.pageDialogService.DisplayAlertAsync(AppResources.Hint, AppResources.SchneckenkornWarnung, AppResources.DisplayAlertOk).ConfigureAwait(true));
 
                     break;
-                case Selviria.SelmeRo.CommonTypes.Public.Common.StreugutType.Grobkorn:
+                case Selviria.SelmeRo.CommonTypes.Public.Common.StreugutType.SonderGrob:
                     this.StreugutType = AppResources.StreugutTypeGrob;
 
                     break;
@@ -885,11 +885,11 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                 // The sync token is cleared before the transfer and only renewed after
                 // TransferProducts returns. If the transfer throws, the diary keeps no token that
                 // claims it was synchronised.
-                ClearProductDatabaseSyncToken(Diary);
+                Diary.ClearProductDatabaseSyncToken();
 
                 workingResult = await _bluetoothService.TransferProducts(products);
 
-                UpdateProductDatabaseSyncToken(Diary, products);
+                Diary.UpdateProductDatabaseSyncToken(products);
             }
             catch
             {

@@ -226,7 +226,7 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder
                     break;
                 // The first setting of the diary opens with lastSpread and without a history id.
                 case InitialSpreadSettingHistoryElement: // initial
-                    await NavigateTo("SpreadSettingPage", BaseSpreadSettingDetailViewModel.CreateNavigationParameters(diaryCarouselItem.Diary.id, null, lastSpread: true), false).ConfigureAwait(false);
+                    await NavigateTo("SpreadSettingPage", BaseSpreadSettingDetailViewModel.CreateNavigationParameters(diaryCarouselItem.Diary.id, null, isInitialSpreadSetting: true), false).ConfigureAwait(false);
                     break;
                 default:
                     // First throws when no mobile test kit test has the element's id. This also

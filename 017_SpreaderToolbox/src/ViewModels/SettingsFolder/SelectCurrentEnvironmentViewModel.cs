@@ -87,12 +87,12 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
             await dialogService.ShowOverlay(new DefaultDialogViewModel(
                 AppResources.SelectEnvironmentWarningDialogTitle,
                 AppResources.SelectEnvironmentWarningDialogMessage,
-                positiveButtonText: AppResources.SelectEnvironmentWarningDialogPositive,
-                positiveCommand: new OverlayCommand<ApiRadioItemViewModel>(DeleteDataAndChangeEnvironment, null, OverlayCloseType.AFTER_EXECUTE),
-                positiveCommandParameter: itemViewModel,
-                negativeButtonText: AppResources.SelectEnvironmentWarningDialogNegative,
-                negativeCommand: new OverlayCommand(),
-                isCloseableByOutsideClick: true));
+                primaryButtonText: AppResources.SelectEnvironmentWarningDialogPositive,
+                primaryButtonCommand: new OverlayCommand<ApiRadioItemViewModel>(DeleteDataAndChangeEnvironment, null, OverlayCloseType.CLOSE_AFTER),
+                primaryButtonCommandParameter: itemViewModel,
+                secondaryButtonText: AppResources.SelectEnvironmentWarningDialogNegative,
+                secondaryButtonCommand: new OverlayCommand(),
+                useClickOutsideToClose: true));
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 // construction.
                 ApiStorage.SetEnvironment(itemViewModel.EnvironmentType);
 
-                await dialogService.ShowOverlay(new DefaultDialogViewModel(AppResources.SelectEnvironmentDialogTitle, AppResources.SelectEnvironmentDialogMessage, isCloseableWithSlideDown: true, isCloseableByOutsideClick: true));
+                await dialogService.ShowOverlay(new DefaultDialogViewModel(AppResources.SelectEnvironmentDialogTitle, AppResources.SelectEnvironmentDialogMessage, useClickOutsideToClose: true));
             });
         }
     }

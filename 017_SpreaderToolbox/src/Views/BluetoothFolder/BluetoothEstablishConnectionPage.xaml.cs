@@ -4,8 +4,6 @@ using SpreaderToolbox.Core.Models.Features;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using Prism.Navigation.Xaml;
-using Prism.Services.Dialogs;
 using Prism.Navigation;
 using Selviria.IoM.UIFramework.BLE.ConnectionEstablishment;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Selviria.IoM.UIFramework.XamarinFormsExtensions;
 using PanCardView;
 using Prism.Navigation;
 using SpreaderToolbox.Attributes;
@@ -15,37 +14,17 @@ using Xamarin.Forms.Xaml;
 
 namespace SpreaderToolbox.Views.DiaryFolder
 {
-	[Feature(FeatureType.DiaryOverview)]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DiaryOverviewPage : BaseContentPage
 	{
         //Fields
-        ICommand newDiaryCommand;
-        readonly SwipeGestureRecognizer swipeGestureRecognizer;
+        SwipeGestureRecognizer swipeGestureRecognizer;
 
-        DiaryOverviewPage outerPage;
-        Grid LayoutGrid;
-        StackLayout SpecialBar;
-
-        public DiaryOverviewPage()
+        private void AddSwipeGesture()
 		{
-			InitializeComponent();
-
             //Set GestureRecognizer
-            carousel = (Carousel)this.FindByName("Carousel");
             swipeGestureRecognizer = new SwipeGestureRecognizer { Direction = SwipeDirection.Left | SwipeDirection.Right };
             swipeGestureRecognizer.Swiped += OnSwiped;
-            carousel.GestureRecognizers.Add(swipeGestureRecognizer);
-
-
-            // Keep the button's existing tap command before it is replaced, so Execute can still
-            // run it once the diary count check passes.
-            newDiaryCommand = this.FindByControlRecursive<SelviriaButton>("NewDiaryButton").TapCommand;
-
-            this.FindByControlRecursive<SelviriaButton>("NewDiaryButton").TapCommand = null;
-            // From here on, taps on the new diary button always go through Execute.
-            this.FindByControlRecursive<SelviriaButton>("NewDiaryButton").TapCommand = new Command(Execute);
- 
+            LayoutGrid.GestureRecognizers.Add(swipeGestureRecognizer);
         }
 
         /// <summary>
@@ -118,7 +97,7 @@ namespace SpreaderToolbox.Views.DiaryFolder
                 IsCyclical = false,
                 PositionShiftValue = 60,
                 VerticalOptions = LayoutOptions.Start,
-                ItemTemplate = new DataTemplate(LoadDataTemplate)
+                ItemTemplate = new DataTemplate(LoadDiaryItemTemplate)
             };
             coverFlow.SetBinding(CardsView.IsAutoInteractionRunningProperty, "isAutoAnimationRunning");
             coverFlow.SetBinding(CardsView.IsUserInteractionRunningProperty, "isUserInteractionRunning");
@@ -239,38 +218,6 @@ namespace SpreaderToolbox.Views.DiaryFolder
 
             Content = LayoutGrid;
         }
-
-        /// <summary>
-        /// This is async void, so failures are caught inside. A tap does nothing unless the
-        /// BindingContext is a DiaryOverviewPageViewModel.
-        /// </summary>
-        async void Execute()
-        {
-            if (BindingContext is DiaryOverviewPageViewModel vm)
-            {
-                try
-                {
-                    // True means another diary is allowed. False opens the limit notice instead of
-                    // creating a diary.
-                    if (await vm.CheckCountOfDiarys())
-                    {
-                        newDiaryCommand.Execute(null);
-                    }
-                    else
-                    {
-                        var navigationParameters = new NavigationParameters();
-                        await NavigationService.NavigateAsync(nameof(DiaryLimitPage), navigationParameters);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine($"Error in OnButtonClicked Exception: {ex}");
-                }
-            }
-
-
-        }
-
 
         void OnSwiped(object sender, SwipedEventArgs e)
         {

@@ -22,6 +22,7 @@ namespace SpreaderToolbox.Views.DiaryFolder
         {
             InitializeComponent();
             SpecialBar.PropertyChanged += SpecialBarPropertyChanged;
+            AddSwipeGesture();
         }
 
         private void SpecialBarPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -6,6 +6,7 @@ using SpreaderToolbox.ArgusXTOnline.Common.Conversion;
 using SpreaderToolbox.ArgusXTOnline.Common.Extensions;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Models;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Services;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.Resources;
 using SpreaderToolbox.ViewModels;

@@ -5,6 +5,7 @@ using Prism.Services;
 using SpreaderToolbox.ArgusXTOnline.Drawing.DiagramElements;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.ViewModels.ItemViewModels;
 using SpreaderToolbox.Resources;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.ViewModels;
 using SpreaderToolbox.Resx;

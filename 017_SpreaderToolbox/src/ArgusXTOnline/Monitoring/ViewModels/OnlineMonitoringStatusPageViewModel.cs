@@ -9,6 +9,7 @@ using SpreaderToolbox.ArgusXTOnline.Lifecycle.Services;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Models;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Services;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.ViewModels.ItemViewModels;
+using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Resources;

@@ -1,4 +1,3 @@
-using SpreaderToolbox.Shared;
 using Xamarin.Forms.Xaml;
 
 namespace SpreaderToolbox.ArgusXTOnline.Monitoring.Views

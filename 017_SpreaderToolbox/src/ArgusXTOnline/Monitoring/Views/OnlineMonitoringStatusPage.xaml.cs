@@ -3,11 +3,13 @@ using Xamarin.Forms.Xaml;
 
 namespace SpreaderToolbox.ArgusXTOnline.Monitoring.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
+	// Loaded at run time: XamlC cannot compile the x:Static values of the byte-backed enums the
+	// page maps to texts.
+	[XamlCompilation(XamlCompilationOptions.Skip)]
 	public partial class OnlineMonitoringStatusPage : BaseContentPage
 	{
 		/// <summary>
-		/// Compiled XAML bindings expect an OnlineMonitoringStatusPageViewModel as binding context.
+		/// The XAML bindings expect an OnlineMonitoringStatusPageViewModel as binding context.
 		/// </summary>
 		public OnlineMonitoringStatusPage()
 		{

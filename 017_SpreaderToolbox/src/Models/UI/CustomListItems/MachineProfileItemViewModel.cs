@@ -21,7 +21,7 @@ namespace SpreaderToolbox.Models.UI.CustomListItems
         /// missing.
         /// </summary>
         public ImageSource imageSource =>
-            profile?.spreader?.confidential != null && profile.spreader.confidential == true
+            profile?.confidential != null && profile.confidential == true
                 ? ImageSource.FromResource("SpreaderToolbox.Resources.Streuer.zats_small_proto.png")
                 : imageFactory?.GetImageSource(profile?.spreader?.machineType, ImageSize.IMGNORMAL);
         /// <summary>

@@ -12,7 +12,6 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies;
 using Prism.Services;
 using SpreaderToolbox.Core;
-using SpreaderToolbox.Core.Extensions.ModelConversion;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.Core.Services;

@@ -184,7 +184,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder
                     // Above 30 the user must confirm the high amount; answering no clears
                     // Coverage, so a null value is recorded instead of the reading.
                     if (Coverage > 30 && await pageDialogService.DisplayAlertAsync(AppResources.ImagePageDisplayAlertWarnung,
-                                AppResources.ImagePageDisplayAlertHoheDüngermengeErkannt,
+                                AppResources.ImagePageDisplayAlertHoheD,
                                 AppResources.ImagePageDisplayAlertJa, AppResources.ImagePageDisplayAlertNein) == false)
                     {
                         Coverage = null;

@@ -1,0 +1,65 @@
+using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
+using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
+using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
+using SpreaderToolbox.Services.MachineProfileCreation;
+using SpreaderToolbox.ViewModels.MachineProfileFolder;
+using SpreaderToolbox.Views.MachineProfileFolder;
+using Xamarin.Forms;
+
+namespace SpreaderToolbox.Tests.Views19b;
+
+/// <summary>
+/// The machine profile wizard from the working width on: a width is chosen, no border-spreading
+/// system (step four), no feature; the profile is created and stored.
+/// </summary>
+public class ProfileWizardTests
+{
+    private readonly Toolbox19b toolbox = Toolbox19b.Instance;
+
+    public ProfileWizardTests()
+    {
+        toolbox.Register<NavigationPage>();
+        toolbox.Register<MachineProfileWorkingWidthPage>();
+        toolbox.Register<MachineProfileBoundarySpreadSystem>();
+        toolbox.Register<MachineProfileFeaturesPage>();
+    }
+
+    [Fact]
+    public async Task The_wizard_creates_a_profile_with_the_chosen_working_width()
+    {
+        var stateMachine = toolbox.Resolve<ICurrentMachineProfileStateMachine>();
+        stateMachine.Clear();
+        // Steps one and two (machine type and discs) come from the server; their result is set.
+        stateMachine.NextStep(profile =>
+        {
+            profile.unitType = "METRIC";
+            profile.spreader.machineType = "ZA-TS";
+            profile.spreader.name = "Wizard spreader";
+            profile.spreader.discs = new List<Disc> { new() { name = "TS 20", workingWidths = new List<double> { 18, 24 } } };
+        });
+        var route = stateMachine.NextStep();
+
+        await toolbox.Open("/NavigationPage/" + route);
+        var widths = Assert.IsType<MachineProfileWorkingWidthPageViewModel>(toolbox.Top().BindingContext);
+        Assert.False(widths.IsNextButtonEnabled);
+        var width24 = widths.Items.OfType<ICheckboxViewModel>().Single(item => item.Title == "24 m");
+        toolbox.App.OnMain(() => { width24.ToggledCommand.Execute(width24); return true; });
+        Assert.True(widths.IsNextButtonEnabled);
+
+        toolbox.App.OnMain(() => { widths.NextButtonCommand.Execute(null); return true; });
+        toolbox.Idle();
+        var boundary = Assert.IsType<MachineProfileBoundarySpreadSystemViewModel>(toolbox.Top().BindingContext);
+        Assert.True(boundary.IsNextButtonEnabled);
+
+        toolbox.App.OnMain(() => { boundary.NextButtonCommand.Execute(null); return true; });
+        toolbox.Idle();
+        var features = Assert.IsType<MachineProfileFeaturesPageViewModel>(toolbox.Top().BindingContext);
+
+        toolbox.App.OnMain(() => { features.NextButtonCommand.Execute(null); return true; });
+        toolbox.Idle();
+
+        Assert.IsType<Toolbox19b.HomePageStandIn>(toolbox.Top());
+        var stored = (await toolbox.Resolve<IMachineProfileRepository>().GetMachineProfiles()).Single(p => p.spreader?.name == "Wizard spreader");
+        Assert.Equal(new List<double> { 24 }, stored.workingWidths);
+    }
+}
