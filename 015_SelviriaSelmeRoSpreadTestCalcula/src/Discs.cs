@@ -23,6 +23,8 @@ namespace Selviria.SelmeRo.SpreadTestCalculation.Public
         DL16,
         DF2000,
         NT,
-        DF2000SL
+        DF2000SL,
+        // Disc families the app limits the working width by (named by the machine profiles' disc types)
+        COMPACT, CLASSIC, MG, M, ONE, NG
     }
 }

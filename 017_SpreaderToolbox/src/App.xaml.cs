@@ -42,6 +42,8 @@ using SpreaderToolbox.DependencyServices.RestInterfaces;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Mapping;
+using SpreaderToolbox.Enum;
+using SpreaderToolbox.Models.EventArguments;
 using SpreaderToolbox.Models.Intern;
 using SpreaderToolbox.MQTT;
 using SpreaderToolbox.ProductDatabase;
@@ -137,19 +139,27 @@ namespace SpreaderToolbox
             }
         }
 
+        /// <summary>
+        /// Raised as the app comes to the foreground or goes to the background; the app's lifecycle service keeps the state.
+        /// </summary>
+        public event EventHandler<AppStateChangedEventArgs> AppStateChanged;
+
         protected override void OnStart()
         {
             Container.Resolve<IAppLifecycleService>().OnStart();
+            AppStateChanged?.Invoke(this, new AppStateChangedEventArgs(AppState.FOREGROUND));
         }
 
         protected override void OnSleep()
         {
             Container.Resolve<IAppLifecycleService>().OnSleep();
+            AppStateChanged?.Invoke(this, new AppStateChangedEventArgs(AppState.BACKGROUND));
         }
 
         protected override void OnResume()
         {
             Container.Resolve<IAppLifecycleService>().OnResume();
+            AppStateChanged?.Invoke(this, new AppStateChangedEventArgs(AppState.FOREGROUND));
         }
 
         /// <summary>
@@ -306,7 +316,8 @@ namespace SpreaderToolbox
             containerRegistry.RegisterSingleton<IBrowser, BrowserImplementation>();
             containerRegistry.RegisterSingleton<IEmail, EmailImplementation>();
 
-            containerRegistry.RegisterSingleton<IAppLifecycleService, AppLifecycleService>();
+            containerRegistry.RegisterSingleton<IIoMLogger, IoMLogger>();
+            containerRegistry.RegisterManySingleton<Services.AppLifecycle.AppLifecycleService>(typeof(IAppLifecycleService), typeof(Services.AppLifecycle.IAppLifecycleService));
             containerRegistry.RegisterSingleton<IOverlayService, OverlayService>();
             containerRegistry.RegisterSingleton<IBasicNavigationService, BasicNavigationService>();
             containerRegistry.RegisterSingleton<IWhatsNewService, WhatsNewService>();

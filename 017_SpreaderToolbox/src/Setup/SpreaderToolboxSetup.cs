@@ -90,7 +90,7 @@ namespace SpreaderToolbox.Setup
             RegisterSingleton<IReportService, ReportService>();
             RegisterSingleton<IXmlParserService, XmlParserService>();
             RegisterSingleton<IBulletinParsingService, BulletinParsingService>();
-            RegisterSingleton<ICultureProvider, CultureProvider>();
+            RegisterSingleton<ICultureInfoService, CultureInfoService>();
             RegisterManySingleton(typeof(PropertyService), typeof(IAccessTokenStorage), typeof(IPropertyService));
             RegisterSingleton<IFavoritesRepository, FavoritesRepository>();
             SetupNavigationViewModels();

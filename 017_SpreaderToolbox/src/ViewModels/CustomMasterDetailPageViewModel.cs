@@ -138,10 +138,10 @@ namespace SpreaderToolbox.ViewModels
                 globalStateService.MachineQrDeleted += OnMachineQrDeleted;
 
                 connectionQualityViewModel = new ConnectionQualityViewModel(featureService:         featureService,
-                                                                            connectionReferences:   connectionReferenceRepository,
-                                                                            connectionMonitor:      connectionQualityMonitor,
+                                                                            connectionReferenceRepository: connectionReferenceRepository,
+                                                                            qualityMonitor:         connectionQualityMonitor,
                                                                             bluetoothService:       bluetoothService,
-                                                                            bsleFramework:          bleFramework,
+                                                                            bleFramework:           bleFramework,
                                                                             loggerFactory:          loggerFactory);
 
                 // This keeps only the first word of the culture display name. It is the value
@@ -226,7 +226,7 @@ namespace SpreaderToolbox.ViewModels
                 {
                     Task.Run(async () =>
                     {
-                        var diaries = diaryService.GetDiaries(isDeleted: true);
+                        var diaries = diaryService.GetDiaries(includeDeleted: true);
                         foreach (var diary in diaries)
                         {
                             foreach (var elementinner in diary.mobileTestKitTests)
@@ -254,7 +254,7 @@ namespace SpreaderToolbox.ViewModels
                                 profile.spreader.configuration.borderSpreadDisc = true;
                                 // Profile ids are matched case-insensitively. Deleted diaries are
                                 // asked for as well.
-                                var diaries = diaryService.GetDiaries(isDeleted: true).Where(x => x.machineProfile.id.Equals(profile.id, StringComparison.OrdinalIgnoreCase));
+                                var diaries = diaryService.GetDiaries(includeDeleted: true).Where(x => x.machineProfile.id.Equals(profile.id, StringComparison.OrdinalIgnoreCase));
                                 foreach (var diary in diaries) {
                                     diary.machineProfile = profile;
                                     diaryStateService.UpdateDiary(diary);
@@ -503,7 +503,7 @@ namespace SpreaderToolbox.ViewModels
                                                         null,
                                                         AppResources.DisplayAlertOk,
                                                         new OverlayCommand(closeType:
-                                                                           OverlayCloseType.Unspecified),
+                                                                           OverlayCloseType.CLOSE_AFTER),
                                                         null,
                                                         false));
                      }
@@ -865,7 +865,7 @@ namespace SpreaderToolbox.ViewModels
                                                                    AppResources.DisplayAlertOk,
                                                                    new OverlayCommand(closeType:
                                                                        OverlayCloseType
-                                                                           .Unspecified),
+                                                                           .CLOSE_AFTER),
                                                                    null,
                                                                    null,
                                                                    null,

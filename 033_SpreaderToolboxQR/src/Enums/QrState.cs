@@ -6,6 +6,10 @@ namespace SpreaderToolbox.QR.Enums
     public enum QrState
     {
         Created,
+        /// <summary>
+        /// The result sheet reads a newly stored data sheet (Created) under this name.
+        /// </summary>
+        Success = Created,
         Updated,
         Error,
         InProgress,

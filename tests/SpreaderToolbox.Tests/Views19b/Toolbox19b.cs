@@ -19,7 +19,21 @@ namespace SpreaderToolbox.Tests.Views19b;
 /// </summary>
 public sealed class Toolbox19b
 {
-    public static Toolbox19b Instance { get; } = new();
+    private static readonly Toolbox19b instance = new();
+
+    /// <summary>
+    /// The shared app, made the current application again (other tests start apps of their own).
+    /// </summary>
+    public static Toolbox19b Instance
+    {
+        get
+        {
+            instance.EnsureCurrent();
+            return instance;
+        }
+    }
+
+    private void EnsureCurrent() => App.OnMain(() => Application.Current = App);
 
     private readonly IContainerRegistry registry;
 
@@ -116,6 +130,7 @@ public sealed class Toolbox19b
     /// </summary>
     public async Task<Page> Open(string route, INavigationParameters? parameters = null)
     {
+        EnsureCurrent();
         var navigation = (INavigationService)App.Container.Resolve(typeof(INavigationService), Prism.PrismApplicationBase.NavigationServiceName);
         var result = await App.OnMain(() => navigation.NavigateAsync(route, parameters ?? new NavigationParameters()));
         Idle();
@@ -151,6 +166,7 @@ public sealed class Toolbox19b
 
     private object ResolveWithImplementations(Type type)
     {
+        RegisterImplementation(type);
         RegisterImplementations(type);
         return App.Container.Resolve(type);
     }
@@ -160,19 +176,22 @@ public sealed class Toolbox19b
         var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
         foreach (var parameter in constructor?.GetParameters() ?? Array.Empty<ParameterInfo>())
         {
-            var service = parameter.ParameterType;
-            if (!service.IsInterface || registry.IsRegistered(service) || service == typeof(INavigationService))
-            {
-                continue;
-            }
+            RegisterImplementation(parameter.ParameterType);
+        }
+    }
 
-            var implementations = Implementations(service).ToList();
-            if (implementations.Count == 1)
-            {
-                var implementation = implementations[0];
-                registry.RegisterSingleton(service, implementation);
-                RegisterImplementations(implementation);
-            }
+    private void RegisterImplementation(Type service)
+    {
+        if (!service.IsInterface || registry.IsRegistered(service) || service == typeof(INavigationService))
+        {
+            return;
+        }
+
+        var implementations = Implementations(service).ToList();
+        if (implementations.Count == 1)
+        {
+            registry.RegisterSingleton(service, implementations[0]);
+            RegisterImplementations(implementations[0]);
         }
     }
 

@@ -22,6 +22,22 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
         private bool isInProgress;
         private double progress;
 
+        public EnterMachineNumberPageViewModel(Prism.Services.IPageDialogService pageDialogService,
+            SpreaderToolbox.Core.Interfaces.INavigationStackService navigationStackService,
+            SpreaderToolbox.Core.Services.IReportService reportService, ILoggerFactory loggerFactory,
+            IDownloadMachineProfileService downloadMachineProfileService)
+            : base(pageDialogService, navigationStackService, reportService)
+        {
+            _logger = loggerFactory.CreateLogger(GetType());
+            this.downloadMachineProfileService = downloadMachineProfileService;
+            // Adding is possible once a valid machine number is entered.
+            TextFieldItem = new TextFieldViewModel(description: ResxStrings.MachineNumber, keyboard: Keyboard.Numeric)
+            {
+                TextChangedCommand = new Command(() => AddButtonCommand.RaiseCanExecuteChanged())
+            };
+            AddButtonCommand = new AsyncCommand(AddMachineProfile, _ => CanExecute());
+        }
+
         #region UI-Properties
         
         public ITextFieldViewModel TextFieldItem { get; }

@@ -60,10 +60,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            if (_diaryStateService.easymixState == null)
-            {
-                _diaryStateService.InitializeEasymix(null, false);
-            }
+            // The blend was started (InitializeEasymix) by the page that opened this one.
             MixName ??= _diaryStateService.easymixState.Master.name;
             Refresh();
         }

@@ -398,7 +398,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
             if (parameters?.ContainsKey("easymix") ?? false)
             {
                 diaryStateService?.AddEasyMixItem(materialFavorite.appFilterElement);
-                this.NavigateTo("EasyMixPage", parameters, isPopup: true).Ignore();
+                this.NavigateTo("EasyMixPage", parameters, true).Ignore();
             }
             else
             {

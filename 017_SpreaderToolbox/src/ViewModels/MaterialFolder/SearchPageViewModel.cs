@@ -67,6 +67,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
         private bool _checkForEasyMixCompatibility;
         private bool _isSync = false;
         private Thread _searchThread;
+        private int _searchCount;
         private string _nextText;
 
 
@@ -677,17 +678,17 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
 
         private void HandleSearchThread()
         {
-            // Abort the previous search before starting a new one, so only the newest filter
-            // result reaches Materials. The 500 ms delay debounces fast typing: each keystroke
-            // restarts the wait.
-            _searchThread?.Abort();
+            // A new search supersedes the previous one (threads cannot be aborted on .NET), so
+            // only the newest filter result reaches Materials. The 500 ms delay debounces fast
+            // typing: each keystroke restarts the wait.
+            var search = Interlocked.Increment(ref _searchCount);
 
             // The thread captures _filteredList when it runs, not when it is created, so it shows
             // whatever list the latest filter change left behind.
             _searchThread = new Thread(async () =>
             {
                 await Task.Delay(500);
-                await ProcessSearchResult(_filteredList);
+                if (search == _searchCount) await ProcessSearchResult(_filteredList);
             });
 
             _searchThread.Start();

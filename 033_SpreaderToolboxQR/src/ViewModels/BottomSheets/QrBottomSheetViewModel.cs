@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Selviria.IoM.UIFramework;
 using Selviria.IoM.UIFramework.ViewModels.NavigationBar;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using SpreaderToolbox.Core.Resources;
 using SpreaderToolbox.QR.Enums;
 using SpreaderToolbox.QR.Resx;

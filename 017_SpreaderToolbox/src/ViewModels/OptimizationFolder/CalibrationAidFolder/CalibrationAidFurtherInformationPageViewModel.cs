@@ -330,9 +330,9 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             // A repeated optimization skips the opening version step and goes straight to the
             // bucket volume page.
             if (calibrationAidService.IsOptimizingAgain())
-                await NavigateTo(nextPage: "CalibrationAidBucketVolumePage");
+                await NavigateTo("CalibrationAidBucketVolumePage");
             else
-                await NavigateTo(nextPage: "CalibrationAidOpeningVersionPage");
+                await NavigateTo("CalibrationAidOpeningVersionPage");
         }
 
         private async Task Cancel()
@@ -346,7 +346,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
                 // Values are cleared before navigating, and the navigation stack is cleared so the
                 // wizard cannot be re-entered with back.
                 calibrationAidService.ClearAllValues();
-                await NavigateTo(nextPage: "ChooseOptimizationPage", clearNavigationStack: true);
+                await NavigateTo("ChooseOptimizationPage", clearStack: true);
             }
         }
 

@@ -212,7 +212,7 @@ public class CalibrationAidResultPageViewModel : BaseViewModel
             {"cal_aid", "cal_aid"}
         };
 
-        await NavigateTo("SpreadSettingPage", parameters, useModalNavigation: false);
+        await NavigateTo("SpreadSettingPage", parameters);
     }
 
     private async Task OptimizeAgain()
@@ -220,7 +220,7 @@ public class CalibrationAidResultPageViewModel : BaseViewModel
         // Marks the run as a repeat so the next calibration starts from the current values;
         // nothing is cleared here.
         calibrationAidService.SetOptimizingAgain();
-        await NavigateTo("CalibrationAidFurtherInformationPage", useModalNavigation: false);
+        await NavigateTo("CalibrationAidFurtherInformationPage");
     }
 
     private async Task Cancel()

@@ -361,8 +361,8 @@ internal partial class DairyDetailsBottomSheetViewModel : BottomSheetViewModel, 
         {
             IsTs = false;
             SectionControl = false;
-            // True for any material type other than Mp1.
-            bool mobileTestMode = (Diary.materialFavorite?.appFilterElement).GetStreugutType() != StreugutType.Mp1;
+            // StreugutType (Duenger, SonderFein, SonderGrob) has no Mp1 class any more: every material counts.
+            bool mobileTestMode = true;
             // Hidden for belt floor dosage, for Mp1 material, or for machine type "ZAX" in any
             // casing.
             IsCalFactorVisible = !(Diary.machineProfile?.spreader?.configuration?.zgbBeltFloorDosage == true) && mobileTestMode
