@@ -25,6 +25,22 @@ namespace LiteDB.Async
         Task<int> DeleteManyAsync(Expression<Func<T, bool>> predicate);
         Task<int> DeleteAllAsync();
         Task<bool> EnsureIndexAsync<K>(string name, Expression<Func<T, K>> keySelector, bool unique = false);
+        ILiteQueryableAsync<T> Query();
+    }
+
+    public interface ILiteQueryableAsync<T>
+    {
+        Task<List<T>> ToListAsync();
+    }
+
+    /// <summary>A query on the served collection, run off the caller's thread.</summary>
+    public class LiteQueryableAsync<T> : ILiteQueryableAsync<T>
+    {
+        private readonly ILiteQueryable<T> query;
+
+        public LiteQueryableAsync(ILiteQueryable<T> query) => this.query = query;
+
+        public Task<List<T>> ToListAsync() => Task.Run(() => query.ToList());
     }
 
     public class LiteCollectionAsync<T> : ILiteCollectionAsync<T>
@@ -68,5 +84,7 @@ namespace LiteDB.Async
 
         public Task<bool> EnsureIndexAsync<K>(string name, Expression<Func<T, K>> keySelector, bool unique = false) =>
             Task.Run(() => UnderlyingCollection.EnsureIndex(name, keySelector, unique));
+
+        public ILiteQueryableAsync<T> Query() => new LiteQueryableAsync<T>(UnderlyingCollection.Query());
     }
 }

@@ -81,7 +81,7 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment.Steps
 
             // A missing manufacturer advertisement gives null, so that case goes on to connect;
             // only an explicit Disabled fails.
-            if (machineData?.Coupling == Coupling.Disabled)
+            if (machineData?.Coupling == ManufacturerSpecificAdvertisement.CouplingFlag.DISABLED)
             {
                 return StepState.FailedWith(Scope.MACHINE);
             }
@@ -95,7 +95,7 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment.Steps
 
             // Any connect exception, including cancellation, is reported as a machine-scope
             // failure, which makes the retry path refresh the advertisement.
-            try { await environment2.ConnectTo(peripheral, ConnectTransitionOptions.None, cancellationToken).ConfigureAwait(false); }
+            try { await environment2.ConnectTo(peripheral, ConnectTransitionOptions.INITIAL_PAIRING, cancellationToken).ConfigureAwait(false); }
             catch
             {
                 return StepState.FailedWith(Scope.MACHINE);

@@ -49,7 +49,7 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment.Steps
             var spec = peripheral.ManufacturerAdvertisement;
             // A machine that advertises coupling as off cannot be paired from the app, so this is
             // a machine-side failure; a missing advertisement does not block the attempt.
-            if (spec?.Coupling == SpecificationFlags.Coupling.Off)
+            if (spec?.Coupling == ManufacturerSpecificAdvertisement.CouplingFlag.DISABLED)
             {
                 return StepState.FailedWith(Scope.MACHINE);
             }
@@ -63,7 +63,7 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment.Steps
             {
                 await environment.ConnectTo(
                                      peripheral!,
-                                     ConnectTransitionOptions.Successful,
+                                     ConnectTransitionOptions.INITIAL_PAIRING,
                                      cancellationToken
                                  )
                                  .ConfigureAwait(false);
