@@ -1,118 +1,121 @@
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Ioc;
 using Prism.Unity;
-using Selviria.IoM.AppFramework.Authentication.Configuration;
-using Selviria.IoM.AppFramework.Authentication.Setup;
+using Selviria.IoM.AppFramework.BLE.Permissions;
+using Selviria.IoM.AppFramework.BLE.Precondition.PlatformSettings;
 using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.Hooking;
 using Selviria.IoM.AppFramework.Core.Threading;
-using Selviria.IoM.UIFramework.Services;
-using Selviria.IoM.UIFramework.Setup;
-using SpreaderToolbox.API.Authentication;
-using SpreaderToolbox.Configurations;
-using SpreaderToolbox.Core.DependencyContainer;
-using SpreaderToolbox.Core.Interfaces;
+using SpreaderToolbox.API;
 using SpreaderToolbox.Core.Models.Features;
-using SpreaderToolbox.Core.Services;
-using SpreaderToolbox.Core.Setup;
-using SpreaderToolbox.Core.XmlParser;
-using SpreaderToolbox.Services;
+using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.Services.Features;
-using SpreaderToolbox.Services.Login;
-using SpreaderToolbox.Services.System;
-using SpreaderToolbox.Services.WhatsNew;
-using Xamarin.Essentials.Implementation;
-using Xamarin.Essentials.Interfaces;
+using SpreaderToolbox.Services.System.Interfaces;
+using SpreaderToolbox.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 
 namespace SpreaderToolbox.Tests;
 
 /// <summary>
-/// The app's setup chain on this machine, headless: the platform registers its part, then the chain
-/// (MySpreader.Setup(...).Build(...), the framework with the container as external container) and
-/// the services the start resolves, all in Prism's one container.
+/// The app as a phone starts it, headless, on this machine's servers (LOCAL), with a platform
+/// initializer that registers what a platform head registers. One app for all tests.
 /// </summary>
-public sealed class ToolboxApp : PrismApplication
+public sealed class ToolboxApp : App
 {
-    public static readonly HashSet<FeatureType> UnsupportedFeatures = new() { FeatureType.Bluetooth };
-
     public static ToolboxApp Instance { get; } = Start();
+
+    /// <summary>The page the start navigated to.</summary>
+    public Page FirstPage { get; private set; }
+
+    /// <summary>The registrations of the app's container that did not resolve right after the start, each with its reason.</summary>
+    public List<string> Unresolved { get; private set; }
 
     public ToolboxApp() : base(new PlatformInitializer())
     {
     }
 
-    public List<string> Applied { get; } = new();
-
     public T OnMain<T>(Func<T> func) => HeadlessPlatform.MainLoop.Invoke(func);
-
-    protected override void RegisterTypes(IContainerRegistry containerRegistry)
-    {
-        var setup = new ProbeSetup(MySpreader.Setup(Container.Resolve<IPlatform>(), NullLoggerFactory.Instance)
-            .Build(new PrismIocContainerRegistryDependencyContainer(containerRegistry, Container)), Applied);
-        setup.RegisterSingleton<IReportService, ReportService>();
-        setup.RegisterManySingleton(typeof(PropertyService), typeof(IAccessTokenStorage), typeof(IPropertyService));
-        setup.RegisterSingleton<IXmlParserService, XmlParserService>();
-        setup.RegisterSingleton<IBulletinParsingService, BulletinParsingService>();
-        setup.RegisterSingleton<IVersionTracking, VersionTrackingImplementation>();
-        setup.RegisterForNavigation<NavigationPage>();
-
-        containerRegistry.RegisterSingleton<IMainThread, MainThreadImplementation>();
-        containerRegistry.RegisterSingleton<IOverlayService, OverlayService>();
-        containerRegistry.RegisterSingleton<INavigationStackService, NavigationStackService>();
-        containerRegistry.RegisterSingleton<IFeatureService, FeatureService>();
-        containerRegistry.RegisterSingleton<IBasicNavigationService, BasicNavigationService>();
-        containerRegistry.RegisterSingleton<ILoginService, LoginService>();
-        containerRegistry.RegisterSingleton<IWhatsNewService, WhatsNewService>();
-        containerRegistry.RegisterSingleton<IAuthenticationServiceWrapper, AuthenticationServiceWrapper>();
-
-        Framework.Setup(setup.Platform, setup.LoggerFactory)
-            .WithDependencyContainer(setup, Framework.Options.UseExternalContainer)
-            .WithAuthentication(new AuthenticationConfiguration(LocalEndpoints.Authentication, AuthenticationClientConfiguration.Production, null))
-            .WithServiceDiscovery()
-            .WithUiFramework(options => options.LookupAssemblies = new List<System.Reflection.Assembly> { typeof(SpreaderToolbox.ViewModels.DialogViewModels.FeatureHidingDialogViewModel).Assembly })
-            .Apply();
-        setup.Apply();
-    }
-
-    protected override void OnInitialized()
-    {
-        Resources.MergedDictionaries.Add(new Selviria.IoM.UIFramework.AllResources());
-        MainPage = new NavigationPage(new ContentPage { Title = "Home" });
-    }
 
     private static ToolboxApp Start()
     {
-        Xamarin.Essentials.FileSystem.AppDataDirectory = Directory.CreateTempSubdirectory().FullName;
+        var data = Directory.CreateTempSubdirectory().FullName;
+        // A phone keeps the app's folders (documents, data) in its sandbox.
+        Environment.SetEnvironmentVariable("HOME", data);
+        foreach (var folder in new[] { "Documents", ".local/share" })
+            Directory.CreateDirectory(Path.Combine(data, folder));
+        Xamarin.Essentials.FileSystem.AppDataDirectory = data;
+        HeadlessPlatform.Init();
+        DependencyService.Register<Xamarin.Forms.Internals.IDeserializer, PropertiesStore>();
+        ApiStorage.SetEnvironment(SpreaderEnvironment.LOCAL);
         var app = (ToolboxApp)HeadlessPlatform.Start(() => new ToolboxApp());
-        app.Container.Resolve<IFeatureService>().Initialize().Wait();
+        for (var i = 0; i < 100 && app.FirstPage == null; i++)
+        {
+            Thread.Sleep(50);
+            app.FirstPage = app.OnMain(() => (app.MainPage as NavigationPage)?.CurrentPage ?? app.MainPage);
+        }
+        // Zenvabex's configuration views (IZenvabexConfiguration, IJ1939BasicConfiguration, IJ1939TpConfiguration) are casts of
+        // clients that do not implement them (001): nothing in the app resolves them.
+        app.Unresolved = app.OnMain(() => ((UnityContainerExtension)app.Container).Instance.Registrations
+            .Where(r => !r.RegisteredType.IsGenericTypeDefinition && !typeof(Page).IsAssignableFrom(r.RegisteredType) && r.RegisteredType.Namespace?.StartsWith("Zenvabex.API") != true)
+            .Select(r =>
+            {
+                try { return app.Container.Resolve(r.RegisteredType, r.Name) == null ? $"{r.RegisteredType}: null" : null; }
+                catch (Exception e) { return $"{r.RegisteredType}: {e.GetBaseException().Message}"; }
+            })
+            .Where(failure => failure != null).ToList());
         return app;
     }
 
-    private sealed class ProbeSetup : MySpreaderSetup
-    {
-        private readonly List<string> applied;
-
-        public ProbeSetup(MySpreaderSetup setup, List<string> applied) : base(setup) => this.applied = applied;
-
-        protected override void DoApply() => applied.Add(nameof(ProbeSetup));
-    }
-
     /// <summary>
-    /// What a platform head registers: the platform and which features this device supports.
+    /// What a platform head registers: the platform, which features this device supports, and its
+    /// notifications, keyboard, screen, signals and image encoder.
     /// </summary>
-    private sealed class PlatformInitializer : IPlatformInitializer, IPlatformFeatureService
+    private sealed class PlatformInitializer : IPlatformInitializer, IPlatformFeatureService, INotificationManager, IKeyBoardService, IScreen, ISignalService, ImageConverter,
+        IPlatformSettingsService, IBluetoothPermissionService
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            DependencyService.Register<Xamarin.Forms.Internals.IDeserializer, PropertiesStore>();
             containerRegistry.RegisterInstance<IPlatform>(new TestPlatform());
             containerRegistry.RegisterInstance<IPlatformFeatureService>(this);
+            containerRegistry.RegisterInstance<INotificationManager>(this);
+            containerRegistry.RegisterInstance<IKeyBoardService>(this);
+            containerRegistry.RegisterInstance<IScreen>(this);
+            containerRegistry.RegisterInstance<ISignalService>(this);
+            containerRegistry.RegisterInstance<ImageConverter>(this);
+            containerRegistry.RegisterInstance<IPlatformSettingsService>(this);
+            containerRegistry.RegisterInstance<IBluetoothPermissionService>(this);
         }
 
-        public Task<bool> IsSupported(FeatureType featureType) => Task.FromResult(!UnsupportedFeatures.Contains(featureType));
+        // This device has no Bluetooth.
+        public Task<bool> IsSupported(FeatureType featureType) => Task.FromResult(featureType != FeatureType.Bluetooth);
+
+        public event EventHandler NotificationReceived;
+
+        public void Initialize() { }
+
+        public int ScheduleNotification(string title, string message)
+        {
+            ReceiveNotification(title, message);
+            return 1;
+        }
+
+        public void ReceiveNotification(string title, string message) => NotificationReceived?.Invoke(this, EventArgs.Empty);
+
+        public void CloseKeyBoard() { }
+
+        public string Version => "1.0";
+
+        public void DoVibrateAndSoundSignalization(int count = 1, int delayInMs = 250) { }
+
+        public byte[] ConvertImageToJpeg(byte[] imageData, float width, float height) => imageData;
+
+        public Task<bool> RequestEnableServiceAsync(PlatformServiceName service) => Task.FromResult(true);
+
+        public event EventHandler PermissionGranted { add { } remove { } }
+        public bool PlatformNeedsToAskForPermission => false;
+        public bool PlatformNeedsLocationService => false;
+        public bool ArePermissionsGranted => true;
+        public Task<bool> CheckAndRequestPermission() => Task.FromResult(true);
     }
 
     /// <summary>
@@ -144,17 +147,9 @@ public class SetupChainTests
     private readonly ToolboxApp app = ToolboxApp.Instance;
 
     [Fact]
-    public void The_chain_registers_into_one_container_and_applies_its_setups()
+    public void The_app_registers_and_resolves_every_service_and_shows_the_disclaimer_on_first_start()
     {
-        var services = new[]
-        {
-            typeof(ILoggerFactory), typeof(IPlatform), typeof(IReportService), typeof(IXmlParserService), typeof(IOverlayService),
-            typeof(INavigationStackService), typeof(IFeatureService), typeof(IBasicNavigationService), typeof(ILoginService),
-            typeof(IWhatsNewService), typeof(IAuthenticationServiceWrapper), typeof(Selviria.IoM.AppFramework.Core.ServiceDiscovery.IServiceDiscoveryService),
-        };
-
-        Assert.All(services, service => Assert.NotNull(app.Container.Resolve(service)));
-        Assert.Same(app.Container.Resolve(typeof(IPropertyService)), app.Container.Resolve(typeof(IAccessTokenStorage)));
-        Assert.Equal(new[] { "ProbeSetup" }, app.Applied);
+        Assert.Empty(app.Unresolved);
+        Assert.IsType<DisclaimerPageViewModel>(app.FirstPage.BindingContext);
     }
 }

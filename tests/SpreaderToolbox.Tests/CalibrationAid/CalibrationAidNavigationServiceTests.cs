@@ -1,8 +1,10 @@
 using Prism.Ioc;
-using Prism.Navigation;
-using Prism.Unity;
 using SpreaderToolbox.CalibrationAid.Resx;
 using SpreaderToolbox.CalibrationAid.Services;
+using SpreaderToolbox.CalibrationAid.ViewModels.Pages;
+using SpreaderToolbox.Core.Services;
+using SpreaderToolbox.Tests;
+using SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder;
 using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -11,43 +13,26 @@ namespace SpreaderToolbox.CalibrationAid.Tests;
 
 public class CalibrationAidNavigationServiceTests
 {
-    /// <summary>The flow's first page and the slider page, which live in the app.</summary>
-    private sealed class OperationSelectionPage : ContentPage { }
-
-    private sealed class SliderPage : ContentPage, INavigatedAware
-    {
-        public string PageName { get; private set; }
-
-        public void OnNavigatedFrom(INavigationParameters parameters) { }
-
-        public void OnNavigatedTo(INavigationParameters parameters) => PageName = parameters.GetValue<string>("pageName");
-    }
-
-    private sealed class MemoryPreferences : IPreferences
-    {
-        private readonly Dictionary<string, object> values = new();
-        public string Get(string key, string defaultValue) => values.TryGetValue(key, out var v) ? (string)v : defaultValue;
-        public bool Get(string key, bool defaultValue) => values.TryGetValue(key, out var v) ? (bool)v : defaultValue;
-        public void Set(string key, string value) => values[key] = value;
-        public void Set(string key, bool value) => values[key] = value;
-        public void Remove(string key) => values.Remove(key);
-    }
+    private readonly ToolboxApp app = ToolboxApp.Instance;
 
     [Fact]
     public async Task FirstUseShowsTheSliderLeadingToTheFirstPageThenTheFirstPageOpens()
     {
-        HeadlessPlatform.Start(() => new Application { MainPage = new NavigationPage(new ContentPage { Title = "Optimise" }) });
-        var container = new UnityContainerExtension();
-        container.RegisterForNavigation<OperationSelectionPage>("CalibrationAidOperationSelectionPage");
-        container.RegisterForNavigation<SliderPage>("CalibrationAidFeatureSliderPage");
-        var service = new CalibrationAidNavigationService(new PageNavigationService(container), new MemoryPreferences());
-        Page Top() => HeadlessPlatform.MainLoop.Invoke(() => ((NavigationPage)Application.Current.MainPage).CurrentPage);
+        // The calibration aid works on the diary open at the time.
+        await SpreaderToolbox.Tests.Views19a.Pages19aTests.OpenDiary();
+        app.Container.Resolve<IPreferences>().Remove("feature_slider_calibration_aid_shown");
+        await app.OnMain(() => app.Container.Resolve<IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
+        var service = app.Container.Resolve<ICalibrationAidNavigationService>();
 
-        await HeadlessPlatform.MainLoop.Invoke(service.GoToCalibrationAid);
-        Assert.Equal("CalibrationAidOperationSelectionPage", Assert.IsType<SliderPage>(Top()).PageName);
+        await app.OnMain(service.GoToCalibrationAid);
+        var slider = Assert.IsType<CalibrationAidFeatureSliderViewModel>(Screen.TopPage.BindingContext);
+        await app.OnMain(() => slider.Init());
+        app.OnMain(() => { slider.Items[^1].ButtonCommand.Execute(null); return true; });
+        await Task.Delay(100);
+        var first = Assert.IsType<CalibrationAidOperationSelectionPage>(Screen.TopPage);
 
-        await HeadlessPlatform.MainLoop.Invoke(service.GoToCalibrationAid);
-        Assert.IsType<OperationSelectionPage>(Top());
+        await app.OnMain(service.GoToCalibrationAid);
+        Assert.NotSame(first, Assert.IsType<CalibrationAidOperationSelectionPage>(Screen.TopPage));
     }
 
     [Fact]

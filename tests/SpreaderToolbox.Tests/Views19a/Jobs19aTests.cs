@@ -106,6 +106,8 @@ public class Jobs19aTests
         var aid = Toolbox.Resolve<ICalibrationAidService>();
         aid.SaveFurtherInformation(300, 12, null, 1.0);
         aid.SaveOpeningVersion(true);
+        await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidBucketVolumePage));
+        await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidTimerPage));
 
         var success = Assert.IsType<CalibrationAidTimerSuccessPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidTimerSuccessPage))).BindingContext);
         Run(success.ShowBottomSheetCommand);
@@ -116,7 +118,9 @@ public class Jobs19aTests
         Toolbox.App.OnMain(() => { weight.Text = (expected * 1.25).ToString(); weight.TextChangedCommand.Execute(null); return true; });
         Run((ICommand)sheet.GetType().GetProperty("AddButtonCommand")!.GetValue(sheet)!);
 
+        // A quarter more than expected moves the factor halfway: 1.125.
         Until(() => aid.GetCalibrationFactor() != 1.0);
-        Assert.Equal(1.25, aid.GetCalibrationFactor()!.Value, 2);
+        Assert.True(expected > 0);
+        Assert.Equal(1.125, aid.GetCalibrationFactor()!.Value, 3);
     }
 }

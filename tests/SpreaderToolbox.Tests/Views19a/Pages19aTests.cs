@@ -41,6 +41,9 @@ public class Pages19aTests
         toolbox.Register<CalibrationAidBucketVolumePage>();
         toolbox.Register<CalibrationAidTimerPage>();
         toolbox.Register<CalibrationAidTimerSuccessPage>();
+        toolbox.Register<MaterialOverviewPage>();
+        toolbox.Register<CalibrationAidFurtherInformationPage>();
+        toolbox.Register<CalibrationAidResultPage>();
         return toolbox;
     }
 
@@ -60,6 +63,7 @@ public class Pages19aTests
         initialSpreadSetting = new SpreadSetting
         {
             workingWidth = 24,
+            calFactor = 1.0,
             disc = new Disc { type = "VX6", name = "VX6" },
             manualSliderPosition = new ManualSliderPosition { sliderPos = 150 },
             normalSpreading = new NormalSpreading { dropPoint = 5, discSpeed = 900, argusAngle = 20 },
@@ -93,6 +97,7 @@ public class Pages19aTests
         nameof(ImagePage), nameof(ChooseOptimizationPage), nameof(CalibrationAidOperationSelectionPage), nameof(CameraBasePage),
         nameof(CalibrationAidOpeningVersionPage), nameof(CalibrationAidSearchForTerminalPage), nameof(CalibrationAidEnterCalibrationFactorPage),
         nameof(CalibrationAidBucketVolumePage), nameof(CalibrationAidTimerPage), nameof(CalibrationAidTimerSuccessPage),
+        nameof(MaterialOverviewPage), nameof(CalibrationAidFurtherInformationPage), nameof(CalibrationAidResultPage),
     };
 
     [Theory]

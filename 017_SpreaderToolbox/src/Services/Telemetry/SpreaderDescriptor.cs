@@ -9,6 +9,7 @@ using SpreaderToolbox.ArgusXTOnline.Communication.Models;
 using SpreaderToolbox.ArgusXTOnline.Lifecycle.Models;
 using SpreaderToolbox.ArgusXTOnline.ModeEvaluation.Models;
 using SpreaderToolbox.Models.Intern.ArgusXt;
+using Zenvabex.Can.Filters;
 using System;
 
 namespace SpreaderToolbox.Services.Telemetry

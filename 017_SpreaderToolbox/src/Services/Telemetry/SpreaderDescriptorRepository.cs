@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Selviria.IoM.AppFramework.BLE.Filters;
+using Zenvabex.Can.Filters;
 using Selviria.IoM.AppFramework.Telemetry.Core.Description;
 
 namespace SpreaderToolbox.Services.Telemetry

@@ -13,12 +13,12 @@ namespace SpreaderToolbox.Services.Telemetry
 		{
 			return disc switch
 			{
-				SpreaderDisc.TS1 => Discs.u1,
-				SpreaderDisc.TS2 => Discs.u2,
-				SpreaderDisc.TS3 => Discs.u3,
-				SpreaderDisc.TS20 => Discs.Ursus_Streu_teller,
-				SpreaderDisc.TS10 => Discs.u1,
-				SpreaderDisc.TS30 => Discs.u3,
+				SpreaderDisc.TS1 => Discs.Ts1,
+				SpreaderDisc.TS2 => Discs.Ts2,
+				SpreaderDisc.TS3 => Discs.Ts3,
+				SpreaderDisc.TS20 => Discs.Ts20,
+				SpreaderDisc.TS10 => Discs.Ts1,
+				SpreaderDisc.TS30 => Discs.Ts3,
 				_ => throw new ArgumentOutOfRangeException(nameof(disc), disc, $"{disc} is no valid {nameof(SpreaderDisc)} value")
 			};
 		}

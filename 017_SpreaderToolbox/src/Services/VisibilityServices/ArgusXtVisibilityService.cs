@@ -39,7 +39,7 @@ namespace SpreaderToolbox.Services.VisibilityServices
         {
             // Unlike the profile page, home also requires monitoring to be enabled. Without a
             // monitoring service the button stays hidden.
-            if (FeatureFlag.ArgusXTOnline && onlineMonitoringService?.Settings.IsMonitoringEnabled == true)
+            if (FeatureFlags.ARGUS_XT && onlineMonitoringService?.Settings.IsMonitoringEnabled == true)
             {
                 return await IsProfileXtCompatible();
             }
@@ -52,7 +52,7 @@ namespace SpreaderToolbox.Services.VisibilityServices
         {
             // The monitoring setting is ignored here, and a missing monitoring service does not
             // hide the settings.
-            if (FeatureFlag.ArgusXTOnline)
+            if (FeatureFlags.ARGUS_XT)
             {
                 return await IsProfileXtCompatible();
             }
