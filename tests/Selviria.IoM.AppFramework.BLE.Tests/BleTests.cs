@@ -38,16 +38,6 @@ public class BleTests
         }
     }
 
-    private sealed class MemoryPreferences : IPreferences
-    {
-        private readonly Dictionary<string, object> values = new();
-        public string Get(string key, string defaultValue) => values.TryGetValue(key, out var v) ? (string)v : defaultValue;
-        public bool Get(string key, bool defaultValue) => values.TryGetValue(key, out var v) ? (bool)v : defaultValue;
-        public void Set(string key, string value) => values[key] = value;
-        public void Set(string key, bool value) => values[key] = value;
-        public void Remove(string key) => values.Remove(key);
-    }
-
     private sealed class StateLog : ConnectionObserver
     {
         private readonly List<string> states = new();

@@ -6,6 +6,7 @@ using Selviria.IoM.AppFramework.BLE;
 using Selviria.IoM.AppFramework.BLE.Configuration;
 using Selviria.IoM.AppFramework.BLE.Precondition.PlatformSettings;
 using Selviria.IoM.AppFramework.BLE.Setup;
+using Selviria.IoM.AppFramework.BLE.Tests;
 using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.Tests;
 using Selviria.IoM.UIFramework.BLE.ConnectionEstablishment;
@@ -22,16 +23,6 @@ public class ConnectionStepTests
     private sealed class PlatformSettings : IPlatformSettingsService
     {
         public Task<bool> RequestEnableServiceAsync(PlatformServiceName service) => Task.FromResult(false);
-    }
-
-    private sealed class MemoryPreferences : IPreferences
-    {
-        private readonly Dictionary<string, object> values = new();
-        public string Get(string key, string defaultValue) => values.TryGetValue(key, out var v) ? (string)v : defaultValue;
-        public bool Get(string key, bool defaultValue) => values.TryGetValue(key, out var v) ? (bool)v : defaultValue;
-        public void Set(string key, string value) => values[key] = value;
-        public void Set(string key, bool value) => values[key] = value;
-        public void Remove(string key) => values.Remove(key);
     }
 
     /// <summary>The app's side: answers the connection checks in turn and counts completions.</summary>

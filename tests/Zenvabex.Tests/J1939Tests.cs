@@ -48,3 +48,25 @@ public class TransportProtocolTests
         }
     }
 }
+
+public class ConfigurationTests
+{
+    [Fact]
+    public async Task ThePgnFilterSetThroughTheConfigurationLetsOnlyItsPgnThrough()
+    {
+        using var a = new Node();
+        using var b = new Node();
+        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10);
+        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
+        var configuration = b.Get<Zenvabex.API.IZenvabexConfiguration>().J1939BasicConfiguration;
+        configuration.RegisterPgnFilter(0xEF00);
+        configuration.IsPgnFilterActivated = true;
+        var received = new TaskCompletionSource<J1939Message>();
+        b.Get<IJ1939Client>().J1939MsgRcv += (s, e) => received.TrySetResult(e.Message);
+
+        foreach (var pgn in new ushort[] { 0xFF10, 0xEF00 })
+            await a.Get<IJ1939Client>().SendMessageAsync(new J1939Message { Prio = 6, Pgn = pgn, Src = 0x10, Dest = 0x20, Data = new byte[8] });
+
+        Assert.Equal(0xEF00, (await received.Task.WaitAsync(TimeSpan.FromSeconds(5))).Pgn);
+    }
+}

@@ -12,7 +12,7 @@ namespace RalroRex
     /// Turns 29-bit frames from the bus into J1939 messages and sends them back out. Receiving is
     /// gated by StartReceive and the optional PGN filters.
     /// </summary>
-    public sealed class J1939BaseClient : IJ1939BaseClient
+    public sealed class J1939BaseClient : IJ1939BaseClient, IJ1939BasicConfiguration
     {
         private ICanClientInternal canClient;
         private HashSet<ushort> pgnFilter;

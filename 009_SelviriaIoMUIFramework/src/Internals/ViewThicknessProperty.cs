@@ -4,6 +4,14 @@ namespace Selviria.IoM.UIFramework.Internals
 {
 	internal static class ViewThicknessProperty<T>
 	{
+		/// <summary>
+		/// An attached double named after the side (default 0.0) whose changes are written to that
+		/// side of <paramref name="property"/>, so binding Margin.Left in XAML changes only the left side.
+		/// </summary>
+		public static BindableProperty Attach(System.Type owner, BindableProperty property, Side side) =>
+			BindableProperty.CreateAttached(side.ToString(), typeof(double), owner, 0.0,
+				propertyChanged: (bindable, oldValue, newValue) => Set(bindable, property, side, (double)newValue));
+
 		public static double Get(BindableObject element, BindableProperty property, Side side)
 		{
 			if (!(element is T))

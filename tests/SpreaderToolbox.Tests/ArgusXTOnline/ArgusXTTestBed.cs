@@ -1,3 +1,4 @@
+using System.Reflection;
 using Prism.Ioc;
 using Prism.Unity;
 using Selviria.IoM.AppFramework.Core.Logging;
@@ -25,6 +26,7 @@ using SpreaderToolbox.ArgusXTOnline.TramLineDetection.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Models.Intern.ArgusXt;
+using SpreaderToolbox.Services.AppLifecycle;
 using SpreaderToolbox.Services.System;
 using SpreaderToolbox.Services.Telemetry;
 using Xamarin.Essentials.Implementation;
@@ -59,42 +61,40 @@ internal sealed class ArgusXTTestBed
             .RegisterInstance<IMainThread>(new MainThreadImplementation())
             .RegisterSingleton<IGlobalStateService, GlobalStateService>()
             .RegisterSingleton(typeof(ILatestValueLookup), lookup)
-            .RegisterSingleton<ISampleDescriptorFrequencies, SpreadingSampleDescriptorFrequencies>()
-            .RegisterSingleton<ITimeoutService, TimeoutService>()
-            .RegisterSingleton<IDebugMessageService, DebugMessageService>()
-            .RegisterSingleton<ISpreadingSampleFactory, SpreadingSampleFactory>()
-            .RegisterSingleton<ISpreadingSampleSource, SpreadingSampleSource>()
-            .RegisterSingleton<ITransientMachineModeService, TransientMachineModeService>()
-            .RegisterSingleton<IMachineModeService, MachineModeService>()
-            .RegisterSingleton<IStatefulSampleRepository, StatefulSampleRepository>()
-            .RegisterSingleton<ITramLineDetectionService, TramLineDetectionService>()
-            .RegisterSingleton<ITramLineAveragingService, TramLineAveragingService>()
-            .RegisterSingleton<ITramLinePairAveragingService, TramLinePairAveragingService>()
-            .RegisterSingleton<IPt1FilterService, Pt1FilterService>()
-            .RegisterSingleton<IPt1PairFactory, Pt1PairFactory>()
-            .RegisterSingleton<TramLinePersistenceService>()
-            .RegisterSingleton<ITramLineReferenceAnomalyDetectionService, TramLineReferenceAnomalyDetectionService>()
-            .RegisterSingleton<ITramLinePercentileService, TramLinePercentileService>()
-            .RegisterSingleton<ISpreadingTableAnomalyDetectionService, SpreadingTableAnomalyDetectionService>()
-            .RegisterSingleton<IReferenceCirclePainter, ReferenceCirclePainter>()
-            .RegisterSingleton<IReferenceAggregationService, ReferenceAggregationService>()
-            .RegisterEnumerable<IAnomalyDetector>(
-                Container.Resolve<ITramLineReferenceAnomalyDetectionService>(),
-                Container.Resolve<ISpreadingTableAnomalyDetectionService>())
-            .RegisterSingleton<IOverallAnomalyService, OverallAnomalyService>()
-            .RegisterSingleton<IAlarmDisplayService, AlarmDisplayService>()
-            .RegisterSingleton<IMachineAlarmAcknowledgeReceiver, MachineAlarmAcknowledgeReceiver>()
-            .RegisterSingleton<IMobileTestResultReceiver, MobileTestResultEventProxy>()
-            .RegisterSingleton<IActiveDiaryReceiver, ActiveDiaryEventProxy>()
-            .RegisterSingleton<IMachineMobileTestResultProcessed, MachineMobileTestResultProcessed>()
-            .RegisterSingleton<ISendMobileTestResultToMachine, SendMobileTestResultToMachine>()
-            .RegisterSingleton<IOnlineMonitoringStatusService, OnlineMonitoringStatusService>();
+            .RegisterSingleton<IAppLifecycleService, AppLifecycleService>();
+        var setup = new SpreaderToolbox.ArgusXTOnline.Setup(Container);
+        setup.RegisterDefaultServices(KeepingRegistry.Over(Container, typeof(IOnlineMonitoringService), typeof(IDialogFactory)));
         // The latest values follow the signal source before the dataflow reads them.
         Container.Resolve<ILatestValueLookup>();
-        Ports = new SpreaderToolbox.ArgusXTOnline.Setup(Container).SetupDataflow();
+        Ports = setup.SetupDataflow();
     }
 
     public DataflowPorts Ports { get; }
+
+    /// <summary>
+    /// Hands the registrations on to the container, but leaves the services the test plays as they are.
+    /// </summary>
+    internal class KeepingRegistry : DispatchProxy
+    {
+        private IContainerRegistry _inner;
+        private Type[] _kept;
+
+        public static IContainerRegistry Over(IContainerRegistry inner, params Type[] kept)
+        {
+            var registry = DispatchProxy.Create<IContainerRegistry, KeepingRegistry>();
+            ((KeepingRegistry)(object)registry)._inner = inner;
+            ((KeepingRegistry)(object)registry)._kept = kept;
+            return registry;
+        }
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            if (args.Length > 0 && args[0] is Type type && _kept.Contains(type))
+                return this;
+            var result = method.Invoke(_inner, args);
+            return result is IContainerRegistry ? this : result;
+        }
+    }
 
     public T Resolve<T>() => Container.Resolve<T>();
 

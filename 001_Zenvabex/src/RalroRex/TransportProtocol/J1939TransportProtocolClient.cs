@@ -10,7 +10,7 @@ using Zenvabex.Util;
 
 namespace RalroRex.TransportProtocol
 {
-    public sealed class J1939TransportProtocolClient : IJ1939ClientInternal
+    public sealed class J1939TransportProtocolClient : IJ1939ClientInternal, IJ1939TpConfiguration
     {
         private readonly IClientAddressLookup addressLookup;
         private readonly IExternalEventBufferService externalEventBufferService;

@@ -1,14 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using Selviria.IoM.UIFramework;
-using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
-using Selviria.IoM.UIFramework.ViewModels.CheckboxAndRadio;
-using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.Core.Interfaces;
 using SpreaderToolbox.Core.Services;
@@ -16,7 +11,6 @@ using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Models.UI;
 using SpreaderToolbox.Resx;
 using SpreaderToolbox.Services.MachineProfileCreation;
-using CommunityToolkit.Mvvm.Input;
 using Xamarin.Forms;
 
 namespace SpreaderToolbox.ViewModels.MachineProfileFolder
@@ -25,84 +19,34 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
     /// Shows the profile's spread discs split into chosen and offered lists; toggling moves a disc
     /// between them and leaving saves the chosen discs.
     /// </summary>
-    public class EditSpreadDiscsPageViewModel : BaseViewModel
+    public class EditSpreadDiscsPageViewModel : BaseEditChoicesPageViewModel<CustomDiscItem>
     {
-        private readonly IMachineProfileRepository _machineProfileRepository;
-        private readonly IMachineProfileService _machineProfileService;
-        private readonly ICurrentMachineProfileStateMachine _currentMachineProfileStateMachine;
-        private Selviria.SelmeRo.CommonTypes.Public.Stammdaten.MachineProfile profile;
-        private List<CustomDiscItem> _discs = new List<CustomDiscItem>();
-        private ObservableCollection<ICellViewModel> selectedCheckboxItems = new ObservableCollection<ICellViewModel>();
-        private ObservableCollection<ICellViewModel> availableCheckboxItems = new ObservableCollection<ICellViewModel>();
-
-        public ImageSource LeftImageSource => Icons.ARROW_LEFT.ToIconFont("UIFrameworkIcons");
         public string PageTitle => AppResources.SpreadDiscs;
-        public ICommand LeftImageCommand { get; }
         public Color ColorBackgroundLight => Colors.BackgroundLight;
         public string MySpreadDiscsText => AppResources.SpreadDiscs;
         public string AvailableSpreadDiscsText => AppResources.AvailableSpreadDiscs;
         public string NoDiscSelectedText => AppResources.SelectSpreadDisc;
         public bool IsSelectDiscLabelVisible => SelectedCheckboxItems.Count == 0;
-
-        public ObservableCollection<ICellViewModel> SelectedCheckboxItems { get => selectedCheckboxItems; set => SetProperty(ref selectedCheckboxItems, value); }
-        public ObservableCollection<ICellViewModel> AvailableCheckboxItems { get => availableCheckboxItems; set => SetProperty(ref availableCheckboxItems, value); }
+        public ObservableCollection<ICellViewModel> SelectedCheckboxItems => ChosenItems;
 
         public EditSpreadDiscsPageViewModel(IPageDialogService pageDialogService, INavigationStackService navigationStackService,
             IMachineProfileRepository machineProfileRepository, IReportService reportService, IMachineProfileService machineProfileService,
             ICurrentMachineProfileStateMachine currentMachineProfileStateMachine)
-            : base(pageDialogService, navigationStackService, reportService)
+            : base(pageDialogService, navigationStackService, machineProfileRepository, reportService, machineProfileService, currentMachineProfileStateMachine)
         {
-            _machineProfileRepository = machineProfileRepository;
-            _machineProfileService = machineProfileService;
-            _currentMachineProfileStateMachine = currentMachineProfileStateMachine;
-            LeftImageCommand = new AsyncRelayCommand(SaveChangesAndNavigateBack);
         }
 
-        public override async void OnNavigatedTo(INavigationParameters parameters)
-        {
-            base.OnNavigatedTo(parameters);
-            profile = _currentMachineProfileStateMachine.GetCurrentProfile();
-            _discs = (await _machineProfileService.GetAvailableSpreaderDiscs(profile)).ToList();
-            ResolveItemChange();
-        }
+        protected override string NameOf(CustomDiscItem disc) => disc.name;
+        protected override object SortKeyOf(CustomDiscItem disc) => disc.name;
+        protected override bool IsChosen(CustomDiscItem disc) => disc.isPicked;
+        protected override void Toggle(CustomDiscItem disc) => disc.isPicked = !disc.isPicked;
+        protected override async Task<List<CustomDiscItem>> LoadItems() => (await _machineProfileService.GetAvailableSpreaderDiscs(profile)).ToList();
+        protected override void SaveChoices(List<CustomDiscItem> chosen) => profile.spreader.discs = chosen.Select(d => d.disc).ToList();
 
-        private void ResolveItemChange()
+        protected override void OnChosenItemsChanged()
         {
-            SelectedCheckboxItems = new ObservableCollection<ICellViewModel>(_discs.Where(d => d.isPicked).OrderBy(d => d.name).Select(CreateCheckbox));
-            AvailableCheckboxItems = new ObservableCollection<ICellViewModel>(_discs.Where(d => !d.isPicked).OrderBy(d => d.name).Select(CreateCheckbox));
+            RaisePropertyChanged(nameof(SelectedCheckboxItems));
             RaisePropertyChanged(nameof(IsSelectDiscLabelVisible));
         }
-
-        private ICellViewModel CreateCheckbox(CustomDiscItem disc)
-        {
-            var checkbox = new CheckboxViewModel(disc.name)
-            {
-                IsSelected = disc.isPicked,
-                ToggledCommand = new RelayCommand<ICheckboxViewModel>(OnCheckboxToggleChanged)
-            };
-            checkbox.ToggledCommandParameter = checkbox;
-            return checkbox;
-        }
-
-        private void OnCheckboxToggleChanged(ICheckboxViewModel item)
-        {
-            var disc = _discs.FirstOrDefault(d => string.Equals(d.name, item?.Title, StringComparison.OrdinalIgnoreCase));
-            if (disc == null)
-            {
-                return;
-            }
-            disc.isPicked = !disc.isPicked;
-            ResolveItemChange();
-        }
-
-        private async Task SaveChangesAndNavigateBack()
-        {
-            profile.spreader.discs = _discs.Where(d => d.isPicked).Select(d => d.disc).ToList();
-            await _machineProfileRepository.UpdateProfile(profile);
-            _currentMachineProfileStateMachine.SetProfile(profile);
-            await NavigateBack();
-        }
-
-        public override async void OnBackButtonPressed() => await SaveChangesAndNavigateBack();
     }
 }

@@ -26,35 +26,22 @@ namespace Selviria.IoM.ProductDatabase.Protocol.Messages
     /// <summary>
     /// Asks for one database, named by its id with product 0; answered by <see cref="MessageDatabaseInformation"/>.
     /// </summary>
-    [MessageDeserializer(typeof(Deserializer))]
-    internal readonly record struct MessageGetDatabaseInformation(QualifiedProductId DatabaseId) : ISerializableMessage
+    [MessageDeserializer(typeof(ProductRequestDeserializer<MessageGetDatabaseInformation>))]
+    internal readonly record struct MessageGetDatabaseInformation(QualifiedProductId DatabaseId) : IProductRequest<MessageGetDatabaseInformation>
     {
         public Multiplexer Multiplexer => Multiplexer.GET_DATABASE_INFORMATION;
-        public int Length => Frame.LENGTH;
-
-        public void SerializeTo(IByteWriter output) => ProductRequest.Write(output, Multiplexer, DatabaseId);
-
-        internal sealed class Deserializer : IMessageDeserializer<MessageGetDatabaseInformation>
-        {
-            public MessageGetDatabaseInformation DeserializeFrom(IByteReader input) => new(ProductRequest.Read(input));
-        }
+        QualifiedProductId IProductRequest<MessageGetDatabaseInformation>.ProductId => DatabaseId;
+        public static MessageGetDatabaseInformation Create(QualifiedProductId id) => new(id);
     }
 
     /// <summary>
     /// Answered by <see cref="MessageProductInformation"/>.
     /// </summary>
-    [MessageDeserializer(typeof(Deserializer))]
-    internal readonly record struct MessageGetProductInformation(QualifiedProductId ProductId) : ISerializableMessage
+    [MessageDeserializer(typeof(ProductRequestDeserializer<MessageGetProductInformation>))]
+    internal readonly record struct MessageGetProductInformation(QualifiedProductId ProductId) : IProductRequest<MessageGetProductInformation>
     {
         public Multiplexer Multiplexer => Multiplexer.GET_PRODUCT_INFORMATION;
-        public int Length => Frame.LENGTH;
-
-        public void SerializeTo(IByteWriter output) => ProductRequest.Write(output, Multiplexer, ProductId);
-
-        internal sealed class Deserializer : IMessageDeserializer<MessageGetProductInformation>
-        {
-            public MessageGetProductInformation DeserializeFrom(IByteReader input) => new(ProductRequest.Read(input));
-        }
+        public static MessageGetProductInformation Create(QualifiedProductId id) => new(id);
     }
 
     /// <summary>
@@ -83,66 +70,54 @@ namespace Selviria.IoM.ProductDatabase.Protocol.Messages
     /// <summary>
     /// Answered by one <see cref="MessageProductValue"/> per property of the product.
     /// </summary>
-    [MessageDeserializer(typeof(Deserializer))]
-    internal readonly record struct MessageGetAllProductValues(QualifiedProductId ProductId) : ISerializableMessage
+    [MessageDeserializer(typeof(ProductRequestDeserializer<MessageGetAllProductValues>))]
+    internal readonly record struct MessageGetAllProductValues(QualifiedProductId ProductId) : IProductRequest<MessageGetAllProductValues>
     {
         public Multiplexer Multiplexer => Multiplexer.GET_ALL_PRODUCT_VALUES;
-        public int Length => Frame.LENGTH;
-
-        public void SerializeTo(IByteWriter output) => ProductRequest.Write(output, Multiplexer, ProductId);
-
-        internal sealed class Deserializer : IMessageDeserializer<MessageGetAllProductValues>
-        {
-            public MessageGetAllProductValues DeserializeFrom(IByteReader input) => new(ProductRequest.Read(input));
-        }
+        public static MessageGetAllProductValues Create(QualifiedProductId id) => new(id);
     }
 
     /// <summary>
     /// Answered by <see cref="MessageAcknowledgement"/>.
     /// </summary>
-    [MessageDeserializer(typeof(Deserializer))]
-    internal readonly record struct MessageDeleteProduct(QualifiedProductId ProductId) : ISerializableMessage
+    [MessageDeserializer(typeof(ProductRequestDeserializer<MessageDeleteProduct>))]
+    internal readonly record struct MessageDeleteProduct(QualifiedProductId ProductId) : IProductRequest<MessageDeleteProduct>
     {
         public Multiplexer Multiplexer => Multiplexer.DELETE_PRODUCT;
-        public int Length => Frame.LENGTH;
-
-        public void SerializeTo(IByteWriter output) => ProductRequest.Write(output, Multiplexer, ProductId);
-
-        internal sealed class Deserializer : IMessageDeserializer<MessageDeleteProduct>
-        {
-            public MessageDeleteProduct DeserializeFrom(IByteReader input) => new(ProductRequest.Read(input));
-        }
+        public static MessageDeleteProduct Create(QualifiedProductId id) => new(id);
     }
 
     /// <summary>
     /// Makes the product the active one of its database; answered by <see cref="MessageAcknowledgement"/>.
     /// </summary>
-    [MessageDeserializer(typeof(Deserializer))]
-    internal readonly record struct MessageSetActiveProductNumber(QualifiedProductId ProductId) : ISerializableMessage
+    [MessageDeserializer(typeof(ProductRequestDeserializer<MessageSetActiveProductNumber>))]
+    internal readonly record struct MessageSetActiveProductNumber(QualifiedProductId ProductId) : IProductRequest<MessageSetActiveProductNumber>
     {
         public Multiplexer Multiplexer => Multiplexer.SET_ACTIVE_PRODUCT_ID;
-        public int Length => Frame.LENGTH;
-
-        public void SerializeTo(IByteWriter output) => ProductRequest.Write(output, Multiplexer, ProductId);
-
-        internal sealed class Deserializer : IMessageDeserializer<MessageSetActiveProductNumber>
-        {
-            public MessageSetActiveProductNumber DeserializeFrom(IByteReader input) => new(ProductRequest.Read(input));
-        }
+        public static MessageSetActiveProductNumber Create(QualifiedProductId id) => new(id);
     }
 
     /// <summary>
-    /// The layout the requests naming only a product share: multiplexer, product id, padding.
+    /// The layout the requests naming only a product (or database) share: multiplexer, id, padding.
     /// </summary>
-    internal static class ProductRequest
+    internal interface IProductRequest<TSelf> : ISerializableMessage where TSelf : struct, IProductRequest<TSelf>
     {
-        public static void Write(IByteWriter output, Multiplexer multiplexer, QualifiedProductId id)
+        QualifiedProductId ProductId { get; }
+
+        static abstract TSelf Create(QualifiedProductId id);
+
+        int ISerializableMessage.Length => Frame.LENGTH;
+
+        void ISerializableMessage.SerializeTo(IByteWriter output)
         {
-            output.WriteByte((byte)multiplexer);
-            output.WriteByte((byte)id);
+            output.WriteByte((byte)Multiplexer);
+            output.WriteByte((byte)ProductId);
             output.WritePadding(2);
         }
+    }
 
-        public static QualifiedProductId Read(IByteReader input) => (QualifiedProductId)input.SkipMultiplexer().ReadByte();
+    internal sealed class ProductRequestDeserializer<T> : IMessageDeserializer<T> where T : struct, IProductRequest<T>
+    {
+        public T DeserializeFrom(IByteReader input) => T.Create((QualifiedProductId)input.SkipMultiplexer().ReadByte());
     }
 }
