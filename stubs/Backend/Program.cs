@@ -1,7 +1,7 @@
 // Stand-in for the four servers the app talks to, on this machine's loopback only, one port each (the app's
 // LOCAL endpoints): the toolbox REST API (/toolbox/api/..., answers from BackendStore), the OAuth2 sign-in server
 // (/cas/oauth2.0/..., one test user), the licence gateway (always no licence) and the MQTT broker (MQTTnet.Server, TLS).
-// Options (all optional): --api-port 5080 --signin-port 5081 --licence-port 5082 --mqtt-port 1883 --data DIR --ca-file FILE
+// Options (all optional): --api-port 5080 --signin-port 5081 --licence-port 5082 --mqtt-port 8883 --data DIR --ca-file FILE
 // --seed FILE --user tester --password spreader --email tester@mail.example --client-id ID (unset = any client)
 // --api-user "<user-name>" --api-password "<password>" --db-password "<DB_ENCRYPTION_KEY>" --token-lifetime 3600
 using System.Collections.Concurrent;
@@ -29,7 +29,7 @@ builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var apiPort = int.Parse(Option("api-port", "5080"));
 var signInPort = int.Parse(Option("signin-port", "5081"));
 var licencePort = int.Parse(Option("licence-port", "5082"));
-var mqttPort = int.Parse(Option("mqtt-port", "1883"));
+var mqttPort = int.Parse(Option("mqtt-port", "8883"));
 var dataFolder = Option("data", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SpreaderToolbox.Backend"));
 var caFile = Option("ca-file", Path.Combine(dataFolder, "spreadertoolbox-backend-ca.crt"));
 var (userName, password, email) = (Option("user", "tester"), Option("password", "spreader"), Option("email", "tester@mail.example"));

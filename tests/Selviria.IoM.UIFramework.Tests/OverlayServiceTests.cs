@@ -80,6 +80,17 @@ public class OverlayServiceTests
     }
 
     [Fact]
+    public async Task AnOverlayCommandOfAButtonOfTheOverlayClosesIt()
+    {
+        var sheet = new NoteSheetViewModel();
+        await Show(sheet);
+
+        app.OnMain(() => { sheet.Done.ClickCommand.Execute(null); return true; });
+        app.WaitForIdle();
+        Assert.Empty(ModalStack);
+    }
+
+    [Fact]
     public async Task ASelectValueFieldTakesTheValuePickedInItsBottomSheet()
     {
         var field = new UnitFieldViewModel(overlayService);
@@ -126,6 +137,7 @@ public sealed class UnitFieldViewModel : SelectValueFieldViewModel<string>
 
 public sealed class NoteSheetViewModel : BottomSheetViewModel
 {
+    public ViewModels.Buttons.IButtonViewModel Done { get; } = new ViewModels.Buttons.ButtonViewModel("Done") { ClickCommand = new OverlayCommand() };
 }
 
 [Attributes.ViewProvider(typeof(NoteSheetViewModel))]

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Selviria.IoM.UIFramework.Attributes;
 using Selviria.IoM.UIFramework.Commands;
 using Selviria.IoM.UIFramework.Setup;
+using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Xamarin.Forms;
 
@@ -54,10 +55,10 @@ namespace Selviria.IoM.UIFramework.Services
             view.BindingContext = viewModel;
             page.BindingContext = viewModel;
 
-            // Commands of the overlay close the overlay they were shown in.
-            foreach (var property in viewModel.GetType().GetProperties().Where(p => typeof(IOverlayCommand).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0))
+            // Commands of the overlay (and of its buttons) close the overlay they were shown in.
+            foreach (var property in viewModel.GetType().GetProperties().Where(p => (typeof(IOverlayCommand).IsAssignableFrom(p.PropertyType) || typeof(IButtonViewModel).IsAssignableFrom(p.PropertyType)) && p.GetIndexParameters().Length == 0))
             {
-                if (property.GetValue(viewModel) is OverlayCommand command)
+                if ((property.GetValue(viewModel) is IButtonViewModel button ? button.ClickCommand : property.GetValue(viewModel)) is OverlayCommand command)
                     command.CloseOverlay = () => CloseOverlay(viewModel);
             }
 

@@ -18,9 +18,9 @@ namespace SpreaderToolbox.Configurations
         public const string MqttServer = "localhost";
 
         /// <summary>
-        /// Plain MQTT (no TLS).
+        /// MQTT over TLS, as in the other environments.
         /// </summary>
-        public const int MqttPort = 1883;
+        public const int MqttPort = 8883;
 
         public static AuthenticationEndpointConfiguration Authentication { get; } = new(
             new Uri(SignIn + "cas/oauth2.0/authorize"),

@@ -7,7 +7,6 @@ using MQTTnet.Diagnostics.Logger;
 using Nito.AsyncEx;
 using Plugin.LatestVersion;
 using Plugin.LatestVersion.Abstractions;
-using SpreaderToolbox.API;
 using SpreaderToolbox.API.Authentication;
 using SpreaderToolbox.Core.Services;
 using SpreaderToolbox.Core.Services.Favorites;
@@ -168,10 +167,7 @@ namespace SpreaderToolbox.Setup
             {
                 var installationId = p.Resolve<IInstallationIdProvider>().InstallationId;
                 var endpointConfig = p.Resolve<EndpointConfiguration>();
-                // The local broker of this machine is reached without TLS.
-                return ApiStorage.SelectedEnvironment == SpreaderEnvironment.LOCAL
-                    ? new MqttConnectionString(endpointConfig.Server, endpointConfig.Port, installationId)
-                    : (IMqttConnectionString)new MqttTlsConnectionString(endpointConfig.Server, endpointConfig.Port, installationId);
+                return new MqttTlsConnectionString(endpointConfig.Server, endpointConfig.Port, installationId);
             });
 
             RegisterSingleton<IMqttNetLogger, MqttLogger>();

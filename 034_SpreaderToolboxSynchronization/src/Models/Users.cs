@@ -8,8 +8,8 @@ namespace SpreaderToolbox.Synchronization.Models {
         /// </summary>
         public static User Default => 
             new User {
-                userName = "<USER_NAME>",
-                passwort = "<PASSWORD>"
+                userName = "<user-name>",
+                passwort = "<password>"
             };
     }
 }

@@ -57,7 +57,8 @@ public sealed class Toolbox19b
         registry.RegisterSingleton(typeof(SpreaderToolbox.Synchronization.Tracking.ITrackingService), typeof(SpreaderToolbox.Synchronization.Tracking.AppCenterAnalyticsTrackingService));
         var endpoints = new SpreaderToolbox.API.Configurations.ApiEndpointConfiguration(SpreaderToolbox.Configurations.LocalEndpoints.Api);
         registry.RegisterInstance<SpreaderToolbox.API.Configurations.IApiEndpointConfiguration>(endpoints);
-        registry.RegisterInstance(new SpreaderToolbox.API.ApiFactoryBuilder(endpoints)
+        // The app's own factory is kept where it registered one: a replaced instance is disposed while its users hold it.
+        if (!registry.IsRegistered(typeof(SpreaderToolbox.API.IApiFactory))) registry.RegisterInstance(new SpreaderToolbox.API.ApiFactoryBuilder(endpoints)
             .WithAccessTokenStorage(App.Container.Resolve<SpreaderToolbox.API.Authentication.IAccessTokenStorage>()).Build());
         // The login counts as done (or skipped), so the login page shows no promotion overlay
         // while later tests run.
