@@ -317,6 +317,7 @@ namespace SpreaderToolbox
             containerRegistry.RegisterSingleton<IEmail, EmailImplementation>();
 
             containerRegistry.RegisterSingleton<IIoMLogger, IoMLogger>();
+            containerRegistry.RegisterSingleton<DependencyServices.ServiceInterfaces.ILogger, Services.System.Logger>();
             containerRegistry.RegisterManySingleton<Services.AppLifecycle.AppLifecycleService>(typeof(IAppLifecycleService), typeof(Services.AppLifecycle.IAppLifecycleService));
             containerRegistry.RegisterSingleton<IOverlayService, OverlayService>();
             containerRegistry.RegisterSingleton<IBasicNavigationService, BasicNavigationService>();

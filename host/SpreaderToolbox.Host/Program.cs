@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Newtonsoft.Json;
 using Plugin.BLE.Spreader;
 using SpreaderToolbox.API;
 using Xamarin.Forms;
@@ -34,7 +33,6 @@ namespace SpreaderToolbox.Host
                 Environment.SetEnvironmentVariable(name, Directory.CreateDirectory(Path.Combine(data, folder)).FullName);
             // The app's own steps tell Android and iOS apart (e.g. the Bluetooth connection steps): this head plays Android.
             HeadlessPlatform.Init(Device.Android);
-            DependencyService.Register<IDeserializer, PropertiesFile>();
             if (Option("environment") is string environment)
                 ApiStorage.SetEnvironment(System.Enum.Parse<SpreaderEnvironment>(environment, true));
             if (Option("camera") is string camera)
@@ -127,22 +125,6 @@ namespace SpreaderToolbox.Host
                 command.Execute(argument);
                 return 0;
             });
-        }
-
-        /// <summary>The app's Properties, kept between starts in a JSON file in the data folder (a phone's Forms keeps them in its own storage).</summary>
-        sealed class PropertiesFile : IDeserializer
-        {
-            static string File => Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "properties.json");
-
-            public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(
-                System.IO.File.Exists(File) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, object>());
-
-            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
-            {
-                lock (this)
-                    System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(properties));
-                return Task.CompletedTask;
-            }
         }
     }
 }

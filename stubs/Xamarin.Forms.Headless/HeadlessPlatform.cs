@@ -1,5 +1,5 @@
 // Stands in for the Xamarin.Forms platform of a phone (Forms.Init and its platform services): Device platform services
-// and device info, the system resources, the main-thread loop, and alerts / action sheets shown as text.
+// and device info, the system resources, the main-thread loop, the Application.Properties store, and alerts / action sheets shown as text.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -36,6 +36,7 @@ namespace Xamarin.Forms.Headless
                 Device.Info = new HeadlessDeviceInfo();
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+                DependencyService.Register<IDeserializer, PropertiesFile>();
                 MessagingCenter.Subscribe<Page, AlertArguments>(MainLoop, Page.AlertSignalName, (page, a) =>
                     Open(new Dialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }, answer =>
                         a.SetResult(a.Accept != null && (Is(answer, "accept") || Is(answer, a.Accept))))));

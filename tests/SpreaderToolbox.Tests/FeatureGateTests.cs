@@ -32,7 +32,7 @@ public class FeatureGateTests
         var properties = app.Container.Resolve<IPropertyService>();
         await app.OnMain(() => properties.StoreBoolValue("feature_hiding_unlocked", false));
 
-        Assert.True(await Features.ShowFeatureHidingIfRequired(nameof(GatedDiaryPage)));
+        Assert.True(await app.OnMain(() => Features.ShowFeatureHidingIfRequired(nameof(GatedDiaryPage))));
         Assert.IsType<FeatureHidingDialogViewModel>(TopOverlay());
 
         await app.OnMain(() => properties.StoreBoolValue("feature_hiding_unlocked", true));
@@ -43,7 +43,7 @@ public class FeatureGateTests
     [Fact]
     public async Task Bluetooth_on_a_device_without_it_shows_the_not_supported_dialog()
     {
-        Assert.True(await Features.ShowFeatureHidingIfRequired(nameof(GatedBluetoothPage)));
+        Assert.True(await app.OnMain(() => Features.ShowFeatureHidingIfRequired(nameof(GatedBluetoothPage))));
         Assert.IsType<BluetoothNotSupportedDialogViewModel>(TopOverlay());
     }
 }

@@ -45,7 +45,6 @@ public sealed class ToolboxApp : App
             Directory.CreateDirectory(Path.Combine(data, folder));
         Xamarin.Essentials.FileSystem.AppDataDirectory = data;
         HeadlessPlatform.Init();
-        DependencyService.Register<Xamarin.Forms.Internals.IDeserializer, PropertiesStore>();
         ApiStorage.SetEnvironment(SpreaderEnvironment.LOCAL);
         var app = (ToolboxApp)HeadlessPlatform.Start(() => new ToolboxApp());
         for (var i = 0; i < 100 && app.FirstPage == null; i++)
@@ -116,22 +115,6 @@ public sealed class ToolboxApp : App
         public bool PlatformNeedsLocationService => false;
         public bool ArePermissionsGranted => true;
         public Task<bool> CheckAndRequestPermission() => Task.FromResult(true);
-    }
-
-    /// <summary>
-    /// Keeps Application.Properties in memory (the headless platform has no store for them).
-    /// </summary>
-    private sealed class PropertiesStore : Xamarin.Forms.Internals.IDeserializer
-    {
-        private static IDictionary<string, object> saved = new Dictionary<string, object>();
-
-        public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
-
-        public Task SerializePropertiesAsync(IDictionary<string, object> properties)
-        {
-            saved = new Dictionary<string, object>(properties);
-            return Task.CompletedTask;
-        }
     }
 
     private sealed class TestPlatform : MainAndPoolSchedulerPair, IPlatform

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Selviria.IoM.UIFramework.Attributes;
 using Selviria.IoM.UIFramework.Commands;
 using Selviria.IoM.UIFramework.Setup;
-using Selviria.IoM.UIFramework.ViewModels.Buttons;
 using Selviria.IoM.UIFramework.ViewModels.Overlays;
 using Xamarin.Forms;
 
@@ -55,10 +54,11 @@ namespace Selviria.IoM.UIFramework.Services
             view.BindingContext = viewModel;
             page.BindingContext = viewModel;
 
-            // Commands of the overlay (and of its buttons) close the overlay they were shown in.
-            foreach (var property in viewModel.GetType().GetProperties().Where(p => (typeof(IOverlayCommand).IsAssignableFrom(p.PropertyType) || typeof(IButtonViewModel).IsAssignableFrom(p.PropertyType)) && p.GetIndexParameters().Length == 0))
+            // Commands of the overlay, and of the buttons and bars it holds, close the overlay they were shown in.
+            var holders = Properties(viewModel).Select(p => p.GetValue(viewModel)).Where(v => v != null && !(v is string) && !v.GetType().IsValueType).Prepend(viewModel);
+            foreach (var (holder, property) in holders.SelectMany(h => Properties(h).Where(p => typeof(System.Windows.Input.ICommand).IsAssignableFrom(p.PropertyType)).Select(p => (h, p))).ToList())
             {
-                if ((property.GetValue(viewModel) is IButtonViewModel button ? button.ClickCommand : property.GetValue(viewModel)) is OverlayCommand command)
+                if (property.GetValue(holder) is OverlayCommand command)
                     command.CloseOverlay = () => CloseOverlay(viewModel);
             }
 
@@ -81,6 +81,8 @@ namespace Selviria.IoM.UIFramework.Services
             if (Application.Current.MainPage.Navigation.ModalStack.Contains(page))
                 await page.Close().ConfigureAwait(false);
         }
+
+        private static IEnumerable<PropertyInfo> Properties(object holder) => holder.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0 && p.CanRead);
 
         private View CreateView(IOverlayViewModel viewModel)
         {

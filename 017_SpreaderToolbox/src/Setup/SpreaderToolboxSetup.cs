@@ -201,6 +201,8 @@ namespace SpreaderToolbox.Setup
             RegisterForNavigation<FeatureDescriptionsPage>();
             RegisterForNavigation<BluetoothPage>();
             RegisterForNavigation<BluetoothEstablishConnectionPage>();
+            RegisterForNavigation<SpreaderToolbox.Views.BluetoothFolder.UserProfilePage>();
+            RegisterForNavigation<SpreaderToolbox.Views.BluetoothFolder.RechtlichePage>();
 
             RegisterForNavigation<SpreadTableSettingsPage, SpreadTableSettingsPageViewModel>();
             RegisterForNavigation<AccountDetailsPage>();

@@ -5,6 +5,8 @@ using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.UserDependencies;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.SpreadSettingDependencies;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
+using SpreaderToolbox.Synchronization.Data;
+using SpreaderToolbox.Synchronization.Models;
 using SpreaderToolbox.Tests.Views19b;
 using SpreaderToolbox.Views.MaterialFolder;
 using SpreaderToolbox.Views.OptimizationFolder;
@@ -20,41 +22,18 @@ namespace SpreaderToolbox.Tests.Views19a;
 /// </summary>
 public class Pages19aTests
 {
-    internal static readonly Toolbox19b Toolbox = Register();
-
-    private static Toolbox19b Register()
-    {
-        var toolbox = Toolbox19a.Instance;
-        toolbox.Register<NavigationPage>();
-        toolbox.Register<MaterialChooserPage>();
-        toolbox.Register<SearchPage>();
-        toolbox.Register<EasyMixPage>();
-        toolbox.Register<EasycheckPhotoPage>();
-        toolbox.Register<TrichterPage>();
-        toolbox.Register<ImagePage>();
-        toolbox.Register<ChooseOptimizationPage>();
-        toolbox.Register<CalibrationAidOperationSelectionPage>();
-        toolbox.Register<CameraBasePage>();
-        toolbox.Register<CalibrationAidOpeningVersionPage>();
-        toolbox.Register<CalibrationAidSearchForTerminalPage>();
-        toolbox.Register<CalibrationAidEnterCalibrationFactorPage>();
-        toolbox.Register<CalibrationAidBucketVolumePage>();
-        toolbox.Register<CalibrationAidTimerPage>();
-        toolbox.Register<CalibrationAidTimerSuccessPage>();
-        toolbox.Register<MaterialOverviewPage>();
-        toolbox.Register<CalibrationAidFurtherInformationPage>();
-        toolbox.Register<CalibrationAidResultPage>();
-        return toolbox;
-    }
+    internal static readonly Toolbox19b Toolbox = Toolbox19b.Instance;
 
     public static Diary Diary() => new()
     {
+        id = "diary19a",
+        guid = "diary19a",
         name = "Wheat",
         spreadVolumne = 300,
         workingSpeed = 12,
         machineProfile = new MachineProfile
         {
-            id = "profile-19a",
+            id = "profile19a",
             unitType = "METRIC",
             workingWidths = new List<double> { 24 },
             spreader = new Spreader { machineType = "ZATS", settingsMachineType = "ZATS", name = "ZA-TS 1", discs = new(), configuration = new MachineConfiguration { electronicSliderControl = true } },
@@ -81,9 +60,19 @@ public class Pages19aTests
     public static async Task<Diary> OpenDiary()
     {
         var state = Toolbox.Resolve<IDiaryStateService>();
-        await Toolbox.App.OnMain(() => Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>().StoreUserSetting(new SpreaderToolbox.Core.Models.UserSetting { Country = "DE" }));
+        var properties = Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>();
         state.CleanDiaryState();
         var diary = Diary();
+        await Toolbox.App.OnMain(() => properties.StoreUserSetting(new SpreaderToolbox.Core.Models.UserSetting { Country = "DE" }));
+        await Toolbox.App.OnMain(() => properties.StoreProfiles(diary.machineProfile.id));
+        // What the sync fills: the slider position table and the profile's fertiliser catalogue.
+        await Toolbox.Resolve<IDatabaseRegistry>().GetOrOpen(ContentGroup.Basic)!.GetCollection<SliderPositionFactor>().UpsertAsync(new[]
+        {
+            new SliderPositionFactor { id = "f0", machineType = "ZATS", factor = 0, value = 0 },
+            new SliderPositionFactor { id = "f1", machineType = "ZATS", factor = 150, value = 300 },
+        });
+        await Toolbox.Resolve<IDatabaseRegistry>().GetOrOpenCollection<AppFilterElement>(ContentGroup.GetAppFilterElement(diary.machineProfile.id))!
+            .UpsertAsync(new[] { Material("KAS 27", "kas"), Material("Kornkali", "kali") });
         await Toolbox.App.OnMain(() => state.InitializeDiaryState(diary));
         state.InitializeEasyCheckState();
         state.InitializeEasymix(null, false);
@@ -111,5 +100,7 @@ public class Pages19aTests
         Assert.Equal(page, opened.GetType().Name);
         Assert.NotNull(opened.BindingContext);
         Assert.Equal(Prism.Mvvm.ViewModelLocationProvider.GetViewModelType(opened.GetType()), opened.BindingContext.GetType());
+        // A countdown stops as the user leaves its page.
+        (opened.BindingContext as SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder.CalibrationAidTimerPageViewModel)?.OnBackButtonPressed();
     }
 }

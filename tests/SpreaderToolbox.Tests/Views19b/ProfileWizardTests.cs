@@ -16,14 +16,6 @@ public class ProfileWizardTests
 {
     private readonly Toolbox19b toolbox = Toolbox19b.Instance;
 
-    public ProfileWizardTests()
-    {
-        toolbox.Register<NavigationPage>();
-        toolbox.Register<MachineProfileWorkingWidthPage>();
-        toolbox.Register<MachineProfileBoundarySpreadSystem>();
-        toolbox.Register<MachineProfileFeaturesPage>();
-    }
-
     [Fact]
     public async Task The_wizard_creates_a_profile_with_the_chosen_working_width()
     {

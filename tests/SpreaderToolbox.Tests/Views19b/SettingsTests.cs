@@ -13,12 +13,6 @@ public class SettingsTests
 {
     private readonly Toolbox19b toolbox = Toolbox19b.Instance;
 
-    public SettingsTests()
-    {
-        toolbox.Register<NavigationPage>();
-        toolbox.Register<SettingsPage>();
-    }
-
     [Fact]
     public async Task Switching_crash_reports_and_analytics_stores_the_choice()
     {

@@ -16,13 +16,6 @@ public class StartPathTests
 {
     private readonly Toolbox19b toolbox = Toolbox19b.Instance;
 
-    public StartPathTests()
-    {
-        toolbox.Register<NavigationPage>();
-        toolbox.Register<DisclaimerPage>();
-        toolbox.Register<LoginPage>(typeof(LoginPageViewModel));
-    }
-
     [Fact]
     public async Task The_disclaimer_accepted_and_the_login_skipped_lead_home_and_are_remembered()
     {
@@ -50,5 +43,19 @@ public class StartPathTests
         Assert.IsType<Toolbox19b.HomeStandIn>(toolbox.App.OnMain(() => Application.Current.MainPage));
         Assert.True(properties.LoadDisclaimer()?.IsShown);
         Assert.True(properties.LoadBoolValue(PropertyConstants.Navigation.Login));
+    }
+
+    [Fact]
+    public async Task Whats_new_closes_with_its_OK()
+    {
+        var dialog = new SpreaderToolbox.ViewModels.DialogViewModels.WhatsNewDialogViewModel("What's new", toolbox.Resolve<SpreaderToolbox.Services.WhatsNew.IWhatsNewService>().GetBulletinViewModels());
+        await toolbox.App.OnMain(() => toolbox.Resolve<Selviria.IoM.UIFramework.Services.IOverlayService>().ShowOverlay(dialog));
+        toolbox.Idle();
+        var shown = toolbox.App.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.Count);
+
+        toolbox.App.OnMain(() => { dialog.ButtonViewModel.ClickCommand.Execute(null); return true; });
+        toolbox.Idle();
+
+        Assert.Equal(shown - 1, toolbox.App.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.Count));
     }
 }

@@ -120,8 +120,8 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
             this.unitResolverService = unitResolverService;
 
             // Only when this feature is supported are BLE environment and connection changes
-            // subscribed, so that BleVisible is refreshed.
-            var f_202311_06 = featureService.Features.First(f => f.FeatureType == FeatureType.ArgusVariabelRotationSpeedOnly).IsSupported;
+            // subscribed, so that BleVisible is refreshed. No page of this version declares it.
+            var f_202311_06 = featureService.Features.FirstOrDefault(f => f.FeatureType == FeatureType.ArgusVariabelRotationSpeedOnly)?.IsSupported == true;
             // .Result blocks the constructor until the working-width lookup data is loaded.
             lookupService.SetLookupData(workingWidthLookUpService.GetWorkingWidthLookUpObjects().Result);
             IsCalFactor = true;

@@ -1,0 +1,145 @@
+using System.Windows.Input;
+using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
+using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
+using SpreaderToolbox.DependencyServices.StateServiceInterface;
+using SpreaderToolbox.Services.EasyMix;
+using SpreaderToolbox.Synchronization.Data;
+using SpreaderToolbox.Synchronization.Models;
+using SpreaderToolbox.ViewModels.MaterialFolder;
+using SpreaderToolbox.ViewModels.OptimizationFolder;
+using SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder;
+using SpreaderToolbox.Views.MaterialFolder;
+using SpreaderToolbox.Views.OptimizationFolder;
+using SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder;
+
+namespace SpreaderToolbox.Tests.Views19a;
+
+/// <summary>
+/// The jobs of the fertiliser and optimisation pages, through their view models.
+/// </summary>
+public class Jobs19aTests
+{
+    private static readonly Tests.Views19b.Toolbox19b Toolbox = Pages19aTests.Toolbox;
+
+    private static void Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !Toolbox.App.OnMain(condition); i++)
+        {
+            Toolbox.Idle();
+            Thread.Sleep(50);
+        }
+        Assert.True(Toolbox.App.OnMain(condition));
+    }
+
+    private static void Run(ICommand command, object? parameter = null) => Toolbox.App.OnMain(() => { command.Execute(parameter); return true; });
+
+    [Fact]
+    public async Task A_fertiliser_search_finds_a_seeded_material_and_stars_it()
+    {
+        await Pages19aTests.OpenDiary();
+
+        var search = Assert.IsType<SearchPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(SearchPage))).BindingContext);
+        Until(() => search.Materials.Count == 2);
+        Toolbox.App.OnMain(() => search.filterElement.searchName = "KAS");
+        Until(() => search.Materials.Count > 0 && search.Materials[0].appFilterElement.name == "KAS 27");
+
+        Run(search.itemTappedCommand, search.Materials[0]);
+        Until(() => search.MaterialOptionViewViewModel.MaterialChooserIsVisible);
+        Run(search.MaterialOptionViewViewModel.StarTapCommand);
+
+        var favorites = Toolbox.Resolve<IMaterialFavoriteService>();
+        Until(() => Task.Run(() => favorites.GetAllMaterialFavoritesByMachineType("ZATS")).Result.Any(f => f.id == "kas" && f.hasStar == true));
+    }
+
+    [Fact]
+    public async Task EasyMix_mixes_two_materials_into_a_favourite()
+    {
+        await Pages19aTests.OpenDiary();
+        var state = Toolbox.Resolve<IDiaryStateService>();
+        state.AddEasyMixItem(Pages19aTests.Material("KAS 27", "kas"));
+        state.AddEasyMixItem(Pages19aTests.Material("Kornkali", "kali"));
+
+        var mix = Assert.IsType<EasyMixPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(EasyMixPage))).BindingContext);
+        Toolbox.App.OnMain(() =>
+        {
+            mix.MixName = "KAS + Kali";
+            mix.Materials[0].Amount = 3;
+            mix.Materials[1].Amount = 1;
+            return true;
+        });
+        Assert.Equal(new double?[] { 75, 25 }, mix.Materials.Select(m => m.PercentageOverall));
+        Run(mix.SaveCommand);
+
+        var favorites = Toolbox.Resolve<IMaterialFavoriteService>();
+        Until(() => Task.Run(favorites.GetAllMaterialFavorites).Result.Any(f => f.appFilterElement.name == "KAS + Kali"));
+        var blend = favorites.GetAllMaterialFavorites().Result.Single(f => f.appFilterElement.name == "KAS + Kali").appFilterElement;
+        Assert.Equal(new (string, double?)[] { ("KAS 27", 3.0), ("Kornkali", 1.0) }, blend.appFilterMixComponents.Select(c => (c.name, c.Amount)).ToArray());
+    }
+
+    [Fact]
+    public async Task The_tray_test_optimises_the_setting_from_uneven_trays()
+    {
+        await Pages19aTests.OpenDiary();
+        var tray = Assert.IsType<TrichterPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(TrichterPage))).BindingContext);
+        var before = (tray.SpreadSetting!.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.discSpeed);
+
+        Toolbox.App.OnMain(() =>
+        {
+            tray.wert1 = 10;
+            tray.wert2 = 8;
+            tray.wert3 = 5;
+            tray.wert4 = 2;
+            return true;
+        });
+
+        Assert.True(tray.Vk > 0.08);
+        Assert.NotEqual(before, (tray.SpreadSetting.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.discSpeed));
+    }
+
+    [Fact]
+    public async Task The_calibration_aid_computes_a_factor_from_the_weighed_amount()
+    {
+        await Pages19aTests.OpenDiary();
+        var aid = Toolbox.Resolve<ICalibrationAidService>();
+        aid.SaveFurtherInformation(300, 12, null, 1.0);
+        aid.SaveOpeningVersion(true);
+        await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidBucketVolumePage));
+        // The timer page reads the time to run for; its countdown stops as the user leaves it.
+        ((CalibrationAidTimerPageViewModel)(await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidTimerPage))).BindingContext).OnBackButtonPressed();
+
+        var success = Assert.IsType<CalibrationAidTimerSuccessPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidTimerSuccessPage))).BindingContext);
+        Run(success.ShowBottomSheetCommand);
+        Toolbox.Idle();
+        var sheet = Toolbox.App.OnMain(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.Last().BindingContext);
+        var weight = (Selviria.IoM.UIFramework.ViewModels.ITextFieldViewModel)sheet.GetType().GetProperty("WeightViewModel")!.GetValue(sheet)!;
+        var expected = double.Parse(((Selviria.IoM.UIFramework.ViewModels.ITextFieldViewModel)sheet.GetType().GetProperty("ExpectedWeightViewModel")!.GetValue(sheet)!).Text);
+        Toolbox.App.OnMain(() => { weight.Text = (expected * 1.25).ToString(); weight.TextChangedCommand.Execute(null); return true; });
+        Run((ICommand)sheet.GetType().GetProperty("AddButtonCommand")!.GetValue(sheet)!);
+
+        // A quarter more than expected moves the factor halfway: 1.125.
+        Until(() => aid.GetCalibrationFactor() != 1.0);
+        Assert.True(expected > 0);
+        Assert.Equal(1.125, aid.GetCalibrationFactor()!.Value, 3);
+    }
+
+    [Fact]
+    public async Task A_diary_computes_and_saves_its_spread_setting()
+    {
+        // The diary's machine profile is stored, as the profile wizard stores it.
+        await Toolbox.Resolve<IMachineProfileRepository>().InsertProfile((await Pages19aTests.OpenDiary()).machineProfile);
+        var state = Toolbox.Resolve<IDiaryStateService>();
+        var page = Assert.IsType<SpreaderToolbox.ViewModels.DiaryFolder.DiaryPageViewModel>((await Toolbox.Open("/NavigationPage/DiaryPage")).BindingContext);
+
+        // A new diary of a single fertiliser, on a disc the throwing tables know.
+        state.diaryState.diary.id = null;
+        state.ClearEasymixState();
+        Toolbox.App.OnMain(() => state.diaryState.disc = new Selviria.SelmeRo.CommonTypes.Public.Stammdaten.Disc { type = "VG8", name = "VG8" });
+        // The diary pages are open to a user who logged in.
+        await Toolbox.App.OnMain(() => Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
+        Run(page.saveDiary);
+        Until(() => Toolbox.Top().GetType().Name == "SpreadSettingPage");
+        var saved = Toolbox.Resolve<IDiaryService>().GetDiaries().Single(d => d.id == state.diaryState.diary.id);
+        Assert.Equal("Wheat", saved.name);
+        Assert.NotNull(saved.initialSpreadSetting?.normalSpreading);
+    }
+}
