@@ -111,17 +111,21 @@ public sealed class SynchronizationService : ISynchronizationService
         if (!triggerSync || !TryOpenContext(mode, out var context))
             return;
 
-        using (StartProfiling(mode))
+        try
         {
-            await DoTriggerSynchronization(context, cancellationToken).ConfigureAwait(false);
-            if (!context.HasFailures)
-                await _propertyService.StoreDailySyncDate(DateTime.Now).ConfigureAwait(false);
+            using (StartProfiling(mode))
+            {
+                await DoTriggerSynchronization(context, cancellationToken).ConfigureAwait(false);
+                if (!context.HasFailures)
+                    await _propertyService.StoreDailySyncDate(DateTime.Now).ConfigureAwait(false);
+            }
         }
-
-        // Not in a finally: if the sync throws, the context stays open and every later trigger
-        // returns early at TryOpenContext.
-        context.Complete();
-        CloseContext();
+        finally
+        {
+            // Also when the sync throws, so that a later trigger can open a new context.
+            context.Complete();
+            CloseContext();
+        }
     }
 
     private static IDisposable StartProfiling(SynchronizationModeRequest mode)
