@@ -69,7 +69,7 @@ public sealed class ToolboxApp : App
     /// What a platform head registers: the platform, which features this device supports, and its
     /// notifications, keyboard, screen, signals and image encoder.
     /// </summary>
-    private sealed class PlatformInitializer : IPlatformInitializer, IPlatformFeatureService, INotificationManager, IKeyBoardService, IScreen, ISignalService, ImageConverter,
+    internal sealed class PlatformInitializer : IPlatformInitializer, IPlatformFeatureService, INotificationManager, IKeyBoardService, IScreen, ISignalService, ImageConverter,
         IPlatformSettingsService, IBluetoothPermissionService
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
@@ -85,8 +85,10 @@ public sealed class ToolboxApp : App
             containerRegistry.RegisterInstance<IBluetoothPermissionService>(this);
         }
 
-        // This device has no Bluetooth.
-        public Task<bool> IsSupported(FeatureType featureType) => Task.FromResult(featureType != FeatureType.Bluetooth);
+        /// <summary>This device has no Bluetooth, unless a test puts a radio in (and initializes the features again).</summary>
+        public static bool Bluetooth { get; set; }
+
+        public Task<bool> IsSupported(FeatureType featureType) => Task.FromResult(featureType != FeatureType.Bluetooth || Bluetooth);
 
         public event EventHandler NotificationReceived;
 
