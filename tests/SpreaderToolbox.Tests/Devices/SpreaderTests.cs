@@ -23,7 +23,7 @@ using SpreaderToolbox.ViewModels.DiaryFolder;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 
-namespace SpreaderToolbox.Tests.Spreader;
+namespace SpreaderToolbox.Tests.Devices;
 
 /// <summary>
 /// The Bluetooth jobs of the app against the simulated spreader (its CAN2BT gateway and the machine behind it) in
