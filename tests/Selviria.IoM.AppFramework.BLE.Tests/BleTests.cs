@@ -131,6 +131,32 @@ public class BleTests
     }
 
     [Fact]
+    public async Task ADisconnectEndsWhileReceivedFramesAreStillQueued()
+    {
+        var radio = new BluetoothLE();
+        var peripheral = new TestPeripheral("SELVIRIA_TEST");
+        radio.Adapter.AddPeripheral(peripheral);
+        var setup = Setup(radio);
+        var reference = await Connect(setup);
+        var driver = setup.Resolve<IBleCanDriver>();
+        using var handling = new SemaphoreSlim(0);
+        var first = new TaskCompletionSource();
+        // The first echo holds the input pump; the next ones wait in its queue.
+        driver.Received += (s, e) => { first.TrySetResult(); handling.Wait(); };
+        var sent = peripheral.CanFrames.Count;
+        for (var i = 0; i < 3; i++)
+            Assert.True(await driver.Write(new CanMessage { Identifier = 0x18EF00DA, Data = new[] { (byte)i } }));
+        await first.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        await WaitUntil(() => peripheral.CanFrames.Count == sent + 3);
+
+        var disconnect = reference.For(connected: c => c.Disconnect(ConnectTransitionOptions.BY_USER));
+        handling.Release(3);
+
+        await disconnect.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.IsAssignableFrom<IDisconnected>(reference.Target);
+    }
+
+    [Fact]
     public async Task TheBusStackJ1939ClaimsItsAddressOverTheLinkOnConnect()
     {
         var radio = new BluetoothLE();

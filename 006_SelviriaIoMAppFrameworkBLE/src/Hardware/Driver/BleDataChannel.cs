@@ -217,11 +217,11 @@ internal sealed class BleDataChannel : SafeAsyncDisposable, IDataChannel<BleFram
 
     private static async Task ReadAndHandleAll(ChannelReader<BleFrame> reader, Func<BleFrame, Task> handle, CancellationToken cancellationToken)
     {
-        // WaitToReadAsync takes no token, so the loop ends only when the writer is completed;
-        // after cancellation it keeps spinning without reading until that happens.
+        // WaitToReadAsync takes no token, so the loop ends when the writer is completed or, at the
+        // next frame, after cancellation (frames still buffered then are dropped).
         while (await reader.WaitToReadAsync().ConfigureAwait(false))
         {
-            if (cancellationToken.IsCancellationRequested) continue;
+            if (cancellationToken.IsCancellationRequested) break;
             try
             {
                 BleFrame frame = await reader.ReadAsync(cancellationToken).ConfigureAwait(false);
