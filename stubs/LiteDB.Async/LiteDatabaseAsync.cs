@@ -19,7 +19,7 @@ namespace LiteDB.Async
 
         public ILiteDatabase UnderlyingDatabase { get; }
 
-        public ILiteCollectionAsync<T> GetCollection<T>() => new LiteCollectionAsync<T>(UnderlyingDatabase.GetCollection<T>());
+        public ILiteCollectionAsync<T> GetCollection<T>() => new LiteCollectionAsync<T>(UnderlyingDatabase.GetCollection<T>(), this);
 
         public void Dispose() => UnderlyingDatabase.Dispose();
     }
