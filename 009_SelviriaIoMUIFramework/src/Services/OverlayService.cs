@@ -74,9 +74,10 @@ namespace Selviria.IoM.UIFramework.Services
 
         public async Task CloseOverlay(IOverlayViewModel viewModel)
         {
+            // The page stays known until it has left the modal stack (the next overlay shown forgets it then): a close
+            // asked for while it still fades in is ignored by the page, and a later one must still find it.
             if (viewModel == null || !pages.TryGetValue(viewModel, out var page))
                 return;
-            pages.Remove(viewModel);
             // A page the user has already closed is no longer on the modal stack.
             if (Application.Current.MainPage.Navigation.ModalStack.Contains(page))
                 await page.Close().ConfigureAwait(false);
