@@ -3,7 +3,9 @@ using Plugin.BLE;
 using Plugin.BLE.Spreader;
 using Prism.Ioc;
 using Selviria.IoM.AppFramework.BLE.Connection;
+using Selviria.IoM.AppFramework.Core.Configuration;
 using Selviria.IoM.ProductDatabase;
+using Selviria.IoM.ProductDatabase.Configuration;
 using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
 using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.UserDependencies;
@@ -132,15 +134,26 @@ public sealed class SpreaderTests : IAsyncLifetime
         Assert.Contains(AppResources.BleSentSuccessfull, Told());
         while (HeadlessPlatform.PendingDialogs.Count > 0)
             HeadlessPlatform.Answer("accept");
-        await send;
+        await send.WaitAsync(TimeSpan.FromSeconds(30));
 
         // What the machine answers now, read over the link: each product the page sent (a value sent again is held once), the first one active.
-        var sent = Resolve<ProductPropertyMapping>().Map(new MappingInput(page.SpreadSetting, page.Diary), BleSyncOptions.DONT_INCLUDE_PROPERTIES);
-        var database = Resolve<IProductDatabaseService>();
-        foreach (var product in sent.Additional.Prepend(sent.Primary))
-            Assert.Equal(Values(product), Values(await database.GetProduct(product.Id)));
-        var held = (await database.ReadIndex()).InfoFor(sent.Primary.Id).Products;
-        Assert.True(held.Single(p => p.Id == sent.Primary.Id).IsActive);
+        // A product's values are awaited together; on a busy test machine the simulated link takes longer than a phone's.
+        var section = Resolve<IConfigurationCollection>().GetSection<IProductDatabaseConfigurationSection>();
+        var timeout = section.Timeout;
+        section.Timeout = TimeSpan.FromSeconds(10);
+        try
+        {
+            var sent = Resolve<ProductPropertyMapping>().Map(new MappingInput(page.SpreadSetting, page.Diary), BleSyncOptions.DONT_INCLUDE_PROPERTIES);
+            var database = Resolve<IProductDatabaseService>();
+            foreach (var product in sent.Additional.Prepend(sent.Primary))
+                Assert.Equal(Values(product), Values(await database.GetProduct(product.Id)));
+            var held = (await database.ReadIndex()).InfoFor(sent.Primary.Id).Products;
+            Assert.True(held.Single(p => p.Id == sent.Primary.Id).IsActive);
+        }
+        finally
+        {
+            section.Timeout = timeout;
+        }
     }
 
     private static IEnumerable<string> Values(Selviria.IoM.ProductDatabase.ObjectModel.IProduct product) =>

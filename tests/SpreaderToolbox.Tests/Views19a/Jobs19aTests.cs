@@ -21,15 +21,7 @@ public class Jobs19aTests
 {
     private static readonly Tests.Views19b.Toolbox19b Toolbox = Pages19aTests.Toolbox;
 
-    private static void Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !Toolbox.App.OnMain(condition); i++)
-        {
-            Toolbox.Idle();
-            Thread.Sleep(50);
-        }
-        Assert.True(Toolbox.App.OnMain(condition));
-    }
+    private static void Until(Func<bool> condition) => Toolbox.Until(condition);
 
     private static void Run(ICommand command, object? parameter = null) => Toolbox.App.OnMain(() => { command.Execute(parameter); return true; });
 
@@ -109,7 +101,7 @@ public class Jobs19aTests
 
         var success = Assert.IsType<CalibrationAidTimerSuccessPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidTimerSuccessPage))).BindingContext);
         Run(success.ShowBottomSheetCommand);
-        Toolbox.Idle();
+        Until(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext?.GetType().GetProperty("WeightViewModel") != null);
         var sheet = Toolbox.App.OnMain(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.Last().BindingContext);
         var weight = (Selviria.IoM.UIFramework.ViewModels.ITextFieldViewModel)sheet.GetType().GetProperty("WeightViewModel")!.GetValue(sheet)!;
         var expected = double.Parse(((Selviria.IoM.UIFramework.ViewModels.ITextFieldViewModel)sheet.GetType().GetProperty("ExpectedWeightViewModel")!.GetValue(sheet)!).Text);

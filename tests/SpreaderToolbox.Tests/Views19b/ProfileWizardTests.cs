@@ -39,18 +39,17 @@ public class ProfileWizardTests
         Assert.True(widths.IsNextButtonEnabled);
 
         toolbox.App.OnMain(() => { widths.NextButtonCommand.Execute(null); return true; });
-        toolbox.Idle();
+        toolbox.Until(() => toolbox.Top().BindingContext is MachineProfileBoundarySpreadSystemViewModel);
         var boundary = Assert.IsType<MachineProfileBoundarySpreadSystemViewModel>(toolbox.Top().BindingContext);
         Assert.True(boundary.IsNextButtonEnabled);
 
         toolbox.App.OnMain(() => { boundary.NextButtonCommand.Execute(null); return true; });
-        toolbox.Idle();
+        toolbox.Until(() => toolbox.Top().BindingContext is MachineProfileFeaturesPageViewModel);
         var features = Assert.IsType<MachineProfileFeaturesPageViewModel>(toolbox.Top().BindingContext);
 
         toolbox.App.OnMain(() => { features.NextButtonCommand.Execute(null); return true; });
-        toolbox.Idle();
 
-        Assert.IsType<Toolbox19b.HomePageStandIn>(toolbox.Top());
+        toolbox.Until(() => toolbox.Top() is Toolbox19b.HomePageStandIn);
         var stored = (await toolbox.Resolve<IMachineProfileRepository>().GetMachineProfiles()).Single(p => p.spreader?.name == "Wizard spreader");
         Assert.Equal(new List<double> { 24 }, stored.workingWidths);
     }

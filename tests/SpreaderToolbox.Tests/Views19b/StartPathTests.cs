@@ -23,21 +23,21 @@ public class StartPathTests
         await toolbox.App.OnMain(() => properties.StoreBoolValue(PropertyConstants.Navigation.Login, false));
 
         await toolbox.App.OnMain(() => toolbox.Resolve<IBasicNavigationService>().OnNavigateToAppStart());
-        toolbox.Idle();
+        toolbox.Until(() => toolbox.Top().BindingContext is DisclaimerPageViewModel);
         var disclaimer = Assert.IsType<DisclaimerPageViewModel>(toolbox.Top().BindingContext);
         Assert.False(disclaimer.EnabledButton);
 
         toolbox.App.OnMain(() => { disclaimer.ToggleCommand.Execute(LegalTextType.TERMS); return true; });
         Assert.True(disclaimer.EnabledButton);
         await toolbox.App.OnMain(() => disclaimer.ContinueCommand.ExecuteAsync(null));
-        toolbox.Idle();
+        toolbox.Until(() => toolbox.Top().BindingContext is LoginPageViewModel);
 
         var login = Assert.IsType<LoginPageViewModel>(toolbox.Top().BindingContext);
         Assert.Equal(nameof(LoginPage), toolbox.Top().GetType().Name);
         toolbox.App.OnMain(() => { login.NavigationBarItem.TrailingCommand.Execute(null); return true; });
         // The login page looks for its promotion 200 ms after it appeared: by then none is due.
         await Task.Delay(300);
-        toolbox.Idle();
+        toolbox.Until(() => toolbox.Top() is Toolbox19b.HomePageStandIn);
 
         Assert.IsType<Toolbox19b.HomePageStandIn>(toolbox.Top());
         Assert.IsType<Toolbox19b.HomeStandIn>(toolbox.App.OnMain(() => Application.Current.MainPage));
@@ -49,13 +49,15 @@ public class StartPathTests
     public async Task Whats_new_closes_with_its_OK()
     {
         var dialog = new SpreaderToolbox.ViewModels.DialogViewModels.WhatsNewDialogViewModel("What's new", toolbox.Resolve<SpreaderToolbox.Services.WhatsNew.IWhatsNewService>().GetBulletinViewModels());
+        var before = toolbox.App.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.Count);
         await toolbox.App.OnMain(() => toolbox.Resolve<Selviria.IoM.UIFramework.Services.IOverlayService>().ShowOverlay(dialog));
-        toolbox.Idle();
-        var shown = toolbox.App.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.Count);
+        toolbox.Until(() => Application.Current.MainPage.Navigation.ModalStack.Count == before + 1);
 
-        toolbox.App.OnMain(() => { dialog.ButtonViewModel.ClickCommand.Execute(null); return true; });
-        toolbox.Idle();
-
-        Assert.Equal(shown - 1, toolbox.App.OnMain(() => Application.Current.MainPage.Navigation.ModalStack.Count));
+        // A tap while the dialog still fades in is ignored, as on a phone: OK is tapped until the dialog has closed.
+        toolbox.Until(() =>
+        {
+            dialog.ButtonViewModel.ClickCommand.Execute(null);
+            return Application.Current.MainPage.Navigation.ModalStack.Count == before;
+        });
     }
 }

@@ -64,6 +64,17 @@ public sealed class Toolbox19b
 
     public void Idle() => HeadlessPlatform.MainLoop.WaitForIdle(TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(10));
 
+    /// <summary>Waits (at most about ten seconds) until the condition, checked on the main thread, holds: work the app hands to other threads leaves the main thread idle meanwhile.</summary>
+    public void Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !App.OnMain(condition); i++)
+        {
+            Idle();
+            Thread.Sleep(50);
+        }
+        Assert.True(App.OnMain(condition));
+    }
+
     /// <summary>
     /// The page on top of the navigation (dialogs and bottom sheets it shows are left aside).
     /// </summary>
