@@ -36,12 +36,21 @@ internal sealed class InMemoryCanClient : ICanClient, IDisposable
     public bool SendMsg(uint extId, byte[] data, MessageProcessingPriority messageProcessingPriority) =>
         SendMsg(new CanMessage { Identifier = extId, Data = data, Is29BitIdentifier = true, ProcessingPriority = messageProcessingPriority });
 
+    /// <summary>A bus shut down takes no more frames (a client's timers may still send after its test has ended).</summary>
     public bool SendMsg(CanMessage msg)
     {
-        lock (Sent) Sent.Add(msg);
-        frames.Add(msg);
+        lock (Sent)
+        {
+            if (frames.IsAddingCompleted)
+                return false;
+            Sent.Add(msg);
+            frames.Add(msg);
+        }
         return true;
     }
 
-    public void Dispose() => frames.CompleteAdding();
+    public void Dispose()
+    {
+        lock (Sent) frames.CompleteAdding();
+    }
 }
