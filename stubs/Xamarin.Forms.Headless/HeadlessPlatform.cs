@@ -31,10 +31,6 @@ namespace Xamarin.Forms.Headless
             {
                 if (MainLoop != null)
                     return;
-                // A phone's thread pool starts with a thread for each of its cores (eight on the phones the app runs on); on
-                // a machine with fewer, work handed to the pool waits for the pool to grow while other work blocks it.
-                ThreadPool.GetMinThreads(out var workers, out var completionPorts);
-                ThreadPool.SetMinThreads(Math.Max(workers, 8), completionPorts);
                 MainLoop = new MainLoop();
                 Device.PlatformServices = new PlatformServices(MainLoop, runtimePlatform);
                 Device.Info = new HeadlessDeviceInfo();

@@ -21,8 +21,6 @@ public class Jobs19aTests
 {
     private static readonly Tests.Views19b.Toolbox19b Toolbox = Pages19aTests.Toolbox;
 
-    private static void Until(Func<bool> condition) => Toolbox.Until(condition);
-
     private static void Run(ICommand command, object? parameter = null) => Toolbox.App.OnMain(() => { command.Execute(parameter); return true; });
 
     [Fact]
@@ -31,16 +29,16 @@ public class Jobs19aTests
         await Pages19aTests.OpenDiary();
 
         var search = Assert.IsType<SearchPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(SearchPage))).BindingContext);
-        Until(() => search.Materials.Count == 2);
+        Toolbox.Until(() => search.Materials.Count == 2);
         Toolbox.App.OnMain(() => search.filterElement.searchName = "KAS");
-        Until(() => search.Materials.Count > 0 && search.Materials[0].appFilterElement.name == "KAS 27");
+        Toolbox.Until(() => search.Materials.Count > 0 && search.Materials[0].appFilterElement.name == "KAS 27");
 
         Run(search.itemTappedCommand, search.Materials[0]);
-        Until(() => search.MaterialOptionViewViewModel.MaterialChooserIsVisible);
+        Toolbox.Until(() => search.MaterialOptionViewViewModel.MaterialChooserIsVisible);
         Run(search.MaterialOptionViewViewModel.StarTapCommand);
 
         var favorites = Toolbox.Resolve<IMaterialFavoriteService>();
-        Until(() => Task.Run(() => favorites.GetAllMaterialFavoritesByMachineType("ZATS")).Result.Any(f => f.id == "kas" && f.hasStar == true));
+        Toolbox.Until(() => Task.Run(() => favorites.GetAllMaterialFavoritesByMachineType("ZATS")).Result.Any(f => f.id == "kas" && f.hasStar == true));
     }
 
     [Fact]
@@ -63,7 +61,7 @@ public class Jobs19aTests
         Run(mix.SaveCommand);
 
         var favorites = Toolbox.Resolve<IMaterialFavoriteService>();
-        Until(() => Task.Run(favorites.GetAllMaterialFavorites).Result.Any(f => f.appFilterElement.name == "KAS + Kali"));
+        Toolbox.Until(() => Task.Run(favorites.GetAllMaterialFavorites).Result.Any(f => f.appFilterElement.name == "KAS + Kali"));
         var blend = favorites.GetAllMaterialFavorites().Result.Single(f => f.appFilterElement.name == "KAS + Kali").appFilterElement;
         Assert.Equal(new (string, double?)[] { ("KAS 27", 3.0), ("Kornkali", 1.0) }, blend.appFilterMixComponents.Select(c => (c.name, c.Amount)).ToArray());
     }
@@ -101,7 +99,7 @@ public class Jobs19aTests
 
         var success = Assert.IsType<CalibrationAidTimerSuccessPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidTimerSuccessPage))).BindingContext);
         Run(success.ShowBottomSheetCommand);
-        Until(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext?.GetType().GetProperty("WeightViewModel") != null);
+        Toolbox.Until(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext?.GetType().GetProperty("WeightViewModel") != null);
         var sheet = Toolbox.App.OnMain(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.Last().BindingContext);
         var weight = (Selviria.IoM.UIFramework.ViewModels.ITextFieldViewModel)sheet.GetType().GetProperty("WeightViewModel")!.GetValue(sheet)!;
         var expected = double.Parse(((Selviria.IoM.UIFramework.ViewModels.ITextFieldViewModel)sheet.GetType().GetProperty("ExpectedWeightViewModel")!.GetValue(sheet)!).Text);
@@ -109,7 +107,7 @@ public class Jobs19aTests
         Run((ICommand)sheet.GetType().GetProperty("AddButtonCommand")!.GetValue(sheet)!);
 
         // A quarter more than expected moves the factor halfway: 1.125.
-        Until(() => aid.GetCalibrationFactor() != 1.0);
+        Toolbox.Until(() => aid.GetCalibrationFactor() != 1.0);
         Assert.True(expected > 0);
         Assert.Equal(1.125, aid.GetCalibrationFactor()!.Value, 3);
     }
@@ -129,7 +127,7 @@ public class Jobs19aTests
         // The diary pages are open to a user who logged in.
         await Toolbox.App.OnMain(() => Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
         Run(page.saveDiary);
-        Until(() => Toolbox.Top().GetType().Name == "SpreadSettingPage");
+        Toolbox.Until(() => Toolbox.Top().GetType().Name == "SpreadSettingPage");
         var saved = Toolbox.Resolve<IDiaryService>().GetDiaries().Single(d => d.id == state.diaryState.diary.id);
         Assert.Equal("Wheat", saved.name);
         Assert.NotNull(saved.initialSpreadSetting?.normalSpreading);
