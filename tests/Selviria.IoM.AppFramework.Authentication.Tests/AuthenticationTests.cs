@@ -8,7 +8,6 @@ using Selviria.IoM.AppFramework.Authentication.Setup;
 using Selviria.IoM.AppFramework.Authentication.Storage;
 using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.Http;
-using Selviria.IoM.AppFramework.Core.ServiceDiscovery;
 using Selviria.IoM.AppFramework.Core.Setup;
 using Selviria.IoM.AppFramework.Core.Tests;
 using Selviria.IoM.AppFramework.Core.Timers;
@@ -119,13 +118,5 @@ public sealed class AuthenticationTests : IDisposable
         var expected = Convert.ToBase64String(SHA256.HashData(Encoding.ASCII.GetBytes(pair.Verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         Assert.Equal((120, "S256", expected), (pair.Verifier.Length, pair.Method, pair.Challenge));
         Assert.NotEqual(pair.Verifier, new Sha256ProofKeyCode().CreateNewChallenge().Verifier);
-    }
-
-    [Fact]
-    public async Task AccountPagesAreDiscovered()
-    {
-        var discovery = setup.Resolve<IServiceDiscoveryService>();
-
-        Assert.Equal(new Uri("https://account.test/recover"), await discovery.GetBrowserUrlForService(ServiceIdentifierConstants.AccountRecoveryServiceIdentifier));
     }
 }

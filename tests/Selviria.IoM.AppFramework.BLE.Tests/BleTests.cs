@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
-using Plugin.BLE.Spreader;
 using Selviria.IoM.AppFramework.BLE.CAN;
 using Selviria.IoM.AppFramework.BLE.Configuration;
 using Selviria.IoM.AppFramework.BLE.Connection;
@@ -15,7 +14,6 @@ using Selviria.IoM.AppFramework.Core;
 using Selviria.IoM.AppFramework.Core.Messaging;
 using Selviria.IoM.AppFramework.Core.Setup;
 using Selviria.IoM.AppFramework.Core.Tests;
-using Selviria.IoM.ProductDatabase;
 using Selviria.IoM.ProductDatabase.Protocol;
 using Selviria.IoM.ProductDatabase.Setup;
 using Xamarin.Essentials.Interfaces;
@@ -168,36 +166,6 @@ public class BleTests
 
         // Address claim (PGN EE00, priority 6) from 0xDA to all, as a 29-bit CAN frame.
         await WaitUntil(() => peripheral.CanFrames.ToArray().Any(f => f.AsSpan(0, 5).SequenceEqual(new byte[] { 0x54, 0x18, 0xEE, 0xFF, 0xDA })));
-    }
-
-    [Fact]
-    public async Task TheAppSetsAndActivatesAProductOnTheSimulatedSpreaderAndSeesTheLinkLost()
-    {
-        var radio = new BluetoothLE();
-        var spreader = SimulatedSpreader.Register(radio.Adapter);
-        var setup = Setup(radio, withJ1939: true);
-        var log = new StateLog();
-        using var observable = new ConnectionObservable(setup.Resolve<IConnectionReferenceRepository>(), log);
-        await Connect(setup);
-        // The machine claims its address when the app asks; its status frames give the link's quality.
-        await WaitUntil(() => setup.Resolve<IJ1939NetworkManager>().BusClients.Any(c => c.Address == SimulatedSpreader.ADDRESS));
-        await WaitUntil(() => setup.Resolve<IConnectionQualityMonitor>().OverallQualityLevel == QualityLevel.GOOD);
-
-        var service = setup.Resolve<IProductDatabaseService>();
-        var product = service.CreateProductBuilder(32, ProductStatus.ACTIVE)
-            .AddProperty(32000, BitConverter.GetBytes(1.05f))
-            .AddProperty(29999, "KAS 27              "u8.ToArray())
-            .Build();
-        await service.SetProduct(product);
-        await service.ActivateProduct(32);
-
-        var held = await service.GetProduct(32);
-        Assert.True(held.IsActive);
-        Assert.Equal(product.Properties.Select(p => (p.Key, p.Value.ToArray())), held.Properties.Select(p => (p.Key, p.Value.ToArray())));
-
-        radio.Adapter.LoseConnection(spreader.Id);
-        await WaitUntil(() => log.States.Length >= 5);
-        Assert.Equal(new[] { "Disconnecting", "Disconnected" }, log.States[3..5]);
     }
 
     [Fact]

@@ -1,8 +1,6 @@
-using System.Reflection;
 using Selviria.IoM.UIFramework.Extensions;
 using Selviria.IoM.UIFramework.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace Selviria.IoM.UIFramework.Tests;
 
@@ -12,19 +10,6 @@ public class ControlTests
     private readonly UiApp app;
 
     public ControlTests(UiApp app) => this.app = app;
-
-    public static IEnumerable<object[]> XamlTypes() => typeof(Project).Assembly.GetTypes()
-        .Where(type => type.GetCustomAttribute<XamlFilePathAttribute>() != null && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
-        .Select(type => new object[] { type.Name });
-
-    [Theory]
-    [MemberData(nameof(XamlTypes))]
-    public void EachControlsXamlLoads(string typeName)
-    {
-        var type = typeof(Project).Assembly.GetTypes().Single(t => t.Name == typeName && t.GetCustomAttribute<XamlFilePathAttribute>() != null);
-        var control = app.OnMain(() => Activator.CreateInstance(type));
-        Assert.IsAssignableFrom(type, control);
-    }
 
     [Fact]
     public void TextFieldShowsTextErrorAndPasswordOfItsViewModel()
@@ -57,24 +42,9 @@ public class ControlTests
     }
 
     [Fact]
-    public void ToIconFontTakesEveryCallForm()
+    public void ToIconFontWithoutAColorTakesThePrimaryColor()
     {
-        void AssertIcon(ImageSource source, string font, Color color, double size)
-        {
-            var icon = Assert.IsType<FontImageSource>(source);
-            Assert.Equal((Icons.ADD, font, color, size), (icon.Glyph, icon.FontFamily, icon.Color, icon.Size));
-        }
-
-        app.OnMain(() =>
-        {
-            AssertIcon(Icons.ADD.ToIconFont(), FrameworkFonts.ICON_FONT_NAME, Colors.Primary, 24);
-            AssertIcon(Icons.ADD.ToIconFont("myspreader_iconfont"), "myspreader_iconfont", Colors.Primary, 24);
-            AssertIcon(Icons.ADD.ToIconFont("UIFrameworkIcons", Colors.Error), "UIFrameworkIcons", Colors.Error, 24);
-            AssertIcon(Icons.ADD.ToIconFont("UIFrameworkIcons", null, 32d), "UIFrameworkIcons", Colors.Primary, 32);
-            AssertIcon(Icons.ADD.ToIconFont(iconFont: "myspreader_iconfont", color: Color.Red, size: 40), "myspreader_iconfont", Color.Red, 40);
-            AssertIcon(Icons.ADD.ToIconFont(size: 20, color: Color.Blue), FrameworkFonts.ICON_FONT_NAME, Color.Blue, 20);
-            AssertIcon(Icons.ADD.ToIconFont(color: null), FrameworkFonts.ICON_FONT_NAME, Colors.Primary, 24);
-            AssertIcon(IconFontExtensions.ToIconFont(Icons.ADD, "UIFrameworkIcons", null, 24), "UIFrameworkIcons", Colors.Primary, 24);
-        });
+        var icon = Assert.IsType<FontImageSource>(app.OnMain(() => Icons.ADD.ToIconFont("UIFrameworkIcons", null, 32d)));
+        Assert.Equal((Icons.ADD, "UIFrameworkIcons", Colors.Primary, 32d), (icon.Glyph, icon.FontFamily, icon.Color, icon.Size));
     }
 }

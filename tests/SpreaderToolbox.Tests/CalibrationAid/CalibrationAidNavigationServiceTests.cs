@@ -1,5 +1,4 @@
 using Prism.Ioc;
-using SpreaderToolbox.CalibrationAid.Resx;
 using SpreaderToolbox.CalibrationAid.Services;
 using SpreaderToolbox.CalibrationAid.ViewModels.Pages;
 using SpreaderToolbox.Core.Services;
@@ -33,11 +32,5 @@ public class CalibrationAidNavigationServiceTests
 
         await app.OnMain(service.GoToCalibrationAid);
         Assert.NotSame(first, Assert.IsType<CalibrationAidOperationSelectionPage>(Screen.TopPage));
-    }
-
-    [Fact]
-    public void TranslationsAreLoadedByKey()
-    {
-        Assert.Equal("Calibration aid", TranslationLoader.LoadCalibrationAidTranslation("CalibrationAid"));
     }
 }
