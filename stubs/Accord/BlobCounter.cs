@@ -23,13 +23,7 @@ namespace Accord.Imaging
     {
         Blob[] blobs = Array.Empty<Blob>();
 
-        public BlobCounter()
-        {
-        }
-
         public BlobCounter(UnmanagedImage image) => ProcessImage(image);
-
-        public int ObjectsCount => blobs.Length;
 
         public Blob[] GetObjectsInformation() => (Blob[])blobs.Clone();
 

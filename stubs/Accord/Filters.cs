@@ -64,79 +64,11 @@ namespace Accord.Imaging.Filters
     /// <summary>Values at or above ThresholdValue become 255, the others 0.</summary>
     public class Threshold : BasePointFilter
     {
-        public Threshold() : this(128)
-        {
-        }
-
         public Threshold(int threshold) => ThresholdValue = threshold;
 
         public int ThresholdValue { get; set; }
 
         protected override byte[] Map(UnmanagedImage image) => MapOf(v => v >= ThresholdValue ? 255 : 0);
-    }
-
-    /// <summary>Threshold at the value found by Otsu's method: the one that best separates the histogram's two classes.</summary>
-    public class OtsuThreshold : Threshold
-    {
-        protected override byte[] Map(UnmanagedImage image)
-        {
-            var histogram = new long[256];
-            long total = 0;
-            for (int y = 0; y < image.Height; y++)
-                foreach (var v in image.Row(y))
-                    histogram[v]++;
-            double sum = 0;
-            for (int v = 0; v < 256; v++)
-            {
-                sum += (double)v * histogram[v];
-                total += histogram[v];
-            }
-
-            double sumBelow = 0, bestVariance = -1;
-            long countBelow = 0;
-            for (int t = 0; t < 256; t++)
-            {
-                countBelow += histogram[t];
-                sumBelow += (double)t * histogram[t];
-                var countAbove = total - countBelow;
-                if (countBelow == 0 || countAbove == 0)
-                    continue;
-                var meanBelow = sumBelow / countBelow;
-                var meanAbove = (sum - sumBelow) / countAbove;
-                var variance = (double)countBelow * countAbove * (meanBelow - meanAbove) * (meanBelow - meanAbove);
-                if (variance > bestVariance)
-                {
-                    bestVariance = variance;
-                    // Values up to t form the dark class.
-                    ThresholdValue = t + 1;
-                }
-            }
-            return base.Map(image);
-        }
-    }
-
-    public class Invert : BasePointFilter
-    {
-        protected override byte[] Map(UnmanagedImage image) => MapOf(v => 255 - v);
-    }
-
-    /// <summary>Makes a 24 bpp RGB image whose three channels are the grayscale value.</summary>
-    public class GrayscaleToRGB : IFilter
-    {
-        public UnmanagedImage Apply(UnmanagedImage image)
-        {
-            if (image.PixelFormat != PixelFormat.Format8bppIndexed)
-                throw new UnsupportedImageFormatException("The source image must be 8 bpp grayscale.");
-            var result = UnmanagedImage.Create(image.Width, image.Height, PixelFormat.Format24bppRgb);
-            for (int y = 0; y < image.Height; y++)
-            {
-                var source = image.Row(y);
-                var target = result.Row(y);
-                for (int x = 0; x < image.Width; x++)
-                    target[3 * x] = target[3 * x + 1] = target[3 * x + 2] = source[x];
-            }
-            return result;
-        }
     }
 
     /// <summary>Applies its filters one after the other; the source image is left as it was.</summary>

@@ -11,11 +11,9 @@ namespace Peak.Can.Basic
     public enum TPCANStatus : uint
     {
         PCAN_ERROR_OK = 0x00000,
-        PCAN_ERROR_XMTFULL = 0x00001,
         PCAN_ERROR_QRCVEMPTY = 0x00020,
         PCAN_ERROR_ILLPARAMTYPE = 0x04000,
         PCAN_ERROR_INITIALIZE = 0x40000,
-        PCAN_ERROR_ILLOPERATION = 0x8000000,
     }
 
     public enum TPCANMessageType : byte
@@ -40,9 +38,6 @@ namespace Peak.Can.Basic
 
     public enum TPCANParameter : byte
     {
-        PCAN_DEVICE_NUMBER = 0x01,
-        PCAN_BUSOFF_AUTORESET = 0x07,
-        PCAN_CHANNEL_CONDITION = 0x0D,
     }
 
     public struct TPCANMsg

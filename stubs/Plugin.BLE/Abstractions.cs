@@ -7,14 +7,11 @@ namespace Plugin.BLE.Abstractions
     public enum DeviceState
     {
         Disconnected,
-        Connecting,
-        Connected,
-        Limited
+        Connected
     }
 
     public enum ConnectionInterval
     {
-        Normal,
         High,
         Low
     }
@@ -29,16 +26,11 @@ namespace Plugin.BLE.Abstractions
 
     public enum CharacteristicWriteType
     {
-        Default,
-        WithResponse,
-        WithoutResponse
     }
 
     [Flags]
     public enum CharacteristicPropertyType
     {
-        Read = 2,
-        WriteWithoutResponse = 4,
         Write = 8,
         Notify = 16
     }
@@ -46,7 +38,6 @@ namespace Plugin.BLE.Abstractions
     /// <summary>Advertisement data types (the AD type byte of a record).</summary>
     public enum AdType
     {
-        CompleteLocalName = 0x09,
         ManufacturerSpecificData = 0xFF
     }
 
@@ -117,7 +108,6 @@ namespace Plugin.BLE.Abstractions.Exceptions
 {
     public class CharacteristicReadException : Exception
     {
-        public CharacteristicReadException(string message) : base(message) { }
     }
 
     public class DeviceConnectionException : Exception

@@ -11,8 +11,6 @@ namespace Szechuan.Memory
 
 		void WriteUInt16(ushort value);
 
-		void WriteUInt32(uint value);
-
 		void WriteBytes(ReadOnlySpan<byte> value);
 	}
 
@@ -23,8 +21,6 @@ namespace Szechuan.Memory
 		byte ReadByte();
 
 		ushort ReadUInt16();
-
-		uint ReadUInt32();
 
 		/// <summary>
 		/// The bytes up to the end, as a slice of the memory read from.
@@ -45,8 +41,6 @@ namespace Szechuan.Memory
 		public void WriteByte(byte value) => Next(1)[0] = value;
 
 		public void WriteUInt16(ushort value) => BinaryPrimitives.WriteUInt16LittleEndian(Next(2), value);
-
-		public void WriteUInt32(uint value) => BinaryPrimitives.WriteUInt32LittleEndian(Next(4), value);
 
 		public void WriteBytes(ReadOnlySpan<byte> value) => value.CopyTo(Next(value.Length));
 
@@ -73,8 +67,6 @@ namespace Szechuan.Memory
 		public byte ReadByte() => Next(1).Span[0];
 
 		public ushort ReadUInt16() => BinaryPrimitives.ReadUInt16LittleEndian(Next(2).Span);
-
-		public uint ReadUInt32() => BinaryPrimitives.ReadUInt32LittleEndian(Next(4).Span);
 
 		public ReadOnlyMemory<byte> ReadToEnd() => Next(Remaining);
 

@@ -7,15 +7,6 @@ namespace Xamarin.CommunityToolkit.ObjectModel
 {
 	public interface IAsyncCommand : ICommand
 	{
-		Task ExecuteAsync();
-
-		void RaiseCanExecuteChanged();
-	}
-
-	public interface IAsyncCommand<T> : ICommand
-	{
-		Task ExecuteAsync(T parameter);
-
 		void RaiseCanExecuteChanged();
 	}
 
@@ -44,19 +35,15 @@ namespace Xamarin.CommunityToolkit.ObjectModel
 		public AsyncCommand(Func<Task> execute, Func<object, bool> canExecute = null) : base(canExecute) =>
 			this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
 
-		public Task ExecuteAsync() => execute();
-
 		protected override Task Run(object parameter) => execute();
 	}
 
-	public class AsyncCommand<T> : BaseAsyncCommand, IAsyncCommand<T>
+	public class AsyncCommand<T> : BaseAsyncCommand
 	{
 		readonly Func<T, Task> execute;
 
 		public AsyncCommand(Func<T, Task> execute, Func<object, bool> canExecute = null) : base(canExecute) =>
 			this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
-
-		public Task ExecuteAsync(T parameter) => execute(parameter);
 
 		protected override Task Run(object parameter) => execute(parameter is T value ? value : default);
 	}

@@ -1,11 +1,11 @@
-// Stands in for Xamarin.Essentials Browser and Launcher: opening a page or a URI prints what a phone would open.
+// Stands in for Xamarin.Essentials Browser and Launcher: opening a page prints what a phone would open; the app only registers the launcher.
 using System;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
     [Flags]
-    public enum BrowserLaunchFlags { None = 0, LaunchAdjacent = 1, PresentAsPageSheet = 2, PresentAsFormSheet = 4 }
+    public enum BrowserLaunchFlags { None = 0 }
 
     public class BrowserLaunchOptions
     {
@@ -23,7 +23,6 @@ namespace Xamarin.Essentials.Interfaces
 
     public interface ILauncher
     {
-        Task OpenAsync(Uri uri);
     }
 }
 
@@ -42,10 +41,5 @@ namespace Xamarin.Essentials.Implementation
 
     public class LauncherImplementation : Interfaces.ILauncher
     {
-        public Task OpenAsync(Uri uri)
-        {
-            Console.WriteLine($"[launch] {uri.AbsoluteUri}");
-            return Task.CompletedTask;
-        }
     }
 }

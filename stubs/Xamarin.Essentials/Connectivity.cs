@@ -5,9 +5,9 @@ using System.Net.NetworkInformation;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, Local, ConstrainedInternet, Internet }
 
-    public enum ConnectionProfile { Unknown, Bluetooth, Cellular, Ethernet, WiFi }
+    public enum ConnectionProfile { Unknown, Cellular, Ethernet, WiFi }
 
     public static class Connectivity
     {
@@ -39,8 +39,6 @@ namespace Xamarin.Essentials.Interfaces
 {
     public interface IConnectivity
     {
-        NetworkAccess NetworkAccess { get; }
-        IEnumerable<ConnectionProfile> ConnectionProfiles { get; }
     }
 }
 
@@ -48,7 +46,5 @@ namespace Xamarin.Essentials.Implementation
 {
     public class ConnectivityImplementation : Interfaces.IConnectivity
     {
-        public NetworkAccess NetworkAccess => Connectivity.NetworkAccess;
-        public IEnumerable<ConnectionProfile> ConnectionProfiles => Connectivity.ConnectionProfiles;
     }
 }

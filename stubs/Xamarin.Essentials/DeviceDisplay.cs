@@ -29,7 +29,6 @@ namespace Xamarin.Essentials.Interfaces
     public interface IDeviceDisplay
     {
         DisplayInfo MainDisplayInfo { get; }
-        bool KeepScreenOn { get; set; }
     }
 }
 
@@ -38,6 +37,5 @@ namespace Xamarin.Essentials.Implementation
     public class DeviceDisplayImplementation : Interfaces.IDeviceDisplay
     {
         public DisplayInfo MainDisplayInfo => DeviceDisplay.MainDisplayInfo;
-        public bool KeepScreenOn { get => DeviceDisplay.KeepScreenOn; set => DeviceDisplay.KeepScreenOn = value; }
     }
 }

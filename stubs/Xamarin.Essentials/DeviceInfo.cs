@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Xamarin.Essentials
 {
-    public enum DeviceType { Unknown, Physical, Virtual }
+    public enum DeviceType { Physical, Virtual }
 
     public readonly struct DevicePlatform : IEquatable<DevicePlatform>
     {
@@ -13,8 +13,6 @@ namespace Xamarin.Essentials
         DevicePlatform(string name) => this.name = name;
 
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
 
         public static DevicePlatform Create(string platform) => new DevicePlatform(platform);
 

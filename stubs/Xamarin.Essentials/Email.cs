@@ -8,7 +8,6 @@ namespace Xamarin.Essentials
 {
     public class FeatureNotSupportedException : NotSupportedException
     {
-        public FeatureNotSupportedException(string message) : base(message) { }
     }
 
     public class EmailAttachment

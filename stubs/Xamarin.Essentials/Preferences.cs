@@ -15,8 +15,6 @@ namespace Xamarin.Essentials
 
         public static void Remove(string key) => Update(d => d.Remove(key));
 
-        public static void Clear() => Update(d => d.Clear());
-
         public static string Get(string key, string defaultValue) => Load().TryGetValue(key, out var v) ? v : defaultValue;
 
         public static bool Get(string key, bool defaultValue) => Load().TryGetValue(key, out var v) && bool.TryParse(v, out var b) ? b : defaultValue;
