@@ -110,7 +110,7 @@ public sealed class SpreaderTests : IAsyncLifetime
     public async Task A_spread_setting_sent_from_the_spread_setting_page_is_held_by_the_spreader_with_its_product_active()
     {
         await Connect();
-        var kas = new AppFilterElement { name = "KAS 27% N", acWinkel50 = 55, kdMittel = 3.4, weight1L = 1.02, massAma = 1, calFactor = 1.0 };
+        var kas = new AppFilterElement { name = "KAS 27% N", acWinkel50 = 55, kdMittel = 3.4, weight1L = 1.02, massAma = 1, acWeite50 = 29, calFactor = 1.0 };
         var diary = new Diary
         {
             machineProfile = new MachineProfile { unitType = "METRIC", spreader = new Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.Spreader { machineType = "ZATS", settingsMachineType = "ZATS", configuration = new() } },

@@ -53,7 +53,7 @@ public class Pages19aTests
     public static AppFilterElement Material(string name, string id) => new()
     {
         id = id, countryRelId = id, name = name, country = "DE", machineTypes = new List<string> { "ZATS" },
-        acWinkel50 = 30, kdMittel = 3.0, weight1L = 1.0, massAma = 100, calFactor = 1.0, n = 27,
+        acWinkel50 = 30, kdMittel = 3.0, weight1L = 1.0, massAma = 100, acWeite50 = 63.5, calFactor = 1.0, n = 27,
     };
 
     /// <summary>The diary in the diary state, the calibration aid and an empty EasyCheck, as opening a diary sets them.</summary>

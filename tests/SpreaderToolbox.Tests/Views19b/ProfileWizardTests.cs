@@ -27,7 +27,7 @@ public class ProfileWizardTests
             profile.unitType = "METRIC";
             profile.spreader.machineType = "ZA-TS";
             profile.spreader.name = "Wizard spreader";
-            profile.spreader.discs = new List<Disc> { new() { name = "TS 20", workingWidths = new List<double> { 18, 24 } } };
+            profile.spreader.discs = new List<Disc> { new() { name = "TS 20", workingWidths = new List<double> { 18, 24 }, workingWidthsFoot = new List<double> { 60, 80 }, identicalDiscs = new() } };
         });
         var route = stateMachine.NextStep();
 
