@@ -17,7 +17,7 @@ namespace Selviria.SelmeRo.BasicCalculation.Public
                 if (points[i][0] == xValue)
                     return points[i][1];
                 if (i > 0 && points[i - 1][0] < xValue && xValue < points[i][0])
-                    return points[i - 1][1] + (points[i][1] - points[i - 1][1]) * (xValue - points[i - 1][0]) / (points[i][0] - points[i - 1][0]);
+                    return points[i - 1][1] + (points[i][1] - points[i - 1][1]) * ((xValue - points[i - 1][0]) / (points[i][0] - points[i - 1][0]));
             }
             return double.NaN;
         }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Xamarin.Forms.Headless
 {
@@ -241,6 +242,7 @@ namespace Xamarin.Forms.Headless
             Picker p => $"[{p.Title}: {p.Items.ElementAtOrDefault(p.SelectedIndex)} v]",
             DatePicker d => $"[{d.Date.ToString(d.Format)}]",
             ActivityIndicator { IsRunning: true } => "(busy)",
+            WebView { Source: HtmlWebViewSource h } => Regex.Replace(Regex.Replace(h.Html ?? "", "<style.*?</style>|<[^>]*>", " ", RegexOptions.Singleline), @"\s+", " ").Trim(),
             TextCell c => string.Join(" ", new[] { c.Text, c.Detail }.Where(t => !string.IsNullOrEmpty(t))),
             SwitchCell c => $"{c.Text} {(c.On ? "[on]" : "[off]")}",
             EntryCell c => $"{c.Label} [> {(string.IsNullOrEmpty(c.Text) ? "(" + c.Placeholder + ")" : c.Text)}]",

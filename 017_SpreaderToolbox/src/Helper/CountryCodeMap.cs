@@ -14,7 +14,7 @@ namespace SpreaderToolbox.Helper {
     /// Lazy query: every lookup builds the RegionInfo objects again.
     /// </summary>
     private static IEnumerable<RegionInfo> regions = CultureInfo.GetCultures(CultureTypes.SpecificCultures)
-                                                                .Select(x => new RegionInfo(x.LCID));
+                                                                .Select(x => new RegionInfo(x.Name));
 
     public static string GetCountryName(string isoCountryCode) {
       if (isoCountryCode == CUSTOM_INTERNATIONAL_CODE)

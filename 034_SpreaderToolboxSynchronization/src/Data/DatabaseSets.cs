@@ -75,8 +75,8 @@ namespace SpreaderToolbox.Synchronization.Data
         internal IEnumerable<DatabaseSet> Find(Identifiable identifier, string? path = null)
         {
             // The pattern "<id>*.db" also matches ids with that prefix, e.g. "ab" matches
-            // "abc.db"; those form their own sets, so Get may find more than one set.
-            return Find($"{identifier}{FILE_SEARCH_PATTERN}", path);
+            // "abc.db"; only the set whose id is the identifier belongs to it.
+            return Find($"{identifier}{FILE_SEARCH_PATTERN}", path).Where(set => set.Identifier == identifier);
         }
 
         internal DatabaseSet Get(Identifiable identifier, string? path = null)

@@ -13,6 +13,7 @@ using SpreaderToolbox.Core.Services.Favorites;
 using SpreaderToolbox.QR.Enums;
 using SpreaderToolbox.QR.Models;
 using SpreaderToolbox.QR.Services;
+using SpreaderToolbox.Services.Database;
 using SpreaderToolbox.Synchronization.Data;
 using SpreaderToolbox.Synchronization.Data.Migrations;
 using ZXing;
@@ -77,7 +78,8 @@ public sealed class QrServiceTests : IDisposable
 
     public QrServiceTests()
     {
-        registry = new DatabaseRegistry(new DatabaseConfiguration(folder, SchemaVersion.INITIAL), new InitialMigration(), NullLoggerFactory.Instance);
+        // The stores as the app configures them: a new file is migrated up to the app's schema on opening.
+        registry = new DatabaseRegistry(DbConnection.CreateConfiguration(folder), new MigrationManager(new InitialMigration(), new MetaDataMigration(NullLoggerFactory.Instance)), NullLoggerFactory.Instance);
         var settings = new FertilizerSettingService(registry, new FavoritesRepository(registry), reports);
         service = new QrService(registry, settings, api, reports, DispatchProxy.Create<IPropertyService, Properties>());
     }

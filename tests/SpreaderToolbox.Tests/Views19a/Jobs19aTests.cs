@@ -23,6 +23,13 @@ public class Jobs19aTests
 
     private static void Run(ICommand command, object? parameter = null) => Toolbox.App.OnMain(() => { command.Execute(parameter); return true; });
 
+    /// <summary>Enters the amounts weighed in the four trays, as the tray test page takes them.</summary>
+    private static void Weigh(TrichterPageViewModel tray, double first, double second, double third, double fourth) => Toolbox.App.OnMain(() =>
+    {
+        (tray.wert1, tray.wert2, tray.wert3, tray.wert4) = (first, second, third, fourth);
+        return true;
+    });
+
     [Fact]
     public async Task A_fertiliser_search_finds_a_seeded_material_and_stars_it()
     {
@@ -73,17 +80,24 @@ public class Jobs19aTests
         var tray = Assert.IsType<TrichterPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(TrichterPage))).BindingContext);
         var before = (tray.SpreadSetting!.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.discSpeed);
 
-        Toolbox.App.OnMain(() =>
-        {
-            tray.wert1 = 10;
-            tray.wert2 = 8;
-            tray.wert3 = 5;
-            tray.wert4 = 2;
-            return true;
-        });
+        Weigh(tray, 10, 8, 5, 2);
 
         Assert.True(tray.Vk > 0.08);
         Assert.NotEqual(before, (tray.SpreadSetting.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.discSpeed));
+    }
+
+    [Fact]
+    public async Task A_tray_quotient_below_the_table_takes_the_correction_at_its_end()
+    {
+        var diary = await Pages19aTests.OpenDiary();
+        diary.initialSpreadSetting.normalSpreading.dropPoint = 30;
+        diary.initialSpreadSetting.normalSpreading.argusAngle = 300;
+        var tray = Assert.IsType<TrichterPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(TrichterPage))).BindingContext);
+
+        // Outer trays light, inner heavy: quotient (1.2 + 0.8) / (4.5 + 13.5) = 0.11, below the table's 0.2 (-16 steps).
+        Weigh(tray, 1, 1, 9, 9);
+
+        Assert.Equal((14, 140, 900), (tray.SpreadSetting!.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.argusAngle, tray.SpreadSetting.normalSpreading.discSpeed));
     }
 
     [Fact]

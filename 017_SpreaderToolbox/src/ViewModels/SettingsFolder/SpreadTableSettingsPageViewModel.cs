@@ -101,9 +101,11 @@ namespace SpreaderToolbox.ViewModels.SettingsFolder
                 _countries = countries.Select(c => c.CountryCode).Distinct().Select(code =>
                     (code, new CheckboxViewModel(CountryCodeMap.GetCountryName(code))
                     {
-                        IsSelected = selected.Contains(code),
-                        ToggledCommand = new AsyncRelayCommand(StoreSelection)
+                        IsSelected = selected.Contains(code)
                     })).ToList();
+                // A tap selects or deselects the country, then the choice is stored.
+                foreach (var (_, cell) in _countries)
+                    cell.ToggledCommand = new AsyncRelayCommand(() => { cell.IsSelected = !cell.IsSelected; return StoreSelection(); });
                 RaiseListsChanged();
             }
             catch (Exception ex)
