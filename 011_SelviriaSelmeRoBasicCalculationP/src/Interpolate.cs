@@ -17,7 +17,14 @@ namespace Selviria.SelmeRo.BasicCalculation.Public
                 if (points[i][0] == xValue)
                     return points[i][1];
                 if (i > 0 && points[i - 1][0] < xValue && xValue < points[i][0])
-                    return points[i - 1][1] + (points[i][1] - points[i - 1][1]) * ((xValue - points[i - 1][0]) / (points[i][0] - points[i - 1][0]));
+                {
+                    // An end point at double.MinValue or MaxValue holds its value beyond its neighbour.
+                    if (points[i - 1][0] == double.MinValue)
+                        return points[i - 1][1];
+                    if (points[i][0] == double.MaxValue)
+                        return points[i][1];
+                    return points[i - 1][1] + (points[i][1] - points[i - 1][1]) * (xValue - points[i - 1][0]) / (points[i][0] - points[i - 1][0]);
+                }
             }
             return double.NaN;
         }

@@ -94,10 +94,10 @@ public class Jobs19aTests
         diary.initialSpreadSetting.normalSpreading.argusAngle = 300;
         var tray = Assert.IsType<TrichterPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(TrichterPage))).BindingContext);
 
-        // Outer trays light, inner heavy: quotient (1.2 + 0.8) / (4.5 + 13.5) = 0.11, below the table's 0.2 (-16 steps).
+        // Outer trays light, inner heavy: quotient (1.2 + 0.8) / (4.5 + 13.5) = 0.11, below the table's 0.2: its end's -25 steps.
         Weigh(tray, 1, 1, 9, 9);
 
-        Assert.Equal((14, 140, 900), (tray.SpreadSetting!.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.argusAngle, tray.SpreadSetting.normalSpreading.discSpeed));
+        Assert.Equal((5, 120, 900), (tray.SpreadSetting!.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.argusAngle, tray.SpreadSetting.normalSpreading.discSpeed));
     }
 
     [Fact]

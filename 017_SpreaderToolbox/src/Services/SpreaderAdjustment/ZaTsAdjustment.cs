@@ -22,8 +22,8 @@ namespace SpreaderToolbox.Services.SpreaderAdjustment
         private readonly double _val4;
 
         /// <summary>
-        /// Maps the tray quotient to a whole-step correction; the MinValue and MaxValue ends keep it
-        /// defined outside 0.2 to 3.33, where it stays at -16 and 11 (their -25 and 15 lie too far off).
+        /// Maps the tray quotient to a whole-step correction; the MinValue and MaxValue ends hold
+        /// the result at -25 and 15 outside 0.2 to 3.33.
         /// </summary>
         private readonly List<KeyValuePair<double, int>> _pePairs = new List<KeyValuePair<double, int>>
         {
