@@ -23,13 +23,15 @@ namespace SpreaderToolbox.CalibrationAid.Services
         }
 
         /// <summary>
-        /// The intro slider comes first on first use only, then leads on to the first page.
+        /// The intro slider comes first on first use only, then leads on to the first page. Both
+        /// replace the pages shown, as the app's pages navigate: the overlay that led here is
+        /// closed, and the page below it releases the machine profile lock it holds.
         /// </summary>
         public async Task GoToCalibrationAid()
         {
             if (preferences.Get("feature_slider_calibration_aid_shown", false))
             {
-                await navigationService.NavigateAsync(FirstPage);
+                await navigationService.NavigateAsync("/" + FirstPage);
             }
             else
             {
@@ -43,7 +45,7 @@ namespace SpreaderToolbox.CalibrationAid.Services
         /// </summary>
         public Task ShowFeatureSlider(string pageName)
         {
-            return navigationService.NavigateAsync(FeatureSliderPage, new NavigationParameters { { PageNameParameter, pageName } });
+            return navigationService.NavigateAsync("/" + FeatureSliderPage, new NavigationParameters { { PageNameParameter, pageName } });
         }
     }
 }

@@ -113,6 +113,37 @@ public class Jobs19aTests
     }
 
     [Fact]
+    public async Task The_calibration_aid_opens_from_optimise_through_its_dialog_and_intro_on_the_chosen_diary()
+    {
+        var diary = await Pages19aTests.OpenDiary();
+        await Toolbox.Resolve<IMachineProfileRepository>().InsertProfile(diary.machineProfile);
+        Toolbox.Resolve<IDiaryService>().CreateDiary(diary);
+        var preferences = Toolbox.Resolve<Xamarin.Essentials.Interfaces.IPreferences>();
+        preferences.Remove("feature_slider_calibration_aid_shown");
+        preferences.Remove("PREF_KEYS_DONT_SHOW_AGAIN_CALIBRATION_AID_INFO_DIALOG");
+        await Toolbox.App.OnMain(() => Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
+        Xamarin.Forms.Page Shown() => Toolbox.App.OnMain(() => Xamarin.Forms.Headless.Screen.TopPage);
+
+        var optimise = Assert.IsType<ChooseOptimizationPageViewModel>((await Toolbox.Open("/" + nameof(ChooseOptimizationPage))).BindingContext);
+        Toolbox.Until(() => optimise.DiaryItems.Any(d => d.DiaryId == diary.id));
+        Toolbox.App.OnMain(() => optimise.CurrentIndex = optimise.DiaryItems.ToList().FindIndex(d => d.DiaryId == diary.id));
+        Run(optimise.ShowDialogCommand);
+        Toolbox.Until(() => Shown().BindingContext is Selviria.IoM.UIFramework.ViewModels.Overlays.DefaultDialogViewModel);
+        Run(((Selviria.IoM.UIFramework.ViewModels.Overlays.DefaultDialogViewModel)Shown().BindingContext).PrimaryButtonCommand);
+
+        // OK closes the dialog on the intro slider, whose button leads to the first page.
+        Toolbox.Until(() => Shown() is SpreaderToolbox.CalibrationAid.Views.Pages.CalibrationAidFeatureSliderPage { BindingContext: SpreaderToolbox.CalibrationAid.ViewModels.Pages.CalibrationAidFeatureSliderViewModel { Items.Count: > 0 } });
+        Run(((SpreaderToolbox.CalibrationAid.ViewModels.Pages.CalibrationAidFeatureSliderViewModel)Shown().BindingContext).Items[^1].ButtonCommand);
+        Toolbox.Until(() => Shown() is CalibrationAidOperationSelectionPage);
+
+        // The page has the machine profile (Optimise, left, no longer holds it) and offers the diary chosen there.
+        var selection = (CalibrationAidOperationSelectionPageViewModel)Shown().BindingContext;
+        Toolbox.Until(() => !selection.IsLoading && selection.DiaryItems?.SingleOrDefault(d => d.IsSelected)?.DiaryId == diary.id);
+        Run(selection.NextButtonCommand);
+        Toolbox.Until(() => Shown() is CalibrationAidFurtherInformationPage);
+    }
+
+    [Fact]
     public async Task A_diary_computes_and_saves_its_spread_setting()
     {
         // The diary's machine profile is stored, as the profile wizard stores it.
