@@ -4,10 +4,11 @@
 //   --environment NAME    the servers the app calls (LOCAL: the stand-in servers on this machine)
 //   --camera FILE         the image the camera and the QR scanner see
 //   --spreader            puts the simulated spreader in range of the Bluetooth radio
-// Commands: tap TEXT | enter FIELD TEXT | toggle TEXT | back | alert accept|cancel|BUTTON | cmd NAME [ARG] | sleep | resume | quit
+// Commands: tap TEXT | enter FIELD TEXT | toggle TEXT | back | menu | swipe left|right | alert accept|cancel|BUTTON | cmd NAME [ARG] | sleep | resume | quit
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -31,6 +32,9 @@ namespace SpreaderToolbox.Host
             // A phone keeps an app's folders in its own sandbox: the user folders the app asks for (documents, local data) lie in the data folder.
             foreach (var (name, folder) in new[] { ("HOME", ""), ("XDG_DATA_HOME", ".local/share"), ("XDG_CONFIG_HOME", ".config"), ("XDG_DOCUMENTS_DIR", "Documents") })
                 Environment.SetEnvironmentVariable(name, Directory.CreateDirectory(Path.Combine(data, folder)).FullName);
+            // A phone always runs under a region's culture, never the invariant one of a machine with LANG=C.
+            if (CultureInfo.CurrentCulture.Equals(CultureInfo.InvariantCulture))
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-GB");
             // The app's own steps tell Android and iOS apart (e.g. the Bluetooth connection steps): this head plays Android.
             HeadlessPlatform.Init(Device.Android);
             if (Option("environment") is string environment)
@@ -40,6 +44,7 @@ namespace SpreaderToolbox.Host
             if (args.Contains("--spreader"))
                 SimulatedSpreader.Register();
 
+            Screen.IconTables = new[] { typeof(Selviria.IoM.UIFramework.Icons) };
             var app = (App)HeadlessPlatform.Start(() => new App(new PlatformInitializer()));
             // Forms' DependencyService resolves from the app's container, as Prism sets it up for a head that asks (the BLE connection view resolves its services so).
             DependencyResolver.ResolveUsing(type => ((Prism.Ioc.IContainerRegistry)app.Container).IsRegistered(type) ? app.Container.Resolve(type) : null);
@@ -59,6 +64,8 @@ namespace SpreaderToolbox.Host
                         case "enter": Enter(rest); break;
                         case "toggle": Screen.Toggle(rest); break;
                         case "back": Screen.Back(); break;
+                        case "menu": Screen.Menu(); break;
+                        case "swipe": Screen.Swipe(rest switch { "left" => true, "right" => false, _ => throw new ArgumentException("swipe left or swipe right") }); break;
                         case "alert":
                             if (HeadlessPlatform.PendingDialogs.Count == 0)
                                 throw new InvalidOperationException("no alert is open");

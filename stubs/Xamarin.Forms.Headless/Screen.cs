@@ -1,11 +1,14 @@
 // Stands in for a phone's screen and touch: prints the page on top as plain text and finds an element by the text it
-// shows to tap it, type into it or toggle it, firing what a touch fires. Call these on any thread; they run on the main loop.
+// shows (an image by its name) to tap it, type into it or toggle it, swipes its carousel and opens its side menu, firing
+// what a touch fires. Call these on any thread; they run on the main loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using PanCardView;
 
 namespace Xamarin.Forms.Headless
 {
@@ -14,14 +17,31 @@ namespace Xamarin.Forms.Headless
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
         /// <summary>The page a person sees: the top modal page, else the main page, opened down to its current page.</summary>
-        public static Page TopPage => OnMain(() =>
+        public static Page TopPage => OnMain(() => Opened().LastOrDefault());
+
+        /// <summary>The ☰: opens the side menu (the flyout) of the page shown, or closes it when open.</summary>
+        public static void Menu() => OnMain(() =>
+            (Opened().OfType<FlyoutPage>().LastOrDefault() ?? throw new InvalidOperationException("the page has no menu")).IsPresented ^= true);
+
+        /// <summary>A finger's swipe over the carousel shown: to the left brings the next card, to the right the one before.</summary>
+        public static void Swipe(bool left) => OnMain(() =>
+        {
+            var cards = Shown(TopPage).OfType<CardsView>().FirstOrDefault() ?? throw new InvalidOperationException("nothing on the page swipes");
+            cards.IsUserInteractionRunning = true;
+            cards.SelectedIndex += left ? 1 : -1;
+            return cards.IsUserInteractionRunning = false;
+        });
+
+        /// <summary>The classes whose static strings are an icon font's glyphs: a font image shows by the name it has there.</summary>
+        public static Type[] IconTables { get; set; } = Type.EmptyTypes;
+
+        static IEnumerable<Page> Opened()
         {
             var page = Application.Current?.MainPage;
-            var modal = page?.Navigation.ModalStack.LastOrDefault();
-            page = modal ?? page;
-            while (true)
+            for (page = page?.Navigation.ModalStack.LastOrDefault() ?? page; page != null;)
             {
-                var inner = page switch
+                yield return page;
+                page = page switch
                 {
                     NavigationPage n => n.CurrentPage,
                     FlyoutPage f => f.IsPresented ? f.Flyout : f.Detail,
@@ -29,11 +49,8 @@ namespace Xamarin.Forms.Headless
                     CarouselPage c => c.CurrentPage,
                     _ => null,
                 };
-                if (inner == null)
-                    return page;
-                page = inner;
             }
-        });
+        }
 
         /// <summary>The page on top as text: its title, toolbar items, then one line per shown element or list item.</summary>
         public static string Render() => OnMain(() =>
@@ -177,6 +194,7 @@ namespace Xamarin.Forms.Headless
                     .Concat(new[] { list.Footer as View }),
                 ItemsView items => ItemViews(items),
                 ViewCell cell => new[] { cell.View },
+                Page page => new[] { NavigationPage.GetTitleView(page) }.Concat(((IElementController)page).LogicalChildren),
                 _ => ((IElementController)e).LogicalChildren,
             };
             return children.Where(c => c != null && !(c is VisualElement { IsVisible: false }));
@@ -211,9 +229,8 @@ namespace Xamarin.Forms.Headless
             var texts = e switch
             {
                 Label l => new[] { l.FormattedText?.ToString() ?? l.Text },
-                Button b => new[] { b.Text, File(b.ImageSource) },
-                ImageButton i => new[] { File(i.Source) },
-                Image i when i.GestureRecognizers.Count > 0 => new[] { File(i.Source) },
+                Button b => new[] { b.Text, ImageName(b.ImageSource) },
+                ImageButton i => new[] { ImageName(i.Source) },
                 InputView i => new[] { i.Text, Placeholder(i) },
                 RadioButton r => new[] { r.Content?.ToString() },
                 Picker p => new[] { p.Title, p.Items.ElementAtOrDefault(p.SelectedIndex) },
@@ -221,6 +238,7 @@ namespace Xamarin.Forms.Headless
                 TextCell c => new[] { c.Text, c.Detail },
                 SwitchCell c => new[] { c.Text },
                 EntryCell c => new[] { c.Label, c.Text, c.Placeholder },
+                View v when v.GestureRecognizers.Count > 0 => new[] { IconName(v) },
                 _ => new string[0],
             };
             return texts.Where(t => !string.IsNullOrEmpty(t));
@@ -230,9 +248,9 @@ namespace Xamarin.Forms.Headless
         static string Look(Element e) => e switch
         {
             Label l => l.FormattedText?.ToString() ?? l.Text,
-            Button b => $"[{(string.IsNullOrEmpty(b.Text) ? $"({File(b.ImageSource)})" : b.Text)}]",
-            ImageButton i => $"[({File(i.Source)})]",
-            Image i when i.GestureRecognizers.Count > 0 => $"[({File(i.Source)})]",
+            Button b => $"[{(string.IsNullOrEmpty(b.Text) ? Picture(ImageName(b.ImageSource)) : b.Text)}]",
+            ImageButton i => $"[{Picture(ImageName(i.Source))}]",
+            Image i when i.GestureRecognizers.Count > 0 && i.Source != null => $"[{Picture(ImageName(i.Source))}]",
             Entry { IsPassword: true } i => $"[> {(string.IsNullOrEmpty(i.Text) ? "(" + i.Placeholder + ")" : new string('*', i.Text.Length))}]",
             InputView i => $"[> {(string.IsNullOrEmpty(i.Text) ? "(" + Placeholder(i) + ")" : i.Text)}]",
             Switch s => s.IsToggled ? "[on]" : "[off]",
@@ -244,10 +262,36 @@ namespace Xamarin.Forms.Headless
             TextCell c => string.Join(" ", new[] { c.Text, c.Detail }.Where(t => !string.IsNullOrEmpty(t))),
             SwitchCell c => $"{c.Text} {(c.On ? "[on]" : "[off]")}",
             EntryCell c => $"{c.Label} [> {(string.IsNullOrEmpty(c.Text) ? "(" + c.Placeholder + ")" : c.Text)}]",
+            View v when v.GestureRecognizers.Count > 0 && IconName(v) is string name => $"[{Picture(name)}]",
             _ => null,
         };
 
-        static string File(ImageSource source) => (source as FileImageSource)?.File ?? "image";
+        static string Picture(string name) => name == null ? "(image)" : $"(image {name})";
+
+        /// <summary>A tappable view that shows no text (an icon) is named by the image it shows.</summary>
+        static string IconName(View v) =>
+            Shown(v).Any(c => !(c is Image) && ShownText(c).Any()) ? null : ImageName(Shown(v).OfType<Image>().FirstOrDefault() ?? v);
+
+        /// <summary>An image's name as a person would call it: its file or resource name without folder and extension, the name
+        /// of a font glyph in the icon tables; a view of its own kind with nothing in it (a custom image) shows the image it names.</summary>
+        static string ImageName(object image) => image switch
+        {
+            FileImageSource f => ImageName(f.File),
+            UriImageSource u => ImageName(u.Uri?.AbsolutePath),
+            FontImageSource f => IconTables.SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+                .FirstOrDefault(field => f.Glyph != null && Equals(field.GetValue(null), f.Glyph))?.Name.ToLowerInvariant(),
+            // From a resource or a stream the name is kept only by the delegate that loads it.
+            StreamImageSource s => ImageName(s.Stream),
+            Delegate d when d.Target?.GetType().Name.StartsWith("<>c__DisplayClass") == true =>
+                d.Target.GetType().GetFields().Select(field => ImageName(field.GetValue(d.Target))).FirstOrDefault(n => n != null),
+            string path when imageTypes.Contains(System.IO.Path.GetExtension(path).ToLowerInvariant()) => System.IO.Path.GetFileNameWithoutExtension(path).Split('.').Last(),
+            Image i => ImageName(i.Source),
+            View v when !Shown(v).Any() => v.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(p => p.GetIndexParameters().Length == 0)
+                .Select(p => p.GetValue(v)).Where(value => value is ImageSource || value is string).Select(ImageName).FirstOrDefault(n => n != null),
+            _ => null,
+        };
+
+        static readonly string[] imageTypes = { ".png", ".jpg", ".jpeg", ".gif", ".svg", ".webp" };
 
         static string Placeholder(InputView input) => input switch
         {
