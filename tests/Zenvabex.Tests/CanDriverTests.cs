@@ -13,4 +13,18 @@ public class CanDriverTests
         Assert.Throws<InvalidOperationException>(() => node.Get<ICanHardware>().Init());
         Assert.False(node.Get<ICanHardware>().IsInitialized);
     }
+
+    [Fact]
+    public async Task TheSenderMayDisposeTheNodeAsSoonAsItsFrameIsOut()
+    {
+        var node = new Node();
+        var client = node.Get<ICanClient>();
+        // The worker pauses 100 ms after each frame, so the second send is awaited before it goes out;
+        // like the J1939 stack, the test then resumes wherever that send completes.
+        client.SetInterFrameDelay(100_000);
+        _ = client.SendMsgAsync(new CanMessage());
+
+        Assert.True(await client.SendMsgAsync(new CanMessage()).ConfigureAwait(false));
+        node.Dispose();
+    }
 }

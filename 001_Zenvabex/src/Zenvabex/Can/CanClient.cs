@@ -322,14 +322,19 @@ namespace Zenvabex.Can
         private async Task FreeResources()
         {
             // Cancels the worker and then waits for its shutdown signal; if the timeout expires
-            // first, WaitAsync throws OperationCanceledException to the caller.
+            // first, WaitAsync throws OperationCanceledException to the caller. A send's awaiters
+            // resume on the worker, so this may run there: the worker then stops as soon as the
+            // current send returns, and waiting for it would only wait for itself.
             if (this.cancellationTokenSourceSendThread != null)
             {
                 this.cancellationTokenSourceSendThread.Cancel();
 
-                var cts = new CancellationTokenSource(THREAD_SHUTDOWN_TIMEOUT);
-                await this.threadShutdownEvent.WaitAsync(cts.Token).ConfigureAwait(false);
-                cts.Dispose();
+                if (Thread.CurrentThread != this.sendThread)
+                {
+                    var cts = new CancellationTokenSource(THREAD_SHUTDOWN_TIMEOUT);
+                    await this.threadShutdownEvent.WaitAsync(cts.Token).ConfigureAwait(false);
+                    cts.Dispose();
+                }
 
                 this.cancellationTokenSourceSendThread.Dispose();
                 this.cancellationTokenSourceSendThread = null;
