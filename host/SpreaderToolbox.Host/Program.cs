@@ -110,7 +110,9 @@ namespace SpreaderToolbox.Host
                 var input = ((IElementController)Screen.TopPage).Descendants().OfType<InputView>()
                     .Where(i => i.IsVisible && i.IsEnabled && !i.IsReadOnly).ElementAtOrDefault(position - 1)
                     ?? throw new InvalidOperationException($"no field at position {position}");
-                return input.Text = text;
+                input.Text = text;
+                (input as Entry)?.SendCompleted();
+                return true;
             });
         }
 

@@ -118,13 +118,13 @@ namespace Xamarin.Forms.Headless
             throw new InvalidOperationException($"'{text}' is shown but nothing there reacts to a tap");
         });
 
-        /// <summary>Types text into the field shown by its placeholder, text or the label next to it.</summary>
+        /// <summary>Types text into the field shown by its placeholder, text or the label next to it, then presses return.</summary>
         public static void Enter(string field, string text) => OnMain(() =>
         {
             switch (Enabled(Near(Get(field), e => e is InputView || e is EntryCell), field))
             {
                 case InputView { IsReadOnly: true }: throw new InvalidOperationException($"'{field}' is read-only");
-                case InputView input: input.Text = text; break;
+                case InputView input: input.Text = text; (input as Entry)?.SendCompleted(); break;
                 case EntryCell cell: cell.Text = text; break;
                 default: throw new InvalidOperationException($"no field at '{field}'");
             }
