@@ -52,6 +52,19 @@ public sealed class SynchronizationTests : IDisposable
     }
 
     [Fact]
+    public async Task FlowsCreatedAndDisposedAtOnceAllLeaveTheActiveFlows()
+    {
+        // The app syncs its profiles side by side, so their flows come and go at the same time.
+        var factory = harness.Get<Processing.ISynchronizationFlowFactory>();
+        var context = SyncHarness.NewContext();
+
+        await Task.WhenAll(Enumerable.Range(0, 4000).Select(_ => Task.Run(async () =>
+            (await factory.Create(context, ContentGroup.Basic, Polly.Policy.NoOpAsync())).Dispose())));
+
+        Assert.Empty(factory.ActiveFlows);
+    }
+
+    [Fact]
     public async Task MachineProfileSyncAppliesTheSpreadSettingsAndImportsTheFilterDatabase()
     {
         var profileGroup = ContentGroup.GetMachineProfile("mp1");

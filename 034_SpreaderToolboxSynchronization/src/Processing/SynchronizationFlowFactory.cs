@@ -23,8 +23,8 @@ namespace SpreaderToolbox.Synchronization.Processing
         private readonly ILogger logger;
 
         /// <summary>
-        /// A plain List with no locking, so Create and disposal are not guarded against concurrent
-        /// calls.
+        /// Locked on itself: the synchronizations of several profiles create and dispose their flows
+        /// at the same time.
         /// </summary>
         private readonly List<ISynchronizationFlow> flows = new();
 
@@ -61,7 +61,7 @@ namespace SpreaderToolbox.Synchronization.Processing
         {
             var flow = new SynchronizationFlow(this, contentGroupInfoService, lockManager, trackingService, logger, policy, context, info, messagePublisher);
 
-            flows.Add(flow);
+            lock (flows) flows.Add(flow);
 
             return flow;
         }
@@ -69,6 +69,6 @@ namespace SpreaderToolbox.Synchronization.Processing
         /// <summary>
         /// Flows that are never disposed stay in ActiveFlows.
         /// </summary>
-        void ISynchronizationFlowOwner.InformDisposed(ISynchronizationFlow flow) => flows.Remove(flow);
+        void ISynchronizationFlowOwner.InformDisposed(ISynchronizationFlow flow) { lock (flows) flows.Remove(flow); }
     }
 }
