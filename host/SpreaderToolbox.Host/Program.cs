@@ -100,20 +100,7 @@ namespace SpreaderToolbox.Host
             var quoted = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
             var field = quoted > 0 ? rest.Substring(1, quoted - 1) : rest.Split(' ')[0];
             var text = rest.Substring(quoted > 0 ? quoted + 1 : field.Length).Trim();
-            if (!int.TryParse(field, out var position))
-            {
-                Screen.Enter(field, text);
-                return;
-            }
-            HeadlessPlatform.MainLoop.Invoke(() =>
-            {
-                var input = ((IElementController)Screen.TopPage).Descendants().OfType<InputView>()
-                    .Where(i => i.IsVisible && i.IsEnabled && !i.IsReadOnly).ElementAtOrDefault(position - 1)
-                    ?? throw new InvalidOperationException($"no field at position {position}");
-                input.Text = text;
-                (input as Entry)?.SendCompleted();
-                return true;
-            });
+            Screen.Enter(field, text);
         }
 
         /// <summary>NAME [ARG]: runs the shown page's view-model command NAME (or NAMECommand), ARG made the command's type.</summary>

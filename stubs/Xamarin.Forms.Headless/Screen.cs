@@ -118,10 +118,15 @@ namespace Xamarin.Forms.Headless
             throw new InvalidOperationException($"'{text}' is shown but nothing there reacts to a tap");
         });
 
-        /// <summary>Types text into the field shown by its placeholder, text or the label next to it, then presses return.</summary>
+        /// <summary>Types text into the field shown by its placeholder, text or the label next to it, or at its position among
+        /// the fields a person can type into (1 = first), then presses return.</summary>
         public static void Enter(string field, string text) => OnMain(() =>
         {
-            switch (Enabled(Near(Get(field), e => e is InputView || e is EntryCell), field))
+            var target = int.TryParse(field, out var position)
+                ? ((IElementController)TopPage).Descendants().OfType<InputView>().Where(i => i.IsVisible && i.IsEnabled && !i.IsReadOnly)
+                    .ElementAtOrDefault(position - 1) ?? throw new InvalidOperationException($"no field at position {position}")
+                : Enabled(Near(Get(field), e => e is InputView || e is EntryCell), field);
+            switch (target)
             {
                 case InputView { IsReadOnly: true }: throw new InvalidOperationException($"'{field}' is read-only");
                 case InputView input: input.Text = text; (input as Entry)?.SendCompleted(); break;
