@@ -72,6 +72,7 @@ namespace Selviria.IoM.UIFramework
                     this.UpdateReadonlyLabel();
                     break;
                 case nameof(ITextFieldViewModel.HasError):
+                case nameof(ITextFieldViewModel.ErrorText):
                     this.UpdateHasError();
                     this.UpdateUnderline();
                     break;

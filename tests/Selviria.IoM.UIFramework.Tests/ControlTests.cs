@@ -42,6 +42,21 @@ public class ControlTests
     }
 
     [Fact]
+    public void TextFieldShowsAnErrorTextSetAfterHasError()
+    {
+        var viewModel = new TextFieldViewModel(description: "Width");
+        var hint = app.OnMain(() => new TextField { BindingContext = viewModel }.FindByName<Label>("HintLabel"));
+
+        app.OnMain(() =>
+        {
+            viewModel.HasError = true;
+            viewModel.ErrorText = "Out of range";
+        });
+
+        Assert.Equal("Out of range", app.OnMain(() => hint.Text));
+    }
+
+    [Fact]
     public void ToIconFontWithoutAColorTakesThePrimaryColor()
     {
         var icon = Assert.IsType<FontImageSource>(app.OnMain(() => Icons.ADD.ToIconFont("UIFrameworkIcons", null, 32d)));
