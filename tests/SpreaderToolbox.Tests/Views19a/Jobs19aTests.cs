@@ -127,6 +127,23 @@ public class Jobs19aTests
     }
 
     [Fact]
+    public async Task Show_spread_operation_after_the_calibration_aid_shows_its_new_factor()
+    {
+        await Pages19aTests.OpenDiary();
+        var aid = Toolbox.Resolve<ICalibrationAidService>();
+        // The operation selection hands the aid a fresh copy of the diary; the result adds the new entry to it.
+        aid.SaveDiary(Pages19aTests.Diary());
+        aid.SetCalibrationFactor(1.09);
+        await Toolbox.App.OnMain(() => Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
+        var result = Assert.IsType<CalibrationAidResultPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidResultPage))).BindingContext);
+
+        Run(result.ShowSpreadSettingsCommand);
+
+        Toolbox.Until(() => Toolbox.Top().BindingContext is SpreaderToolbox.ViewModels.DiaryFolder.SpreadSettingPageViewModel { DataLoaded: true });
+        Assert.Equal(1.09, ((SpreaderToolbox.ViewModels.DiaryFolder.SpreadSettingPageViewModel)Toolbox.Top().BindingContext).SpreadSetting!.calFactor);
+    }
+
+    [Fact]
     public async Task The_calibration_aid_opens_from_optimise_through_its_dialog_and_intro_on_the_chosen_diary()
     {
         var diary = await Pages19aTests.OpenDiary();

@@ -203,7 +203,9 @@ public class CalibrationAidResultPageViewModel : BaseViewModel
     {
         IsLoading = true;
         // The diary state is initialised before the calibration values are cleared, because the
-        // diary is read from the service that gets cleared.
+        // diary is read from the service that gets cleared. The state left by Optimise holds the
+        // diary without the new entry, so it is dropped first.
+        diaryStateService.CleanDiaryState();
         await diaryStateService.InitializeDiaryState(calibrationAidService.GetDiary());
         calibrationAidService.ClearAllValues();
 
