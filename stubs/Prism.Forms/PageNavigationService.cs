@@ -21,6 +21,11 @@ namespace Prism.Navigation
         /// </summary>
         internal static readonly ConcurrentDictionary<string, Type> PageTypes = new ConcurrentDictionary<string, Type>();
 
+        /// <summary>
+        /// Set while a navigation service pops a modal page; it tells the pages itself.
+        /// </summary>
+        private static bool popping;
+
         public PageNavigationService(IContainerProvider container)
         {
             Container = container;
@@ -69,7 +74,7 @@ namespace Prism.Navigation
                     var application = Application.Current;
                     for (var count = application.MainPage?.Navigation.ModalStack.Count ?? 0; count > 0; count--)
                     {
-                        await application.MainPage.Navigation.PopModalAsync(false);
+                        await PopModalAsync(false);
                     }
 
                     application.MainPage = pages[0];
@@ -122,7 +127,7 @@ namespace Prism.Navigation
 
                 if (modal)
                 {
-                    await mainNavigation.PopModalAsync(animated);
+                    await PopModalAsync(animated);
                 }
                 else
                 {
@@ -169,6 +174,35 @@ namespace Prism.Navigation
         }
 
         protected static Task PushModalAsync(Page page) => Application.Current.MainPage.Navigation.PushModalAsync(page);
+
+        private static async Task PopModalAsync(bool animated)
+        {
+            popping = true;
+            try
+            {
+                await Application.Current.MainPage.Navigation.PopModalAsync(animated);
+            }
+            finally
+            {
+                popping = false;
+            }
+        }
+
+        /// <summary>
+        /// A modal page popped without a navigation service (its own close, the device's back):
+        /// it and the page on top again are told, as after going back.
+        /// </summary>
+        internal static void OnModalPopped(Page page)
+        {
+            if (popping)
+            {
+                return;
+            }
+
+            var parameters = new NavigationParameters();
+            Invoke<INavigatedAware>(page, aware => aware.OnNavigatedFrom(parameters));
+            Invoke<INavigatedAware>(GetTopPage(), aware => aware.OnNavigatedTo(parameters));
+        }
 
         /// <summary>
         /// The page the user sees: the top modal page, else the main page, followed down through

@@ -31,7 +31,8 @@ namespace Prism
         /// <summary>
         /// Builds the container, which resolves itself as IContainerProvider and IContainerRegistry
         /// and can be resolved from while types are registered; then the platform initializer
-        /// registers, then RegisterTypes, then OnInitialized runs.
+        /// registers, then RegisterTypes, then OnInitialized runs. A modal page popped without a
+        /// navigation service tells the pages as a navigation back does.
         /// </summary>
         protected PrismApplicationBase(IPlatformInitializer platformInitializer = null)
         {
@@ -41,6 +42,7 @@ namespace Prism
             _containerExtension.RegisterSingleton(typeof(IPageDialogService), typeof(PageDialogService));
             _containerExtension.Register(typeof(INavigationService), typeof(PageNavigationService));
             _containerExtension.Register(typeof(INavigationService), typeof(PageNavigationService), NavigationServiceName);
+            ModalPopped += (sender, e) => PageNavigationService.OnModalPopped(e.Modal);
 
             platformInitializer?.RegisterTypes(_containerExtension);
             RegisterTypes(_containerExtension);
