@@ -70,7 +70,7 @@ public sealed class BackendStore
 
     public JObject Profile => seed.profile;
 
-    private static string Country(string code) => code.TrimStart('_').ToUpperInvariant();
+    private static string Country(string code) => code.TrimStart('_').ToLowerInvariant();
 
     /// <summary>An entry is served for the countries when none are asked, or when one of them is allowed.</summary>
     private static bool ForCountries(List<string> includeOnly, List<string> excluded, IReadOnlyCollection<string> countries) =>

@@ -156,11 +156,12 @@ api.MapPost("/app-sync/supported-countries", async (HttpRequest request) =>
 api.MapGet("/machine-type-set/{type}", (string type) =>
     store.MachineTypeSet(type) is { } set ? Json(set) : Results.NotFound());
 // The body is a QrSyncDto from the QR service, or a bare KeyInfo from the older rest service.
+// An unknown or expired key is answered with an empty pair: the app reads a missing Key as a key it can't use.
 api.MapPost("/app-sync/qr-sync-material", async (HttpRequest request) =>
 {
     var body = await Body<JObject>(request);
     var sync = body?["keyInfo"] != null ? body.ToObject<QrSyncDto>() : new QrSyncDto { KeyInfo = body?.ToObject<KeyInfo>() };
-    return store.QrSync(sync?.KeyInfo?.publicKey, sync?.Countries) is { } answer ? Json(answer) : Results.NotFound();
+    return Json(store.QrSync(sync?.KeyInfo?.publicKey, sync?.Countries) ?? default);
 });
 api.MapPost("/app-sync/qr-daily-check", async (HttpRequest request) =>
     Json(store.InvalidKeys(await Body<List<KeyDto>>(request))));
