@@ -77,13 +77,15 @@ namespace Xamarin.Forms.Headless
             page.SendAppearing();
         }
 
-        /// <summary>Marks the page and the pages in it as shown and lays them out on the screen; a navigation page's pushed and popped pages appear and disappear.</summary>
+        /// <summary>Marks the page and the pages in it as shown and lays them out on the screen, sized again once laid out as a phone
+        /// sizes a page more than once as it comes on screen; a navigation page's pushed and popped pages appear and disappear.</summary>
         static void Watch(Page page)
         {
             foreach (var shown in new[] { page }.Concat(((IElementController)page).Descendants().OfType<Page>()))
             {
                 shown.IsPlatformEnabled = true;
                 shown.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+                shown.ForceLayout();
                 if (!(shown is NavigationPage nav) || watched.TryGetValue(nav, out _))
                     continue;
                 watched.Add(nav, null);

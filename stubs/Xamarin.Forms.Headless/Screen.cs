@@ -119,11 +119,11 @@ namespace Xamarin.Forms.Headless
         });
 
         /// <summary>Types text into the field shown by its placeholder, text or the label next to it, or at its position among
-        /// the fields a person can type into (1 = first), then presses return.</summary>
+        /// the shown fields a person can type into (1 = first, as the page prints them), then presses return.</summary>
         public static void Enter(string field, string text) => OnMain(() =>
         {
             var target = int.TryParse(field, out var position)
-                ? ((IElementController)TopPage).Descendants().OfType<InputView>().Where(i => i.IsVisible && i.IsEnabled && !i.IsReadOnly)
+                ? Shown(TopPage).OfType<InputView>().Where(i => i.IsEnabled && !i.IsReadOnly)
                     .ElementAtOrDefault(position - 1) ?? throw new InvalidOperationException($"no field at position {position}")
                 : Enabled(Near(Get(field), e => e is InputView || e is EntryCell), field);
             switch (target)
