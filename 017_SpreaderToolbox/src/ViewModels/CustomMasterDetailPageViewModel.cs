@@ -354,11 +354,12 @@ namespace SpreaderToolbox.ViewModels
         {
             base.OnNavigatedTo(parameters);
 
+            var initializing = false;
             try
             {
                 // A navigation that arrives while initialization is still running returns at once.
-                // The finally block below still resets the flag even in that case, so a later
-                // navigation can start initialization again while the first one is running.
+                // Only the call that set the flag resets it in the finally block below, so a later
+                // navigation cannot start initialization again while the first one is running.
                 lock(initializingLock)
                 {
                     if(isInitializing)
@@ -366,7 +367,7 @@ namespace SpreaderToolbox.ViewModels
                         return;
                     }
 
-                    isInitializing = true;
+                    isInitializing = initializing = true;
                 }
 
                 navigationStackService.ClearStack();
@@ -388,7 +389,8 @@ namespace SpreaderToolbox.ViewModels
             {
                 lock(initializingLock)
                 {
-                    isInitializing = false;
+                    if(initializing)
+                        isInitializing = false;
                 }
             }
         }
