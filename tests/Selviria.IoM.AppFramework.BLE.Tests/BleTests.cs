@@ -197,9 +197,13 @@ public class BleTests
         var monitor = setup.Resolve<IConnectionQualityMonitor>();
         await Connect(setup);
 
+        var status = setup.Resolve<Hardware.Spec.ICan2BtStatus>();
+        var before = status.LastUpdate;
         peripheral.SendStatus(rssi);
 
-        await WaitUntil(() => setup.Resolve<Hardware.Spec.ICan2BtStatus>().AdapterRawRssi == rssi);
+        // LastUpdate is set last, after the RSSI and the connection interval the monitor also weighs.
+        await WaitUntil(() => status.LastUpdate != before);
+        Assert.Equal(rssi, status.AdapterRawRssi);
         Assert.Equal(expected, monitor.OverallQualityLevel);
     }
 }
