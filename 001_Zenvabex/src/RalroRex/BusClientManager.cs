@@ -199,8 +199,11 @@ namespace RalroRex
                         this.busClients[this.name.Value] = newAddress;
                     }
                 }
-                // Runs even when the name is null and then throws on the indexer.
-                this.logger.Debug(TAG, "Client address: 0x" + this.busClients[this.name.Value].ToString("X2") + " Bus Topo after check: 0x" + string.Join(", 0x", this.busClients.Values.Select(x => x.ToString("X2"))), LoggerType.ProtocolHandling);
+                // Logged only once the own name is known.
+                if (this.name != null)
+                {
+                    this.logger.Debug(TAG, "Client address: 0x" + this.busClients[this.name.Value].ToString("X2") + " Bus Topo after check: 0x" + string.Join(", 0x", this.busClients.Values.Select(x => x.ToString("X2"))), LoggerType.ProtocolHandling);
+                }
             }
         }
 
