@@ -21,6 +21,25 @@ public class J1939Tests
         Assert.NotEqual(0x80, netB.ClientInfo.Address);
         Assert.Contains(netB.BusClients, c => c.Address == 0x80);
     }
+
+    [Fact]
+    public async Task AClaimForOurAddressByALowerPriorityNameIsAnsweredWithOurClaim()
+    {
+        using var a = new Node();
+        using var b = new Node();
+        var netA = a.Get<IJ1939NetworkManager>();
+        await netA.SubscribeAsync(Name(1), 0x80);
+        var reclaimed = new TaskCompletionSource<bool>();
+        b.Get<Zenvabex.API.Can.ICanClient>().CanMsgReceived += (s, e) =>
+        {
+            if ((e.CanMsg.Identifier & 0xFFFFFF) == 0xEEFF80 && e.CanMsg.Data.SequenceEqual(Name(1).Bytes)) reclaimed.TrySetResult(true);
+        };
+
+        await b.Get<Zenvabex.API.Can.ICanClient>().SendMsgAsync(new Zenvabex.API.Can.CanMessage { Identifier = 0x18EEFF80, Data = Name(2).Bytes });
+
+        Assert.True(await reclaimed.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.Equal(0x80, netA.ClientInfo.Address);
+    }
 }
 
 public class TransportProtocolTests

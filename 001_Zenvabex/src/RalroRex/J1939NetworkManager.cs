@@ -185,6 +185,7 @@ namespace RalroRex
 				{
 					// there was an error sending the message so we are not waiting for responses
 					logger.Warn("Bus exception during address claim.", ex, LoggerType.Network);
+					requestingAddresses = false;
 				}
 			} // else we are currently sending
 		}
@@ -338,7 +339,7 @@ namespace RalroRex
 					{
 						logger.Error(TAG, "Detected same name on the bus.", LoggerType.Network);
 					}
-					else if((name.Value < busClients.Name.Value) &&  (msg.Src == busClients.Address))
+					else if((name.Value > busClients.Name.Value) &&  (msg.Src == busClients.Address))
 					{
 						logger.Error(TAG, "Address conflict. Clients prio is higher so generate no new address. Fire request for address claim to check address conflict.", LoggerType.Network);
 						await SendAddressClaimedConflictedAsync().ConfigureAwait(false);
@@ -447,8 +448,8 @@ namespace RalroRex
 		
 		private async Task SendAddressClaimedConflictedAsync()
 		{
-			// Set unconditionally to bypass the claimingAddress guard. Send exceptions propagate
-			// here, so the timer is restarted only when the send succeeds.
+			// Set unconditionally to bypass the claimingAddress guard. Send exceptions are reported
+			// here and clear the flag, so the timer is restarted only when the send succeeds.
 			claimingAddress = true; // only retry if all outgoingmessages succeed
 			var msg = new J1939Message
 			{
@@ -459,7 +460,16 @@ namespace RalroRex
 					Src = busClients.Address
 			}; 
 			logger.Info(TAG, "Send Address claimed2: 0x" + busClients.Address.ToString("X2"), LoggerType.Network);
-			await j1939BaseClient.SendMessageAsync(msg).ConfigureAwait(false);
+			try
+			{
+				await j1939BaseClient.SendMessageAsync(msg).ConfigureAwait(false);
+			}
+			catch(Exception exception)
+			{
+				claimingAddress = false;
+				errorProvider.Provide(exception);
+				return;
+			}
 			RestartAddressClaimTimer();
 		}
 		#endregion
