@@ -207,15 +207,22 @@ namespace RalroRex.TransportProtocol
         //Data transfer PGN = EB00 (60160)
         private async Task OnDataTransferMessageReceivedAsync( J1939Message msg )
         {
-            var name = addressLookup.NameForAddress( msg.Src );
-            var connection = await incomingConnections.Get( name ).ConfigureAwait( false );
-
-            if ( connection == null )
+            try
             {
-                return;
-            }
+                var name = addressLookup.NameForAddress( msg.Src );
+                var connection = await incomingConnections.Get( name ).ConfigureAwait( false );
 
-            await connection.DataTransferMessageReceivedAsync( msg ).ConfigureAwait( false );
+                if ( connection == null )
+                {
+                    return;
+                }
+
+                await connection.DataTransferMessageReceivedAsync( msg ).ConfigureAwait( false );
+            }
+            catch ( RalroRexException e )
+            {
+                logger.Warn( tag, e.ToString(), LoggerType.BIN );
+            }
         }
 
         private async void OnMessageReceived( object sender, J1939Message message )
