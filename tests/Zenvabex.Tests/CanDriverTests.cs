@@ -27,4 +27,18 @@ public class CanDriverTests
         Assert.True(await client.SendMsgAsync(new CanMessage()).ConfigureAwait(false));
         node.Dispose();
     }
+
+    [Fact]
+    public async Task SendsStillQueuedWhenTheClientIsDeinitializedComplete()
+    {
+        using var node = new Node();
+        var client = node.Get<ICanClient>();
+        // The worker pauses 100 ms after the first frame, so the others are still queued at the deinit.
+        client.SetInterFrameDelay(100_000);
+        var sends = Enumerable.Range(0, 3).Select(_ => client.SendMsgAsync(new CanMessage())).ToArray();
+
+        await node.Get<ICanHardware>().DeinitAsync();
+
+        await Task.WhenAll(sends).WaitAsync(TimeSpan.FromSeconds(5));
+    }
 }

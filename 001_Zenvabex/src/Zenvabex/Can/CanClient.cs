@@ -247,6 +247,11 @@ namespace Zenvabex.Can
             {
                 this.logger.Info(TAG, "Queued send operation canceled!.", LoggerType.Trc);
             }
+            catch (InvalidOperationException)
+            {
+                // The queue was closed or disposed by a concurrent deinit.
+                campletionSource.TrySetResult(false);
+            }
 
             return campletionSource.Task;
         }
@@ -345,6 +350,12 @@ namespace Zenvabex.Can
             // reads from it.
             if (this.sendQueue != null)
             {
+                this.sendQueue.CompleteAdding();
+                while (this.sendQueue.TryTake(out var pending))
+                {
+                    pending.Invoke();
+                }
+
                 this.sendQueue.Dispose();
                 this.sendQueue = null;
             }
