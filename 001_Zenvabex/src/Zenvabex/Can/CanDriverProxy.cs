@@ -14,9 +14,15 @@ namespace Zenvabex.Can
 
         public CanDriverProxy(ICanDriver canDriver)
         {
-            // The driver passed here gets no handlers attached, so its events are forwarded only
-            // after SetCanDriverToUse.
+            // The driver passed here gets handlers attached, so its events are forwarded from the
+            // start.
             this.canDriver = canDriver;
+            if (this.canDriver != null)
+            {
+                this.canDriver.CanMsgReceived += this.CanDriverCanMsgReceived;
+                this.canDriver.Deinitialized += this.CanDriverDeinitialized;
+                this.canDriver.Initialized += this.CanDriverInitialized;
+            }
         }
 
         public event EventHandler<CanMsgRecvEventArgs> CanMsgReceived;
