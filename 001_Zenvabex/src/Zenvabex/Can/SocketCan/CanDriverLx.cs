@@ -106,11 +106,10 @@ namespace Zenvabex.Can.SocketCan
         {
             try
             {
-                // Every frame is sent as an extended (29-bit) frame, whatever the message's own
-                // identifier setting.
+                // The frame format follows the message's own identifier setting.
                 NorraLix.SocketCan.CanComLx.CanFrame frame = new NorraLix.SocketCan.CanComLx.CanFrame
                 {
-                    IsExtendedFrame = true,
+                    IsExtendedFrame = msg.Is29BitIdentifier,
                     Id = (int)msg.Identifier,
                     DataLength = msg.Data.Length
                 };
