@@ -141,6 +141,7 @@ namespace Zenvabex.DiagnosticAndTest
             if (this.cancellationTokenSource != null)
             {
                 this.cancellationTokenSource.Cancel();
+                this.thread.Join();
                 this.cancellationTokenSource.Dispose();
                 this.cancellationTokenSource = null;
             }
