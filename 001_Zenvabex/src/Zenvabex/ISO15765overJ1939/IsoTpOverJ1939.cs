@@ -158,6 +158,8 @@ namespace Zenvabex.ISO15765overJ1939
         private async void J1939clientJ1939MsgRcv(object sender, J1939MessageRcvEventArgs e)
         {
             logger.Debug(TAG, $"Get ISO-TP message. {e}", LoggerType.File);
+            try
+            {
             if (e.Message.Pgn == 0xDA00)
             {
                 if (e.Message.Dest == j1939NetworkManager.ClientInfo.Address || e.Message.Dest == 0xFF)
@@ -203,6 +205,11 @@ namespace Zenvabex.ISO15765overJ1939
                             break;
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(TAG, "Failed to process ISO-TP message. " + GetHashCode() + "\n" + ex, LoggerType.File);
             }
         }
 
@@ -335,9 +342,9 @@ namespace Zenvabex.ISO15765overJ1939
 
             logger.Debug(TAG, "Get first frame with a payload length " + messageToReceive.Length, LoggerType.File);
 
-            await j1939client.SendMessageAsync(controlMessage);
             messageToReceive.Timeout += MessageTimeout;
             messagesToReceive.TryAdd(messageToReceive.MessageAddressInformation, messageToReceive);
+            await j1939client.SendMessageAsync(controlMessage);
 
             var args = new DataReceivedFromClientEventArgs(messageToReceive.GetJ1939Message());
             BufferedEvent newBufferedEvent = new BufferedEvent
