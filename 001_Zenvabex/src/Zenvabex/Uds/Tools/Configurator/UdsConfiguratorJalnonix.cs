@@ -109,6 +109,10 @@ namespace Zenvabex.Uds.Tools.Configurator
             {
                 Logger.Error(TAG, "SERVICE: Negative Response " + exc + "", LoggerType.Uds);
             }
+            catch (ZenvabexUdsConfiguratorException)
+            {
+                throw;
+            }
             catch (Exception exc)
             {
                 Logger.Error(TAG, "SERVICE: " + exc + "", LoggerType.Uds);
@@ -171,6 +175,10 @@ namespace Zenvabex.Uds.Tools.Configurator
             catch (ZenvabexUdsClientNrcException exc)
             {
                 Logger.Error(TAG, "SERVICE: Negative Response " + exc + "", LoggerType.Uds);
+            }
+            catch (ZenvabexUdsConfiguratorException)
+            {
+                throw;
             }
             catch (Exception exc)
             {
