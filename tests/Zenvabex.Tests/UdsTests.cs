@@ -2,6 +2,8 @@ using Zenvabex.API.ISO15765overJ1939;
 using Zenvabex.API.J1939;
 using Zenvabex.API.Uds;
 using Zenvabex.API.Uds.DID;
+using Zenvabex.API.Uds.Transport;
+using Zenvabex.ISO15765overJ1939;
 using Zenvabex.Exceptions.Uds;
 using Zenvabex.SAK;
 
@@ -109,5 +111,21 @@ public class UdsTests
 
         await Assert.ThrowsAsync<NotSupportedException>(() => nodes.Connect(nodes.Tester.Get<ISeedAndKeyManager>().GetSeedAndKeyCalculation("Jalnonix")).SvcSecurityAccessAsync(1));
         Assert.Equal(0, keysSent);
+    }
+
+    [Fact]
+    public async Task RequestsStillQueuedWhenTheTransportIsDisposedEnd()
+    {
+        using var nodes = new TesterAndEcu();
+        var transport = nodes.Tester.Get<IUdsTransport>();
+        UdsRequestInformation Request() => new UdsRequestInformation(0x10, 0x20, 6, 0x22, new byte[] { 0xF1, 0x86 },
+            UDS_PGN.UDS_PHYSICAL_REQUEST, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(2));
+        // The ECU does not answer, so the first request waits for its timeout and the second stays queued.
+        var first = transport.RequestDataAsync(Request());
+        var second = transport.RequestDataAsync(Request());
+
+        transport.Dispose();
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => second.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 }

@@ -284,9 +284,11 @@ namespace Zenvabex.Uds.Transport
             }
             catch (Exception e)
             {
-                // Any other exception also ends the loop. Requests queued after that point are
-                // never started, and their tasks never complete.
+                // Any other exception ends this loop, and the consumer is started again so that
+                // queued requests are still run.
                 logger.Debug("RequestQueueConsumer " + e.ToString(), LoggerType.DATA);
+                await Task.Delay(10).ConfigureAwait(false);
+                Task.Run(RequestQueueConsumerAsync);
             }
         }
 
@@ -324,6 +326,7 @@ namespace Zenvabex.Uds.Transport
                 }
                 logger.Debug("RequestData Service 0x" + udsRequestInfo.Service.ToString("X2") + " Queue length " + summeRequestQueue + " To 0x" + udsRequestInfo.Dest.ToString("X2"), LoggerType.DATA);
 
+                var registration = requestQueueCancellationTokenSource.Token.Register(() => future.TrySetCanceled());
                 var info = new UdsResponseAddressInformation(udsRequestInfo);
                 using (queueLock.Lock())
                 {
@@ -351,16 +354,17 @@ namespace Zenvabex.Uds.Transport
                                 waitingForResponses[request.UdsResponseAddressInformation.AddressInformation] = false;
 
                                 request.Dispose();
+                                registration.Dispose();
                             }
                             // SetResult runs after Dispose, so the caller's continuation never
                             // sees a request that has not yet been released. An exception thrown
                             // while sending or disposing ends up in the catch and is passed to the
                             // caller.
-                            future.SetResult(response);
+                            future.TrySetResult(response);
                         }
                         catch (Exception e)
                         {
-                            future.SetException(e);
+                            future.TrySetException(e);
                         }
                     }));
                     // Setting the event wakes the consumer, and doing it inside the lock keeps it
