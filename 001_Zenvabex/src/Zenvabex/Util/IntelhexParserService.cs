@@ -15,7 +15,7 @@ namespace Zenvabex.Util
 			RangeDetector parsedObject = null;
             // FileMode.Open throws if the file is missing. The stream is closed whether parsing
             // returns or throws.
-            using (var ifs = new System.IO.FileStream(filePath, FileMode.Open))
+            using (var ifs = new System.IO.FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
 				parsedObject = this.ParseIntelHex(ifs);
 			}
