@@ -57,8 +57,12 @@ namespace Zenvabex.API.Uds.Tools.Configurator
         {
             // Returns 0 only when type, version and address all match. Equals depends on that
             // zero.
-            int res = 1;
-            if (EcuType == other.EcuType && AppSwVersion == other.AppSwVersion && Address == other.Address)
+            int res = string.CompareOrdinal(EcuType, other.EcuType);
+            if (res == 0)
+            {
+                res = string.CompareOrdinal(AppSwVersion, other.AppSwVersion);
+            }
+            if (res == 0)
             {
                 res = Address - other.Address;
             }
