@@ -51,6 +51,7 @@ namespace Zenvabex.API.Uds
             STmin               = udsConfig.STmin;
             IgnoreSTmin         = udsConfig.IgnoreSTmin;
             AddressClaimTimeout = udsConfig.AddressClaimTimeout;
+            S3Timeout           = udsConfig.S3Timeout;
         }
 
         public TimeSpan AddressClaimTimeout { get; set; }
