@@ -7,7 +7,7 @@ namespace Zenvabex.Can.Filters {
         /// </summary>
         public const uint MAX_VALUE = 0x7FF;
 
-        public StandardFilterConfiguration(uint value, uint mask): base(value, mask, true){
+        public StandardFilterConfiguration(uint value, uint mask): base(value, mask, false){
             if(value > MAX_VALUE){
                 throw new ArgumentException("Invalid filter value given. Has to be a 11 bit value", "value");
             }
