@@ -273,6 +273,16 @@ namespace Zenvabex.Isobus
             return Value == other.Value;
         }
 
+        public override bool Equals(object obj)
+        {
+            return obj is ISO11783Name other && Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            return Value.GetHashCode();
+        }
+
         public string ToFormattedString()
         {
             string result = string.Empty;
