@@ -46,8 +46,8 @@ namespace DalroDex
       // Blocks further queueing so the drain below can finish; later log calls are dropped.
       logQueue.CompleteAdding();
 
-      while (logQueue.Count != 0) ;
-      // Set only after the queue is empty, so no accepted line is lost before the consumer stops.
+      while (logQueue.Count != 0 && logConsumerThread != null && logConsumerThread.IsAlive) ;
+      // Set only after the queue is empty or no consumer is running, so no accepted line is lost before the consumer stops.
       exit = true;
     }
 
