@@ -323,7 +323,7 @@ namespace RalroRex
                             clearBusTopology();
                         }
 
-                        this.requestingAddresses = true;
+                        this.requestingAddresses = false;
 
                         // sendAddressClaimed does nothing while claimingAddress is true, so the
                         // flag is cleared to force the reply out.
@@ -381,6 +381,8 @@ namespace RalroRex
                         // or no address from 128 to 247 is free.
                         this.setNextFreeAddress();
                         logger.Debug(TAG, "Address conflict. New address: " + this.actualAddress.ToString("X2"));
+                        this.claimingAddress = false;
+                        this.sendAddressClaimed();
                     }
                     else if (clientName.Value == this.name.Value)
                     {
@@ -388,8 +390,10 @@ namespace RalroRex
                     }
                     else
                     {
-                        // client has higher prio - do nothin.
+                        // client has higher prio - keep the address and claim it again.
                         logger.Debug(TAG, "Address conflict. Clients prio is higher so generate no new address.");
+                        this.claimingAddress = false;
+                        this.sendAddressClaimed();
                     }
                 }
             }
@@ -458,6 +462,7 @@ namespace RalroRex
         {
             // Duplicate addresses are only logged here, not resolved.
             HashSet<byte> fullBusAddresses = new HashSet<byte>();
+            Dictionary<J1939Name, byte> snapshot;
 
             this.logger.Debug(TAG, "checkAddressClaim");
             
@@ -471,9 +476,10 @@ namespace RalroRex
                     }
                     this.logger.Debug(TAG, "Bus Client " + this.busClients[item].ToString("X2"));
                 }
+                snapshot = new Dictionary<J1939Name, byte>(this.busClients);
             }
             // Handlers get a copy of the list plus this client's NAME and final address.
-            this.AddressClaimDone?.Invoke(this, new AddressClaimDoneEventArgs(new Dictionary<J1939Name, byte>(this.busClients), this.name, this.actualAddress));
+            this.AddressClaimDone?.Invoke(this, new AddressClaimDoneEventArgs(snapshot, this.name, this.actualAddress));
         }
 
         private void clearBusTopology()

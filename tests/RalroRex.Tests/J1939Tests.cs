@@ -109,4 +109,43 @@ public class J1939Tests
         Assert.True(source.Task.Wait(TimeSpan.FromSeconds(5)), "timed out");
         return source.Task.Result;
     }
+
+    [Fact]
+    public void A_client_claims_its_address_again_against_a_lower_priority_name_and_claims_anew_after_a_request()
+    {
+        using var bus = new InMemoryCanClient();
+        var (a, _) = Claimed(bus);
+        var claimOfA = Utils.Gen29BitCanId(6, (byte)0xEE, 0xFF, 0x80);
+
+        // Another NAME, of lower priority than A's, claims A's address: A answers with its own claim.
+        var sentBefore = SentCount(bus);
+        bus.SendMsg(claimOfA, new J1939Name(0x8000_0000_0000_0009).Bytes, MessageProcessingPriority.LowPriority);
+        WaitForFrameFromA(bus, sentBefore + 1, claimOfA);
+        Assert.Equal(0x80, a.Address);
+
+        // A global request for address claim is answered; a new address set afterwards is claimed.
+        sentBefore = SentCount(bus);
+        bus.SendMsg(Utils.Gen29BitCanId(6, (byte)0xEA, 0xFF, 0xFE), new byte[] { 0x00, 0xEE, 0x00 }, MessageProcessingPriority.HighPriority);
+        WaitForFrameFromA(bus, sentBefore + 1, claimOfA);
+        a.Address = 0x90;
+        Assert.Equal(0x90, a.Address);
+    }
+
+    private static int SentCount(InMemoryCanClient bus)
+    {
+        lock (bus.Sent) return bus.Sent.Count;
+    }
+
+    private static void WaitForFrameFromA(InMemoryCanClient bus, int from, uint identifier)
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(5);
+        while (true)
+        {
+            lock (bus.Sent)
+                if (bus.Sent.Skip(from).Any(f => f.Identifier == identifier && f.Data.SequenceEqual(NameA.Bytes)))
+                    return;
+            Assert.True(DateTime.UtcNow < deadline, "no claim of A");
+            Thread.Sleep(20);
+        }
+    }
 }
