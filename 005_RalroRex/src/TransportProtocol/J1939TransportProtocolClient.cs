@@ -293,12 +293,16 @@ namespace RalroRex.TransportProtocol
 
 		private void OnDataTransferMessageReceived(J1939Message msg)
 		{
-			var name = addressLookup.NameForAddress(msg.Src);
-			lock (incomingConnections) {
-				// Data packets from a peer with no open incoming connection are dropped silently.
-				if (incomingConnections.TryGetValue(name, out var incomingConnection)) {
-					incomingConnection.DataTransferMessageReceived(msg);
+			try {
+				var name = addressLookup.NameForAddress(msg.Src);
+				lock (incomingConnections) {
+					// Data packets from a peer with no open incoming connection are dropped silently.
+					if (incomingConnections.TryGetValue(name, out var incomingConnection)) {
+						incomingConnection.DataTransferMessageReceived(msg);
+					}
 				}
+			} catch (KeyNotFoundException exception) {
+				logger.Warn(tag, exception.ToString());
 			}
 		}
 
