@@ -111,6 +111,21 @@ public class J1939Tests
     }
 
     [Fact]
+    public void A_pdu2_pgn_keeps_its_number_over_the_transport_protocol()
+    {
+        using var bus = new InMemoryCanClient();
+        var (rawA, rawB) = Claimed(bus);
+        using var a = new J1939TransportProtocolClient(rawA);
+        using var b = new J1939TransportProtocolClient(rawB);
+        var received = new TaskCompletionSource<J1939Message>();
+        b.J1939MsgRcv += (_, m) => { if (m.Data.Length == 100) received.TrySetResult(m); };
+
+        a.SendMessage(new J1939Message { Prio = 6, Pgn = 0xFF10, Dest = 0x81, Data = new byte[100] });
+
+        Assert.Equal(0xFF10, Wait(received).Pgn);
+    }
+
+    [Fact]
     public void A_client_claims_its_address_again_against_a_lower_priority_name_and_claims_anew_after_a_request()
     {
         using var bus = new InMemoryCanClient();

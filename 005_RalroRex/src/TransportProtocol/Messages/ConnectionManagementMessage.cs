@@ -5,7 +5,7 @@ namespace RalroRex.TransportProtocol.Messages
 {
 	/// <summary>
 	/// Common layout of the eight-byte connection-management frame: the control byte, four bytes
-	/// specific to the kind of message, then a reserved byte and the carried PGN.
+	/// specific to the kind of message, then the carried PGN, low byte first.
 	/// </summary>
 	public abstract class ConnectionManagementMessage : ITypedMessage
 	{
@@ -45,7 +45,7 @@ namespace RalroRex.TransportProtocol.Messages
 			return new J1939Message {
 				Pgn = ConnectionManagement.PGN,
 				Prio = 7,
-				Data = new byte[] { (byte)ControlByte, byte1, byte2, byte3, byte4, 0x00, (byte)((MessagePgn >> 8) & 0xff), (byte)(MessagePgn & 0xff) },
+				Data = new byte[] { (byte)ControlByte, byte1, byte2, byte3, byte4, (byte)(MessagePgn & 0xff), (byte)((MessagePgn >> 8) & 0xff), 0x00 },
 				Src = SourceAddress,
 				Dest = DestinationAddress,
 				Timestamp = DateTime.Now.Ticks,
