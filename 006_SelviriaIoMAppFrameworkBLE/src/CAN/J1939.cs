@@ -82,10 +82,14 @@ internal sealed class J1939 : ConnectionObserver, IJ1939
             return taskCompleter.Task;
         }
 
-        // A synchronous failure faults the task but leaves the entry in activeWrites, so the same
-        // message is refused until a sent event removes it.
+        // A synchronous failure faults the task and removes the entry from activeWrites, so the
+        // same message can be written again.
         try { j1939Client.SendMessage( message ); }
-        catch ( Exception exception ) { taskCompleter.TrySetException( exception ); }
+        catch ( Exception exception )
+        {
+            activeWrites.TryRemove( new KeyValuePair< int, TaskCompletionSource< bool > >( message.GetHashCode(), taskCompleter ) );
+            taskCompleter.TrySetException( exception );
+        }
         return taskCompleter.Task;
     }
     internal void ClearTpConnections() { j1939Client.DeleteAllConnections(); }
