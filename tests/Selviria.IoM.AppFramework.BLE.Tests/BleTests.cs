@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
@@ -49,9 +50,9 @@ public class BleTests
         public override void OnDisconnected(IConnectionReference reference, IDisconnected disconnected) => Add("Disconnected");
     }
 
-    private static FrameworkSetup Setup(BluetoothLE radio, PlatformSettings? settings = null, bool withJ1939 = false)
+    private static FrameworkSetup Setup(BluetoothLE radio, PlatformSettings? settings = null, bool withJ1939 = false, ILoggerFactory? loggers = null)
     {
-        var setup = Framework.Setup(new TestPlatform(), NullLoggerFactory.Instance)
+        var setup = Framework.Setup(new TestPlatform(), loggers ?? NullLoggerFactory.Instance)
             .WithDependencyContainer(new TestContainer(), Framework.Options.UseExternalContainer)
             .WithBleSupport(new FilterConfigurationCollection(), radio);
         setup.RegisterSingleton<IPlatformSettingsService>(settings ?? new PlatformSettings());
@@ -206,4 +207,45 @@ public class BleTests
         Assert.Equal(rssi, status.AdapterRawRssi);
         Assert.Equal(expected, monitor.OverallQualityLevel);
     }
-}
+
+    /// <summary>Counts the failed connect attempts the framework logs.</summary>
+    private sealed class ConnectAttempts : ILoggerFactory, ILogger
+    {
+        private int count;
+
+        public int Count => Volatile.Read(ref count);
+
+        public ILogger CreateLogger(string categoryName) => this;
+        public void AddProvider(ILoggerProvider provider) { }
+        public void Dispose() { }
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+        public bool IsEnabled(LogLevel logLevel) => true;
+
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+        {
+            if (formatter(state, exception).StartsWith("Exception occured while connecting")) Interlocked.Increment(ref count);
+        }
+    }
+
+    [Fact]
+    public async Task ReconnectingToAPeripheralOutOfRangeWaitsBetweenAttempts()
+    {
+        var radio = new BluetoothLE();
+        var peripheral = new TestPeripheral("SELVIRIA_TEST");
+        radio.Adapter.AddPeripheral(peripheral);
+        var attempts = new ConnectAttempts();
+        var setup = Setup(radio, loggers: attempts);
+        var log = new StateLog();
+        using var observable = new ConnectionObservable(setup.Resolve<IConnectionReferenceRepository>(), log);
+        await Connect(setup);
+
+        radio.Adapter.RemovePeripheral(peripheral.Id);
+        await WaitUntil(() => attempts.Count > 0);
+        await Task.Delay(1000);
+        // One attempt per ConnectionRetryTimeout (50 ms), not as fast as the adapter fails.
+        Assert.InRange(attempts.Count, 2, 40);
+
+        radio.Adapter.AddPeripheral(peripheral);
+        await WaitUntil(() => log.States.Length == 7);
+        Assert.Equal("Connected", log.States[6]);
+    }}

@@ -154,11 +154,12 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
                     if (retryAttempts > 0)
                         await Task.Delay(bleConfiguration.ConnectionRetryTimeout, cancellationToken).ConfigureAwait(false);
 
+                    retryAttempts++;
                     if (retryOnAttemptFailure)
                     {
                         // The counter grows before the check, so with ConnectionRetryAmount = 3
                         // the attempts are 1, 2 and 3, and the fourth pass gives up.
-                        if (++retryAttempts > bleConfiguration.ConnectionRetryAmount)
+                        if (retryAttempts > bleConfiguration.ConnectionRetryAmount)
                         {
                             this.logger.LogWarning(
                                 "Will cancel the connection process to peripheral {peripheralId} because its exceeded the max number of retries ({maxRetries})",
@@ -267,9 +268,10 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
             // The connected message is dispatched without the attempt token, so a late
             // cancellation does not interrupt the hand-off to the connected state.
             var state = await this.dispatcher.Dispatch(new ConnectedMessage(peripheral, features), CancellationToken.None).ConfigureAwait(false);
-            // The cast throws for a non-connected state before the waiter is completed, and
-            // Connect then turns that state into InvalidConnectionStateException.
-            waitForConnectedCompletionSource.TrySetResult((IConnected)state);
+            // The waiter is completed only for a connected state, and Connect turns any other
+            // state into InvalidConnectionStateException.
+            if (state is IConnected connectedState)
+                waitForConnectedCompletionSource.TrySetResult(connectedState);
 			return state;
         }
 
