@@ -48,6 +48,7 @@ public class BleTests
         public override void OnConnecting(IConnectionReference reference, IConnecting connecting) => Add("Connecting");
         public override void OnDisconnecting(IConnectionReference reference, IDisconnecting disconnecting) => Add("Disconnecting");
         public override void OnDisconnected(IConnectionReference reference, IDisconnected disconnected) => Add("Disconnected");
+        public override void OnDestroyed(IConnectionReference reference) => Add("Destroyed");
     }
 
     private static FrameworkSetup Setup(BluetoothLE radio, PlatformSettings? settings = null, bool withJ1939 = false, ILoggerFactory? loggers = null)
@@ -248,4 +249,23 @@ public class BleTests
         radio.Adapter.AddPeripheral(peripheral);
         await WaitUntil(() => log.States.Length == 7);
         Assert.Equal("Connected", log.States[6]);
-    }}
+    }
+
+    [Fact]
+    public async Task ClearingTheConnectionsEndsTheirObservation()
+    {
+        var radio = new BluetoothLE();
+        radio.Adapter.AddPeripheral(new TestPeripheral("SELVIRIA_TEST"));
+        var setup = Setup(radio);
+        var repository = setup.Resolve<IConnectionReferenceRepository>();
+        var log = new StateLog();
+        using var observable = new ConnectionObservable(repository, log);
+        var reference = await Connect(setup);
+        await reference.For(connected: c => c.Disconnect(ConnectTransitionOptions.BY_USER));
+
+        // As the Bluetooth page does before it opens a new connection.
+        await repository.ClearAllConnections();
+
+        Assert.Equal(new[] { "Disconnected", "Connecting", "Connected", "Disconnecting", "Disconnected", "Destroyed" }, log.States);
+    }
+}

@@ -16,6 +16,10 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
         /// notification per event.
         /// </summary>
         private readonly HashSet<IConnectionObserver> observers = new();
+        /// <summary>
+        /// References currently subscribed to, one entry per subscription.
+        /// </summary>
+        private readonly List<IConnectionReference> observed = new();
 
         public ConnectionObservable(IConnectionReferenceRepository connectionReferenceRepository, IConnectionObserver? initialObserver = null)
             : this(connectionReferenceRepository, initialObserver is null ? Array.Empty<IConnectionObserver>() : new[] { initialObserver })
@@ -52,7 +56,7 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
             // Observers are cleared before unsubscribing, so the OnDestroyed calls made by
             // StopObserving here reach no observer.
             observers.Clear();
-            StopObserving(this.repository.Connections);
+            StopObserving(this.observed.ToList());
             this.repository.Connections.CollectionChanged -= OnConnectionsChanged;
         }
 
@@ -70,9 +74,13 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
                     Observe(newItems);
                     break;
 
-                // A Reset usually carries no OldItems, so in that case no reference is
-                // unsubscribed or reported as destroyed.
+                // A Reset usually carries no OldItems, so the tracked references are compared
+                // with the current contents of the collection instead.
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
+                    StopObserving(observed.Where(r => !this.repository.Connections.Contains(r)).ToList());
+                    Observe(this.repository.Connections.Where(r => !observed.Contains(r)).ToList());
+                    break;
+
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                     StopObserving(oldItems);
                     break;
@@ -95,6 +103,7 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
             foreach(IConnectionReference reference in references)
             {
                 reference.TargetChanged += OnConnectionTargetChanged;
+                observed.Add(reference);
                 InformObservers(reference, reference.Target);
             }
         }
@@ -104,6 +113,7 @@ namespace Selviria.IoM.AppFramework.BLE.Connection
             foreach(IConnectionReference reference in references)
             {
                 reference.TargetChanged -= OnConnectionTargetChanged;
+                observed.Remove(reference);
                 ForeachObserver(o => o.OnDestroyed(reference));
             }
         }
