@@ -55,8 +55,8 @@ internal class Disconnecting : IDisconnecting
                 logger.LogTrace("device disconnected: device.State={deviceState}", device.State);
             }
 
-            // Waiters get the same disconnected state returned here. Errors are logged and
-            // rethrown, leaving waiters pending.
+            // Waiters get the same disconnected state returned here. Errors are logged,
+            // passed to waiters and rethrown.
             IConnectionState disconnected =
                 await stateDispatcher.Dispatch(new DisconnectedMessage(connectTransitionOptions, peripheral))
                                      .ConfigureAwait(false);
@@ -66,17 +66,19 @@ internal class Disconnecting : IDisconnecting
         catch(Exception exception)
         {
             logger.LogError(exception, "Exception during disconnecting");
+            waitForDisconnectedCompletionSource.TrySetException(exception);
             throw;
         }
     }
 
     /// <summary>
-    /// The registration is disposed on return, so cancellation only takes effect if it was already
-    /// requested.
+    /// The registration is disposed once the wait completes, so cancellation takes effect while the
+    /// wait is pending.
     /// </summary>
     public Task<IConnectionState> WaitForDisconnected(CancellationToken cancellationToken)
     {
-        using CancellationTokenRegistration registration = cancellationToken.Register(() => waitForDisconnectedCompletionSource.TrySetCanceled());
+        CancellationTokenRegistration registration = cancellationToken.Register(() => waitForDisconnectedCompletionSource.TrySetCanceled());
+        waitForDisconnectedCompletionSource.Task.ContinueWith(_ => registration.Dispose(), TaskScheduler.Default);
         return waitForDisconnectedCompletionSource.Task;
     }
 }
