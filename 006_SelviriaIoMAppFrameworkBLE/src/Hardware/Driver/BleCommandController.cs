@@ -40,11 +40,12 @@ internal sealed class BleCommandController : SafeDisposable, IBleCommandControll
         EnsureUndisposed();
         // The timeout runs from the moment Send is called, so time spent waiting behind earlier
         // commands counts against it.
-        CancellationTokenSource timeout = new CancellationTokenSource(Timeout);
-        CancellationToken cancellation = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeout.Token, this.cancellation.Token).Token;
+        using CancellationTokenSource timeout = new CancellationTokenSource(Timeout);
+        using CancellationTokenSource linked = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeout.Token, this.cancellation.Token);
+        CancellationToken cancellation = linked.Token;
         var handle = new InflightRequest(request, cancellation);
         // Cancellation only settles the request's task; the finally block below removes it from
-        // the queue and starts the next one.
+        // the queue and, if it was the one written, starts the next one.
         cancellation.Register(() => handle.Cancel(cancellation));
 
         bool isNext;
@@ -68,10 +69,15 @@ internal sealed class BleCommandController : SafeDisposable, IBleCommandControll
         }
         finally
         {
-            lock (pendingRequests) pendingRequests.Remove(handle);
+            bool wasFirst;
+            lock (pendingRequests)
+            {
+                wasFirst = pendingRequests.FirstOrDefault() == handle;
+                pendingRequests.Remove(handle);
+            }
             // Starts the next queued command without awaiting it, so this caller returns as soon
             // as its own reply is in; write failures land on that request's task.
-            if (TryGetFirst(out InflightRequest next)) DoSend(next).Ignore();
+            if (wasFirst && TryGetFirst(out InflightRequest next)) DoSend(next).Ignore();
         }
     }
 
