@@ -98,7 +98,7 @@ namespace Selviria.IoM.AppFramework.BLE.Hardware.ThreadAware
 
             // Each call builds a new wrapper, so two lookups of the same id give two distinct
             // objects.
-            return new ThreadAwareDescriptor(schedulerPair, this, descriptor);
+            return descriptor == null ? null : new ThreadAwareDescriptor(schedulerPair, this, descriptor);
         }
 
         private void OnValueUpdated(object sender, CharacteristicUpdatedEventArgs e)
