@@ -60,8 +60,8 @@ namespace Selviria.IoM.AppFramework.BLE.Hardware.ThreadAware
             var service = await Device.GetServiceAsync(id, cancellationToken).ConfigureAwait(false);
 
             // ThreadAwareService throws ArgumentNullException when service is null, so a lookup
-            // that finds no service fails here instead of returning null.
-            return new ThreadAwareService(schedulerPair, this, service);
+            // that finds no service returns null without wrapping.
+            return service == null ? null : new ThreadAwareService(schedulerPair, this, service);
         }
 
         public Task<bool> UpdateRssiAsync()
