@@ -56,7 +56,7 @@ namespace Selviria.IoM.AppFramework.BLE.Hardware.ThreadAware
             // wrapped characteristic again.
             var characteristic = await service.GetCharacteristicAsync(id).ConfigureAwait(false);
 
-            return new ThreadAwareCharacteristic(schedulerPair, this, characteristic);
+            return characteristic == null ? null : new ThreadAwareCharacteristic(schedulerPair, this, characteristic);
         }
     }
 }
