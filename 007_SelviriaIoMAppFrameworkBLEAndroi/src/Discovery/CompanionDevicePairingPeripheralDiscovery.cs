@@ -147,7 +147,7 @@ namespace Selviria.IoM.AppFramework.BLE.Android.Discovery
             // Peripherals without a native Android device are skipped, since disassociation needs
             // a MAC address.
             if (TryResolveNativeDevice(peripheral, out var bluetoothDevice))
-                DeviceManager!.Disassociate(bluetoothDevice.Address);
+                (DeviceManager ?? ResolveManager(Platform.AppContext))?.Disassociate(bluetoothDevice.Address);
         }
 
         private static bool TryResolveNativeDevice(IBlePeripheral? peripheral, out global::Android.Bluetooth.BluetoothDevice result)
@@ -322,7 +322,7 @@ namespace Selviria.IoM.AppFramework.BLE.Android.Discovery
             while (baseAdapter is ICompositeAdapter currentCompositeAdapter)
             {
                 baseAdapter = currentCompositeAdapter.UnderlyingAdapter;
-                compositeAdapter = currentCompositeAdapter;
+                compositeAdapter ??= currentCompositeAdapter;
             }
 
             // Construct Plugin.BLE device and wrap it into the composite
