@@ -80,6 +80,8 @@ namespace Selviria.IoM.Messaging
             {
                 syncSubscriptions.TryGetValue(type, out syncList);
                 asyncSubscriptions.TryGetValue(type, out asyncList);
+                syncList = syncList == null ? null : new List<IInvokable<IMessage>>(syncList);
+                asyncList = asyncList == null ? null : new List<IAsyncInvokable<IMessage>>(asyncList);
             }
 
             if (syncList != null) {

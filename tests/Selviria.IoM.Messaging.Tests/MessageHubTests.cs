@@ -43,4 +43,18 @@ public class MessageHubTests
         await Assert.ThrowsAsync<InvalidOperationException>(() => hub.PublishAsync(new Ping()));
         Assert.False(reached);
     }
+
+    [Fact]
+    public async Task AHandlerThatSubscribesWhilePublishingLetsThePublishFinish()
+    {
+        var hub = new MessageHub();
+        var calls = new List<string>();
+        hub.Subscribe<Ping>(_ => { calls.Add("first"); hub.Subscribe<Ping>(_ => calls.Add("later")); });
+        hub.Subscribe<Ping>(async _ => { calls.Add("async"); hub.Subscribe<Ping>(_ => Task.CompletedTask); await Task.Yield(); });
+        hub.Subscribe<Ping>(_ => Task.CompletedTask);
+
+        await hub.PublishAsync(new Ping());
+
+        Assert.Equal(new[] { "first", "async" }, calls);
+    }
 }
