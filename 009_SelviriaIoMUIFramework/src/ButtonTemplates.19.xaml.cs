@@ -10,7 +10,6 @@ using Svg.Skia;
 namespace Selviria.IoM.UIFramework
 {
     [XamlFilePath("Views/Resources/ButtonTemplates.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ButtonTemplates : global::Xamarin.Forms.ResourceDictionary
     {
         /// <summary>
