@@ -11,7 +11,7 @@ namespace Selviria.IoM.UIFramework
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeatureSliderView : ContentView
     {
-        readonly CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
+        CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
 
         IFeatureSliderViewModel viewModel;
 
@@ -31,6 +31,9 @@ namespace Selviria.IoM.UIFramework
                 return;
 
             this.viewModel = viewModel;
+
+            if (cancellationTokenSource.IsCancellationRequested)
+                cancellationTokenSource = new CancellationTokenSource();
 
             // Init is not awaited. Only faults reach HandleInitFailure, and exceptions it returns
             // false for are rethrown by Handle inside the continuation.
