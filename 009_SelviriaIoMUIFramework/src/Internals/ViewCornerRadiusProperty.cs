@@ -11,7 +11,7 @@ namespace Selviria.IoM.UIFramework.Internals
 		public static double Get(BindableObject element, BindableProperty property, Corner corner)
 		{
 			if (!(element is T))
-				return (double)property.DefaultValue;
+				return ((CornerRadius)property.DefaultValue).Get(corner);
 
 			return ((CornerRadius)element.GetValue(property)).Get(corner);
 		}
