@@ -28,6 +28,7 @@ namespace Selviria.IoM.UIFramework
 
         bool _isContentInitialized;
         bool _isClosing;
+        bool _isShowingContent;
 
         protected TViewModel ViewModel;
 
@@ -47,15 +48,16 @@ namespace Selviria.IoM.UIFramework
 
             // Size allocation repeats on rotation or relayout, but the show animation must run
             // only once.
-            if (_isContentInitialized)
+            if (_isContentInitialized || _isShowingContent)
                 return;
 
             if (ShouldShowContent(width, height))
             {
+                _isShowingContent = true;
                 // Not awaited. The flag is set only if the animation does not fault, so Close is
                 // ignored until then, and a faulted show is retried on the next size allocation.
                 ShowContent()
-                    .ContinueWith(_ => _isContentInitialized = true, TaskContinuationOptions.NotOnFaulted)
+                    .ContinueWith(t => { _isContentInitialized = !t.IsFaulted; _isShowingContent = false; })
                     .ConfigureAwait(true);
             }
         }
@@ -85,7 +87,7 @@ namespace Selviria.IoM.UIFramework
         private async Task ShowContent()
         {
             // The lock has a count of 1, so show and dismiss wait for each other.
-            await _animationLock.WaitAsync().ConfigureAwait(false);
+            await _animationLock.WaitAsync().ConfigureAwait(true);
             try
             {
                 await ShowAnimation().ConfigureAwait(true);
@@ -98,7 +100,7 @@ namespace Selviria.IoM.UIFramework
 
         private async Task DismissContent()
         {
-            await _animationLock.WaitAsync().ConfigureAwait(false);
+            await _animationLock.WaitAsync().ConfigureAwait(true);
             try
             {
                 await DismissAnimation().ConfigureAwait(true);
