@@ -138,7 +138,6 @@ namespace Selviria.IoM.UIFramework{
 			eventBehavior.SetBinding(EventToCommandBehavior.CommandProperty, nameof(ITextFieldViewModel.ReturnCommand));
 			eventBehavior.SetBinding(EventToCommandBehavior.CommandParameterProperty, nameof(ITextFieldViewModel.ReturnCommandParameter));
 			eventBehavior.EventName = "Completed";
-			entry.Behaviors.Add(eventBehavior);
 			textInput.Children.Add(entry);
 
 			previousValueLabel.SetBinding(Label.TextProperty, nameof(ITextFieldViewModel.PreviousValue));
