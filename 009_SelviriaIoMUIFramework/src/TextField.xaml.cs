@@ -175,8 +175,8 @@ namespace Selviria.IoM.UIFramework
                 return;
             }
             // The RGB of FieldBackgroundColor is kept and only the alpha changes: 1 when enabled,
-            // 0.5 when disabled.
-            var alpha = this.viewModel.IsEnabled ? 1 : 0.5;
+            // 0.5 when disabled, and 0 when no colour has been set.
+            var alpha = this.FieldBackgroundColor.IsDefault ? 0 : this.viewModel.IsEnabled ? 1 : 0.5;
             var newColor = new Color(this.FieldBackgroundColor.R, this.FieldBackgroundColor.G,
                 this.FieldBackgroundColor.B, alpha);
             this.TextFieldFrame.Background = new SolidColorBrush(newColor);
