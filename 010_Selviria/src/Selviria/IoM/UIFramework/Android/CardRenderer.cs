@@ -44,15 +44,15 @@ namespace Selviria.IoM.UIFramework.Android
 		{
 			var cornerRadius = Element.CornerRadius;
 			// RoundRectShape takes eight radii as x,y pairs in the order top-left, top-right,
-			// bottom-right, bottom-left. Here the last two pairs are bottom-left then
-			// bottom-right. Each value is converted from device-independent units to pixels.
+			// bottom-right, bottom-left. Here the last two pairs are bottom-right then
+			// bottom-left. Each value is converted from device-independent units to pixels.
 			ShapeDrawable background = new ShapeDrawable(new RoundRectShape(
 					new[]
 					{
 						Context.ToPixels(cornerRadius.TopLeft), Context.ToPixels(cornerRadius.TopLeft),
 						Context.ToPixels(cornerRadius.TopRight), Context.ToPixels(cornerRadius.TopRight),
-						Context.ToPixels(cornerRadius.BottomLeft), Context.ToPixels(cornerRadius.BottomLeft),
-						Context.ToPixels(cornerRadius.BottomRight), Context.ToPixels(cornerRadius.BottomRight)
+						Context.ToPixels(cornerRadius.BottomRight), Context.ToPixels(cornerRadius.BottomRight),
+						Context.ToPixels(cornerRadius.BottomLeft), Context.ToPixels(cornerRadius.BottomLeft)
 					}, null, null));
 
 			background.Paint.Color = Element.BackgroundColor.ToAndroid();
