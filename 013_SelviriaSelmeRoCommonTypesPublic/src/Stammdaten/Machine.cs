@@ -52,10 +52,9 @@ namespace Selviria.SelmeRo.CommonTypes.Public.Stammdaten
         public override string collection => "machine";
 
         /// <summary>
-        /// Has no setter and is never assigned, so it always returns null and never exposes
-        /// machineId as the key.
+        /// Exposes machineId as the key.
         /// </summary>
-        public override int? collectionId { get; }
+        public override int? collectionId => machineId;
     }
 
     /// <summary>
