@@ -57,7 +57,7 @@ namespace Selviria.SelmeRo.CommonTypes.Public.Stammdaten
             return id.GetHashCode();
         }
         /// <summary>
-        /// Both profiles need a non-null spreader, or this comparison throws. A null
+        /// A missing spreader or machine type matches only another missing one, as a null
         /// machineProfileId matches only another null.
         /// </summary>
         private bool Equals(MachineProfile machineProfile)
@@ -65,7 +65,7 @@ namespace Selviria.SelmeRo.CommonTypes.Public.Stammdaten
             return machineProfile != null
                 && machineProfile.id.Equals(this.id)
                 && machineProfile.machineProfileId == this.machineProfileId
-                && machineProfile.spreader.machineType.Equals(this.spreader.machineType);
+                && string.Equals(machineProfile.spreader?.machineType, this.spreader?.machineType);
         }
     }
 }
