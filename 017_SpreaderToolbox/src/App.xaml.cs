@@ -229,7 +229,7 @@ namespace SpreaderToolbox
                 // is started.
                 var data = uri.Query.Length > 0 ? uri.Query.Substring(1, uri.Query.Length - 1) : string.Empty;
                 var qrService = Container.Resolve<IQrService>();
-                if (qrService != null && !string.IsNullOrEmpty(data))
+                if (qrService != null && !string.IsNullOrEmpty(data) && data.Length >= 20)
                 {
                     // The query must hold at least 20 characters. Its first 20 are passed as the
                     // first argument, and the whole query decides the QR type.

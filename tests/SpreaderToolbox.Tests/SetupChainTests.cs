@@ -1,3 +1,13 @@
+using AutoMapper;
+using Prism.Ioc;
+using Selviria.SelmeRo.CommonTypes.Public.Stammdaten;
+using Selviria.SelmeRo.CommonTypes.Public.Stofflabor;
+using Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common;
+using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
+using SpreaderToolbox.Models.DiaryModels;
+using SpreaderToolbox.Models.Intern.EnhancedCommonTypes;
+using SpreaderToolbox.Synchronization.Data;
+using SpreaderToolbox.Synchronization.Models;
 using SpreaderToolbox.ViewModels;
 
 namespace SpreaderToolbox.Tests;
@@ -11,5 +21,12 @@ public class SetupChainTests
     {
         Assert.Empty(app.Unresolved);
         Assert.IsType<DisclaimerPageViewModel>(app.FirstPage.BindingContext);
+    }
+
+    [Fact]
+    public void A_data_sheet_link_whose_query_is_shorter_than_a_key_is_ignored()
+    {
+        // The handler is async void: an exception it throws would reach this test's context.
+        app.SendOnAppLinkRequestReceived(new Uri("https://www.datasheet-link.example/?datasheet"));
     }
 }
