@@ -127,6 +127,8 @@ public class AlarmDisplayService : IAlarmDisplayService
 
             // Created under the lock so a later post that clears the alarm cancels exactly this
             // dialog.
+            // A dialog still open for a previous alarm is closed before the new one is shown.
+            _currentDisplayCancellation?.Cancel();
             _currentDisplayCancellation = new();
             // The continuation runs on the thread pool after the dialog closes and outside this
             // lock, so OnDisplayConfirmed takes the lock itself.
