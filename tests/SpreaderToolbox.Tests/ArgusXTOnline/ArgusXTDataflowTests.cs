@@ -1,5 +1,7 @@
+using Selviria.IoM.AppFramework.Core.Logging;
 using SpreaderToolbox.ArgusXTOnline.AnomalyDetection.Services;
 using SpreaderToolbox.ArgusXTOnline.Communication.Models;
+using SpreaderToolbox.ArgusXTOnline.Communication.Services;
 using SpreaderToolbox.ArgusXTOnline.ModeEvaluation.Models;
 using SpreaderToolbox.ArgusXTOnline.ModeEvaluation.Services;
 using SpreaderToolbox.ArgusXTOnline.Monitoring.Models;
@@ -94,5 +96,35 @@ public class ArgusXTDataflowTests
         Assert.Equal(AnomalyValue.TEMPORARY, lane.CurrentAnomaly);
         Assert.Equal(AnomalyValue.PERMANENT, table.CurrentAnomaly);
         Eventually(() => bed.Resolve<IOverallAnomalyService>().CurrentAlarm.Message == AlarmMessageValue.NONE);
+    }
+
+    [Fact]
+    public void More_cyclic_messages_than_fit_in_one_send_interval_keep_being_sent()
+    {
+        // 41 messages 25 ms apart take longer than the one-second cycle.
+        var sender = new CountingSender();
+        using var cyclic = new CyclicSenderService(sender, new[] { new Messages(41) }, new IoMLogger());
+
+        Eventually(() => sender.Count > 2 * 41);
+    }
+
+    private sealed class CountingSender : IMessageSender
+    {
+        private int _count;
+
+        public int Count => Volatile.Read(ref _count);
+
+        public Task<bool> Send(IMessage message)
+        {
+            Interlocked.Increment(ref _count);
+            return Task.FromResult(true);
+        }
+    }
+
+    private sealed class Messages(int count) : ICyclicMessageProvider, IMessage
+    {
+        public uint Identifier => 1;
+        public ReadOnlyMemory<byte> Data => new byte[8];
+        public IEnumerable<IMessage> CreateMessages() => Enumerable.Repeat<IMessage>(this, count);
     }
 }

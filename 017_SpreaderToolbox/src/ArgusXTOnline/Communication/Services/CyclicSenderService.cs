@@ -66,7 +66,10 @@ namespace SpreaderToolbox.ArgusXTOnline.Communication.Services
                     await Task.Delay(SEND_DELAY).ConfigureAwait(false);
                 }
 
-                await Task.Delay(interval).ConfigureAwait(false);
+                if (interval > TimeSpan.Zero)
+                {
+                    await Task.Delay(interval).ConfigureAwait(false);
+                }
             }
         }
 
