@@ -77,7 +77,7 @@ namespace SpreaderToolbox.ArgusXTOnline.Drawing.Models
 
         public override int GetHashCode()
         {
-            return System.HashCode.Combine(Percentile, SpreadQualityReferences, Tramlines, (int)WorkingMode, PT1Value, Samples);
+            return System.HashCode.Combine(Percentile, SpreadQualityReferences.Count, Tramlines.Count, (int)WorkingMode, PT1Value, Samples.Count);
         }
 
         public static bool operator ==(ReferenceAggregation left, ReferenceAggregation right)
