@@ -27,9 +27,9 @@ namespace SpreaderToolbox.Comparer
 
         public int GetHashCode(Diary obj)
         {
-            // Hashes by guid only, so two diaries equal by id but with different guids can hash
-            // differently.
-            return obj.guid?.GetHashCode() ?? 0;
+            // Equals matches by id, or by guid when either id is missing, so a diary with an id
+            // can equal one without; no field can be hashed and all diaries share one hash.
+            return 0;
         }
     }
 }
