@@ -20,9 +20,9 @@ namespace SpreaderToolbox.Converter
                 var text = parameter as string;
                 if (text != null)
                 {
-                    // double.Parse follows the current thread culture, not the culture argument. A
+                    // double.Parse uses the invariant culture, so the numbers always take a dot. A
                     // bad number or a missing second entry throws and is reported.
-                    var params0 = text.Split(',').Select(double.Parse).ToList();
+                    var params0 = text.Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToList();
                     if (value is bool)
                     {
                         var b = (bool)value;

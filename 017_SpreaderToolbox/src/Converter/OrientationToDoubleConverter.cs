@@ -28,10 +28,10 @@ namespace SpreaderToolbox.Converter
             {
                 if (parameter is string extendedParameter)
                 {
-                    // The values are parsed with the current culture, before the orientation is
+                    // The values are parsed with the invariant culture, before the orientation is
                     // checked, so a bad parameter is reported even when value is not an
                     // Orientation.
-                    var splittedParameter = extendedParameter.Split(',').Select(x => double.Parse(x)).ToList();
+                    var splittedParameter = extendedParameter.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToList();
 
                     if (value is Orientation enumValue)
                     {
