@@ -86,12 +86,12 @@ namespace SpreaderToolbox.EqualityComparer
 			hashCode.Add(obj.city, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.country, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.postbox, StringComparer.InvariantCultureIgnoreCase);
-			// These lists are hashed by reference while Equals compares them by content. Equal
-			// addresses holding different list instances can therefore get different hashes.
-			hashCode.Add(obj.phone);
-			hashCode.Add(obj.fax);
-			hashCode.Add(obj.mobile);
-			hashCode.Add(obj.email);
+			// These lists are hashed by content, independent of order, so that equal
+			// addresses holding different list instances get the same hash.
+			hashCode.Add(SequenceHash(obj.phone));
+			hashCode.Add(SequenceHash(obj.fax));
+			hashCode.Add(SequenceHash(obj.mobile));
+			hashCode.Add(SequenceHash(obj.email));
 			hashCode.Add(obj.webUrl, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.isMachineManufacturer);
 			hashCode.Add(obj.isMaterialManufacturer);
@@ -101,11 +101,31 @@ namespace SpreaderToolbox.EqualityComparer
 			hashCode.Add(obj.fileStoreId, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.b7Id, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.confirmedAt);
-			hashCode.Add(obj.machineTypes);
+			hashCode.Add(SequenceHash(obj.machineTypes));
 			hashCode.Add(obj.area);
 			hashCode.Add(obj.language, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.contactVia, StringComparer.InvariantCultureIgnoreCase);
 			return hashCode.ToHashCode();
+		}
+
+		private static int SequenceHash<T>(IEnumerable<T> items)
+		{
+			var hash = 0;
+			if (items == null)
+			{
+				return hash;
+			}
+
+			var comparer = EqualityComparer<T>.Default;
+			foreach (var item in items)
+			{
+				unchecked
+				{
+					hash += item == null ? 0 : comparer.GetHashCode(item);
+				}
+			}
+
+			return hash;
 		}
 	}
 }
