@@ -79,12 +79,12 @@ namespace SpreaderToolbox.EqualityComparer
 			hashCode.Add(obj.dataOrigin, StringComparer.InvariantCultureIgnoreCase);
 			hashCode.Add(obj.useInDataSheetCreation);
 			hashCode.Add(obj.publishedAt);
-			// The manufacturer and these sequences are hashed by reference while Equals compares
-			// their contents, so equal discs can get different hashes.
-			hashCode.Add(obj.manufacturer);
-			hashCode.Add(obj.identicalDiscs);
-			hashCode.Add(obj.workingWidths);
-			hashCode.Add(obj.workingWidthsFoot);
+			// The manufacturer is hashed by content and these sequences by their length, so equal
+			// discs get the same hash.
+			hashCode.Add(obj.manufacturer, new AddressEqualityComparer());
+			hashCode.Add(obj.identicalDiscs?.Count());
+			hashCode.Add(obj.workingWidths?.Count());
+			hashCode.Add(obj.workingWidthsFoot?.Count());
 			hashCode.Add(obj.id, StringComparer.InvariantCultureIgnoreCase);
 			return hashCode.ToHashCode();
 		}
