@@ -38,9 +38,8 @@ namespace SpreaderToolbox.EqualityComparer
 		}
 
 		/// <summary>
-		/// Here disc is hashed with its default hash, not the DbRef comparer, so the hash may not
-		/// match the case-insensitive Equals.
+		/// Here disc is hashed with the DbRef comparer, so the hash matches the case-insensitive Equals.
 		/// </summary>
-		public int GetHashCode(IdenticalDisc obj) => HashCode.Combine(obj.adjustmentShort, obj.adjustmentLong, obj.discTransformType, obj.disc);
+		public int GetHashCode(IdenticalDisc obj) => HashCode.Combine(obj.adjustmentShort, obj.adjustmentLong, obj.discTransformType, ReferenceEquals(obj.disc, null) ? 0 : new DbRefEqualityComparer().GetHashCode(obj.disc));
 	}
 }
