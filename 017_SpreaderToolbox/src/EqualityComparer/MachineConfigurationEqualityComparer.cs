@@ -46,7 +46,11 @@ namespace SpreaderToolbox.EqualityComparer
             hashCode.Add(obj.flowControl);
             hashCode.Add(obj.bluetooth);
             hashCode.Add(obj.sectionControl);
-            hashCode.Add(obj.discs);
+            if (obj.discs != null)
+            {
+                DiscEqualityComparer discComparer = new DiscEqualityComparer();
+                foreach (var disc in obj.discs) hashCode.Add(disc, discComparer);
+            }
             // The case-insensitive comparer is used here so that, for example, "Abc" and "ABC"
             // hash alike, matching the string comparison in Equals.
             hashCode.Add(obj.description, StringComparer.InvariantCultureIgnoreCase);
