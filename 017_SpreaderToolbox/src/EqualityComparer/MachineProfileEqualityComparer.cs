@@ -42,13 +42,13 @@ namespace SpreaderToolbox.EqualityComparer
             // The spreader is hashed through SpreaderEqualityComparer so that it matches the
             // content comparison used in Equals.
             hashCode.Add(obj.spreader, new SpreaderEqualityComparer());
-            hashCode.Add(obj.speeds);
-            hashCode.Add(obj.workingWidth);
-            hashCode.Add(obj.workingWidths);
+            hashCode.Add(GetSequenceHashCode(obj.speeds, null));
+            hashCode.Add(GetSequenceHashCode(obj.workingWidth, null));
+            hashCode.Add(GetSequenceHashCode(obj.workingWidths, null));
             hashCode.Add(obj.description, StringComparer.InvariantCultureIgnoreCase);
             hashCode.Add(obj.useForWeb);
-            hashCode.Add(obj.countriesInclude);
-            hashCode.Add(obj.countriesExclude);
+            hashCode.Add(GetSequenceHashCode(obj.countriesInclude, null));
+            hashCode.Add(GetSequenceHashCode(obj.countriesExclude, null));
             hashCode.Add(obj.useForSpreadTable);
             hashCode.Add(obj.imageId, StringComparer.InvariantCultureIgnoreCase);
             hashCode.Add(obj.published);
@@ -62,7 +62,7 @@ namespace SpreaderToolbox.EqualityComparer
             hashCode.Add(obj.author, StringComparer.InvariantCultureIgnoreCase);
             hashCode.Add(obj.createdAt);
             hashCode.Add(obj.alteredAt);
-            hashCode.Add(obj.notes);
+            hashCode.Add(GetSequenceHashCode(obj.notes, new NoteEqualityComparer()));
             hashCode.Add(obj.revision);
             hashCode.Add(obj.collection, StringComparer.InvariantCultureIgnoreCase);
             hashCode.Add(obj.collectionId);
@@ -71,5 +71,20 @@ namespace SpreaderToolbox.EqualityComparer
         }
 
         #endregion Public Methods and Operators
+
+        private static int GetSequenceHashCode<T>(IEnumerable<T> items, IEqualityComparer<T> comparer)
+        {
+            if (items == null) return 0;
+            comparer = comparer ?? EqualityComparer<T>.Default;
+            int hash = 0;
+            unchecked
+            {
+                foreach (T item in items)
+                {
+                    hash = hash * 31 + (item == null ? 0 : comparer.GetHashCode(item));
+                }
+            }
+            return hash;
+        }
     }
 }
