@@ -48,7 +48,14 @@ namespace SpreaderToolbox.EqualityComparer
             hashCode.Add(obj.dropPointMin);
             hashCode.Add(obj.machineType, StringComparer.InvariantCultureIgnoreCase);
             hashCode.Add(obj.settingsMachineType, StringComparer.InvariantCultureIgnoreCase);
-            hashCode.Add(obj.discs);
+            if (obj.discs != null)
+            {
+                DiscEqualityComparer discComparer = new DiscEqualityComparer();
+                foreach (var disc in obj.discs)
+                {
+                    hashCode.Add(disc, discComparer);
+                }
+            }
             return hashCode.ToHashCode();
         }
 
