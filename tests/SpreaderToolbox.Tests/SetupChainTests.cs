@@ -29,4 +29,15 @@ public class SetupChainTests
         // The handler is async void: an exception it throws would reach this test's context.
         app.SendOnAppLinkRequestReceived(new Uri("https://www.datasheet-link.example/?datasheet"));
     }
+
+    [Fact]
+    public void A_diary_without_a_machine_profile_or_spreader_maps_without_an_ArgusXT_flag()
+    {
+        var mapper = app.Container.Resolve<IMapper>();
+        foreach (var profile in new[] { null, new MachineProfile() })
+        {
+            var diary = new Diary { guid = "diary", machineProfile = profile, initialSpreadSetting = new SpreadSetting() };
+            Assert.Null(mapper.Map<DiaryModel>(diary).IsArgusXtActivated);
+        }
+    }
 }

@@ -56,9 +56,8 @@ namespace SpreaderToolbox.Mapping
                 }))
                 .ForMember(target => target.IsArgusXtActivated, opt => opt.MapFrom((source, target) =>
                 {
-                    // The configuration may be null and then gives null, but a missing machine
-                    // profile or spreader is not guarded here.
-                    return source.machineProfile.spreader.configuration?.argusXt;
+                    // A missing machine profile, spreader or configuration gives null.
+                    return source.machineProfile?.spreader?.configuration?.argusXt;
                 }))
                 .ForMember(target => target.TestDescription, opt => opt.MapFrom((source, target) =>
                 {
@@ -89,8 +88,9 @@ namespace SpreaderToolbox.Mapping
                 .ForMember(target => target.Id, opt => opt.MapFrom(source => source.id))
                 .ForMember(target => target.Name, opt => opt.MapFrom((source, target) =>
                 {
-                    // An unnamed spreader is shown by its machine type instead.
-                    return string.IsNullOrEmpty(source.spreader.name) ? source.spreader.machineType : source.spreader.name;
+                    // An unnamed spreader is shown by its machine type instead; a missing spreader
+                    // gives null.
+                    return string.IsNullOrEmpty(source.spreader?.name) ? source.spreader?.machineType : source.spreader.name;
                 }));
         }
 
