@@ -166,7 +166,7 @@ namespace SpreaderToolbox.Models.Intern
             {
                 // Only an actual change of machineType replaces machineTypes, overwriting any list
                 // set before.
-                if (SetProperty(ref _machineType, value)) machineTypes = new List<string> {value!};
+                if (SetProperty(ref _machineType, value)) machineTypes = value is null ? null : new List<string> {value};
             }
         }
 
