@@ -20,11 +20,13 @@ namespace SpreaderToolbox.Models.UI.CustomControls
         public static readonly BindableProperty MachineProfileProperty = BindableProperty.Create(nameof(MachineProfile), typeof(MachineProfile), typeof(BoundaryControl), default(MachineProfile), BindingMode.TwoWay, null, OnPropertyChanged);
 
         /// <summary>
-        /// Shared by every instance. It holds the profile of whichever control last ran
-        /// OnPropertyChanged. The entry handlers route their writes by it, not by this control's
-        /// own MachineProfile.
+        /// This control's profile as of its last OnPropertyChanged. The entry handlers route their
+        /// writes by it.
         /// </summary>
-        private static MachineProfile profile;
+        private MachineProfile profile;
+
+        // True while SetValueForEdit fills the entries, so the handlers do not write shown values back.
+        private bool isRendering;
 
         public BoundarySpreadSetting BoundarySetting
         {
@@ -91,7 +93,7 @@ namespace SpreaderToolbox.Models.UI.CustomControls
 
             var boundarySetting = control.BoundarySetting;
             var machineProfile = control.MachineProfile;
-            profile = machineProfile;
+            control.profile = machineProfile;
             var userHints = control.UserHints;
 
             // The header is set before the validity check below, so it updates even when the panel
@@ -137,7 +139,9 @@ namespace SpreaderToolbox.Models.UI.CustomControls
 
             if (control.EditMode)
             {
+                control.isRendering = true;
                 SetValueForEdit(control, machineProfile, boundarySetting);
+                control.isRendering = false;
             }
             else
             {
@@ -363,8 +367,8 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                         control.DiscSpeedFrame.IsVisible = true;
                         control.QuantityReductionFrame.IsVisible = true;
                         control.TeleskopPositionFrame.IsVisible = true;
-                        // Setting an entry's Text raises its TextChanged handler, so filling the
-                        // entries here at once parses each value back into BoundarySetting.
+                        // Setting an entry's Text raises its TextChanged handler; the disc speed and
+                        // quantity reduction handlers do not write while the entries are filled here.
                         control.DiscSpeedEntry.Text = $"{boundarySetting.tsSystem?.discSpeed}";
                         control.QuantityReductionEntry.Text = $"{boundarySetting.tsSystem?.quantityReduction}";
                         control.TeleskopPositionEntry.Text =
@@ -392,8 +396,8 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                         control.QuantityReductionFrame.IsVisible = true;
                         control.LimiterPositionFrame.IsVisible = true;
                         control.LimiterHeightFrame.IsVisible = true;
-                        // An empty string here would raise TextChanged and could store 0 over the
-                        // null disc speed, so the entry is only filled when there is a value to
+                        // An empty string here would blank the entry for the null disc speed, so
+                        // the entry is only filled when there is a value to
                         // show.
                         if (control.DiscSpeedFrame.IsVisible)
                         {
@@ -411,8 +415,7 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                             control.QuantityReductionImg.Source =
                                 ImageSource.FromResource("SpreaderToolbox.Resources.Icons.icon_ausbringmenge_streuer_mechanisch.png");
                             // Mechanical slider values always get a leading minus in edit mode,
-                            // even zero. 3 becomes "-3" and 0 becomes "-0", which the handler
-                            // parses back as -3 and 0.
+                            // even zero. 3 becomes "-3" and 0 becomes "-0".
                             control.QuantityReductionEntry.Text =
                                 $"-{boundarySetting.limiter?.quantityReductionSlider}";
                         }
@@ -608,6 +611,11 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                 throw new NullReferenceException();
             }
 
+            if (isRendering)
+            {
+                return;
+            }
+
             int? value = null;
 
             if (int.TryParse(entry.Text, out var intValue))
@@ -619,15 +627,16 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                 value = 0;
             }
 
-            // The first matching case wins. The limiter takes precedence over the border disc or
-            // hydro when both are configured, and with neither configured the value is dropped.
-            // The sub-setting chosen must be non-null.
+            // The first matching case wins. For ZAX and ZAV a present, configured border disc or
+            // hydro setting takes precedence over the limiter, as on screen, and with neither
+            // configured the value is dropped. The sub-setting chosen must be non-null.
             switch (profile.spreader.settingsMachineType)
             {
                 case "ZATS":
                     BoundarySetting.tsSystem.discSpeed = value;
                     break;
-                case "ZAX" when profile.spreader.configuration.limiter == true:
+                case "ZAX" when profile.spreader.configuration.limiter == true &&
+                                !(profile.spreader.configuration.borderSpreadDisc == true && BoundarySetting.boundaryDisc != null):
                     BoundarySetting.limiter.discSpeed = value;
                     break;
                 case "ZAX" when profile.spreader.configuration.borderSpreadDisc == true:
@@ -635,7 +644,8 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                     break;
                 case "ZAX":
                     break;
-                case "ZAV" when profile.spreader.configuration.limiter == true:
+                case "ZAV" when profile.spreader.configuration.limiter == true &&
+                                !(profile.spreader.configuration.hydro == true && BoundarySetting.hydro != null):
                     BoundarySetting.limiter.discSpeed = value;
                     break;
                 case "ZAV" when profile.spreader.configuration.hydro == true:
@@ -643,15 +653,16 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                     break;
                 case "ZAV":
                     break;
-                // Unlisted types use the priority limiter, then hydro, then border disc.
+                // Unlisted types use the priority border disc, then hydro, then limiter, as on
+                // screen.
                 default:
                     {
-                        if (profile.spreader.configuration.limiter == true)
-                            BoundarySetting.limiter.discSpeed = value;
-                        else if (profile.spreader.configuration.hydro == true)
-                            BoundarySetting.hydro.discSpeed = value;
-                        else if (profile.spreader.configuration.borderSpreadDisc == true)
+                        if (profile.spreader.configuration.borderSpreadDisc == true && BoundarySetting.boundaryDisc != null)
                             BoundarySetting.boundaryDisc.discSpeed = value;
+                        else if (profile.spreader.configuration.hydro == true && BoundarySetting.hydro != null)
+                            BoundarySetting.hydro.discSpeed = value;
+                        else if (profile.spreader.configuration.limiter == true)
+                            BoundarySetting.limiter.discSpeed = value;
                         break;
                     }
             }
@@ -671,7 +682,7 @@ namespace SpreaderToolbox.Models.UI.CustomControls
             }
 
             var textValue = entry.Text;
-            if (textValue == null)
+            if (textValue == null || isRendering)
             {
                 return;
             }
@@ -698,11 +709,13 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                     break;
                 case "ZAX"
                     when profile.spreader.configuration.limiter == true && profile.spreader.configuration
-                        .electronicSliderControl == true:
+                        .electronicSliderControl == true &&
+                         !(profile.spreader.configuration.borderSpreadDisc == true && BoundarySetting.boundaryDisc != null):
                     BoundarySetting.limiter.quantityReduction = doubleValue;
                     break;
                 case "ZAX"
-                    when profile.spreader.configuration.limiter == true:
+                    when profile.spreader.configuration.limiter == true &&
+                         !(profile.spreader.configuration.borderSpreadDisc == true && BoundarySetting.boundaryDisc != null):
                     BoundarySetting.limiter.quantityReductionSlider = doubleValue;
                     break;
                 case "ZAX"
@@ -719,10 +732,12 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                 case "ZAX":
                     break;
                 case "ZAV" when profile.spreader.configuration.limiter == true &&
-                                profile.spreader.configuration.electronicSliderControl == true:
+                                profile.spreader.configuration.electronicSliderControl == true &&
+                                !(profile.spreader.configuration.hydro == true && BoundarySetting.hydro != null):
                     BoundarySetting.limiter.quantityReduction = doubleValue;
                     break;
-                case "ZAV" when profile.spreader.configuration.limiter == true:
+                case "ZAV" when profile.spreader.configuration.limiter == true &&
+                                !(profile.spreader.configuration.hydro == true && BoundarySetting.hydro != null):
                     BoundarySetting.limiter.quantityReductionSlider = doubleValue;
                     break;
                 case "ZAV" when profile.spreader.configuration.hydro == true:
@@ -737,20 +752,21 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                     break;
                 case "ZAV":
                     break;
+                // Unlisted types: border disc, then hydro, then limiter, as on screen.
                 default:
                     {
-                        if (profile.spreader.configuration.limiter == true)
+                        if (profile.spreader.configuration.borderSpreadDisc == true && BoundarySetting.boundaryDisc != null)
                         {
                             if (profile.spreader.configuration.electronicSliderControl == true)
                             {
-                                BoundarySetting.limiter.quantityReduction = doubleValue;
+                                BoundarySetting.boundaryDisc.quantityReduction = doubleValue;
                             }
                             else
                             {
-                                BoundarySetting.limiter.quantityReductionSlider = doubleValue;
+                                BoundarySetting.boundaryDisc.quantityReductionSlider = doubleValue;
                             }
                         }
-                        else if (profile.spreader.configuration.hydro == true)
+                        else if (profile.spreader.configuration.hydro == true && BoundarySetting.hydro != null)
                         {
                             if (profile.spreader.configuration.electronicSliderControl == true)
                             {
@@ -761,15 +777,15 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                                 BoundarySetting.hydro.quantityReductionSlider = doubleValue;
                             }
                         }
-                        else if (profile.spreader.configuration.borderSpreadDisc == true)
+                        else if (profile.spreader.configuration.limiter == true)
                         {
                             if (profile.spreader.configuration.electronicSliderControl == true)
                             {
-                                BoundarySetting.boundaryDisc.quantityReduction = doubleValue;
+                                BoundarySetting.limiter.quantityReduction = doubleValue;
                             }
                             else
                             {
-                                BoundarySetting.boundaryDisc.quantityReductionSlider = doubleValue;
+                                BoundarySetting.limiter.quantityReductionSlider = doubleValue;
                             }
                         }
 
@@ -789,7 +805,7 @@ namespace SpreaderToolbox.Models.UI.CustomControls
             {
                 throw new NullReferenceException();
             }
-            if (BoundarySetting?.limiter != null)
+            if (BoundarySetting?.limiter != null && !isRendering)
             {
                 BoundarySetting.limiter.limiterPosition = entry.Text;
             }
@@ -817,7 +833,7 @@ namespace SpreaderToolbox.Models.UI.CustomControls
                 value = 0;
             }
 
-            if (BoundarySetting?.limiter != null)
+            if (BoundarySetting?.limiter != null && !isRendering)
             {
                 BoundarySetting.limiter.limiterHeight = value;
             }
