@@ -90,6 +90,8 @@ public class CarouselStepper : StackLayout
     /// </summary>
     protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
     {
+        base.OnPropertyChanged(propertyName);
+
         if (propertyName?.Equals(nameof(this.ItemCount)) == true)
         {
             this.InitializeComponent();
