@@ -16,8 +16,8 @@ public class EasycheckImageView : SKCanvasView
     public event EventHandler DrawingFinished;
 
     /// <summary>
-    /// Bound values go to SetValue, not to the CLR setter. The change callback sends them through
-    /// the setter so that InvalidateSurface runs.
+    /// Bound values go to SetValue, not to the CLR setter. The change callback calls
+    /// InvalidateSurface directly.
     /// </summary>
     public static readonly BindableProperty ColoredBackGroundImageProperty = BindableProperty.Create(
     nameof(ColoredBackGroundImage),
@@ -36,7 +36,7 @@ public class EasycheckImageView : SKCanvasView
     private static void ColoredBackGroundImagePropertyChanged(BindableObject bindable, object oldValue,
     object newValue)
     {
-        ((EasycheckImageView)bindable).ColoredBackGroundImage = (SKBitmap)newValue;
+        ((EasycheckImageView)bindable).InvalidateSurface();
     }
 
     public SKBitmap ColoredBackGroundImage
@@ -96,7 +96,7 @@ public class EasycheckImageView : SKCanvasView
     /// <param name="newValue">New value.</param>
     private static void PredictedImagesPropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        ((EasycheckImageView)bindable).PredictedImages = (SKBitmap[])newValue;
+        ((EasycheckImageView)bindable).InvalidateSurface();
     }
 
     public SKBitmap[] PredictedImages
@@ -121,10 +121,10 @@ public class EasycheckImageView : SKCanvasView
             this.PredictedImages[i] = null;
         }
 
-        this.PredictedImages = null;
+        this.ClearValue(PredictedImagesProperty);
 
         this.ColoredBackGroundImage.Dispose();
-        this.ColoredBackGroundImage = null;
+        this.ClearValue(ColoredBackGroundImageProperty);
     }
 
     protected override void OnPaintSurface(SKPaintSurfaceEventArgs e)
@@ -172,10 +172,10 @@ public class EasycheckImageView : SKCanvasView
 
         // Only the background goes onto interChartCanvas. The tiles below are drawn onto the
         // screen canvas alone.
-        var resizedColoredBackgroundImage = new SKBitmap(finalPictureWidth, finalPictureHeight);
-        var resizedFinishedImage = new SKBitmap(finalPictureWidth, finalPictureHeight);
+        using var resizedColoredBackgroundImage = new SKBitmap(finalPictureWidth, finalPictureHeight);
+        using var resizedFinishedImage = new SKBitmap(finalPictureWidth, finalPictureHeight);
 
-        var interChartCanvas = new SKCanvas(resizedFinishedImage);
+        using var interChartCanvas = new SKCanvas(resizedFinishedImage);
 
         backroundCanvas.Clear();
 
