@@ -9,15 +9,17 @@ namespace SpreaderToolbox.Services
         {
             lock (SYNC_ROOT)
             {
-                // Later callers share this handle with no count, so one holder disposing it ends
-                // idle prevention for all.
+                // Later callers get their own handle and are counted, so idle prevention ends
+                // only when the last holder disposes its handle.
                 if (currentHandle != null)
                 {
-                    return currentHandle;
+                    refCount++;
+                    return new DisplayIdleDisposable(this);
                 }
                 // If DoAcquire throws, no handle is stored and the next call retries.
                 DoAcquire();
                 currentHandle = new DisplayIdleDisposable(this);
+                refCount = 1;
                 return currentHandle;
             }
         }
@@ -28,6 +30,10 @@ namespace SpreaderToolbox.Services
         {
             lock (SYNC_ROOT)
             {
+                if (refCount == 0 || --refCount > 0)
+                {
+                    return;
+                }
                 DoRelease();
                 currentHandle?.Dispose();
                 // Clearing lets the next request call DoAcquire again.
@@ -40,6 +46,7 @@ namespace SpreaderToolbox.Services
         /// </summary>
         private readonly static object SYNC_ROOT = new object();
         private DisplayIdleDisposable currentHandle = null;
+        private int refCount = 0;
 
         private class DisplayIdleDisposable : SafeDisposable
         {
