@@ -621,8 +621,8 @@ namespace SpreaderToolbox.Services.MachineProfileCreation
                 var machineTypeConfig = machineTypeSet.machineType.editConfiguration;
                 var hydraAvailable = machineTypeConfig.hydro == true;
 
-                // Only types ending in TS write hydro here.
-                if (hydraAvailable == true && profile.spreader.machineType.EndsWith("TS"))
+                // Only types ending in TS or TX write hydro here.
+                if (hydraAvailable == true && (profile.spreader.machineType.EndsWith("TS") || profile.spreader.machineType.EndsWith("TX")))
                 {
                     profile.spreader.configuration.hydro = features.Any(f => (f.Value).Equals(1));
                 }
@@ -762,9 +762,9 @@ namespace SpreaderToolbox.Services.MachineProfileCreation
 
                 if (profile.spreader.configuration?.hydro == true)
                 {
-                    // Hydro is listed as a feature only for TS types, matching where SaveFeatures
-                    // writes it.
-                    if (profile.spreader.machineType?.EndsWith("TS") == true)
+                    // Hydro is listed as a feature only for TS and TX types, matching where
+                    // SaveFeatures writes it.
+                    if (profile.spreader.machineType?.EndsWith("TS") == true || profile.spreader.machineType?.EndsWith("TX") == true)
                     {
                         toReturn.Add(AppResources.Hydro);
                     }
