@@ -395,9 +395,9 @@ namespace SpreaderToolbox.Services.ModelServices
             if (isSliderOpening == true)
             {
                 var density = this.diary.materialFavorite.appFilterElement.weight1L ?? 1;
-                // The minimum weight also depends on the unconverted spread volume from the diary.
+                // The minimum weight also depends on the spread volume in metric units.
                 // IsDefault reports whether the helper fell back to a default value.
-                var leastWeight = CalibrationAidHelper.CalculateLeastAmountInKg(flowRate, density, this.diary.spreadVolumne.GetValueOrDefault());
+                var leastWeight = CalibrationAidHelper.CalculateLeastAmountInKg(flowRate, density, spreadVolume);
                 useDefault = leastWeight.IsDefault;
                 return (leastWeight.Value.GetValueOrDefault(), useDefault);
             }
