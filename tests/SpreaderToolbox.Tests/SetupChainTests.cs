@@ -40,4 +40,15 @@ public class SetupChainTests
             Assert.Null(mapper.Map<DiaryModel>(diary).IsArgusXtActivated);
         }
     }
+
+    [Fact]
+    public async Task A_forced_machine_type_refresh_that_cannot_reach_the_server_keeps_the_stored_type()
+    {
+        app.Container.Resolve<IDatabaseRegistry>().GetOrOpenCollection<MachineTypeSetEnhanced>(ContentGroup.Basic);
+        var machineTypes = app.Container.Resolve<IMachineTypeModelService>();
+        await machineTypes.InsertMachineTypeSet(new MachineTypeSetEnhanced { machineType = new MachineType { type = "ZA-OFFLINE" } }, true);
+
+        Assert.NotNull(await machineTypes.GetMachineTypeSet("ZA-OFFLINE", forceSync: true));
+        Assert.NotNull(await machineTypes.GetMachineTypeSet("ZA-OFFLINE"));
+    }
 }

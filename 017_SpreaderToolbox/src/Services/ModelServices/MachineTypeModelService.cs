@@ -50,6 +50,7 @@ namespace SpreaderToolbox.Services.ModelServices
         public async Task<MachineTypeSetEnhanced> GetMachineTypeSet(string machineType, bool forceSync = false, CancellationToken cancellationToken = default)
         {
             MachineTypeSetEnhanced machineTypeSet = null;
+            MachineTypeSetEnhanced storedSet = null;
 
             try
             {
@@ -67,11 +68,11 @@ namespace SpreaderToolbox.Services.ModelServices
                 var filterExpression = FilterMachineByType(machineType);
                 machineTypeSet = await collection.FindOneAsync(filterExpression).ConfigureAwait(false);
 
-                // A forced sync or an outdated version deletes every stored set for this type, so
-                // only one fresh copy remains after the refetch.
+                // A forced sync or an outdated version deletes every stored set for this type once
+                // the refetch succeeds, so only one fresh copy remains after the refetch.
                 if (machineTypeSet != null && (machineTypeSet.version < MIN_VERSION || forceSync))
                 {
-                    await collection.DeleteManyAsync(filterExpression).ConfigureAwait(false);
+                    storedSet = machineTypeSet;
                     machineTypeSet = null;
                 }
 
@@ -83,7 +84,12 @@ namespace SpreaderToolbox.Services.ModelServices
                 machineTypeSet = await machineTypeRestService.GetByMachineType(machineType, cancellationToken).ConfigureAwait(false);
                 if (machineTypeSet == null)
                 {
-                    return machineTypeSet;
+                    return storedSet;
+                }
+
+                if (storedSet != null)
+                {
+                    await collection.DeleteManyAsync(filterExpression).ConfigureAwait(false);
                 }
 
                 // Insert assigns a new id before storing, so the returned object carries that id.
@@ -101,7 +107,7 @@ namespace SpreaderToolbox.Services.ModelServices
 
                 // If the failure happened after the server fetch, the fetched set is still
                 // returned even though it may not be stored.
-                return machineTypeSet;
+                return machineTypeSet ?? storedSet;
             }
         }
 
