@@ -34,8 +34,9 @@ namespace SpreaderToolbox.Services.ModelServices
             {
                 var collection = databaseRegistry.GetOrOpenCollection<User>(ContentGroup.Basic);
                 // is existing?
-                var result = (await collection.FindAsync(u => u.userName.Equals(name, StringComparison.OrdinalIgnoreCase) && u.passwort.Equals(password, StringComparison.OrdinalIgnoreCase))
-                    .ConfigureAwait(false)).ToArray();
+                // The password is compared here, not in the query: the database collation ignores case.
+                var result = (await collection.FindAsync(u => u.userName.Equals(name, StringComparison.OrdinalIgnoreCase))
+                    .ConfigureAwait(false)).Where(u => u.passwort == password).ToArray();
 
                 if (result.Any())
                 {
