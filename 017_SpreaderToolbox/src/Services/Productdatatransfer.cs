@@ -504,7 +504,7 @@ namespace SpreaderToolbox.Services
                     // 0. A first character that is not a letter throws
                     // ArgumentOutOfRangeException, and nothing in this method catches it.
                     productDataTransferObjects.Add(TransferUInt(
-                        GetIndexInAlphabet(grenzstreuen?.limiter?.limiterPosition.FirstOrDefault()), 32031, "LimiterPos"));
+                        GetIndexInAlphabet(grenzstreuen?.limiter?.limiterPosition?.FirstOrDefault()), 32031, "LimiterPos"));
                     
                     if (!Ranges.quantityRed.IsValid(randstreuen?.limiter?.quantityReduction))
                     {
