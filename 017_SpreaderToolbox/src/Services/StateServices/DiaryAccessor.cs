@@ -129,7 +129,7 @@ namespace SpreaderToolbox.Services.StateServices
         /// <summary>
         /// gets the spreadsettingid from the current diary
         /// </summary>
-        public uint spreadSettingId => (uint?)GetActualDiary()?.initialSpreadSetting.spreadSettingId ?? uint.MaxValue;
+        public uint spreadSettingId => (uint?)GetActualDiary()?.initialSpreadSetting?.spreadSettingId ?? uint.MaxValue;
 
         /// <summary>
         /// gets the spreadmonitoringvalues from the actual diary
