@@ -139,7 +139,7 @@ namespace SpreaderToolbox.Services.System
                 {
                     countryArrayIndexPosition[0] = distinctCountryList[i];
                 }
-                else if (distinctCountryList[i].ToLower().Contains("en") && !twoLetterIsoLanguageCode.Contains("en"))
+                else if (distinctCountryList[i].ToLower().Contains("en") && !twoLetterIsoLanguageCode.Contains("en") && countryArrayIndexPosition.Length > 1)
                 {
                     countryArrayIndexPosition[1] = distinctCountryList[i];
                 }
