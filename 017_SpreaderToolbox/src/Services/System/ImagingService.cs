@@ -67,8 +67,8 @@ public partial class ImagingService : IProcessImage
 				return (value - from1) * (to2 - from2) / (to1 - from1) + from2;
 			}
 
-			var approximatedHeadMass = map(bodyPixelsPerMeter, RsdKeySetup.Instance.head.MassDividerMin, RsdKeySetup.Instance.head.MassDividerMax, RsdKeySetup.Instance.head.MassMin, RsdKeySetup.Instance.head.MassMax);
-			var approximatedBodyMass = map(pixelsPerMeter, RsdKeySetup.Instance.body.MassDividerMin, RsdKeySetup.Instance.body.MassDividerMax, RsdKeySetup.Instance.body.MassMin, RsdKeySetup.Instance.body.MassMax);
+			var approximatedHeadMass = map(pixelsPerMeter, RsdKeySetup.Instance.head.MassDividerMin, RsdKeySetup.Instance.head.MassDividerMax, RsdKeySetup.Instance.head.MassMin, RsdKeySetup.Instance.head.MassMax);
+			var approximatedBodyMass = map(bodyPixelsPerMeter, RsdKeySetup.Instance.body.MassDividerMin, RsdKeySetup.Instance.body.MassDividerMax, RsdKeySetup.Instance.body.MassMin, RsdKeySetup.Instance.body.MassMax);
 			// Text is body mass, then head mass, separated by "|". The PNG is rotated by the head
 			// blob orientation.
 			var processedImagePayload = new ProcessedImagePayload(ImageToPngData(bitmap.Rotate(headBlob.Orientation), SKEncodedImageFormat.Png), $"{approximatedBodyMass}|{approximatedHeadMass}");
