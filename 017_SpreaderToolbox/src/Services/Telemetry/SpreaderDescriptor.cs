@@ -243,7 +243,7 @@ namespace SpreaderToolbox.Services.Telemetry
             = Outgoing(Multiplexer.OperationWeightToSpreader16, startBit: 8, length: 11, factor: 0.1f, offset: 0, minValue: -102.4f, maxValue: 102.3f, name: nameof(NormThrowingWidthSkTram0)).ToDescriptor(SpreaderSignalUnit.DISTANCE_METERS);
 
         public static IDescriptor<float> NormThrowingAngleSkTram0 { get; }
-            = Outgoing(Multiplexer.OperationWeightToSpreader16, startBit: 19, length: 11, factor: 0.1f, offset: 0, minValue: 0, maxValue: 204.7f, name: nameof(NormThrowingWidthSkTram0)).ToDescriptor(SpreaderSignalUnit.ANGLE_DEGREE);
+            = Outgoing(Multiplexer.OperationWeightToSpreader16, startBit: 19, length: 11, factor: 0.1f, offset: 0, minValue: 0, maxValue: 204.7f, name: nameof(NormThrowingAngleSkTram0)).ToDescriptor(SpreaderSignalUnit.ANGLE_DEGREE);
 
         /// <summary>
         /// 15 bits hold 0–32767. LengthOfCurrentTramlineInSeconds follows in bits 45–57 and holds
