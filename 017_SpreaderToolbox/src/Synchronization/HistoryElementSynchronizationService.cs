@@ -94,10 +94,10 @@ public sealed class HistoryElementSynchronizationService : IHistoryElementSynchr
             ? newDiary.mobileTestKitTests ?? [] 
             : FindNewHistoryElementIds(diary.mobileTestKitTests, newDiary.mobileTestKitTests);
 
-        // The handler is read again when the queued call runs, so unsubscribing in between causes
-        // a null reference there. The event passes the old diary object, not the server copy.
+        // The handler is read again when the queued call runs; if none remains by then, nothing
+        // is raised. The event passes the old diary object, not the server copy.
         this.mainThread.BeginInvokeOnMainThread(() =>
-            this.NewHistoryElementsReceived(
+            this.NewHistoryElementsReceived?.Invoke(
                 this,
                 new HistoryElementsAddedEventArgs(diary, [.. newHistoryElements])));
     }
