@@ -80,8 +80,8 @@ namespace SpreaderToolbox.Validator
             }
 
 
-            // Parses the original new text with the current culture, not the normalised text.
-            bool isValid = double.TryParse(args.NewTextValue, out result);
+            // Parses the normalised text, which always uses "." as the decimal separator.
+            bool isValid = double.TryParse(textvalue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
 
             // Both bounds are exclusive: with Min 0 and Max 10, 0 and 10 are red, 9.99 is not.
             isValid &= (result < Max && result > Min);
