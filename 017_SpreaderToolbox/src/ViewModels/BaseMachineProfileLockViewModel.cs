@@ -19,6 +19,7 @@ namespace SpreaderToolbox.ViewModels
     {
         private CancellationTokenSource acquireLockCancellationTokenSource = new CancellationTokenSource();
         private IDisposable? profileLock;
+        private volatile bool isRemovedFromViewStack;
         private bool isLoading = true;
         protected MachineProfile? CurrentMachineProfile { get; private set; }
 
@@ -122,6 +123,10 @@ namespace SpreaderToolbox.ViewModels
                 if (profileLock == null)
                 {
                     var cancellationToken = CancelAcquireLock();
+                    if (isRemovedFromViewStack)
+                    {
+                        return;
+                    }
 
                     var l = await LockManager
                                  .Acquire(
@@ -132,6 +137,11 @@ namespace SpreaderToolbox.ViewModels
 
                     // Reached only if no cancellation was thrown; a cancelled request leaves
                     // profileLock null.
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        l.Dispose();
+                        return;
+                    }
                     profileLock = l;
                 }
             }
@@ -156,6 +166,7 @@ namespace SpreaderToolbox.ViewModels
             base.OnRemovedFromViewStack();
 
             // Cancel first so a pending request is dropped, then release a lock already held.
+            isRemovedFromViewStack = true;
             CancelAcquireLock();
             ReleaseProfileLock();
         }
