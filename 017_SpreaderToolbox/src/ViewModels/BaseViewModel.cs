@@ -113,8 +113,8 @@ namespace SpreaderToolbox.ViewModels
 
                 if (request.Success)
                 {
-                    // Stored without slashes, so a nested path is saved as one joined name.
-                    navigationStackService.StorePageToStack(page.Replace("/",""));
+                    // Stored as the route given, so a nested path can be navigated to again.
+                    navigationStackService.StorePageToStack(page);
                 }
             }
         }
