@@ -41,16 +41,16 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
             LeftImageCommand = new Command(Cancel);
         }
 
-        public override void OnNavigatedTo(INavigationParameters parameters)
+        public override async void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
             // Reading the resource runs on a pool thread, so the page opens without waiting. Text
-            // is assigned from that thread once the file has been read.
-            _ = Task.Run(() => {
+            // is assigned back on the calling thread once the file has been read.
+            Text = await Task.Run(() => {
                 // The manifest name is the default namespace plus the folder path, with dots as
                 // separators.
                 using var reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("SpreaderToolbox.Resources.Texte.ausgabe.html"));
-                Text = reader.ReadToEnd();
+                return reader.ReadToEnd();
             });
         }
 
