@@ -156,6 +156,7 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
             // A null countryFilter leaves every country disabled. Enabled countries come first,
             // and each group is sorted alphabetically. For a filter {"fr","at"} the order is at,
             // fr, ar, au, be and so on.
+            countries?.Clear();
             foreach (var date in new[] {
                 "ar",
                 "at",
