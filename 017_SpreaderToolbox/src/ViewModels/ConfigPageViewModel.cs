@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
@@ -91,7 +92,13 @@ namespace SpreaderToolbox.ViewModels
             argusXtVisibilityService.CheckArgusXtVisibilityUserPage()
                 .ContinueWith(task =>
                 {
-                    ArgusXtVisible = task.Result;
+                    if (task.Status != TaskStatus.RanToCompletion)
+                    {
+                        logger.WriteLineTime("Error : " + DateTime.Now + " || Error occured in ArgusXt visibility check || Error-Message: " + task.Exception?.GetBaseException().Message);
+                        return;
+                    }
+                    var visible = task.Result;
+                    Device.BeginInvokeOnMainThread(() => ArgusXtVisible = visible);
                 });
         }
 
