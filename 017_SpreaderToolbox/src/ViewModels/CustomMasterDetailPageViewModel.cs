@@ -273,12 +273,14 @@ namespace SpreaderToolbox.ViewModels
                     });
                 }
 
-                if (propertyService.LoadBoolValue("removed_ii")) {
+                if (!propertyService.LoadBoolValue("removed_ii")) {
+                    // On a first start the setting may not be stored yet: the task above writes
+                    // it, without "ii". Only a changed setting is stored back.
                     var setting = propertyService.LoadUserSetting();
-                    if (setting.CountryFilter.Any(x => x.Equals("ii"))) {
+                    if (setting?.CountryFilter?.Any(x => x.Equals("ii")) == true) {
                         setting.CountryFilter.Remove("ii");
+                        propertyService.StoreUserSetting(setting);
                     }
-                    propertyService.StoreUserSetting(setting);
                     propertyService.StoreBoolValue("removed_ii", true);
                 }
 
