@@ -118,8 +118,8 @@ namespace SpreaderToolbox.ViewModels.CustomViewsViewModel
 
                 var qrType = qrSplitArray?.Last().CheckStringForQrType();
 
-                // The scanner stays paused. The state notifications are raised only after the
-                // alert has been dismissed, so scanning does not resume behind the dialog.
+                // The scanner stays paused while the alert shows. The state is reset and notified
+                // only after the alert has been dismissed, so scanning does not resume behind the dialog.
                 if (qrType.Equals("undefiniert"))
                 {
                     isScanning = false;
@@ -128,6 +128,8 @@ namespace SpreaderToolbox.ViewModels.CustomViewsViewModel
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         await pageDialogService.DisplayAlertAsync(AppResources.EasyMixWarning, AppResources.InvalidQrCode, AppResources.DisplayAlertOk);
+                        isScanning = true;
+                        isAnalyzing = false;
                         RaisePropertyChanged(nameof(isScanning));
                         RaisePropertyChanged(nameof(isAnalyzing));
                     });
