@@ -108,7 +108,7 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder.CalibrationtestFolder
 
         private async void ClickContinue()
         {
-            _elapsedTime = System.Convert.ToDouble(lblDurationSS + lblDurationFF);
+            _elapsedTime = System.Convert.ToDouble(lblDurationSS + lblDurationFF, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = ",", NumberGroupSeparator = "." });
             parameters = NavigationParameterService.AddOrUpdateParameter(parameters, "time", _elapsedTime);
             NavigateTo("MeasurementPage");
         }
