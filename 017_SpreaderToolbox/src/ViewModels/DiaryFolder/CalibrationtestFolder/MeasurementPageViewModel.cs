@@ -1,3 +1,4 @@
+using System.Globalization;
 using Prism.Navigation;
 using Prism.Services;
 using SpreaderToolbox.DependencyServices.ServiceInterfaces;
@@ -15,6 +16,9 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder.CalibrationtestFolder
     /// </summary>
     class MeasurementPageViewModel : BaseViewModel
     {
+        // The entry's mask ("XX,XX") writes a comma as the decimal separator, whatever the culture.
+        private static readonly NumberFormatInfo DecimalComma = new NumberFormatInfo { NumberDecimalSeparator = "," };
+
         private double time;
         private double _input;
 
@@ -34,9 +38,9 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder.CalibrationtestFolder
             set
             {
                 _measurement = value;
-                // Continue is enabled only when the entry has at least five characters. "12,50"
-                // enables it; "9,5" does not.
-                if (_measurement.Length >= 5)
+                // Continue is enabled only when the entry parses as a number with the mask's
+                // decimal comma. "12,50" and "9,5" enable it.
+                if (double.TryParse(_measurement, NumberStyles.Float, DecimalComma, out _))
                 {
                     continueIsEnabled = true;
                 }
@@ -86,7 +90,10 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder.CalibrationtestFolder
 
         private async void ClickContinue()
         {
-            _input = System.Convert.ToDouble(measurement);
+            if (!double.TryParse(measurement, NumberStyles.Float, DecimalComma, out _input))
+            {
+                return;
+            }
             NavigateHome();
         }
     }
