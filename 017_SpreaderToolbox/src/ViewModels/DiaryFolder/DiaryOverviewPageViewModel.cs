@@ -149,7 +149,11 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                 .ToListAsync();
             // Replacing the bound collection's contents raises CollectionChanged, which must
             // happen on the UI thread.
-            mainThread.BeginInvokeOnMainThread(() => UpdateDiaryItems(items));
+            mainThread.BeginInvokeOnMainThread(() =>
+            {
+                UpdateDiaryItems(items);
+                this.OrderTappedCommand.Execute(this.GetCurrentActiveOrderOptionIndex());
+            });
         }
 
         private void UpdateDiaryItems(IEnumerable<DiaryCarouselItem> items)
@@ -246,17 +250,16 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
             switch (index)
             {
                 case 0:
-                    // Each sort assigns a new collection instead of reordering in place. The
-                    // CollectionChanged handler stays on the old instance, so after this
-                    // itemCount, itemsAvailable and active-state updates no longer follow later
-                    // Clear/Add/Remove calls.
-                    DiaryItems = new ObservableCollection<DiaryCarouselItem>(DiaryItems.OrderByDescending(item => item.DiaryModel.CreatedAt).ToList());
+                    // Each sort reorders the existing collection in place, so the
+                    // CollectionChanged handler keeps itemCount, itemsAvailable and active-state
+                    // updates in step with later Clear/Add/Remove calls.
+                    UpdateDiaryItems(DiaryItems.OrderByDescending(item => item.DiaryModel.CreatedAt).ToList());
                     break;
                 case 1:
-                    DiaryItems = new ObservableCollection<DiaryCarouselItem>(DiaryItems.OrderByDescending(item => item.DiaryModel.LastUsed).ToList());
+                    UpdateDiaryItems(DiaryItems.OrderByDescending(item => item.DiaryModel.LastUsed).ToList());
                     break;
                 case 2:
-                    DiaryItems = new ObservableCollection<DiaryCarouselItem>(DiaryItems.OrderBy(item => item.DiaryModel.MaterialName).ToList());
+                    UpdateDiaryItems(DiaryItems.OrderBy(item => item.DiaryModel.MaterialName).ToList());
                     break;
             }
             // Persists the choice so the constructor restores it next time.
@@ -328,14 +331,14 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
         private async void HandleInputSearch(string input)
         {
             // Unlike OnProfileAcquired, this query is not filtered by machine profile up front.
-            // Because && binds tighter than ||, the profile check only applies to the MaterialType
-            // match, so description and search-name matches from other machines are also listed.
+            // The profile check applies to every text match, so only diaries of the current
+            // machine are listed.
             var items = await diaryStateService
                 .ConvertDiaryListToCarouselList(false, true)
                 .Where(item => item != null &&
-                    (item.DiaryModel.TestDescription?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true ||
+                    ((item.DiaryModel.TestDescription?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true ||
                     item.DiaryModel.MaterialSearchName?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true ||
-                    item.DiaryModel.MaterialType.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true &&
+                    item.DiaryModel.MaterialType.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true) &&
                     item.DiaryModel?.MachineProfile?.Id?.Equals(CurrentMachineProfile.id) == true))
                 .ToListAsync();
             // Runs on whatever thread resumes after the await, not through mainThread as
