@@ -352,7 +352,7 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
             {
                 working = true;
                 keyBoardService?.CloseKeyBoard();
-                // Save does nothing on invalid input, and working stays true in that case.
+                // Save does nothing on invalid input.
                 if (ValidateInput())
                 {
                     // The values entered on the page are copied from the state into the diary
@@ -413,7 +413,7 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
 
                     // This is true only when the spreader's machine type is "ZGTX", ignoring case.
                     // A null profile, spreader or type gives false.
-                    var isZGTX = diaryStateService?.diaryState?.diary?.machineProfile?.spreader?.machineType.Equals("ZGTX",
+                    var isZGTX = diaryStateService?.diaryState?.diary?.machineProfile?.spreader?.machineType?.Equals("ZGTX",
                                      StringComparison.OrdinalIgnoreCase) is
                                   true;
 
@@ -468,6 +468,10 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                                 " || Stacktrace: " +
                                 exception.StackTrace);
 
+                working = false;
+            }
+            finally
+            {
                 working = false;
             }
         }
