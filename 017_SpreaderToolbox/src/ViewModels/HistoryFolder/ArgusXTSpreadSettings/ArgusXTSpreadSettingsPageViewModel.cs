@@ -149,10 +149,19 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder.ArgusXTSpreadSettings
 
             foreach (var element in e.HistoryElements)
             {
-                // An element with no creation time falls into the DateTime.MinValue day.
-                var card = GetOrCreateCard(element.CreatedAt ?? DateTime.MinValue);
-                // A card created here for a new day is never added to Items, so its entries are
-                // not shown. Elements are also not filtered by origin here, unlike in Init.
+                // As in Init, only elements with a creation time and origin "argusxt" are shown.
+                if (element.CreatedAt == null ||
+                    !string.Equals(element.Origin, "argusxt", StringComparison.InvariantCulture))
+                {
+                    continue;
+                }
+
+                var card = GetOrCreateCard(element.CreatedAt.Value.Date);
+                // A card created here for a new day is inserted so the newest day stays first.
+                if (!Items.Contains(card))
+                {
+                    Items.Insert(Items.TakeWhile(i => i.Date > card.Date).Count(), card);
+                }
                 card.Add( element);
             }
         }
