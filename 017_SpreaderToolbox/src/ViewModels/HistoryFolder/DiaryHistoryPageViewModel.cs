@@ -118,7 +118,7 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder
 
         private async Task Init()
         {
-            MachineProfile selectedMachineProfile = await this._machineProfileRepository.GetOneById(this.propertyService.LoadProfiles()).ConfigureAwait(false);
+            MachineProfile selectedMachineProfile = await this._machineProfileRepository.GetOneById(this.propertyService.LoadProfiles());
             // Only diaries whose machine profile id equals the selected profile's id are kept.
             // When no profile is found, the null id never matches, so the list is empty and the
             // page warns and goes home.
@@ -139,7 +139,7 @@ namespace SpreaderToolbox.ViewModels.HistoryFolder
             }
             // Loads the history for index 0 first. Setting CurrentIndex afterwards reloads it
             // through OnPropertyChanged.
-            await this.LoadSpreadSettingsOfDiary().ConfigureAwait(false);
+            await this.LoadSpreadSettingsOfDiary();
             if (this.diaryStateService.diaryState is not null)
             {
                 // The one-second wait comes before selecting the card for the active diary. Any
