@@ -84,7 +84,7 @@ namespace SpreaderToolbox.ViewModels
             {
                 // The user service resolves or creates the account from the entered login and
                 // password.
-                var userId = await _userService.CreateNewUserOrGetId(login, password).ConfigureAwait(false);
+                var userId = await _userService.CreateNewUserOrGetId(login, password).ConfigureAwait(true);
 
                 // An empty id means no user was returned. The no-connection error is shown and the
                 // user stays on this page.
@@ -104,7 +104,7 @@ namespace SpreaderToolbox.ViewModels
                 // Stores the session, then the logged-in flag, then navigates, so the home page
                 // finds both already stored.
                 await _propertyService.StoreSession(session).ConfigureAwait(true);
-                await _propertyService.StoreBoolValue("logged_in", true).ConfigureAwait(true);
+                await _propertyService.StoreBoolValue("LoggedIn", true).ConfigureAwait(true);
 
                 await NavigateHome();
             }
