@@ -142,6 +142,11 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
             // Only the enabled features are passed; the service receives no explicit list of
             // disabled ones. Save, persist, publish and navigate must run in this order so the
             // state machine holds the stored profile.
+            if (MyFeatures == null)
+            {
+                await NavigateBack();
+                return;
+            }
             profile = await _machineProfileService.SaveFeatures(profile, MyFeatures.ToList());
             await _machineProfileRepository.UpdateProfile(profile);
             _currentMachineProfileStateMachine.SetProfile(profile);
