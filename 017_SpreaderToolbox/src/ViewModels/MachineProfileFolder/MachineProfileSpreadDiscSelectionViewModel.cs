@@ -69,8 +69,8 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
                 IsLoading = true;
 
                 var currentProfile = CurrentMachineProfileStateMachine.GetCurrentProfile();
-                // ConfigureAwait(false) means the code that follows may run off the UI thread.
-                var result = await _machineProfileService.GetAvailableSpreaderDiscs(currentProfile, true).ConfigureAwait(false);
+                // The await resumes on the captured context, so the code that follows stays on the UI thread.
+                var result = await _machineProfileService.GetAvailableSpreaderDiscs(currentProfile, true);
 
                 _availableSpreaderDiscs = result.ToList();
 
