@@ -53,4 +53,32 @@ public class ProfileWizardTests
         var stored = (await toolbox.Resolve<IMachineProfileRepository>().GetMachineProfiles()).Single(p => p.spreader?.name == "Wizard spreader");
         Assert.Equal(new List<double> { 24 }, stored.workingWidths);
     }
+
+    [Fact]
+    public async Task A_custom_working_width_keeps_the_widths_ticked_before()
+    {
+        var stateMachine = toolbox.Resolve<ICurrentMachineProfileStateMachine>();
+        stateMachine.Clear();
+        stateMachine.NextStep(profile =>
+        {
+            profile.unitType = "METRIC";
+            profile.spreader.machineType = "ZA-TS";
+            profile.spreader.name = "Custom width spreader";
+            profile.spreader.discs = new List<Disc> { new() { name = "TS 20", workingWidths = new List<double> { 18, 24, 36 }, workingWidthsFoot = new List<double> { 60, 80, 120 }, identicalDiscs = new() } };
+        });
+        await toolbox.Open("/NavigationPage/" + stateMachine.NextStep());
+        var widths = Assert.IsType<MachineProfileWorkingWidthPageViewModel>(toolbox.Top().BindingContext);
+        var width18 = widths.Items.OfType<ICheckboxViewModel>().Single(item => item.Title == "18 m");
+        toolbox.App.OnMain(() => { width18.ToggledCommand.Execute(width18); return true; });
+
+        toolbox.App.OnMain(() =>
+        {
+            widths.CustomWidthButtonCommand.Execute(null);
+            widths.WorkingWidthViewModel.Text = "30";
+            widths.WorkingWidthViewModel.TextCompletedCommand.Execute(null);
+            return true;
+        });
+
+        Assert.Equal(new[] { "18 m", "30 m" }, widths.Items.OfType<ICheckboxViewModel>().Where(item => item.IsSelected).Select(item => item.Title));
+    }
 }

@@ -198,9 +198,16 @@ namespace SpreaderToolbox.ViewModels.MachineProfileFolder
             // Sorting is done at the ViewModel level to prevent the list from being reordered when a check box is simply toggled,
             // which can create visual confusion for the user.
             
+            var previousCheckBoxes = Items.OfType<ICheckboxViewModel>().ToList();
             Items = _availableWorkingWidths
                 .OrderBy(ww => ww.Value)
                 .Select(CreateCheckBoxViewModel).ToList();
+            foreach (var checkBox in Items.OfType<ICheckboxViewModel>())
+            {
+                var previous = previousCheckBoxes.FirstOrDefault(p => string.Equals(p.Title, checkBox.Title, StringComparison.OrdinalIgnoreCase));
+                if (previous is not null)
+                    checkBox.IsSelected = previous.IsSelected;
+            }
             
             //adding header
             Items.Insert(0, _availableWorkingWidthHeaderViewModel);
