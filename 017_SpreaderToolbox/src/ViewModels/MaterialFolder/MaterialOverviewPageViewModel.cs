@@ -49,6 +49,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
         private readonly IMachineProfileRepository _machineProfileRepository;
         private readonly IMapper _mapper;
         private string _addText;
+        private readonly AsyncLock _loadLock = new AsyncLock();
 
         public MaterialOverviewPageViewModel(IPageDialogService pageDialogService, INavigationStackService navigationStackService, IPropertyService propertyService, IDiaryStateService diaryStateService, IMachineProfileRepository machineProfileRepository, ILoggerFactory loggerFactory, IImageFactory imageFactory, IMaterialFavoriteService materialFavoriteService, IEasyMixService easyMixService, IAppFilterElementService appFilterElementService, IReportService reportService, IValueFormattingService valueFormattingService, IMapper mapper) : base(pageDialogService, navigationStackService, reportService)
         {
@@ -130,14 +131,13 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            // The load runs off the UI thread and clears the list before the awaits, so a second
-            // call while one is still running can interleave with it. Items are added on the main
-            // thread because the collection is bound to the view.
+            // The load runs off the UI thread and loads run one at a time. The list is cleared
+            // and items are added on the main thread because the collection is bound to the view.
             Task.Run(async () => {
-
+                using (await _loadLock.LockAsync())
                 try
                 {
-                    materials?.Clear();
+                    await Device.InvokeOnMainThreadAsync(() => materials?.Clear());
 
                     // With no stored profile the repository may return null; the favorites are
                     // then requested with an empty machine type rather than failing.
@@ -421,11 +421,17 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
                 {
                     // Materials with shared keys are used as stored. Otherwise the element is
                     // looked up again for the profile by countryRelId, and the first match
-                    // replaces the stored element. An empty result makes First() throw.
+                    // replaces the stored element. An empty result shows an error and stays here.
                     var appFilterElements = materialFavorite?.appFilterElement?.sharedKeys?.Any() == true ?
                     new AppFilterElement[] { materialFavorite.appFilterElement }
                     : await appFilterElementService.GetAppFilterElements(profileId, x => x.countryRelId.Equals(materialFavorite.appFilterElement.countryRelId));
-                    materialFavorite.appFilterElement = appFilterElements.First();
+                    var appFilterElement = appFilterElements?.FirstOrDefault();
+                    if (appFilterElement == null)
+                    {
+                        await pageDialogService.DisplayAlertAsync(AppResources.DisplayAlertError, AppResources.DiaryPageUnknownError, AppResources.DisplayAlertOk);
+                        return;
+                    }
+                    materialFavorite.appFilterElement = appFilterElement;
 
                     if (diaryStateService?.diaryState != null)
                     {
