@@ -597,7 +597,7 @@ namespace SpreaderToolbox.ViewModels.MaterialFolder
                         t.isLast = false;
                     }
 
-                    await Task.Run((() =>
+                    await Device.InvokeOnMainThreadAsync((() =>
                     {
                         var lastCount = Materials.Count;
                         var count = lastCount;
