@@ -141,7 +141,7 @@ namespace SpreaderToolbox.ViewModels.MonitoringFolder
             // Reselecting the active diary does not notify listeners.
             if (!propertyService.LoadDiary().Equals(item.Diary.id, StringComparison.Ordinal))
             {
-                await propertyService.StoreDiary(item.Diary.id).ConfigureAwait(false);
+                await propertyService.StoreDiary(item.Diary.id);
                 globalStateService.RaiseActiveDiaryChanged();
             }
 
@@ -200,7 +200,11 @@ namespace SpreaderToolbox.ViewModels.MonitoringFolder
             base.OnNavigatingTo(parameters);
             // LoadDiaries orders only by creation date, so the stored sort is applied again on
             // every arrival.
-            SortFilterTappedCommand.Execute(FilterOptions.IndexOf(x => x));
+            if (DiaryItems != null)
+            {
+                SortFilterTappedCommand.Execute(FilterOptions.IndexOf(x => x));
+            }
+
             StartIndex = CurrentIndex;
             StartIndex = 0;
         }
@@ -232,6 +236,8 @@ namespace SpreaderToolbox.ViewModels.MonitoringFolder
             {
                 DiaryItems.Add(item);
             }
+
+            SortFilterTappedCommand.Execute(FilterOptions.IndexOf(x => x));
         }
     }
 }
