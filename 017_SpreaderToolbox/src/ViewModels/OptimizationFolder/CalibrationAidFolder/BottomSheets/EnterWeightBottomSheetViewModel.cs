@@ -150,7 +150,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder.Bot
 
                // Any missing link in the profile chain counts as no electronic slider control, so
                // the slider-opening calculation runs.
-               var electronicSliderControl = diary.machineProfile?.spreader?.configuration?.electronicSliderControl ?? false;
+               var electronicSliderControl = diary?.machineProfile?.spreader?.configuration?.electronicSliderControl ?? false;
 
                if (electronicSliderControl)
                {
