@@ -194,4 +194,20 @@ public class Jobs19aTests
         Assert.Equal("Wheat", saved.name);
         Assert.NotNull(saved.initialSpreadSetting?.normalSpreading);
     }
+
+    [Fact]
+    public async Task The_calibration_aid_asks_for_further_information_on_a_diary_with_no_calibration_factor()
+    {
+        // A diary whose setting holds no factor and no slider opening.
+        var diary = await Pages19aTests.OpenDiary();
+        diary.initialSpreadSetting.calFactor = null;
+        diary.initialSpreadSetting.manualSliderPosition.sliderPos = null;
+        diary.machineProfile.spreader.configuration.electronicSliderControl = false;
+        Toolbox.Resolve<ICalibrationAidService>().ClearSecondStepValues();
+
+        var information = Assert.IsType<CalibrationAidFurtherInformationPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidFurtherInformationPage))).BindingContext);
+
+        Assert.Null(information.CalibrationFactorValue);
+        Assert.Null(information.SlideOpeningValue);
+    }
 }

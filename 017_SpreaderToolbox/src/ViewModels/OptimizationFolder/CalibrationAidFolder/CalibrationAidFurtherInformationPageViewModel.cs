@@ -208,14 +208,14 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
                 SlideOpeningValue = calibrationAidService.GetSlideOpening();
             }
 
-            // Casting to double throws if no calibration factor was found, so a value must be
-            // present at this point. Rounding to two decimals turns 1.23456 into 1.23.
-            CalibrationFactorValue = Math.Round((double)CalibrationFactorValue, 2);
+            // A missing calibration factor stays null. Rounding to two decimals turns 1.23456
+            // into 1.23.
+            CalibrationFactorValue = CalibrationFactorValue.HasValue ? Math.Round(CalibrationFactorValue.Value, 2) : CalibrationFactorValue;
 
             if (calibrationAidService.GetDiary().machineProfile.spreader.configuration.electronicSliderControl == null || calibrationAidService.GetDiary().machineProfile.spreader.configuration.electronicSliderControl == false)
             {
-                // Same cast rule for the slider opening when slider control is manual or unset.
-                SlideOpeningValue = Math.Round((double)SlideOpeningValue, 2);
+                // Same rule for the slider opening when slider control is manual or unset.
+                SlideOpeningValue = SlideOpeningValue.HasValue ? Math.Round(SlideOpeningValue.Value, 2) : SlideOpeningValue;
             }
 
             // Visibility is the inverse of the two manual checks above: null or false shows the
