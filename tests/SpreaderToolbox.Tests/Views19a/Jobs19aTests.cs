@@ -210,4 +210,19 @@ public class Jobs19aTests
         Assert.Null(information.CalibrationFactorValue);
         Assert.Null(information.SlideOpeningValue);
     }
+
+    [Fact]
+    public async Task The_calibration_aid_result_joins_a_diary_with_no_test_list()
+    {
+        // A diary as fetched without its history: it has no test list yet.
+        var diary = await Pages19aTests.OpenDiary();
+        diary.mobileTestKitTests = null;
+        diary.machineProfile.spreader.configuration.electronicSliderControl = false;
+        Toolbox.Resolve<ICalibrationAidService>().SaveFurtherInformation(300, 12, 140.5, null);
+
+        await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidResultPage));
+
+        Toolbox.Until(() => diary.mobileTestKitTests?.Count == 1);
+        Assert.Equal(140.5, diary.mobileTestKitTests![0].SpreadSetting.manualSliderPosition.sliderPos);
+    }
 }

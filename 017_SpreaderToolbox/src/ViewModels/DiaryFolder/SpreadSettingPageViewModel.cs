@@ -967,8 +967,8 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                 if (!clone.Equals(spreadSettingString))
                 {
                     // The history entry holds its own clone, so later edits to SpreadSetting do
-                    // not change the recorded history. The entry is only stored when
-                    // mobileTestKitTests is not null.
+                    // not change the recorded history. A diary without a list gets one.
+                    if (Diary != null) Diary.mobileTestKitTests ??= new List<HistoryElement>();
                     Diary?.mobileTestKitTests?.Add(new HistoryElement
                     {
                         SpreadSetting = SpreadSetting.Clone(),

@@ -355,7 +355,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
                     MobileTestkitValues = _kitValues
                 };
 
-                Diary.mobileTestKitTests?.Add(n);
+                (Diary.mobileTestKitTests ??= new List<HistoryElement>()).Add(n);
             }
 
             _dataIsStored = true;
@@ -613,7 +613,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
                     MobileTestkitValues = _kitValues
                 };
 
-                Diary.mobileTestKitTests.Add(n);
+                (Diary.mobileTestKitTests ??= new List<HistoryElement>()).Add(n);
             }
 
             this.RaisePropertyChanged("einleitSystem");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -278,7 +279,8 @@ public class CalibrationAidResultPageViewModel : BaseViewModel
                 MobileTestkitValues = null
             };   
             
-            diary?.mobileTestKitTests?.Add(historyElement);
+            diary.mobileTestKitTests ??= new List<Selviria.SelmeRo.CommonTypes.Public.Stofflabor.Common.DiaryDependencies.HistoryElement>();
+            diary.mobileTestKitTests.Add(historyElement);
             // Copies the displayed rate back unconditionally, so a rate that came from the diary
             // is written back unchanged and a null rate stays null.
             diary.spreadVolumne = ApplicationRateValue;
