@@ -25,4 +25,19 @@ public class CalibrationAidSearchForTerminalTests
 
         Assert.Equal("ISOBus", terminal.TerminalType);
     }
+
+    [Fact]
+    public async Task NoTerminalLeadsToTheBucketVolumeEvenWhenTheProfileNamesATerminal()
+    {
+        var toolbox = Pages19aTests.Toolbox;
+        var diary = await Pages19aTests.OpenDiary();
+        diary.machineProfile.spreader.configuration.terminalType = "ISOBus";
+        toolbox.Resolve<ICalibrationAidService>().ClearFourthStepValues();
+        var terminal = Assert.IsType<CalibrationAidSearchForTerminalPageViewModel>((await toolbox.Open("/NavigationPage/CalibrationAidSearchForTerminalPage")).BindingContext);
+
+        toolbox.App.OnMain(() => { terminal.NoTerminalRadioViewModel.ToggleChangedCommand.Execute(terminal.NoTerminalRadioViewModel); return true; });
+        toolbox.App.OnMain(() => { terminal.ContinueButtonCommand.Execute(null); return true; });
+
+        toolbox.Until(() => toolbox.Top() is SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder.CalibrationAidBucketVolumePage);
+    }
 }

@@ -277,7 +277,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder
             // bucket-volume branch. A listed terminal with CanCalibrationAid goes to the
             // calibration-factor page instead.
             var currentTerminalType = TerminalTypeItemSources.GetAvailableTerminals(calibrationAidService.GetDiary().machineProfile.spreader.machineType).FirstOrDefault(x => x.Name.Equals(TerminalType));
-            if (currentTerminalType != null && currentTerminalType.CanCalibrationAid)
+            if (TerminalInstalledSelected == true && currentTerminalType != null && currentTerminalType.CanCalibrationAid)
             {
                 await NavigateTo("CalibrationAidEnterCalibrationFactorPage");
             }
