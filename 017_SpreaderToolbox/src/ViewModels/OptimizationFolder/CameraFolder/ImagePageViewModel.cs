@@ -245,7 +245,20 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder
             // true until Process finishes.
             Task.Run(async () =>
             {
-                await Process();
+                try
+                {
+                    await Process();
+                }
+                catch (Exception e)
+                {
+                    _logger.LogError(e.Message);
+                    // A failed run counts as an invalid result, so OK still lets the user continue.
+                    easyCheckResult = new EasyCheckResult();
+                    Source = ResourceLoader.ScanErrorEasycheck;
+                    Invalid = true;
+                    OkEnabled = true;
+                    IsRunning = false;
+                }
                 return;
             });
         }
