@@ -312,13 +312,13 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
         /// </summary>
         private async void HandleInputSearch(string input)
         {
-            // Description and search name match on any machine; a material-type match only counts
+            // Description, search name and material type are matched, and a match only counts
             // when the diary belongs to the current machine profile. Matching ignores case.
             var inputEnumerable = _diaryStateService.ConvertDiaryListToCarouselList(false, true)
-                .Where(item => item?.DiaryModel?.TestDescription?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true
+                .Where(item => (item?.DiaryModel?.TestDescription?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true
                                 || item?.DiaryModel?.MaterialSearchName?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true
-                                || (item?.DiaryModel?.MaterialType?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true
-                                    && item?.DiaryModel?.MachineProfile?.Id?.Equals(this.CurrentMachineProfile.id) == true));
+                                || item?.DiaryModel?.MaterialType?.ToLowerInvariant().Contains(input.ToLowerInvariant()) == true)
+                                    && item?.DiaryModel?.MachineProfile?.Id?.Equals(this.CurrentMachineProfile.id) == true);
 
             var inputList = await inputEnumerable.ToListAsync();
             DiaryItems = new List<DiaryCarouselItem>(inputList);
