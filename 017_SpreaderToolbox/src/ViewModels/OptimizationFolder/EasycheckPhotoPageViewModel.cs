@@ -299,7 +299,7 @@ public class EasycheckPhotoPageViewModel : EasycheckPhotoPageExtension, ITapLock
         // into the navigation parameter.
         SpreadSetting spreadSettings = HelperService.GetActualSpreadSetting(diary);
         parameters = NavigationParameterService.AddOrUpdateParameter(parameters, "kit_values",
-            _diaryStateService.easycheckState.ProcessKitValues(spreadSettings.workingWidth.GetValueOrDefault()));
+            _diaryStateService.easycheckState.ProcessKitValues(spreadSettings?.workingWidth.GetValueOrDefault() ?? 0));
 
         await NavigateTo("/TrichterPage");
     }
