@@ -883,13 +883,14 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                 var mappingInput = new MappingInput(fooSpreadSetting, Diary);
                 var products = productPropertyMapping.Map(mappingInput, BleSyncOptions.DONT_INCLUDE_PROPERTIES);
                 // The sync token is cleared before the transfer and only renewed after
-                // TransferProducts returns. If the transfer throws, the diary keeps no token that
-                // claims it was synchronised.
+                // TransferProducts succeeds. If the transfer fails or throws, the diary keeps no
+                // token that claims it was synchronised.
                 Diary.ClearProductDatabaseSyncToken();
 
                 workingResult = await _bluetoothService.TransferProducts(products);
 
-                Diary.UpdateProductDatabaseSyncToken(products);
+                if (workingResult)
+                    Diary.UpdateProductDatabaseSyncToken(products);
             }
             catch
             {

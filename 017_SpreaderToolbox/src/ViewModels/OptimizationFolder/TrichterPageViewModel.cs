@@ -400,7 +400,10 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
                     // token remains that claims the machine holds this product set.
                     Diary.ClearProductDatabaseSyncToken();
                     success = await _bluetoothService.TransferProducts(productSet);
-                    Diary.UpdateProductDatabaseSyncToken(productSet);
+                    if (success)
+                    {
+                        Diary.UpdateProductDatabaseSyncToken(productSet);
+                    }
                 }
                 catch
                 {
@@ -936,6 +939,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder
             }
 
 
+            noOptimizationAvailable = false;
             if (noLimitAdjustment)
             {
                 optimizationText = AppResources.SmallerDiscRecommendation;
