@@ -164,7 +164,7 @@ namespace SpreaderToolbox.ViewModels.UserFolder
                     // The detail view opens only when loading finished without error. A failed
                     // lookup leaves it hidden.
                     if (task.IsCompletedSuccessfully)
-                        DetailVisible = true;
+                        MainThread.BeginInvokeOnMainThread(() => DetailVisible = true);
                 });
             });
 
@@ -193,7 +193,7 @@ namespace SpreaderToolbox.ViewModels.UserFolder
             {
                 // Only the first machine type whose SharedKeys contain the 20-character prefix is
                 // used. Machine types with null SharedKeys never match.
-                var machineTypeSetEnhanced = (await machineTypeModelService.GetAllMachineTypes().ConfigureAwait(false)).FirstOrDefault(x =>
+                var machineTypeSetEnhanced = (await machineTypeModelService.GetAllMachineTypes().ConfigureAwait(true)).FirstOrDefault(x =>
                     x.SharedKeys?.Contains(CurrentKeyObject.key.Substring(0, 20)) ?? false);
                 // In this branch the detail list always holds exactly one entry.
                 AppFilterNames =
@@ -270,19 +270,38 @@ namespace SpreaderToolbox.ViewModels.UserFolder
                             {
                                 // IsSyncing covers only the sync call. The detail is closed and
                                 // the app returns home afterwards.
-                                IsSyncing = true;
+                                MainThread.BeginInvokeOnMainThread(() => { IsSyncing = true; });
 
-                                // Material keys trigger a resync of all keys. Other types resync
-                                // the configuration key.
-                                if (CurrentKeyObject.keyType.Equals("duengerempfehlung"))
-                                    await keyService.SyncKeys();
-                                else
-                                    await keyService.SyncConfigKey();
+                                try
+                                {
+                                    // Material keys trigger a resync of all keys. Other types resync
+                                    // the configuration key.
+                                    if (CurrentKeyObject.keyType.Equals("duengerempfehlung"))
+                                        await keyService.SyncKeys();
+                                    else
+                                        await keyService.SyncConfigKey();
+                                }
+                                catch (Exception ex)
+                                {
+                                    MainThread.BeginInvokeOnMainThread(async () =>
+                                    {
+                                        await pageDialogService.DisplayAlertAsync(
+                                            AppResources.EasyMixWarning,
+                                            ex.Message,
+                                            AppResources.DisplayAlertOk);
+                                    });
+                                    return;
+                                }
+                                finally
+                                {
+                                    MainThread.BeginInvokeOnMainThread(() => { IsSyncing = false; });
+                                }
 
-                                IsSyncing = false;
-
-                                DetailVisible = false;
-                                await NavigateHome();
+                                MainThread.BeginInvokeOnMainThread(async () =>
+                                {
+                                    DetailVisible = false;
+                                    await NavigateHome();
+                                });
                             }
                         });
                 }
