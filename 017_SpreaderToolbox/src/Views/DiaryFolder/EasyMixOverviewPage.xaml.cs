@@ -103,6 +103,7 @@ public partial class EasyMixOverviewPage : BaseContentPage
 
             if ((_yActualPosition == _yMaxUp && pointerAdjustment < 0) || (_yActualPosition == _yMaxDown && pointerAdjustment > 0))
             {
+                _isMoved = false;
                 return;
             }
 
@@ -140,6 +141,7 @@ public partial class EasyMixOverviewPage : BaseContentPage
             // The top gives 60 and the bottom 0, e.g. position 232 at 7.73 per step gives 30.
             vkLabel.Text = ((int)(60 - (_yActualPosition / _steps))).ToString();
             (BindingContext as EasyMixOverviewPageViewModel).vkValue = (int)(60 - (_yActualPosition / _steps));
+            _isMoved = false;
         }
     }
 
