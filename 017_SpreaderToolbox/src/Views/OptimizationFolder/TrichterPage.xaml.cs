@@ -21,13 +21,21 @@ namespace SpreaderToolbox.Views.OptimizationFolder
         {
             base.OnPropertyChanged(propertyName);
 
-            // The new context must be a non-null TrichterPageViewModel, because the cast and the
-            // subscription rely on it.
+            // The previous view model is unsubscribed; only a non-null TrichterPageViewModel
+            // context is subscribed.
             if (propertyName == "BindingContext")
             {
-                vm = (TrichterPageViewModel)BindingContext;
+                if (vm != null)
+                {
+                    vm.PropertyChanged -= VmOnPropertyChanged;
+                }
 
-                vm.PropertyChanged += VmOnPropertyChanged;
+                vm = BindingContext as TrichterPageViewModel;
+
+                if (vm != null)
+                {
+                    vm.PropertyChanged += VmOnPropertyChanged;
+                }
             }
         }
 
