@@ -30,6 +30,12 @@ namespace SpreaderToolbox.Views.SettingsFolder
             base.OnBindingContextChanged();
             // Rejects any other binding context type, so the focus handlers only ever see this
             // view model or null.
+            if (BindingContext == null)
+            {
+                this.viewModel = null;
+                return;
+            }
+
             if (!(BindingContext is SpreadTableSettingsPageViewModel viewModel))
             {
                 throw new ArgumentException(
