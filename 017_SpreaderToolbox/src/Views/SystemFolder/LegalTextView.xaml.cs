@@ -22,7 +22,7 @@ public partial class LegalTextView : WebView
         base.OnBindingContextChanged();
         // Source and link handling need this view model, so any other context is rejected when
         // set.
-        if (BindingContext is not LegalTextPageViewModel)
+        if (BindingContext is not null and not LegalTextPageViewModel)
         {
             throw new ArgumentException($"{nameof(LegalTextView)}: {nameof(BindingContext)} should be type of {typeof(LegalTextPageViewModel)} but is {BindingContext.GetType()}.");
         }
