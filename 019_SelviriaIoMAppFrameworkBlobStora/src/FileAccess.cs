@@ -8,11 +8,18 @@ namespace Selviria.IoM.AppFramework.BlobStorage.FileSystem
     {
         public static async Task<Memory<byte>> ReadBlobFromFile(IFileInfo file)
         {
-            // Buffer is sized from the file length at call time; a single ReadAsync is issued and
-            // its returned count is not checked.
+            // Buffer is sized from the file length at call time; reads repeat until it is full
+            // and a stream that ends early raises an error.
             var content = new byte[file.Length].AsMemory();
             await using var stream = file.OpenRead();
-            await stream.ReadAsync(content).ConfigureAwait(false);
+            var offset = 0;
+            while (offset < content.Length)
+            {
+                var read = await stream.ReadAsync(content.Slice(offset)).ConfigureAwait(false);
+                if (read == 0)
+                    throw new global::System.IO.EndOfStreamException();
+                offset += read;
+            }
             return content;
         }
 
