@@ -57,9 +57,14 @@ namespace Selviria.IoM.AppFramework.Telemetry.Core.Values
         /// <inheritdoc />
         public int GetHashCode(ITelemetryValue obj)
         {
-            // This uses the object's own hash, not Value's, so equal values of distinct instances
-            // may hash apart.
-            return obj.GetHashCode();
+            // This uses Value's hash, so equal values of distinct instances hash alike.
+            if (!ImplementsTelemetryValueGeneric(obj.GetType()))
+            {
+                return obj.GetHashCode();
+            }
+            dynamic value = obj;
+            object inner = value.Value;
+            return inner == null ? 0 : inner.GetHashCode();
         }
     }
 }
