@@ -108,9 +108,15 @@ namespace Selviria.IoM.ProductDatabase
             {
                 // The readiness check is repeated after every change, because a change can carry a
                 // status other than READY_FOR_TRANSMISSION.
-                while (!cancellationToken.IsCancellationRequested && !IsClientReadyForTransmission)
+                while (!cancellationToken.IsCancellationRequested)
                 {
-                    await ClientInfoChange(cancellationToken).ConfigureAwait(false);
+                    var change = ClientInfoChange(cancellationToken);
+                    if (IsClientReadyForTransmission)
+                    {
+                        break;
+                    }
+
+                    await change.ConfigureAwait(false);
                 }
 
                 // If cancellation ended the loop, the caller gets an OperationCanceledException
