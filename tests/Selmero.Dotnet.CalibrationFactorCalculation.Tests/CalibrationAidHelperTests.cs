@@ -19,8 +19,11 @@ public class CalibrationAidHelperTests
     [Fact]
     public void CalibrationFactor_FromBucketTest()
     {
-        // 100 kg/ha at 24 m and 10 km/h is norm factor 20; opening 40 delivers factor 30.
-        Assert.Equal(1.5, CalibrationAidHelper.CalculateCalibrationFactorReverseLookUp(24, 10, 100, 40, "za-v", Table), 9);
+        // 100 kg/ha at 24 m and 10 km/h is norm factor 20; opening 40 delivers factor 30, so the
+        // factor is 20 / 30, and the forward calculation with it gives opening 40 back.
+        var factor = CalibrationAidHelper.CalculateCalibrationFactorReverseLookUp(24, 10, 100, 40, "za-v", Table);
+        Assert.Equal(20.0 / 30, factor, 9);
+        Assert.Equal(40, CalibrationAidHelper.CalculateSliderOpening(24, 10, 100, factor, "ZA-V", Table), 9);
         Assert.Equal(1.05, CalibrationAidHelper.CalculateNewCalibrationFactor(1.0, 110, 100), 9);
     }
 

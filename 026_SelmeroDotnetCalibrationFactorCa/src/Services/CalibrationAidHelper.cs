@@ -61,8 +61,8 @@ namespace Selmero.Dotnet.CalibrationFactorCalculation.Services
 		}
 
 		/// <summary>
-		/// Inverse of the table lookup: finds the norm factor for a given opening and divides it by
-		/// the norm factor of the wanted rate. The result is the calibration factor. A zero rate,
+		/// Inverse of the table lookup: finds the norm factor for a given opening and divides the
+		/// norm factor of the wanted rate by it. The result is the calibration factor. A zero rate,
 		/// width or speed divides by zero.
 		/// </summary>
 		public static double CalculateCalibrationFactorReverseLookUp(double workingWidth, double speed, double spreadVolume, double sliderPosition, string machineType, IEnumerable<SliderPositionFactor> sliderPositionFactors)
@@ -85,7 +85,7 @@ namespace Selmero.Dotnet.CalibrationFactorCalculation.Services
 				if (double.IsNaN(result)) throw new Exception("norm factor can't be NaN");
 			}
 
-			return result / normFactor;
+			return normFactor / result;
 		}
 
 		public static double CalculateNewCalibrationFactor(double oldCalibrationFactor, double measuredFlowRate, double expectedFlowRate)
