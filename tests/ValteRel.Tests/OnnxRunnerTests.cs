@@ -1,4 +1,5 @@
 using SkiaSharp;
+using ValteRel.ImageManipulation.Recognition;
 using ValteRel.Models;
 using ValteRel.Runner;
 
@@ -70,5 +71,20 @@ public class OnnxRunnerTests
 
         Assert.False(result.IsValid);
         Assert.NotNull(result.ErrorMessage);
+    }
+
+    [Fact]
+    public void FullAi_tiles_of_a_mat_reaching_the_photo_edge_stay_256_square()
+    {
+        // Widened by 20, the box [10, 1075) x [5, 1910) would reach past the 1080 x 1920 photo.
+        using var photo = new SKBitmap(1080, 1920);
+        var mat = new MatCoordinates { LeftBoundPoint = 10, RightBoundPoint = 1075, TopBoundPoint = 5, BottomBoundPoint = 1910 };
+        var storage = new ImageStorage();
+
+        var tiles = photo.ExtractImagesForNnAi(mat, storage, new CroppingValues());
+
+        Assert.Equal(5 * 8, tiles.Length);
+        Assert.All(tiles, tile => Assert.Equal((256, 256), (tile.Width, tile.Height)));
+        Assert.Equal((1080, 1920), (storage.CroppedColorImage.Width, storage.CroppedColorImage.Height));
     }
 }

@@ -25,6 +25,14 @@ namespace ValteRel.ImageManipulation.Recognition {
 
         public static SKBitmap[] ExtractImagesForNnAi(this SKBitmap originalImage, MatCoordinates matCoordinates, ImageStorage imageStorage, CroppingValues croppingValues) {
             CalculateCroppingValuesAi(matCoordinates, croppingValues);
+            croppingValues.LeftBounding = System.Math.Max(croppingValues.LeftBounding, 0);
+            croppingValues.TopBounding = System.Math.Max(croppingValues.TopBounding, 0);
+            croppingValues.RightBounding = System.Math.Min(croppingValues.RightBounding, originalImage.Width);
+            croppingValues.BottomBounding = System.Math.Min(croppingValues.BottomBounding, originalImage.Height);
+            croppingValues.CroppedWidth = croppingValues.RightBounding - croppingValues.LeftBounding;
+            croppingValues.CroppedHeight = croppingValues.BottomBounding - croppingValues.TopBounding;
+            croppingValues.HorizontalSteps = System.Math.Ceiling((double)croppingValues.CroppedWidth / GlobalConstants.DEFAULT_IMAGE_SIZE);
+            croppingValues.VerticalSteps = System.Math.Ceiling((double)croppingValues.CroppedHeight / GlobalConstants.DEFAULT_IMAGE_SIZE);
             CropImageForDisplay(originalImage, imageStorage, croppingValues);
             return CropImagesForNn(originalImage, croppingValues);
         }
