@@ -185,6 +185,7 @@ namespace ValteRel.ImageManipulation.Recognition {
             var blobCounter = new BlobCounter(result);
             // Blobs are ordered by area and only the largest is kept as the mat.
             var list = blobCounter.GetObjectsInformation()?.OrderByDescending(x => x?.Area).FirstOrDefault();
+            result.Dispose();
             if(list == null) {
                 throw new NullReferenceException("biggestBlob can't be null");
             }
