@@ -87,6 +87,7 @@ namespace ValteRel.Runner {
                 }
                 result.Coverage = ResultValueCalculator.CalculatePartialAmount(calculatedValue + predictedPixel, predictedPixel, showRawValue);
                 result.IsValid = true;
+                newCroppedImage.Dispose();
                 foreach (var bitmap in bitmaps)
                 {
                     bitmap.Dispose();
