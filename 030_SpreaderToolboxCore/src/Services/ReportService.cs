@@ -70,8 +70,8 @@ namespace SpreaderToolbox.Core.Services
         }
 
         /// <summary>
-        /// Only an ErrorAttachmentLog is sent; any other attachments object means the exception is
-        /// not reported at all, and nothing is logged either.
+        /// An ErrorAttachmentLog or a collection of them is sent as attachments, a string dictionary
+        /// (as QrService passes) as properties; any other attachments object is left out of the report.
         /// </summary>
         public void SendCrashReport(Exception exception, object? attachments)
         {
@@ -82,6 +82,10 @@ namespace SpreaderToolbox.Core.Services
             }
             if (attachments is ErrorAttachmentLog log)
                 Crashes.TrackError(exception, null, log);
+            else if (attachments is IEnumerable<ErrorAttachmentLog> logs)
+                Crashes.TrackError(exception, null, new List<ErrorAttachmentLog>(logs).ToArray());
+            else
+                Crashes.TrackError(exception, attachments as IDictionary<string, string>);
         }
 
         #endregion Crash reports
