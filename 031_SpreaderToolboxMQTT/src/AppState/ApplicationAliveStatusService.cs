@@ -31,6 +31,7 @@ namespace SpreaderToolbox.MQTT.AppState
 
         private TaskCompletionSource<bool> requestAliveCompletionSource;
         private string waitingForAliveStatusMachineNumber;
+        private string waitingForAliveStatusAppIdentifier;
 
         /// <summary>
         /// Keyed first by machine number, then by app identifier; holds the last payload received
@@ -279,6 +280,7 @@ namespace SpreaderToolbox.MQTT.AppState
             {
                 requestAliveCompletionSource = new TaskCompletionSource<bool>();
                 waitingForAliveStatusMachineNumber = machineNumber;
+                waitingForAliveStatusAppIdentifier = appIdentifier;
             }
 
             // cancel the task completion source if the token is cancelled
@@ -299,8 +301,8 @@ namespace SpreaderToolbox.MQTT.AppState
 
             await mqttConnectionService.Publish(message).ConfigureAwait(false);
 
-            // Completes when any other app reports for this machine number, not only the one asked
-            // about; without a cancellable token this can wait forever.
+            // Completes when the app asked about reports for this machine number; without a
+            // cancellable token this can wait forever.
             return await requestAliveCompletionSource.Task.ConfigureAwait(false);
         }
 
@@ -337,7 +339,8 @@ namespace SpreaderToolbox.MQTT.AppState
                 if (string.Equals(
                     waitingForAliveStatusMachineNumber,
                     message.Payload.MachineNumber,
-                    StringComparison.OrdinalIgnoreCase))
+                    StringComparison.OrdinalIgnoreCase) &&
+                    string.Equals(waitingForAliveStatusAppIdentifier, appIdentifier, StringComparison.OrdinalIgnoreCase))
                 {
                     // Cleared so that later alive messages for the same number do not try to
                     // complete the request again.
