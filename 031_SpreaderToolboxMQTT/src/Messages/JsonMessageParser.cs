@@ -38,13 +38,10 @@ namespace SpreaderToolbox.MQTT.Messages
             [MaybeNullWhen(false)] out Message<TTopic, TPayload> message
         ) where TTopic : ITopic, new()
         {
-            // Any deserialization exception is folded into a default value. The caller only ever
+            // Any deserialization exception is folded into a false result. The caller only ever
             // sees false, never the error.
-            var payload = ParsePayload<TPayload>(payloadInput);
-
-            // A payload equal to default(TPayload) counts as a failure. For value-type payloads
-            // this also rejects valid messages such as 0 or false.
-            if (Equals(payload, default(TPayload)))
+            // A payload that fails to deserialize or is null counts as a failure.
+            if (!TryParsePayload(payloadInput, out TPayload payload) || payload is null)
             {
                 message = null;
                 return false;
@@ -53,6 +50,20 @@ namespace SpreaderToolbox.MQTT.Messages
             message = new Message<TTopic, TPayload>(topic, payload, qualityOfServiceLevel);
 
             return true;
+        }
+
+        private bool TryParsePayload<TPayload>(byte[] payload, [MaybeNullWhen(false)] out TPayload result)
+        {
+            try
+            {
+                result = jsonFactory.CreateDeserializer("MQTT").Deserialize<TPayload>(payload);
+                return true;
+            }
+            catch
+            {
+                result = default;
+                return false;
+            }
         }
 
         private TPayload ParsePayload<TPayload>(byte[] payload)
