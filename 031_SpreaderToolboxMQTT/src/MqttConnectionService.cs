@@ -112,12 +112,15 @@ namespace SpreaderToolbox.MQTT
                 LogSubscriptions();
             }
 
-            if (!subscriptionHandlers.TryGetValue(topic.Topic, out var subscriptions))
-            {
-                subscriptions = new List<Func<MqttApplicationMessage, bool>>();
-            }
+            var subscriptions = subscriptionHandlers.GetOrAdd(topic.Topic, _ => new List<Func<MqttApplicationMessage, bool>>());
 
-            bool shouldSubscribeToClient = subscriptions.Count == 0;
+            Func<MqttApplicationMessage, bool> handler = message => HandleIncoming(message, subscription);
+            bool shouldSubscribeToClient;
+            lock (subscriptions)
+            {
+                shouldSubscribeToClient = subscriptions.Count == 0;
+                subscriptions.Add(handler);
+            }
             if (shouldSubscribeToClient && client.IsConnected)
             {
                 // first handler for this topic has arrived - need to subscribe to the client
@@ -125,8 +128,6 @@ namespace SpreaderToolbox.MQTT
                 await client.SubscribeAsync(topic).ConfigureAwait(false);
             }
 
-            Func<MqttApplicationMessage, bool> handler = message => HandleIncoming(message, subscription);
-            subscriptions.Add(handler);
             subscriptionHandlers[topic.Topic] = subscriptions;
 
             // we handle unhandled messages here on subscribe, so e.g. static data topics can be retrieved after
@@ -169,11 +170,14 @@ namespace SpreaderToolbox.MQTT
             bool shouldUnsubscribeFromClient = false;
             if(subscriptionHandlers.TryGetValue(formattedTopic, out var subscriptions))
             {
-                subscriptions.Remove(handler);
+                lock (subscriptions)
+                {
+                    subscriptions.Remove(handler);
+                    shouldUnsubscribeFromClient = subscriptions.Count == 0;
+                }
 
                 subscriptionHandlers[formattedTopic] = subscriptions;
 
-                shouldUnsubscribeFromClient = subscriptions.Count == 0;
                 logger.LogDebug("handler unsubscribed from topic {topic}. There are {count} handlers for this topic remaining", formattedTopic, subscriptions.Count);
             }
 
@@ -293,7 +297,7 @@ namespace SpreaderToolbox.MQTT
 
             var messageHandlers = subscriptionHandlers
                 .Where(keyValue => CanHandleTopic(keyValue.Key, message.Topic))
-                .SelectMany(keyValue => keyValue.Value);
+                .SelectMany(keyValue => { lock (keyValue.Value) { return keyValue.Value.ToArray(); } });
 
             bool isAnyHandlerSubscribed = false;
             foreach (var handler in messageHandlers)
