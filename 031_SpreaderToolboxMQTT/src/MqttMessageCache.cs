@@ -10,7 +10,9 @@ namespace SpreaderToolbox.MQTT
         private readonly ConcurrentDictionary<string, MqttApplicationMessage> lastUnhandledMessages = new ConcurrentDictionary<string, MqttApplicationMessage>();
         public bool AddUnhandledMessage(MqttApplicationMessage message)
         {
-            return lastUnhandledMessages.TryAdd(message.Topic, message);
+            var added = true;
+            lastUnhandledMessages.AddOrUpdate(message.Topic, message, (topic, old) => { added = false; return message; });
+            return added;
         }
 
         public bool RemoveUnhandledMessage(string topic)
