@@ -18,7 +18,7 @@ public sealed class DiaryObjectIdProperty : IMappedProperty, IPropertyDecoder<st
 
 
     void IMappedProperty.Read(MappingInput input, PropertiesBuilder builder)
-        => builder.Add(ProductPropertyKey, Encoding.ASCII.GetBytes(input.Diary.id));
+        => builder.Add(ProductPropertyKey, Encoding.ASCII.GetBytes(input.Diary.id ?? string.Empty));
 
 
     void IMappedProperty.Write(IProductProperty productProperty, MappingInput input)
