@@ -19,9 +19,8 @@ internal sealed class GrabenstreuenInnerDiscspeedProperty : IMappedProperty
     {
         var normalSpreading = input.SpreadSetting.normalSpreading;
 
-        // A missing normal speed gives 100 - 100 = 0, not 500, so the fallback applies only if the
-        // result is null.
-        builder.Add(ProductPropertyKey, ((int?)((normalSpreading?.discSpeed ?? 100) - 100)).ValueOrFallback(500), Ranges.DiscSpeed);
+        // A missing normal speed leaves the result null, so the fallback of 500 applies.
+        builder.Add(ProductPropertyKey, ((int?)(normalSpreading?.discSpeed - 100)).ValueOrFallback(500), Ranges.DiscSpeed);
     }
 
 
