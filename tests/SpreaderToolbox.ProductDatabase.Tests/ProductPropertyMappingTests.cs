@@ -89,4 +89,17 @@ public class ProductPropertyMappingTests
 
         Assert.Equal(nameof(ProductPropertyKeys.NORMSTREUEN_DISCSPEED), exception.Name);
     }
+
+    [Fact]
+    public void VanePositionsOfAZavSpreaderMapToPropertiesAndBack()
+    {
+        var setting = new SpreadSetting { disc = new Disc(), workingWidth = 24, normalSpreading = new NormalSpreading { discSpeed = 720, vnShort = 40, vnLong = 60 } };
+
+        var products = Mapping.Map(new MappingInput(NewDiary("ZAV", false, setting)), 32);
+
+        // The vane mapping applies to a setting that has vane positions, as the diary's last one does.
+        var back = new SpreadSetting { disc = new Disc(), normalSpreading = new NormalSpreading { vnShort = 0, vnLong = 0 } };
+        ProductPropertyMapping.Map(new MappingInput(NewDiary("ZAV", false, back)), products.Primary);
+        Assert.Equal((40d, 60d), (back.normalSpreading.vnShort, back.normalSpreading.vnLong));
+    }
 }

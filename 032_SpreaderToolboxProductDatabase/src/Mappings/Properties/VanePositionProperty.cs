@@ -41,8 +41,8 @@ internal sealed class VanePositionProperty : IMappedProperty
         var combinedPosition = BitConverter.ToUInt32(productProperty.Value.Span);
         input.SpreadSetting.EnsureNormalSpreading();
         input.SpreadSetting.normalSpreading!.vnLong = combinedPosition >> 8;
-        // Only bits 0 to 3 are masked here, although Read packs the short position into bits 0 to
+        // Bits 0 to 7 are masked here, matching how Read packs the short position into bits 0 to
         // 7.
-        input.SpreadSetting.normalSpreading!.vnShort = (byte)(combinedPosition & 0xf);
+        input.SpreadSetting.normalSpreading!.vnShort = (byte)(combinedPosition & 0xff);
     }
 }
