@@ -14,9 +14,9 @@ namespace SpreaderToolbox.QR.Views.ContentViews
 
         protected override void OnBindingContextChanged()
         {
-            // Any binding context other than a ScannerPageViewModel, including null, throws here.
+            // Any binding context other than a ScannerPageViewModel, including null, clears the navigation bar's binding context.
             NavigationBar.BindingContext = (BindingContext as ScannerPageViewModel)
-                .NavigationBarViewModel;
+                ?.NavigationBarViewModel;
             base.OnBindingContextChanged();
         }
     }
