@@ -126,8 +126,8 @@ namespace SpreaderToolbox.Synchronization
 
             using (StartProfiling(context.Mode))
             {
-                // Cancellation is logged and swallowed, so the context still completes and closes
-                // below. Any other exception skips Complete and CloseContext.
+                // Cancellation is logged and swallowed. The context completes and closes in every
+                // case, while any other exception still propagates.
                 try
                 {
                     await DoTriggerSynchronization(context, CurrentContext.CancellationToken).ConfigureAwait(false);
@@ -136,10 +136,18 @@ namespace SpreaderToolbox.Synchronization
                 {
                     Logger.LogDebug("synchronization canceled");
                 }
+                finally
+                {
+                    context.Complete();
+                    lock (lck)
+                    {
+                        if (ReferenceEquals(CurrentContext, context))
+                        {
+                            CloseContext();
+                        }
+                    }
+                }
             }
-
-            context.Complete();
-            CloseContext();
         }
 
         protected abstract Task DoTriggerSynchronization(
