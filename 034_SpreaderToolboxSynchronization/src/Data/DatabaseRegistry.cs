@@ -176,9 +176,10 @@ namespace SpreaderToolbox.Synchronization.Data
             var exceptions = new List<Exception>();
             for (var i = 0; i < OPEN_ATTEMPTS; i++)
             {
+                ILiteDatabase? nonAsyncDatabase = null;
                 try
                 {
-                    var nonAsyncDatabase = DoOpen(path, false);
+                    nonAsyncDatabase = DoOpen(path, false);
                     var results = MigrateIfRequired(nonAsyncDatabase, identifier);
                     switch (results.SubsequentTreatment)
                     {
@@ -205,6 +206,7 @@ namespace SpreaderToolbox.Synchronization.Data
                 }
                 catch (Exception exception)
                 {
+                    nonAsyncDatabase?.Dispose();
                     exceptions.Add(exception);
                     logger.LogError("Failed to open database file {identifier}: {exception}", identifier, exception);
                 }
@@ -306,7 +308,7 @@ namespace SpreaderToolbox.Synchronization.Data
             // Only removes the entry and disposes it; the files on disk stay.
             if (databases.Remove(identifier, out var database))
             {
-                database.Dispose();
+                database?.Dispose();
             }
         }
 
@@ -330,7 +332,7 @@ namespace SpreaderToolbox.Synchronization.Data
 
             foreach (var database in databasesToDispose)
             {
-                database.Dispose();
+                database?.Dispose();
             }
         }
     }
