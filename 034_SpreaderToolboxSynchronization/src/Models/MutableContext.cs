@@ -448,11 +448,13 @@ namespace SpreaderToolbox.Synchronization.Models
 		{
 			// When the caller's token is cancelled, the awaited task is cancelled instead of
 			// waiting for the context to complete.
-			cancellationToken.Register(() => taskCompletionSource.TrySetCanceled());
+			var cancelled = new TaskCompletionSource<IContext>();
+			using var registration = cancellationToken.Register(() => cancelled.TrySetCanceled());
 			var tasks = subContexts.Select(subContext => subContext.WaitForCompletion(cancellationToken));
 			// All sub contexts have to finish before this context's own result is awaited.
 			await Task.WhenAll(tasks).ConfigureAwait(false);
-			return await taskCompletionSource.Task.ConfigureAwait(false);
+			var finished = await Task.WhenAny(taskCompletionSource.Task, cancelled.Task).ConfigureAwait(false);
+			return await finished.ConfigureAwait(false);
 		}
 	}
 }
