@@ -146,6 +146,23 @@ public sealed class SynchronizationTests : IDisposable
         Assert.Equal("t1", (await storage.LoadApiAccessToken()).Value);
     }
 
+    [Fact]
+    public async Task ASyncCancelledWhileTheApiAnswersIsNotStoredAsCurrent()
+    {
+        using var cancellation = new CancellationTokenSource();
+        harness.Api.Routes[BASIC] = (_, _) =>
+        {
+            cancellation.Cancel();
+            return (200, System.Text.Encoding.UTF8.GetBytes("{}"));
+        };
+        var context = SyncHarness.NewContext();
+
+        await harness.Get<IBasicSynchronization>().Perform(context, cancellation.Token);
+
+        Assert.False(context.HasFailures);
+        Assert.NotEqual(SynchronizationState.CURRENT, (await harness.Get<IContentGroupInfoService>().LoadAsync(ContentGroup.Basic)).ContentState);
+    }
+
     private byte[] FilterDatabase()
     {
         string path = Path.Combine(Directory.CreateDirectory(Path.Combine(harness.Folder, "server")).FullName, "filter.db");

@@ -166,6 +166,7 @@ namespace SpreaderToolbox.Synchronization.Processing
             }
             catch (OperationCanceledException)
             {
+                throw;
             }
             finally
             {
