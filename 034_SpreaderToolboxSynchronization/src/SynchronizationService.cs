@@ -53,17 +53,26 @@ public sealed class SynchronizationService : ISynchronizationService
             return;
         }
 
-        // Only FULL runs are profiled. Other modes get a no-op disposable.
-        using (StartProfiling(mode))
+        try
         {
-            await DoTriggerSynchronization(context)
-                .ConfigureAwait(false);
-        }
+            // Only FULL runs are profiled. Other modes get a no-op disposable.
+            using (StartProfiling(mode))
+            {
+                await DoTriggerSynchronization(context)
+                    .ConfigureAwait(false);
+            }
 
-        // Only reached when the flow completes without throwing. Otherwise CurrentContext stays
-        // set and later triggers are refused.
-        context.Complete();
-        CloseContext();
+            // Only reached when the flow completes without throwing. The context is closed either way.
+            context.Complete();
+        }
+        catch (Exception e)
+        {
+            this.logger.LogError(e, "Synchronization for mode {mode} failed", mode);
+        }
+        finally
+        {
+            CloseContext();
+        }
     }
 
     private static IDisposable StartProfiling(SynchronizationModeRequest mode)
