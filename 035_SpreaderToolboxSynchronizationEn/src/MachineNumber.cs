@@ -27,7 +27,7 @@ namespace SpreaderToolbox.Synchronization.Entities
             value = value.ToUpperInvariant();
 
             this.value = value;
-            PartNumber = match.Groups["part"].Value;
+            PartNumber = match.Groups["part"].Value.ToUpperInvariant();
         }
 
         public static bool IsValid(string? machineNumber)
@@ -62,7 +62,7 @@ namespace SpreaderToolbox.Synchronization.Entities
         /// return false.
         /// </summary>
         private static readonly Regex FORMAT =
-            new(@"^(?<part>[A-Z\d]{3})\d{7}$", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1));
+            new(@"^(?<part>[A-Z\d]{3})\d{7}\z", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1));
 
 
     }

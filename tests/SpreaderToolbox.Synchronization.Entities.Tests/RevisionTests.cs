@@ -31,7 +31,7 @@ public sealed class RevisionTests
     {
         var number = new MachineNumber("za41234567");
         Assert.Equal("ZA41234567", number.ToString());
-        Assert.Equal("za4", number.PartNumber);
+        Assert.Equal("ZA4", number.PartNumber);
         Assert.False(MachineNumber.IsValid("ZA4123456"));
         Assert.Throws<ArgumentException>(() => new MachineNumber("ZA4-1234567"));
     }
