@@ -54,7 +54,7 @@ public sealed class HistoryElementFactory : IHistoryElementFactory
 
         // If the copied element has no setting, fall back to the initial one and then to an empty
         // one, so SpreadSetting is never null afterwards.
-        var sp = he.SpreadSetting ?? diary.initialSpreadSetting ?? new SpreadSetting();
+        var sp = he.SpreadSetting ?? diary.initialSpreadSetting?.DeepClone() ?? new SpreadSetting();
         sp.createdAt = now;
         sp.alteredAt = now;
         sp.deleted = false;
