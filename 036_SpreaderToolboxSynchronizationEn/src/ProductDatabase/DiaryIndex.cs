@@ -246,12 +246,13 @@ namespace SpreaderToolbox.Synchronization.Entities.Diaries.ProductDatabase
             try
             {
                 // Reaching this point means the remote answered, so state is set to FULLYLOADED
-                // only once the section is found.
+                // whether or not the section is found.
                 database = databaseIndex.InfoFor(databaseId);
             }
             catch (KeyNotFoundException)
             {
                 // The database doesn’t contain an IOM section, so there are no diaries
+                this.State = LoadState.FULLYLOADED;
                 return diaryIndex;
             }
 
