@@ -34,6 +34,8 @@ public class Jobs19aTests
     public async Task A_fertiliser_search_finds_a_seeded_material_and_stars_it()
     {
         await Pages19aTests.OpenDiary();
+        // Favourites other tests left (the EasyMix test's blend takes over KAS's) would change what the star saves.
+        await Toolbox.Resolve<IMaterialFavoriteService>().RemoveAll();
 
         var search = Assert.IsType<SearchPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(SearchPage))).BindingContext);
         Toolbox.Until(() => search.Materials.Count == 2);
