@@ -18,7 +18,7 @@ public class CalibrationAidNavigationServiceTests
     public async Task FirstUseShowsTheSliderLeadingToTheFirstPageThenTheFirstPageOpens()
     {
         // The calibration aid works on the diary open at the time.
-        await SpreaderToolbox.Tests.Views19a.Pages19aTests.OpenDiary();
+        await SpreaderToolbox.Tests.Views.FertiliserAndOptimisationPagesTests.OpenDiary();
         app.Container.Resolve<IPreferences>().Remove("feature_slider_calibration_aid_shown");
         await app.OnMain(() => app.Container.Resolve<IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
         var service = app.Container.Resolve<ICalibrationAidNavigationService>();

@@ -1,5 +1,5 @@
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
-using SpreaderToolbox.Tests.Views19a;
+using SpreaderToolbox.Tests.Views;
 using SpreaderToolbox.ViewModels.OptimizationFolder.CalibrationAidFolder;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -11,8 +11,8 @@ public class CalibrationAidSearchForTerminalTests
     [Fact]
     public async Task TheTypePickedInTheSheetIsTakenOnceTheSheetCloses()
     {
-        var toolbox = Pages19aTests.Toolbox;
-        await Pages19aTests.OpenDiary();
+        var toolbox = FertiliserAndOptimisationPagesTests.Toolbox;
+        await FertiliserAndOptimisationPagesTests.OpenDiary();
         toolbox.Resolve<ICalibrationAidService>().ClearFourthStepValues();
         var page = await toolbox.Open("/NavigationPage/CalibrationAidSearchForTerminalPage");
         var terminal = Assert.IsType<CalibrationAidSearchForTerminalPageViewModel>(page.BindingContext);
@@ -29,8 +29,8 @@ public class CalibrationAidSearchForTerminalTests
     [Fact]
     public async Task NoTerminalLeadsToTheBucketVolumeEvenWhenTheProfileNamesATerminal()
     {
-        var toolbox = Pages19aTests.Toolbox;
-        var diary = await Pages19aTests.OpenDiary();
+        var toolbox = FertiliserAndOptimisationPagesTests.Toolbox;
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
         diary.machineProfile.spreader.configuration.terminalType = "ISOBus";
         toolbox.Resolve<ICalibrationAidService>().ClearFourthStepValues();
         var terminal = Assert.IsType<CalibrationAidSearchForTerminalPageViewModel>((await toolbox.Open("/NavigationPage/CalibrationAidSearchForTerminalPage")).BindingContext);

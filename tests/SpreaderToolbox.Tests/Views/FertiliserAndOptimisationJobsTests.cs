@@ -12,14 +12,14 @@ using SpreaderToolbox.Views.MaterialFolder;
 using SpreaderToolbox.Views.OptimizationFolder;
 using SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder;
 
-namespace SpreaderToolbox.Tests.Views19a;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The jobs of the fertiliser and optimisation pages, through their view models.
 /// </summary>
-public class Jobs19aTests
+public class FertiliserAndOptimisationJobsTests
 {
-    private static readonly Tests.Views19b.Toolbox19b Toolbox = Pages19aTests.Toolbox;
+    private static readonly SharedToolbox Toolbox = FertiliserAndOptimisationPagesTests.Toolbox;
 
     private static void Run(ICommand command, object? parameter = null) => Toolbox.App.OnMain(() => { command.Execute(parameter); return true; });
 
@@ -33,7 +33,7 @@ public class Jobs19aTests
     [Fact]
     public async Task A_fertiliser_search_finds_a_seeded_material_and_stars_it()
     {
-        await Pages19aTests.OpenDiary();
+        await FertiliserAndOptimisationPagesTests.OpenDiary();
         // Favourites other tests left (the EasyMix test's blend takes over KAS's) would change what the star saves.
         await Toolbox.Resolve<IMaterialFavoriteService>().RemoveAll();
 
@@ -53,10 +53,10 @@ public class Jobs19aTests
     [Fact]
     public async Task EasyMix_mixes_two_materials_into_a_favourite()
     {
-        await Pages19aTests.OpenDiary();
+        await FertiliserAndOptimisationPagesTests.OpenDiary();
         var state = Toolbox.Resolve<IDiaryStateService>();
-        state.AddEasyMixItem(Pages19aTests.Material("KAS 27", "kas"));
-        state.AddEasyMixItem(Pages19aTests.Material("Kornkali", "kali"));
+        state.AddEasyMixItem(FertiliserAndOptimisationPagesTests.Material("KAS 27", "kas"));
+        state.AddEasyMixItem(FertiliserAndOptimisationPagesTests.Material("Kornkali", "kali"));
 
         var mix = Assert.IsType<EasyMixPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(EasyMixPage))).BindingContext);
         Toolbox.App.OnMain(() =>
@@ -78,7 +78,7 @@ public class Jobs19aTests
     [Fact]
     public async Task The_tray_test_optimises_the_setting_from_uneven_trays()
     {
-        await Pages19aTests.OpenDiary();
+        await FertiliserAndOptimisationPagesTests.OpenDiary();
         var tray = Assert.IsType<TrichterPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(TrichterPage))).BindingContext);
         var before = (tray.SpreadSetting!.normalSpreading.dropPoint, tray.SpreadSetting.normalSpreading.discSpeed);
 
@@ -91,7 +91,7 @@ public class Jobs19aTests
     [Fact]
     public async Task A_tray_quotient_below_the_table_takes_the_correction_at_its_end()
     {
-        var diary = await Pages19aTests.OpenDiary();
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
         diary.initialSpreadSetting.normalSpreading.dropPoint = 30;
         diary.initialSpreadSetting.normalSpreading.argusAngle = 300;
         var tray = Assert.IsType<TrichterPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(TrichterPage))).BindingContext);
@@ -105,7 +105,7 @@ public class Jobs19aTests
     [Fact]
     public async Task The_calibration_aid_computes_a_factor_from_the_weighed_amount()
     {
-        await Pages19aTests.OpenDiary();
+        await FertiliserAndOptimisationPagesTests.OpenDiary();
         var aid = Toolbox.Resolve<ICalibrationAidService>();
         aid.SaveFurtherInformation(300, 12, null, 1.0);
         aid.SaveOpeningVersion(true);
@@ -131,10 +131,10 @@ public class Jobs19aTests
     [Fact]
     public async Task Show_spread_operation_after_the_calibration_aid_shows_its_new_factor()
     {
-        await Pages19aTests.OpenDiary();
+        await FertiliserAndOptimisationPagesTests.OpenDiary();
         var aid = Toolbox.Resolve<ICalibrationAidService>();
         // The operation selection hands the aid a fresh copy of the diary; the result adds the new entry to it.
-        aid.SaveDiary(Pages19aTests.Diary());
+        aid.SaveDiary(FertiliserAndOptimisationPagesTests.Diary());
         aid.SetCalibrationFactor(1.09);
         await Toolbox.App.OnMain(() => Toolbox.Resolve<SpreaderToolbox.Core.Services.IPropertyService>().StoreBoolValue("feature_hiding_unlocked", true));
         var result = Assert.IsType<CalibrationAidResultPageViewModel>((await Toolbox.Open("/NavigationPage/" + nameof(CalibrationAidResultPage))).BindingContext);
@@ -148,7 +148,7 @@ public class Jobs19aTests
     [Fact]
     public async Task The_calibration_aid_opens_from_optimise_through_its_dialog_and_intro_on_the_chosen_diary()
     {
-        var diary = await Pages19aTests.OpenDiary();
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
         await Toolbox.Resolve<IMachineProfileRepository>().InsertProfile(diary.machineProfile);
         Toolbox.Resolve<IDiaryService>().CreateDiary(diary);
         var preferences = Toolbox.Resolve<Xamarin.Essentials.Interfaces.IPreferences>();
@@ -180,7 +180,7 @@ public class Jobs19aTests
     public async Task A_diary_computes_and_saves_its_spread_setting()
     {
         // The diary's machine profile is stored, as the profile wizard stores it.
-        await Toolbox.Resolve<IMachineProfileRepository>().InsertProfile((await Pages19aTests.OpenDiary()).machineProfile);
+        await Toolbox.Resolve<IMachineProfileRepository>().InsertProfile((await FertiliserAndOptimisationPagesTests.OpenDiary()).machineProfile);
         var state = Toolbox.Resolve<IDiaryStateService>();
         var page = Assert.IsType<SpreaderToolbox.ViewModels.DiaryFolder.DiaryPageViewModel>((await Toolbox.Open("/NavigationPage/DiaryPage")).BindingContext);
 
@@ -201,7 +201,7 @@ public class Jobs19aTests
     public async Task The_calibration_aid_asks_for_further_information_on_a_diary_with_no_calibration_factor()
     {
         // A diary whose setting holds no factor and no slider opening.
-        var diary = await Pages19aTests.OpenDiary();
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
         diary.initialSpreadSetting.calFactor = null;
         diary.initialSpreadSetting.manualSliderPosition.sliderPos = null;
         diary.machineProfile.spreader.configuration.electronicSliderControl = false;
@@ -217,7 +217,7 @@ public class Jobs19aTests
     public async Task The_calibration_aid_result_joins_a_diary_with_no_test_list()
     {
         // A diary as fetched without its history: it has no test list yet.
-        var diary = await Pages19aTests.OpenDiary();
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
         diary.mobileTestKitTests = null;
         diary.machineProfile.spreader.configuration.electronicSliderControl = false;
         Toolbox.Resolve<ICalibrationAidService>().SaveFurtherInformation(300, 12, 140.5, null);

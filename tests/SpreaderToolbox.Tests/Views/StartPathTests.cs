@@ -7,14 +7,14 @@ using SpreaderToolbox.ViewModels.UserFolder;
 using SpreaderToolbox.Views;
 using Xamarin.Forms;
 
-namespace SpreaderToolbox.Tests.Views19b;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The first start: the disclaimer, then the login, which the user skips, then home.
 /// </summary>
 public class StartPathTests
 {
-    private readonly Toolbox19b toolbox = Toolbox19b.Instance;
+    private readonly SharedToolbox toolbox = SharedToolbox.Instance;
 
     [Fact]
     public async Task The_disclaimer_accepted_and_the_login_skipped_lead_home_and_are_remembered()
@@ -37,10 +37,10 @@ public class StartPathTests
         toolbox.App.OnMain(() => { login.NavigationBarItem.TrailingCommand.Execute(null); return true; });
         // The login page looks for its promotion 200 ms after it appeared: by then none is due.
         await Task.Delay(300);
-        toolbox.Until(() => toolbox.Top() is Toolbox19b.HomePageStandIn);
+        toolbox.Until(() => toolbox.Top() is SharedToolbox.HomePageStandIn);
 
-        Assert.IsType<Toolbox19b.HomePageStandIn>(toolbox.Top());
-        Assert.IsType<Toolbox19b.HomeStandIn>(toolbox.App.OnMain(() => Application.Current.MainPage));
+        Assert.IsType<SharedToolbox.HomePageStandIn>(toolbox.Top());
+        Assert.IsType<SharedToolbox.HomeStandIn>(toolbox.App.OnMain(() => Application.Current.MainPage));
         Assert.True(properties.LoadDisclaimer()?.IsShown);
         Assert.True(properties.LoadBoolValue(PropertyConstants.Navigation.Login));
     }

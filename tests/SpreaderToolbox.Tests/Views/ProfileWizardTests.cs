@@ -6,7 +6,7 @@ using SpreaderToolbox.ViewModels.MachineProfileFolder;
 using SpreaderToolbox.Views.MachineProfileFolder;
 using Xamarin.Forms;
 
-namespace SpreaderToolbox.Tests.Views19b;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The machine profile wizard from the working width on: a width is chosen, no border-spreading
@@ -14,7 +14,7 @@ namespace SpreaderToolbox.Tests.Views19b;
 /// </summary>
 public class ProfileWizardTests
 {
-    private readonly Toolbox19b toolbox = Toolbox19b.Instance;
+    private readonly SharedToolbox toolbox = SharedToolbox.Instance;
 
     [Fact]
     public async Task The_wizard_creates_a_profile_with_the_chosen_working_width()
@@ -49,7 +49,7 @@ public class ProfileWizardTests
 
         toolbox.App.OnMain(() => { features.NextButtonCommand.Execute(null); return true; });
 
-        toolbox.Until(() => toolbox.Top() is Toolbox19b.HomePageStandIn);
+        toolbox.Until(() => toolbox.Top() is SharedToolbox.HomePageStandIn);
         var stored = (await toolbox.Resolve<IMachineProfileRepository>().GetMachineProfiles()).Single(p => p.spreader?.name == "Wizard spreader");
         Assert.Equal(new List<double> { 24 }, stored.workingWidths);
     }

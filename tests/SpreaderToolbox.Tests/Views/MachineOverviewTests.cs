@@ -5,14 +5,14 @@ using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.Views.MachineProfileFolder;
 using Xamarin.Forms.Headless;
 
-namespace SpreaderToolbox.Tests.Views19b;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The machine overview: the profile a person swipes to and taps becomes the current one.
 /// </summary>
 public class MachineOverviewTests
 {
-    private readonly Toolbox19b toolbox = Toolbox19b.Instance;
+    private readonly SharedToolbox toolbox = SharedToolbox.Instance;
 
     [Fact]
     public async Task The_profile_swiped_to_and_tapped_becomes_the_current_one()

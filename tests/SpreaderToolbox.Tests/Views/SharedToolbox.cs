@@ -6,20 +6,20 @@ using Xamarin.Forms.Headless;
 // The tests share one headless app (one Application.Current): they run one after the other.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace SpreaderToolbox.Tests.Views19b;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The shared headless app (ToolboxApp, the real App with its own registrations), its home on
 /// stand-ins, navigated as the app navigates. Each test seeds the state it needs.
 /// </summary>
-public sealed class Toolbox19b
+public sealed class SharedToolbox
 {
-    private static readonly Toolbox19b instance = new();
+    private static readonly SharedToolbox instance = new();
 
     /// <summary>
     /// The shared app, made the current application again (other tests start apps of their own).
     /// </summary>
-    public static Toolbox19b Instance
+    public static SharedToolbox Instance
     {
         get
         {
@@ -30,7 +30,7 @@ public sealed class Toolbox19b
 
     private void EnsureCurrent() => App.OnMain(() => Application.Current = App);
 
-    private Toolbox19b()
+    private SharedToolbox()
     {
         var registry = (IContainerRegistry)App.Container;
         // The login counts as done (or skipped), so the login page shows no promotion overlay

@@ -1,22 +1,21 @@
 using Prism.Navigation;
 using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
-using SpreaderToolbox.Tests.Views19a;
 using SpreaderToolbox.ViewModels;
 
-namespace SpreaderToolbox.Tests.Views19b;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The side menu of home (CustomMasterDetailPage), as its view model builds it on navigation.
 /// </summary>
 public class HomeMenuTests
 {
-    private readonly Toolbox19b toolbox = Toolbox19b.Instance;
+    private readonly SharedToolbox toolbox = SharedToolbox.Instance;
 
     [Fact]
     public void Navigations_while_the_menu_is_built_list_each_item_once()
     {
         // A diary in history: the menu waits for its fertiliser's image while it is built.
-        var diary = Pages19aTests.Diary();
+        var diary = FertiliserAndOptimisationPagesTests.Diary();
         diary.materialFavorite.appFilterElement.imageName = "menu";
         toolbox.Resolve<IDiaryService>().CreateDiary(diary);
         var home = toolbox.Resolve<CustomMasterDetailPageViewModel>();

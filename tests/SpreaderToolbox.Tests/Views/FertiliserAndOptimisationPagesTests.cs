@@ -7,33 +7,32 @@ using SpreaderToolbox.DependencyServices.ModelServiceInterfaces;
 using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Synchronization.Data;
 using SpreaderToolbox.Synchronization.Models;
-using SpreaderToolbox.Tests.Views19b;
 using SpreaderToolbox.Views.MaterialFolder;
 using SpreaderToolbox.Views.OptimizationFolder;
 using SpreaderToolbox.Views.OptimizationFolder.CalibrationAidFolder;
 using SpreaderToolbox.Views.OptimizationFolder.CameraFolder;
 using Xamarin.Forms;
 
-namespace SpreaderToolbox.Tests.Views19a;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The fertiliser and optimisation pages open from navigation with their view models bound, for a
 /// diary of a ZA-TS spreader in the diary state (as the diary list leaves it).
 /// </summary>
-public class Pages19aTests
+public class FertiliserAndOptimisationPagesTests
 {
-    internal static readonly Toolbox19b Toolbox = Toolbox19b.Instance;
+    internal static readonly SharedToolbox Toolbox = SharedToolbox.Instance;
 
     public static Diary Diary() => new()
     {
-        id = "diary19a",
-        guid = "diary19a",
+        id = "wheat",
+        guid = "wheat",
         name = "Wheat",
         spreadVolumne = 300,
         workingSpeed = 12,
         machineProfile = new MachineProfile
         {
-            id = "profile19a",
+            id = "zats1",
             unitType = "METRIC",
             workingWidths = new List<double> { 24 },
             spreader = new Spreader { machineType = "ZATS", settingsMachineType = "ZATS", name = "ZA-TS 1", discs = new(), configuration = new MachineConfiguration { electronicSliderControl = true } },

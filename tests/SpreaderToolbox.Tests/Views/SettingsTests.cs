@@ -12,7 +12,7 @@ using SpreaderToolbox.Views.SettingsFolder;
 using SpreaderToolbox.Views.SystemFolder;
 using Xamarin.Forms;
 
-namespace SpreaderToolbox.Tests.Views19b;
+namespace SpreaderToolbox.Tests.Views;
 
 /// <summary>
 /// The crash report and analytics switches of the settings page are stored and read back; the spread-table countries chosen are kept;
@@ -20,7 +20,7 @@ namespace SpreaderToolbox.Tests.Views19b;
 /// </summary>
 public class SettingsTests
 {
-    private readonly Toolbox19b toolbox = Toolbox19b.Instance;
+    private readonly SharedToolbox toolbox = SharedToolbox.Instance;
 
     [Fact]
     public async Task Switching_crash_reports_and_analytics_stores_the_choice()
