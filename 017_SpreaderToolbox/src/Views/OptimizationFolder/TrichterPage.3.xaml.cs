@@ -1,6 +1,0 @@
-namespace SpreaderToolbox.Views.OptimizationFolder
-{
-    public partial class TrichterPage
-    {
-    }
-}
