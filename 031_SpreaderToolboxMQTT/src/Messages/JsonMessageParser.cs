@@ -65,17 +65,5 @@ namespace SpreaderToolbox.MQTT.Messages
                 return false;
             }
         }
-
-        private TPayload ParsePayload<TPayload>(byte[] payload)
-        {
-            try
-            {
-                return jsonFactory.CreateDeserializer("MQTT").Deserialize<TPayload>(payload);
-            }
-            catch
-            {
-                return default;
-            }
-        }
     }
 }
