@@ -84,6 +84,21 @@ public class J1939Tests
         Assert.Contains(bus.Sent, f => f.Identifier == 0x1CEC8180 && f.Data[0] == (byte)ConnectionManagement.ControlByte.CONNECTION_ABORT);
     }
 
+    [Fact]
+    public void A_transfer_whose_connections_are_deleted_is_reported_aborted()
+    {
+        using var bus = new InMemoryCanClient();
+        var (rawA, _) = Claimed(bus);
+        using var a = new J1939TransportProtocolClient(rawA);
+        var sent = new TaskCompletionSource<J1939MessageSentEventArgs>();
+        a.J1939MsgSent += (_, e) => sent.TrySetResult(e);
+
+        a.SendMessage(new J1939Message { Prio = 6, Pgn = PGN, Dest = 0x81, Data = new byte[100] });
+        a.DeleteAllConnections();
+
+        Assert.Equal(ConnectionManagement.ConnectionAbortReason.OTHER, Wait(sent).AbortReason);
+    }
+
     /// <summary>
     /// Two clients built the way a caller does, on the CAN client registered with the factory,
     /// once each knows the other's address.

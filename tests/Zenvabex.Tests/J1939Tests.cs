@@ -66,6 +66,24 @@ public class TransportProtocolTests
             Assert.Equal(src, message.Src);
         }
     }
+
+    [Fact]
+    public async Task ASendWhoseConnectionIsDeletedEndsWithAnAbort()
+    {
+        using var a = new Node();
+        using var b = new Node();
+        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10);
+        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
+        // B lets only PGN 0xEF00 through, so it never answers the request to send.
+        b.Get<Zenvabex.API.IZenvabexConfiguration>().J1939BasicConfiguration.RegisterPgnFilter(0xEF00);
+        b.Get<Zenvabex.API.IZenvabexConfiguration>().J1939BasicConfiguration.IsPgnFilterActivated = true;
+
+        var send = a.Get<IJ1939Client>().SendMessageAsync(new J1939Message { Prio = 6, Pgn = 0xEF00, Src = 0x10, Dest = 0x20, Data = new byte[100] });
+        a.Get<IJ1939Client>().DeleteAllConnections();
+
+        var result = await send.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(RalroRex.TransportProtocol.ConnectionManagement.ConnectionAbortReason.OTHER, result.AbortReason);
+    }
 }
 
 public class ConfigurationTests

@@ -233,8 +233,10 @@ namespace RalroRex.TransportProtocol
 		private void CloseOutgoingConnection(OutgoingConnection outgoingConnection, J1939Name name)
 		{
 			lock (outgoingConnections) {
-				outgoingConnection.Closed -= OnOutgoingConnectionClosed;
+				// Disposed before detaching, so a transfer still open reports its abort as sent
+				// event; that report closes it here again, which finds it closed.
 				outgoingConnection.Dispose();
+				outgoingConnection.Closed -= OnOutgoingConnectionClosed;
 				outgoingConnections.Remove(name);
 			}
 		}

@@ -132,6 +132,7 @@ namespace RalroRex.TransportProtocol
 		{
 			if (state != State.CLOSED) {
 				SendConnectionAbort(ConnectionAbortReason.OTHER);
+				Close(ConnectionAbortReason.OTHER);
 			}
 			state = State.CLOSED;
 			holdConnectionOpenTimeout.Elapsed -= HoldConnectionOpenTimeoutElapsed;

@@ -45,7 +45,9 @@ namespace RalroRex.TransportProtocol
             }
 
             // Completed only by Close, with a result carrying the abort reason when there is one.
-            taskCompletionSource = new TaskCompletionSource<J1939MessageSentResult>();
+            // The awaiting sender resumes on its own, so Dispose, called under the registry's lock,
+            // never runs the sender's closing of this connection inline.
+            taskCompletionSource = new TaskCompletionSource<J1939MessageSentResult>(TaskCreationOptions.RunContinuationsAsynchronously);
             ctsLock = new AsyncLock();
             this.maxPacketCountPerCts = maxPacketCountPerCts;
             // Both timers are one-shot and start stopped; the handshake steps start them as
@@ -209,7 +211,8 @@ namespace RalroRex.TransportProtocol
         }
 
         /// <summary>
-        /// An abort is sent only if the transfer is still open.
+        /// An abort is sent only if the transfer is still open; a sender still awaiting the result
+        /// then gets that abort.
         /// </summary>
         protected override async void Dispose(bool disposeAll)
         {
@@ -218,7 +221,7 @@ namespace RalroRex.TransportProtocol
                 await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.OTHER).ConfigureAwait(false);
             }
 
-            state = State.CLOSED;
+            Close(ConnectionManagement.ConnectionAbortReason.OTHER);
             holdConnectionOpenTimeout.Elapsed -= HoldConnectionOpenTimeoutElapsed;
             holdConnectionOpenTimeout.Dispose();
             clearToSendTimeout.Elapsed -= ClearToSendTimeoutElapsed;
