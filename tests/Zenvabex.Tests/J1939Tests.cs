@@ -1,3 +1,5 @@
+using RalroRex.TransportProtocol;
+using RalroRex.TransportProtocol.Messages;
 using Zenvabex.API.J1939;
 
 namespace Zenvabex.Tests;
@@ -70,10 +72,9 @@ public class TransportProtocolTests
     [Fact]
     public async Task ASendWhoseConnectionIsDeletedEndsWithAnAbort()
     {
-        using var a = new Node();
-        using var b = new Node();
-        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10);
-        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
+        var (a, b) = await ClaimedAsync();
+        using var _ = a;
+        using var __ = b;
         // B lets only PGN 0xEF00 through, so it never answers the request to send.
         b.Get<Zenvabex.API.IZenvabexConfiguration>().J1939BasicConfiguration.RegisterPgnFilter(0xEF00);
         b.Get<Zenvabex.API.IZenvabexConfiguration>().J1939BasicConfiguration.IsPgnFilterActivated = true;
@@ -83,6 +84,37 @@ public class TransportProtocolTests
 
         var result = await send.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.Equal(RalroRex.TransportProtocol.ConnectionManagement.ConnectionAbortReason.OTHER, result.AbortReason);
+    }
+
+    [Fact]
+    public async Task DisposingAnIncomingConnectionWhoseAbortCannotGoOutLeavesTheProcessRunning()
+    {
+        var (a, b) = await ClaimedAsync();
+        using var _ = a;
+        using var __ = b;
+        var connection = b.Get<ITpConnectionFactory>().CreateIncomingConnection(NameA, 255);
+        await connection.RequestToSendReceivedAsync(new RequestToSendMessage(0x10, 0x20, 0xEF00, 100, 255).ToJ1939Message());
+        var aborts = 0;
+        connection.ConnectionAborted += (s, e) => aborts++;
+        // B's adapter is gone: its writes fail from now on.
+        Peak.Can.Basic.PCANBasic.Uninitialize(ushort.Parse(b.Get<Zenvabex.Can.PeakDriver.IPcanDriverConfiguration>().Channel[2..], System.Globalization.NumberStyles.HexNumber));
+
+        connection.Dispose();
+
+        await Task.Delay(1500);
+        Assert.Equal(0, aborts);
+    }
+
+    private static readonly J1939Name NameA = new(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 });
+
+    /// <summary>Node A at 0x10 and node B at 0x20, each knowing the other.</summary>
+    private static async Task<(Node, Node)> ClaimedAsync()
+    {
+        var a = new Node();
+        var b = new Node();
+        await a.Get<IJ1939NetworkManager>().SubscribeAsync(NameA, 0x10);
+        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
+        return (a, b);
     }
 }
 

@@ -55,10 +55,18 @@ namespace RalroRex.TransportProtocol
         protected async Task SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason reason)
         {
             // Payload must be set before an abort is sent, because its PGN tells the peer which
-            // transfer is being cancelled.
-            var abortMessage = new ConnectionAbortMessage(J1939NetworkManager.ClientInfo.Address, DestinationAddress,
-                Payload.Pgn, reason);
-            await SendMessageAsync(abortMessage).ConfigureAwait(false);
+            // transfer is being cancelled. The connection ends whether or not the abort goes out,
+            // so a failed send is logged and does not escape to the async void callers.
+            try
+            {
+                var abortMessage = new ConnectionAbortMessage(J1939NetworkManager.ClientInfo.Address, DestinationAddress,
+                    Payload.Pgn, reason);
+                await SendMessageAsync(abortMessage).ConfigureAwait(false);
+            }
+            catch (Exception e)
+            {
+                Log($"Sending the connection abort failed: {e.Message}");
+            }
         }
 
         protected async Task SendMessageAsync(ITypedMessage message)

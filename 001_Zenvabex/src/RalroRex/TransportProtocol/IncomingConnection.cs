@@ -196,6 +196,9 @@ namespace RalroRex.TransportProtocol
 
         protected override async void Dispose( bool disposeAll )
         {
+            // Stopped before the abort is awaited, so no timeout fires once Dispose has returned.
+            dataPackageTimeout.Stop();
+            firstDataPackageTimeout.Stop();
             if ( state != State.CLOSED )
             {
                 await

@@ -216,6 +216,9 @@ namespace RalroRex.TransportProtocol
         /// </summary>
         protected override async void Dispose(bool disposeAll)
         {
+            // Stopped before the abort is awaited, so no timeout fires once Dispose has returned.
+            holdConnectionOpenTimeout.Stop();
+            clearToSendTimeout.Stop();
             if (state != State.CLOSED)
             {
                 await SendConnectionAbortAsync(ConnectionManagement.ConnectionAbortReason.OTHER).ConfigureAwait(false);
