@@ -1,5 +1,6 @@
 using DalroDex;
 using RalroRex.TransportProtocol;
+using RalroRex.TransportProtocol.Messages;
 using ValreZo;
 
 namespace RalroRex.Tests;
@@ -97,6 +98,30 @@ public class J1939Tests
         a.DeleteAllConnections();
 
         Assert.Equal(ConnectionManagement.ConnectionAbortReason.OTHER, Wait(sent).AbortReason);
+    }
+
+    [Fact]
+    public void An_abort_from_the_peer_stops_the_timeouts_of_its_connections()
+    {
+        using var bus = new InMemoryCanClient();
+        var (_, rawB) = Claimed(bus);
+        var lookup = new J1939BusClientsAddressLookup(rawB);
+        using var incoming = new IncomingConnection(Logger.Instance, rawB, lookup, NameA, 255);
+        using var outgoing = new OutgoingConnection(Logger.Instance, rawB, lookup, NameA, 255);
+        var ends = 0;
+        incoming.ConnectionAborted += (_, _) => Interlocked.Increment(ref ends);
+        outgoing.Closed += (_, _) => Interlocked.Increment(ref ends);
+        incoming.RequestToSendReceived(new RequestToSendMessage(0x80, 0x81, PGN, 100, 255).ToJ1939Message());
+        outgoing.RequestToSend(new J1939Message { Prio = 6, Pgn = PGN, Dest = 0x80, Data = new byte[100] });
+
+        var abort = new ConnectionAbortMessage(0x80, 0x81, PGN, ConnectionManagement.ConnectionAbortReason.OTHER).ToJ1939Message();
+        incoming.ConnectionAbortReceived(abort);
+        outgoing.ConnectionAbortReceived(abort);
+
+        // Past both timeouts (1250 ms): neither connection ends a second time nor sends an abort of its own.
+        Thread.Sleep(1500);
+        Assert.Equal(2, ends);
+        lock (bus.Sent) Assert.DoesNotContain(bus.Sent, f => f.Identifier == 0x1CEC8081 && f.Data[0] == (byte)ConnectionManagement.ControlByte.CONNECTION_ABORT);
     }
 
     /// <summary>

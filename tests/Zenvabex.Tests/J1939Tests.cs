@@ -105,6 +105,35 @@ public class TransportProtocolTests
         Assert.Equal(0, aborts);
     }
 
+    [Fact]
+    public async Task AnAbortFromThePeerStopsTheTimeoutsOfItsConnections()
+    {
+        var (a, b) = await ClaimedAsync();
+        using var _ = a;
+        using var __ = b;
+        var incoming = b.Get<ITpConnectionFactory>().CreateIncomingConnection(NameA, 255);
+        var outgoing = b.Get<ITpConnectionFactory>().CreateOutgoingConnection(NameA, 255);
+        var aborted = 0;
+        var abortsFromB = 0;
+        incoming.ConnectionAborted += (s, e) => Interlocked.Increment(ref aborted);
+        a.Get<Zenvabex.API.Can.ICanClient>().CanMsgReceived += (s, e) =>
+        {
+            if ((e.CanMsg.Identifier & 0xFFFFFF) == 0xEC1020 && e.CanMsg.Data[0] == (byte)ConnectionManagement.ControlByte.CONNECTION_ABORT) Interlocked.Increment(ref abortsFromB);
+        };
+        await incoming.RequestToSendReceivedAsync(new RequestToSendMessage(0x10, 0x20, 0xEF00, 100, 255).ToJ1939Message());
+        var send = outgoing.RequestToSendAsync(new J1939Message { Prio = 6, Pgn = 0xEF00, Src = 0x20, Dest = 0x10, Data = new byte[100] });
+
+        var abort = new ConnectionAbortMessage(0x10, 0x20, 0xEF00, ConnectionManagement.ConnectionAbortReason.OTHER).ToJ1939Message();
+        incoming.ConnectionAbortReceived(abort);
+        outgoing.ConnectionAbortReceived(abort);
+
+        // Past both timeouts (1250 ms): neither connection ends a second time nor sends an abort of its own.
+        await Task.Delay(1500);
+        Assert.Equal(1, aborted);
+        Assert.Equal(0, abortsFromB);
+        Assert.Equal(ConnectionManagement.ConnectionAbortReason.OTHER, (await send).AbortReason);
+    }
+
     private static readonly J1939Name NameA = new(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 });
 
     /// <summary>Node A at 0x10 and node B at 0x20, each knowing the other.</summary>

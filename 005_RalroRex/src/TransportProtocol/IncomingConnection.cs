@@ -200,6 +200,8 @@ namespace RalroRex.TransportProtocol
         private void AbortConnection(string abortReason)
         {
             state = State.CLOSED;
+            dataPackageTimeout.Stop();
+            firstDataPackageTimeout.Stop();
             ConnectionAborted?.Invoke(this, new AbortEventArgs(abortReason, DestinationAddress));
         }
 

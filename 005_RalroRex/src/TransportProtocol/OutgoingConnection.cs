@@ -195,7 +195,10 @@ namespace RalroRex.TransportProtocol
 		private void Close(ConnectionAbortReason? abortReason = null)
 		{
 			state = State.CLOSED;
-			// Without a subscriber, closing only changes the state and raises nothing.
+			holdConnectionOpenTimeout.Stop();
+			clearToSendTimeout.Stop();
+			// Without a subscriber, closing only changes the state and stops the timers, and raises
+			// nothing.
 			if (Closed == null) {
 				return;
 			}

@@ -218,6 +218,8 @@ namespace RalroRex.TransportProtocol
         private void AbortConnection( string abortReason )
         {
             state = State.CLOSED;
+            dataPackageTimeout.Stop();
+            firstDataPackageTimeout.Stop();
             if ( !ReferenceEquals( ConnectionAborted, null ) )
             {
                 ConnectionAborted( this, new AbortEventArgs( abortReason, DestinationAddress ) );

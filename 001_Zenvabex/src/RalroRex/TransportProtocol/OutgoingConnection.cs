@@ -247,6 +247,8 @@ namespace RalroRex.TransportProtocol
         private void Close(ConnectionManagement.ConnectionAbortReason? abortReason = null)
         {
             state = State.CLOSED;
+            holdConnectionOpenTimeout.Stop();
+            clearToSendTimeout.Stop();
             if (abortReason.HasValue)
             {
                 taskCompletionSource.TrySetResult(new J1939MessageSentResult(abortReason.Value));
