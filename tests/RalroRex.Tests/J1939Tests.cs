@@ -124,6 +124,18 @@ public class J1939Tests
         lock (bus.Sent) Assert.DoesNotContain(bus.Sent, f => f.Identifier == 0x1CEC8081 && f.Data[0] == (byte)ConnectionManagement.ControlByte.CONNECTION_ABORT);
     }
 
+    [Fact]
+    public void A_clear_to_send_read_from_its_data_keeps_the_destination_of_its_can_id()
+    {
+        var sent = new ClearToSendMessage(0x80, 0x81, PGN, 5, 1).ToJ1939Message();
+        var read = new ClearToSendMessage { SourceAddress = sent.Src, DestinationAddress = sent.Dest };
+
+        read.Read(sent.Data);
+
+        Assert.Equal(0x81, read.ToJ1939Message().Dest);
+        Assert.Equal(PGN, read.MessagePgn);
+    }
+
     /// <summary>
     /// Two clients built the way a caller does, on the CAN client registered with the factory,
     /// once each knows the other's address.

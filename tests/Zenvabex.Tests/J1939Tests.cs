@@ -134,6 +134,18 @@ public class TransportProtocolTests
         Assert.Equal(ConnectionManagement.ConnectionAbortReason.OTHER, (await send).AbortReason);
     }
 
+    [Fact]
+    public void AClearToSendReadFromItsDataKeepsTheDestinationOfItsCanId()
+    {
+        var sent = new ClearToSendMessage(0x10, 0x20, 0xEF00, 5, 1).ToJ1939Message();
+        var read = new ClearToSendMessage { SourceAddress = sent.Src, DestinationAddress = sent.Dest };
+
+        read.Read(sent.Data);
+
+        Assert.Equal(0x20, read.ToJ1939Message().Dest);
+        Assert.Equal(0xEF00, read.MessagePgn);
+    }
+
     private static readonly J1939Name NameA = new(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 });
 
     /// <summary>Node A at 0x10 and node B at 0x20, each knowing the other.</summary>

@@ -34,10 +34,9 @@ namespace RalroRex.TransportProtocol.Messages
 
 		protected void ReadMessagePgn(IReadOnlyList<byte> data)
 		{
+			// Byte 7 is the carried PGN's third byte; the destination address comes from the CAN id,
+			// not from the data, so reading leaves it as set.
 			MessagePgn = (UInt16)((data[5]) | (data[6] << 8));
-			// Byte 7 is stored as the destination address, so reading replaces any destination set
-			// earlier.
-			DestinationAddress = data[7];
 		}
 
 		protected J1939Message ToJ1939Message(byte byte1, byte byte2, byte byte3, byte byte4)

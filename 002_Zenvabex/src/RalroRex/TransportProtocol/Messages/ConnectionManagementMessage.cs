@@ -22,7 +22,8 @@ namespace RalroRex.TransportProtocol.Messages
         public void Read(IReadOnlyList<byte> data)
         {
             Read(data[1], data[2], data[3], data[4]);
-            // Byte 7 is read as DestinationAddress, so the carried PGN's third byte is never read.
+            // Byte 7, the carried PGN's third byte, is not kept (MessagePgn holds 16 bits); the
+            // addresses come from the CAN id, not from the data.
             ReadMessagePgn(data);
         }
 
@@ -62,7 +63,6 @@ namespace RalroRex.TransportProtocol.Messages
             // Only the low 16 bits of the carried PGN are kept, little-endian: data[5]=0x00,
             // data[6]=0xEF gives 0xEF00.
             MessagePgn = (ushort)(data[5] | (data[6] << 8));
-            DestinationAddress = data[7];
         }
 
         protected J1939Message ToJ1939Message(byte byte1, byte byte2, byte byte3, byte byte4)
