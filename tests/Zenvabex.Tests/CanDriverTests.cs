@@ -15,6 +15,21 @@ public class CanDriverTests
     }
 
     [Fact]
+    public void ACanFdFrameFromTheSocketKeepsAllItsDataBytes()
+    {
+        // struct canfd_frame: identifier with the extended flag, length 12, flags, 64 data bytes.
+        var bytes = new byte[72];
+        BitConverter.GetBytes(0x98EF2010u).CopyTo(bytes, 0);
+        bytes[4] = 12;
+        Enumerable.Range(1, 12).ToList().ForEach(i => bytes[7 + i] = (byte)i);
+
+        var frame = new NorraLix.SocketCan.CanComLx.CanFrame(bytes);
+
+        Assert.Equal(0x18EF2010, frame.Id);
+        Assert.Equal(Enumerable.Range(1, 12).Select(i => (byte)i), frame.Data);
+    }
+
+    [Fact]
     public async Task TheSenderMayDisposeTheNodeAsSoonAsItsFrameIsOut()
     {
         var node = new Node();

@@ -4,7 +4,8 @@ namespace NorraLix.SocketCan.CanComLx
 {
     /// <summary>
     /// A classic CAN frame in the layout of Linux' struct can_frame: 4 bytes identifier with the
-    /// extended frame flag in bit 31, 1 byte length, 3 bytes padding, 8 data bytes.
+    /// extended frame flag in bit 31, 1 byte length, 3 bytes padding, 8 data bytes. Read from bytes,
+    /// it also takes a CAN FD frame (struct canfd_frame, same header, up to 64 data bytes).
     /// </summary>
     public class CanFrame
     {
@@ -21,9 +22,8 @@ namespace NorraLix.SocketCan.CanComLx
             uint rawId = BitConverter.ToUInt32(frameBytes, 0);
             IsExtendedFrame = (rawId & EFF_FLAG) != 0;
             Id = (int)(rawId & (IsExtendedFrame ? 0x1FFFFFFFu : 0x7FFu));
-            DataLength = Math.Min((int)frameBytes[4], 8);
-            Array.Copy(frameBytes, 8, Data, 0, DataLength);
-            Data = Data.AsSpan(0, DataLength).ToArray();
+            DataLength = Math.Min((int)frameBytes[4], frameBytes.Length - 8);
+            Data = frameBytes.AsSpan(8, DataLength).ToArray();
         }
 
         public int Id { get; set; }

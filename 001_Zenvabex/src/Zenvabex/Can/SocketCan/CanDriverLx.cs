@@ -168,9 +168,10 @@ namespace Zenvabex.Can.SocketCan
 
             while (!this.stopReadThread)
             {
-                // Sized for one classic CAN frame; a fresh buffer is used per frame because its
-                // data is copied into the message.
-                byte[] readBuffer = new byte[16];
+                // Sized for one CAN FD frame (struct canfd_frame, 72 bytes), since the socket has FD
+                // frames enabled; a classic frame fills the first 16. A fresh buffer is used per frame
+                // because its data is copied into the message.
+                byte[] readBuffer = new byte[72];
                 try
                 {
                     this.socket.Receive(readBuffer, SocketFlags.None);
