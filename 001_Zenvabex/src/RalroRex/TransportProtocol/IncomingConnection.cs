@@ -196,6 +196,9 @@ namespace RalroRex.TransportProtocol
 
         protected override async void Dispose( bool disposeAll )
         {
+            // Stopped before the abort is awaited, so no timeout fires once Dispose has returned.
+            dataPackageTimeout.Stop();
+            firstDataPackageTimeout.Stop();
             if ( state != State.CLOSED )
             {
                 await
@@ -215,6 +218,8 @@ namespace RalroRex.TransportProtocol
         private void AbortConnection( string abortReason )
         {
             state = State.CLOSED;
+            dataPackageTimeout.Stop();
+            firstDataPackageTimeout.Stop();
             if ( !ReferenceEquals( ConnectionAborted, null ) )
             {
                 ConnectionAborted( this, new AbortEventArgs( abortReason, DestinationAddress ) );
