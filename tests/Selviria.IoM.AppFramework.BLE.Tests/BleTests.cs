@@ -182,6 +182,10 @@ public class BleTests
         Assert.False(await Assert.Single(insufficient.BluetoothStack).TryToResolve());
         Assert.Equal(PlatformServiceName.BLUETOOTH, Assert.Single(settings.Requested));
 
+        // Powering up: the radio is not ready yet.
+        radio.State = BluetoothState.TurningOn;
+        Assert.IsAssignableFrom<IInsufficientEnvironment>(framework.Environment);
+
         radio.State = BluetoothState.On;
         Assert.IsAssignableFrom<ISufficientEnvironment>(framework.Environment);
     }

@@ -98,11 +98,11 @@ namespace Selviria.IoM.AppFramework.BLE.Precondition.Bluetooth
                     return BluetoothAvailability.UNAVAILABLE;
                 case BluetoothState.Unauthorized:
                     return BluetoothAvailability.UNAUTHORIZED;
-                // Transitional states are folded in: TurningOn already counts as ENABLED and
-                // TurningOff as DISABLED.
-                case BluetoothState.TurningOn:
+                // Transitional states are folded in: TurningOn and TurningOff count as DISABLED, so
+                // only a radio that is on counts as ENABLED.
                 case BluetoothState.On:
                     return BluetoothAvailability.ENABLED;
+                case BluetoothState.TurningOn:
                 case BluetoothState.TurningOff:
                 case BluetoothState.Off:
                     return BluetoothAvailability.DISABLED;
