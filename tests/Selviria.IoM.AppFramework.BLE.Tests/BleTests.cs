@@ -131,6 +131,20 @@ public class BleTests
     }
 
     [Fact]
+    public async Task RawCanReportsAWriteToAClosedLinkAsFailed()
+    {
+        var radio = new BluetoothLE();
+        radio.Adapter.AddPeripheral(new TestPeripheral("SELVIRIA_TEST"));
+        var setup = Setup(radio);
+        var reference = await Connect(setup);
+        var rawCan = setup.Resolve<IRawCan>();
+        Assert.True(rawCan.SendMsg(0x18EF00DA, new byte[] { 1 }, DalroDex.MessageProcessingPriority.LowPriority));
+
+        ((IConnected)reference.Target).CanBusChannel.Output.TryComplete();
+        Assert.False(rawCan.SendMsg(0x18EF00DA, new byte[] { 2 }, DalroDex.MessageProcessingPriority.LowPriority));
+    }
+
+    [Fact]
     public async Task ADisconnectEndsWhileReceivedFramesAreStillQueued()
     {
         var radio = new BluetoothLE();

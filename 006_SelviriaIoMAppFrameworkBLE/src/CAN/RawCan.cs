@@ -94,9 +94,9 @@ internal sealed class RawCan : ConnectionObserver, IRawCan
     public bool SendMsg(CanMessage msg)
     {
         Task<bool> job = Write(msg);
-        // A write still in flight counts as success; only a write that has finished with false
-        // counts as failure.
-        return !job.IsCompleted || job.Result;
+        // A write still in flight counts as success; a write that has finished with false, or has
+        // failed (e.g. on a closed channel), counts as failure.
+        return !job.IsCompleted || job.IsCompletedSuccessfully && job.Result;
     }
 
     public bool SetInterFrameDelay(uint delayInMs)
