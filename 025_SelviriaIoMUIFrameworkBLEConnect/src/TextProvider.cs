@@ -39,9 +39,9 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment
         {
             StepState state = step.State;
 
-            // Order matters. Once SummaryStep is Failed, the generic range-label arm matches
-            // first, so the FailureResolutionTitle arm below it is reached only if the earlier arm
-            // is removed.
+            // Order matters. A failed SummaryStep gets the generic range label only when the
+            // connection check gave no resolution title; otherwise the FailureResolutionTitle arm
+            // below shows it.
             string label = step switch
             {
                 _ when step is CompanionDevicePairingAwareConnectStep && state == StepState.Failed =>
@@ -53,7 +53,7 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment
                 _ when step is SelectPeripheralStep && state == StepState.Failed =>
                     Translations.BleConnectionStep_Retry,
 
-                _ when step is SummaryStep && state == StepState.Failed =>
+                _ when step is SummaryStep { FailureResolutionTitle: null } && state == StepState.Failed =>
                     Translations.BleConnectionStep_Summary_Failed_Range_ButtonText,
 
                 _ when step is SummaryStep && state == StepState.Successful =>
@@ -140,7 +140,7 @@ namespace Selviria.IoM.UIFramework.BLE.ConnectionEstablishment
                 _ when step is SummaryStep && state == StepState.Active =>
                     Translations.BleConnectionStep_Summary_Active,
 
-                _ when step is SummaryStep && state == StepState.Failed =>
+                _ when step is SummaryStep { FailureMessage: null } && state == StepState.Failed =>
                     Translations.BleConnectionStep_Summary_Failed_Range,
 
                 SummaryStep summary when state == StepState.Successful =>

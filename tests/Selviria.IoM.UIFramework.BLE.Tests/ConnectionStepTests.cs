@@ -147,6 +147,9 @@ public class ConnectionStepTests
         await WaitUntil(() => summary.State == StepState.Failed);
         Assert.Equal(Scope.MACHINE, summary.State.Scope);
         Assert.Equal("Check motor", summary.FailureResolutionTitle);
+        // The check's own texts are shown, not the generic range hint.
+        Assert.Equal("Check motor", viewModel.Next.Label);
+        Assert.Equal("The motor is defect", viewModel.VisibleSteps.Last().Message);
         Assert.Same(ConnectionState.Error, viewModel.CenterState);
         Assert.Same(ConnectionState.Error, viewModel.IconState.Right);
 
