@@ -32,8 +32,8 @@ namespace Selviria.IoM.ProductDatabase.Sequences
             this.StateTimeElapsed = 0;
             this.J1939MessageQueue = new ConcurrentQueue<J1939Message>();
             this.MessageReceiver = messageReceiver;
-            // This handler is never detached, so the receiver keeps a reference to every sequence
-            // that has been created.
+            // Detached in SetNewState once the sequence has finished, so the receiver does not keep
+            // finished sequences.
             this.MessageReceiver.J1939MessageReceived += this.J1939MessagesReceived;
             this.MessageSender = messageSender;
         }
@@ -123,6 +123,11 @@ namespace Selviria.IoM.ProductDatabase.Sequences
 
             this.State = state;
             this.StateTimeElapsed = 0;
+
+            if (state == SequenceStates.SEQUENCE_FINISHED || state == SequenceStates.SEQUENCE_FINISHED_WITH_ERROR)
+            {
+                this.MessageReceiver.J1939MessageReceived -= this.J1939MessagesReceived;
+            }
         }
 
         private void J1939MessagesReceived(object sender, MessageEventArgs<J1939Message> e)
