@@ -44,15 +44,19 @@ public class OnnxRunnerTests
         Assert.Equal(3 * 4, storage.ClassifiedImages.Count(image => image != null));
     }
 
+    /// <summary>20 px white granules every 60 px, 9 across and 16 down, from (140, 240).</summary>
+    static IEnumerable<SKRectI> Granules()
+    {
+        for (var x = 140; x < 660; x += 60)
+            for (var y = 240; y < 1160; y += 60)
+                yield return new SKRectI(x, y, x + 20, y + 20);
+    }
+
     [Fact]
     public void Filter_path_finds_a_blue_mat_and_rates_its_granules()
     {
         // Blue mat on grey, with 20 px white granules every 60 px.
-        var granules = new List<SKRectI>();
-        for (var x = 140; x < 660; x += 60)
-            for (var y = 240; y < 1160; y += 60)
-                granules.Add(new SKRectI(x, y, x + 20, y + 20));
-        var payload = Photo(800, 1400, SKColors.Gray, new SKRectI(100, 200, 700, 1200), SKColors.Blue, granules);
+        var payload = Photo(800, 1400, SKColors.Gray, new SKRectI(100, 200, 700, 1200), SKColors.Blue, Granules());
 
         var result = new OnnxRunner().ProcessImage(payload, new ImageStorage(), true);
 
@@ -60,6 +64,19 @@ public class OnnxRunnerTests
         // The mat edges are found at the first grey sample of the 1/5 image (x 95 and 700, y 195 and 1200),
         // then inset by 20: a crop of 565 x 965 holding all 9 x 16 granules.
         Assert.Equal(9 * 16 * 400 / (565.0 * 965) * 300, result.Coverage, 6);
+    }
+
+    [Fact]
+    public void Filter_path_takes_the_photo_edge_as_the_edge_of_a_mat_reaching_it()
+    {
+        // As above, but the mat runs to the bottom of the photo: the downward scan meets no grey before the
+        // border, so the edge is the first row outside the 1/5 image (y 1400), inset by 20 to 1380.
+        var payload = Photo(800, 1400, SKColors.Gray, new SKRectI(100, 200, 700, 1400), SKColors.Blue, Granules());
+
+        var result = new OnnxRunner().ProcessImage(payload, new ImageStorage(), true);
+
+        Assert.True(result.IsValid, result.ErrorMessage);
+        Assert.Equal(9 * 16 * 400 / (565.0 * 1165) * 300, result.Coverage, 6);
     }
 
     [Fact]

@@ -211,11 +211,11 @@ namespace ValteRel.ImageManipulation.Recognition {
             var imageArrayPosition = new ImageArrayPosition(imageHeight, imageWidth);
             // For horizontal scans the running index is x and the fixed index is the centre y;
             // vertical scans swap them.
-            mattCoordinates.LeftBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointX, mattCoordinates.MidPointY, true, false);
+            mattCoordinates.LeftBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointX, mattCoordinates.MidPointY, true, false, imageWidth);
             
-            mattCoordinates.RightBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointX, mattCoordinates.MidPointY, true, true);
-            mattCoordinates.TopBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointY, mattCoordinates.MidPointX, false, false);
-            mattCoordinates.BottomBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointY, mattCoordinates.MidPointX, false, true);
+            mattCoordinates.RightBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointX, mattCoordinates.MidPointY, true, true, imageWidth);
+            mattCoordinates.TopBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointY, mattCoordinates.MidPointX, false, false, imageHeight);
+            mattCoordinates.BottomBoundPoint = EmitBounding(imageData, imageArrayPosition, mattCoordinates.MidPointY, mattCoordinates.MidPointX, false, true, imageHeight);
             if(mattCoordinates.MidPointX != 0 &&
                mattCoordinates.MidPointY != 0 &&
                mattCoordinates.LeftBoundPoint != 0 &&
@@ -231,9 +231,10 @@ namespace ValteRel.ImageManipulation.Recognition {
 
         /// <summary>
         /// Walks from the centre until a dark pixel is followed by 10 more dark pixels and returns
-        /// where that dark run began; any bright pixel restarts the run.
+        /// where that dark run began; any bright pixel restarts the run. A scan that reaches the image
+        /// border (length along its axis) with no dark run begun returns the first index outside it.
         /// </summary>
-        private static int EmitBounding(byte[] imageData, ImageArrayPosition imageArrayPosition, int runningIndex, int fixIndex, bool isX, bool positive) {
+        private static int EmitBounding(byte[] imageData, ImageArrayPosition imageArrayPosition, int runningIndex, int fixIndex, bool isX, bool positive, int length) {
             var result = 0;
             var stayValue = 0;
             do {
@@ -258,8 +259,8 @@ namespace ValteRel.ImageManipulation.Recognition {
                 else {
                     runningIndex--;
                 }
-            } while(stayValue < 10);
-            return result;
+            } while(stayValue < 10 && runningIndex >= 0 && runningIndex < length);
+            return result == 0 ? runningIndex : result;
         }
     }
 }
