@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
@@ -256,10 +257,12 @@ namespace SpreaderToolbox.ViewModels.BluetoothFolder
 
         /// <summary>
         /// Copies the switch states back into countryFilter without creating duplicates. Codes that
-        /// are not in the list are left untouched. countryFilter must be non-null here.
+        /// are not in the list are left untouched. A null countryFilter, which the loader shows as
+        /// every country disabled, starts as an empty list.
         /// </summary>
         private async Task SaveUserSetting()
         {
+            _userSetting.CountryFilter ??= new List<string>();
             foreach (var date in countries)
             {
                 if (date.Enabled)
