@@ -31,10 +31,10 @@ namespace SpreaderToolbox
             get
             {
                 var userSetting = propertyService.LoadUserSetting();
-                // A saved user setting always wins, even if its country filter is empty.
+                // A saved user setting always wins, even if its country filter is empty or missing.
                 if (userSetting != null)
                 {
-                    return userSetting.CountryFilter;                    
+                    return userSetting.CountryFilter ?? new List<string>();                    
                 }
                 else
                 {

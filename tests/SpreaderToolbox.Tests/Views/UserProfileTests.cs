@@ -1,5 +1,7 @@
 using SpreaderToolbox.Core.Models;
 using SpreaderToolbox.Core.Services;
+using SpreaderToolbox.Synchronization;
+using SpreaderToolbox.Synchronization.Remote;
 using SpreaderToolbox.ViewModels.BluetoothFolder;
 using SpreaderToolbox.Views.BluetoothFolder;
 
@@ -13,10 +15,11 @@ public class UserProfileTests
     private readonly SharedToolbox toolbox = SharedToolbox.Instance;
 
     [Fact]
-    public async Task Back_stores_a_country_switched_on_when_no_country_filter_was_stored()
+    public async Task Without_a_stored_country_filter_sync_asks_for_no_country_and_back_stores_one_switched_on()
     {
         var properties = toolbox.Resolve<IPropertyService>();
         await toolbox.App.OnMain(() => properties.StoreUserSetting(new UserSetting { CountryFilter = null }));
+        Assert.Empty(SyncApi.PrepareCountries(toolbox.Resolve<ICultureInfoService>().PreferredCountries));
         var profile = Assert.IsType<UserProfilePageViewModel>((await toolbox.Open("/NavigationPage/" + nameof(UserProfilePage))).BindingContext);
         Assert.DoesNotContain(profile.countries, country => country.Enabled);
 
