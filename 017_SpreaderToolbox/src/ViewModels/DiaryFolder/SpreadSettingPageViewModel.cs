@@ -532,8 +532,8 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
                     if (Diary?.machineProfile?.spreader?.machineType != null)
                         if (Diary.machineProfile.spreader.machineType.ToLower().Contains("ts") || Diary.machineProfile.spreader.machineType.ToLower().Contains("tx"))
                         {
-                            await FillTsData(SPREADER_BOUNDARY_TYPE_TSSPREADER).ConfigureAwait(true);
                             SectionControl = true;
+                            await FillTsData(SPREADER_BOUNDARY_TYPE_TSSPREADER).ConfigureAwait(true);
                             IsTs = true;
                             IsNoTs = false;
                         }
@@ -607,8 +607,8 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
             _workingWidth = SpreadSetting?.workingWidth;
             _dropPoint = SpreadSetting?.normalSpreading?.dropPoint;
             var discSpeed = SpreadSetting?.normalSpreading?.discSpeed;
-            // Switch-on and switch-off points are only read when section control is already on.
-            // This depends on the value set by the caller or by an earlier load.
+            // Switch-on and switch-off points are only read when section control is on, which the
+            // caller sets for TS and TX spreaders before this runs.
             if (SectionControl)
             {
                 _entryPoint = SpreadSetting?.normalSpreading?.switchOnPoint;

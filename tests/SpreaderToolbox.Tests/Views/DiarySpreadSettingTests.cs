@@ -1,0 +1,35 @@
+using System.Windows.Input;
+using SpreaderToolbox.ViewModels.DiaryFolder;
+
+namespace SpreaderToolbox.Tests.Views;
+
+/// <summary>
+/// The diary's spread-setting page, through its view model, on the ZA-TS diary of the fertiliser pages.
+/// </summary>
+public class DiarySpreadSettingTests
+{
+    private static readonly SharedToolbox Toolbox = FertiliserAndOptimisationPagesTests.Toolbox;
+
+    private static void Run(ICommand command) => Toolbox.App.OnMain(() => { command.Execute(null); return true; });
+
+    private static async Task<SpreadSettingPageViewModel> Open()
+    {
+        var page = Assert.IsType<SpreadSettingPageViewModel>((await Toolbox.Open("/NavigationPage/SpreadSettingPage")).BindingContext);
+        Toolbox.Until(() => page.DataLoaded);
+        return page;
+    }
+
+    [Fact]
+    public async Task A_ts_spreader_marks_a_changed_switch_on_and_off_point()
+    {
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
+        (diary.initialSpreadSetting.normalSpreading.switchOnPoint, diary.initialSpreadSetting.normalSpreading.switchOffPoint) = (-5, 20);
+        var page = await Open();
+
+        Run(page.SetEditMode);
+        Toolbox.App.OnMain(() => (page.SpreadSetting!.normalSpreading.switchOnPoint, page.SpreadSetting.normalSpreading.switchOffPoint) = (-10, 25));
+        Run(page.SetEditMode);
+
+        Toolbox.Until(() => page.ShowOldEntryPoint && page.ShowOldOutryPoint);
+    }
+}
