@@ -32,4 +32,18 @@ public class DiarySpreadSettingTests
 
         Toolbox.Until(() => page.ShowOldEntryPoint && page.ShowOldOutryPoint);
     }
+
+    [Fact]
+    public async Task The_slider_keeps_its_manual_width_when_the_setting_has_none()
+    {
+        var diary = await FertiliserAndOptimisationPagesTests.OpenDiary();
+        diary.initialSpreadSetting.manualSliderPosition = new() { sliderPos = 150, workingWidth = 24, workingSpeed = 12, applicationRate = 300 };
+        var page = await Open();
+
+        // The working width is cleared and the factor changed, as an edit leaves them.
+        Toolbox.App.OnMain(() => (page.SpreadSetting!.workingWidth, page.SpreadSetting.calFactor) = (null, 1.1));
+        Run(page.CalcSliderCommand);
+
+        Assert.Equal(24, page.SpreadSetting!.manualSliderPosition.workingWidth);
+    }
 }

@@ -1052,8 +1052,9 @@ namespace SpreaderToolbox.ViewModels.DiaryFolder
             }
 
 
-            // The slider calculation always uses the current working width of the setting.
-            SpreadSetting.manualSliderPosition.workingWidth = SpreadSetting.workingWidth;
+            // The slider calculation uses the current working width of the setting, or keeps its
+            // own when the setting has none.
+            SpreadSetting.manualSliderPosition.workingWidth = SpreadSetting.workingWidth ?? SpreadSetting.manualSliderPosition.workingWidth;
 
             bool? zgb = Diary?.machineProfile?.spreader?.configuration?.zgbBeltFloorDosage;
 
