@@ -170,8 +170,8 @@ public class EasycheckImageView : SKCanvasView
 
         var backroundCanvas = e.Surface.Canvas;
 
-        // Only the background goes onto interChartCanvas. The tiles below are drawn onto the
-        // screen canvas alone.
+        // The background and the tiles below go onto the screen canvas and onto interChartCanvas,
+        // whose bitmap becomes FinalImage.
         using var resizedColoredBackgroundImage = new SKBitmap(finalPictureWidth, finalPictureHeight);
         using var resizedFinishedImage = new SKBitmap(finalPictureWidth, finalPictureHeight);
 
@@ -231,6 +231,7 @@ public class EasycheckImageView : SKCanvasView
                 }
 
                 backroundCanvas.DrawBitmap(predictedArraySegments[imageCounter], imageStartingXPosition + arrayHorizonalCounter, arrayVerticalCounter);
+                interChartCanvas.DrawBitmap(predictedArraySegments[imageCounter], arrayHorizonalCounter, arrayVerticalCounter);
 
                 arrayHorizonalCounter += (int)predictedArraySegments[imageCounter].Width;
 
