@@ -1,5 +1,9 @@
 using SkiaSharp;
+using SpreaderToolbox.DependencyServices.ServiceInterfaces;
+using SpreaderToolbox.DependencyServices.StateServiceInterface;
 using SpreaderToolbox.Models.UI.CustomControls;
+using SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder;
+using SpreaderToolbox.Views.OptimizationFolder.CameraFolder;
 using Xamarin.Forms;
 
 namespace SpreaderToolbox.Tests.Views;
@@ -32,5 +36,28 @@ public class EasyCheckImageTests
         });
 
         Assert.Equal(expected.Bytes, finalImage);
+    }
+
+    [Fact]
+    public async Task The_image_page_stores_the_final_image_for_the_feedback_to_name()
+    {
+        var page = await Toolbox.Open("/NavigationPage/" + nameof(ImagePage));
+        var viewModel = Assert.IsType<ImagePageViewModel>(page.BindingContext);
+        var diaryState = Toolbox.Resolve<IDiaryStateService>();
+        Toolbox.Until(() => !viewModel.IsRunning);
+        Toolbox.App.OnMain(() =>
+        {
+            // Sized as a phone's layout would size it; the headless page lays out no size.
+            var view = page.FindByName<EasycheckImageView>("EasycheckImageView");
+            view.WidthRequest = view.HeightRequest = 256;
+            diaryState.InitializeEasyCheckState();
+            diaryState.easycheckState.guidProc = null;
+            viewModel.ColoredBackGroundImage = Filled(SKColors.Blue);
+            viewModel.PredictedImages = new[] { Filled(SKColors.Red) };
+            return true;
+        });
+
+        Toolbox.Until(() => viewModel.FullImage != null && diaryState.easycheckState.guidProc != null);
+        Toolbox.Until(() => Toolbox.Resolve<IFileService>().LoadMaterialImage("image_" + diaryState.easycheckState.guidProc + "_gray_ai.jpeg")?.Length > 0);
     }
 }

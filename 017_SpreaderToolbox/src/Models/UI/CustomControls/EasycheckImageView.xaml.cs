@@ -54,7 +54,7 @@ public class EasycheckImageView : SKCanvasView
     typeof(byte[]),
     typeof(SKCanvasView),
     null,
-    BindingMode.OneWay,
+    BindingMode.TwoWay,
     propertyChanged: FinalImagePropertyChanged);
 
     /// <summary>
@@ -69,7 +69,7 @@ public class EasycheckImageView : SKCanvasView
     }
 
     /// <summary>
-    /// Output only. Setting it does not trigger a repaint.
+    /// Output, handed on to its binding's source. Setting it does not trigger a repaint.
     /// </summary>
     public byte[] FinalImage
     {

@@ -149,6 +149,8 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder
             set
             {
                 SetProperty(ref fullImage, value);
+                // The size is read here: the view that sets FullImage disposes this bitmap next.
+                var background = ColoredBackGroundImage?.Info;
                 // Storing runs off the calling thread and is not awaited, so setting FullImage
                 // returns before the file exists.
                 Task.Run(() =>
@@ -163,7 +165,7 @@ namespace SpreaderToolbox.ViewModels.OptimizationFolder.CameraFolder
                         // The JPEG is rendered at the size of the cropped colour image, so this
                         // needs ColoredBackGroundImage to be set first; if it is still null, the
                         // exception is caught and logged and no file is stored.
-                        var renderPhoto = imageResizer.ConvertImageToJpeg(photoAsArray, ColoredBackGroundImage.Width, ColoredBackGroundImage.Height);
+                        var renderPhoto = imageResizer.ConvertImageToJpeg(photoAsArray, background.Value.Width, background.Value.Height);
                         fileService.StoreEasyImage("image_" + id + "_gray_ai.jpeg", new System.IO.MemoryStream(renderPhoto));
                     }
                     catch (Exception e)
