@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using SpreaderToolbox.ViewModels.DiaryFolder;
+using Xamarin.Forms.Headless;
 
 namespace SpreaderToolbox.Tests.Views;
 
@@ -31,6 +32,10 @@ public class DiarySpreadSettingTests
         Run(page.SetEditMode);
 
         Toolbox.Until(() => page.ShowOldEntryPoint && page.ShowOldOutryPoint);
+        // Saving warns that this diary holds no ARGUS values; the warning is closed, as a user would, before the next page.
+        Toolbox.Until(() => HeadlessPlatform.PendingDialogs.Count > 0);
+        while (HeadlessPlatform.PendingDialogs.Count > 0)
+            HeadlessPlatform.Answer("accept");
     }
 
     [Fact]
