@@ -49,10 +49,9 @@ public class TransportProtocolTests
     [Fact]
     public async Task HundredBytesGoBothWaysOverRtsCts()
     {
-        using var a = new Node();
-        using var b = new Node();
-        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10);
-        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
+        var (a, b) = await ClaimedAsync();
+        using var _ = a;
+        using var __ = b;
 
         foreach (var (from, to, src, dest) in new[] { (a, b, 0x10, 0x20), (b, a, 0x20, 0x10) })
         {
@@ -149,7 +148,7 @@ public class TransportProtocolTests
     private static readonly J1939Name NameA = new(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 });
 
     /// <summary>Node A at 0x10 and node B at 0x20, each knowing the other.</summary>
-    private static async Task<(Node, Node)> ClaimedAsync()
+    internal static async Task<(Node, Node)> ClaimedAsync()
     {
         var a = new Node();
         var b = new Node();
@@ -164,10 +163,9 @@ public class ConfigurationTests
     [Fact]
     public async Task ThePgnFilterSetThroughTheConfigurationLetsOnlyItsPgnThrough()
     {
-        using var a = new Node();
-        using var b = new Node();
-        await a.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 1, 0, 0, 0, 0, 0, 0, 0x80 }), 0x10);
-        await b.Get<IJ1939NetworkManager>().SubscribeAsync(new J1939Name(new byte[] { 2, 0, 0, 0, 0, 0, 0, 0x80 }), 0x20);
+        var (a, b) = await TransportProtocolTests.ClaimedAsync();
+        using var _ = a;
+        using var __ = b;
         var configuration = b.Get<Zenvabex.API.IZenvabexConfiguration>().J1939BasicConfiguration;
         configuration.RegisterPgnFilter(0xEF00);
         configuration.IsPgnFilterActivated = true;
