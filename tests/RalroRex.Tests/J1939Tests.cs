@@ -143,10 +143,16 @@ public class J1939Tests
     private static (J1939Client, J1939Client) Claimed(InMemoryCanClient bus)
     {
         CanClientFactory.Instance.RegisterCanClientInstance(bus);
+        // The bus holds its frames until both have subscribed: it hands each frame to its sender too, and
+        // a client that hears a request for address claim before Subscribe has taken its address answers
+        // from the null address and then holds back its own claim.
+        var subscribed = new ManualResetEventSlim();
+        bus.CanMsgReceived += (_, _) => subscribed.Wait();
         var a = new J1939Client(NameA, 0x80);
         var b = new J1939Client(NameB, 0x81);
         a.Subscribe();
         b.Subscribe();
+        subscribed.Set();
         var deadline = DateTime.UtcNow.AddSeconds(5);
         while (!(a.BusClients.GetValueOrDefault(NameB) == 0x81 && b.BusClients.GetValueOrDefault(NameA) == 0x80))
         {
